@@ -1,0 +1,980 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+namespace Rags
+{
+	public partial class frmMain : Form
+	{
+		/// <summary>
+		/// Writes one line such as "You can see a lamp, on the table a key". It lists visible
+		/// objects whose location is the current room, using each object's preposition when it is
+		/// not blank.
+		/// </summary>
+		private void DescribeRoomObjects()
+		{
+			int num = 0;
+			foreach (GameObject gameObject in frmMain.game_0.ObjectList)
+			{
+				if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
+				{
+					// The lead-in is printed only before the first match, and commas come only
+					// between matches. With no matches nothing is written, not even the line
+					// break.
+					if (num == 0)
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "You can see ", Color.Black, FontStyle.Regular);
+					}
+					if (num > 0)
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, ", ", this.color_0, FontStyle.Bold);
+					}
+					if (gameObject.preposition.Trim().Length > 0)
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, gameObject.preposition + " " + gameObject.ToString(), this.color_0, FontStyle.Bold);
+					}
+					else
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, gameObject.ToString(), this.color_0, FontStyle.Bold);
+					}
+					num++;
+				}
+			}
+			if (num > 0)
+			{
+				this.rtMain.AppendText("\r\n");
+			}
+		}
+		private void RefreshRoom(bool bUpdatePanels, bool bRunEnterEvents)
+		{
+			if (frmMain.game_0 != null)
+			{
+				// roomIDBefore stays empty when there is no current room. Because a room ID never
+				// matches the empty string, the description is then not printed.
+				string roomIDBefore = string.Empty;
+				if (frmMain.game_0.ThePlayer.CurrentRoom != null)
+				{
+					roomIDBefore = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+				}
+				// This blank line separates the new room's text from whatever was printed before
+				// it.
+				this.rtMain.AppendText("\r\n");
+				if (frmMain.game_0.ThePlayer.CurrentRoom != null)
+				{
+					// GetPictureByName returns either an Image or a string. The string is used as
+					// a media URL for the Windows Media Player controls, so every branch below is
+					// split on that type.
+					object pictureByName = frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+					// With no room picture, both picture boxes are cleared, including their Tag.
+					// The media player controls are left as they are.
+					if (pictureByName == null)
+					{
+						this.pbRoomThumb.Tag = null;
+						this.pbRoomThumb.Image = null;
+						this.pbRoomThumb.BackgroundImage = null;
+						this.pbMainPic.Image = null;
+						this.pbMainPic.Tag = null;
+						this.pbMainPic.BackgroundImage = null;
+					}
+					else
+					{
+						if (pictureByName is Image)
+						{
+							this.axRoomThumb.Visible = false;
+							this.pbRoomThumb.Visible = true;
+							this.pbRoomThumb.Tag = frmMain.game_0.GetGamePictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+							this.pbRoomThumb.BackgroundImage = (Image)pictureByName;
+						}
+						else
+						{
+							this.axRoomThumb.Visible = true;
+							this.pbRoomThumb.Visible = false;
+							this.axRoomThumb.URL = (pictureByName as string);
+						}
+						// The layered picture is drawn as the Image on top of the BackgroundImage.
+						// If the layered picture is not an Image, the "as" cast sets this to null.
+						this.pbRoomThumb.Image = (frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.LayeredRoomPic) as Image);
+						if (frmMain.game_0.bHideMainPicDisplay)
+						{
+							if (frmMain.game_0.bUseInlineImages)
+							{
+								this.rtMain.ReadOnly = false;
+								// The picture is pasted into the rich text box through the system
+								// clipboard, which replaces whatever the user had copied. ReadOnly
+								// is lifted only for the paste, because a read-only box rejects
+								// it.
+								Clipboard.SetDataObject(pictureByName);
+								this.rtMain.Paste();
+								this.rtMain.AppendText("\r\n");
+								this.rtMain.ReadOnly = true;
+							}
+						}
+						if (!frmMain.game_0.bHideMainPicDisplay)
+						{
+							if (pictureByName is Image)
+							{
+								this.axWindowsMediaPlayer1.Visible = false;
+								this.pbMainPic.Visible = true;
+								this.pbMainPic.Tag = frmMain.game_0.GetGamePictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+								this.pbMainPic.BackgroundImage = (Image)pictureByName;
+							}
+							else
+							{
+								this.axWindowsMediaPlayer1.Visible = true;
+								this.pbMainPic.Visible = false;
+								this.axWindowsMediaPlayer1.URL = (pictureByName as string);
+							}
+							object pictureByName2 = frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.LayeredRoomPic);
+							// The overlay from the previous room is cleared first, so a room
+							// without a layered picture does not keep the old one.
+							this.pbMainPic.Image = null;
+							if (pictureByName2 != null)
+							{
+								Image image = pictureByName2 as Image;
+								// When the layered picture is media, the player replaces the
+								// picture box. This happens even when the base picture was an
+								// Image.
+								if (image != null)
+								{
+									this.axWindowsMediaPlayer1.Visible = false;
+									this.pbMainPic.Visible = true;
+									this.pbMainPic.Image = image;
+								}
+								else
+								{
+									this.axWindowsMediaPlayer1.Visible = true;
+									this.pbMainPic.Visible = false;
+									this.axWindowsMediaPlayer1.URL = (pictureByName2 as string);
+								}
+							}
+						}
+					}
+					this.lblCurrentRoom.Text = frmMain.game_0.ThePlayer.CurrentRoom.GetName();
+				}
+				// This ID is taken before the enter events run. If an enter action moves the
+				// player to another room, the check further down skips the rest of this refresh
+				// for the room that was left.
+				Guid roomID = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID;
+				if (bRunEnterEvents)
+				{
+					if (!frmMain.game_0.ThePlayer.CurrentRoom.bEnterFirstTime)
+					{
+						frmMain.game_0.ThePlayer.CurrentRoom.bEnterFirstTime = true;
+						this.RunRoomEventActions("<<On Player Enter First Time>>");
+					}
+					this.RunRoomEventActions("<<On Player Enter>>");
+				}
+				if (frmMain.game_0 != null)
+				{
+					// The description is printed only when the player is still in the room this
+					// refresh started in. If enter actions have moved the player, this room's text
+					// is not written.
+					if (roomIDBefore == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, frmMain.game_0.ThePlayer.CurrentRoom.Description + "\r\n", Color.Black, FontStyle.Regular);
+					}
+					// Object, character, exit and panel updates are only done when the player is
+					// still in the room whose enter events just ran.
+					if (roomID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+					{
+						// method_11 is called both before and after the other refresh steps.
+						this.method_11();
+						// When bTurnOffNotifications is set, the "You can see" text is not
+						// printed. The character list is still rebuilt, and it skips its own text
+						// under the same flag.
+						if (!frmMain.game_0.bTurnOffNotifications)
+						{
+							this.DescribeRoomObjects();
+						}
+						this.RefreshCharacterList();
+						this.RefreshExitButtons();
+						if (bUpdatePanels)
+						{
+							this.method_8();
+						}
+						this.method_3();
+						this.method_7();
+						this.method_10();
+						this.method_11();
+						this.method_30();
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Rebuilds the character list box. It holds the characters in the current room and, for
+		/// those allowing inventory interaction, the visible objects they carry.
+		/// </summary>
+		private void RefreshCharacterList()
+		{
+			// The selection is saved because Items.Clear drops it.
+			object selectedItem = null;
+			if (this.lbCharacters.SelectedItem != null)
+			{
+				selectedItem = this.lbCharacters.SelectedItem;
+			}
+			this.lbCharacters.Items.Clear();
+			foreach (Character current in frmMain.game_0.CharacterList)
+			{
+				if (current.CurrentRoom == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+				{
+					this.lbCharacters.Items.Add(current);
+					if (!frmMain.game_0.bTurnOffNotifications)
+					{
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, current.ToString(), this.color_0, FontStyle.Bold);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, " is here.\r\n", Color.Black, FontStyle.Regular);
+					}
+					if (current.bAllowInventoryInteraction)
+					{
+						foreach (GameObject gameObject in frmMain.game_0.ObjectList)
+						{
+							if (gameObject.locationtype == GameObject.LocationType.Character && gameObject.locationname == current.Charname && gameObject.bVisible)
+							{
+								this.lbCharacters.Items.Add(gameObject);
+							}
+						}
+					}
+				}
+			}
+			// Objects flagged bImportant are moved to the top of the list. The loop walks backward
+			// so that removing and reinserting does not shift items it has not reached yet.
+			for (int i = this.lbCharacters.Items.Count - 1; i >= 0; i--)
+			{
+				GameObject gameObject2 = this.lbCharacters.Items[i] as GameObject;
+				if (gameObject2 != null && gameObject2.bImportant)
+				{
+					this.lbCharacters.Items.Remove(gameObject2);
+					this.lbCharacters.Items.Insert(0, gameObject2);
+				}
+			}
+			for (int j = 0; j < this.lbCharacters.Items.Count; j++)
+			{
+				object obj = this.lbCharacters.Items[j];
+				if (obj != null)
+				{
+					// The selection is restored by reference. If the previously selected entry is
+					// no longer listed, nothing stays selected.
+					if (obj == selectedItem)
+					{
+						this.lbCharacters.SelectedItem = obj;
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Shows a direction button only for an exit that is active and has a destination. Its
+		/// tooltip is the destination room's name.
+		/// </summary>
+		private void RefreshExitButtons()
+		{
+			int num = 0;
+			while (true)
+			{
+				if (num >= frmMain.game_0.ThePlayer.CurrentRoom.Exits.Count)
+				{
+					break;
+				}
+				Exit exit = (Exit)frmMain.game_0.ThePlayer.CurrentRoom.Exits[num];
+				switch (exit.Direction)
+				{
+				case Exit.Directions.North:
+					if (exit.bActive)
+					{
+						// DestinationRoom must be empty or a valid Guid string. Any other text
+						// makes the Guid constructor throw.
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbN.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbN, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbN.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbN.Visible = false;
+					}
+					break;
+				case Exit.Directions.South:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbS.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbS, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							// Only the South button also has Enabled switched along with Visible.
+							this.pbS.Enabled = true;
+						}
+						else
+						{
+							this.pbS.Visible = false;
+							this.pbS.Enabled = false;
+						}
+					}
+					else
+					{
+						this.pbS.Visible = false;
+						this.pbS.Enabled = false;
+					}
+					break;
+				case Exit.Directions.East:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbE.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbE.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbE.Visible = false;
+					}
+					break;
+				case Exit.Directions.West:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbW.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbW.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbW.Visible = false;
+					}
+					break;
+				case Exit.Directions.Northeast:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbNE.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbNE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbNE.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbNE.Visible = false;
+					}
+					break;
+				case Exit.Directions.Northwest:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbNW.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbNW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbNW.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbNW.Visible = false;
+					}
+					break;
+				case Exit.Directions.Southeast:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbSE.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbSE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbSE.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbSE.Visible = false;
+					}
+					break;
+				case Exit.Directions.Southwest:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbSW.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbSW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbSW.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbSW.Visible = false;
+					}
+					break;
+				case Exit.Directions.Up:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbU.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbU, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbU.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbU.Visible = false;
+					}
+					break;
+				case Exit.Directions.Down:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbD.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbD, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbD.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbD.Visible = false;
+					}
+					break;
+				case Exit.Directions.In:
+					if (exit.bActive)
+					{
+						if (exit.DestinationRoom != string.Empty)
+						{
+							this.pbIn.Visible = true;
+							this.toolTip_0.SetToolTip(this.pbIn, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						}
+						else
+						{
+							this.pbIn.Visible = false;
+						}
+					}
+					else
+					{
+						this.pbIn.Visible = false;
+					}
+					break;
+				case Exit.Directions.Out:
+					if (!exit.bActive)
+					{
+						this.pbOut.Visible = false;
+					}
+					else if (exit.DestinationRoom != string.Empty)
+					{
+						this.pbOut.Visible = true;
+						this.toolTip_0.SetToolTip(this.pbOut, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+					}
+					else
+					{
+						this.pbOut.Visible = false;
+					}
+					break;
+				}
+				num++;
+			}
+		}
+		/// <summary>
+		/// An empty handler that can be attached to any event to do nothing.
+		/// </summary>
+		private void IgnoreEvent(object sender, EventArgs e)
+		{
+		}
+		private void RunRoomEventActions(string actionName)
+		{
+			try
+			{
+				if (frmMain.game_0 != null)
+				{
+					// This ID is captured before any action runs. Object, container and character
+					// "<<On Player Enter>>" actions only fire while the player is still in this
+					// room. Leave actions are not guarded this way.
+					Guid uniqueID = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID;
+					Action action = frmMain.game_0.ThePlayer.CurrentRoom.GetActionByName(actionName);
+					if (action != null)
+					{
+						// The room's own action runs first, then the player's action, then the
+						// actions of objects and characters in the room.
+						this.method_36(ref action, null);
+					}
+					// game_0 is checked again after each batch of actions.
+					if (frmMain.game_0 != null)
+					{
+						action = frmMain.game_0.ThePlayer.GetActionByName(actionName);
+						if (action != null)
+						{
+							this.method_36(ref action, null);
+						}
+					}
+					if (frmMain.game_0 != null)
+					{
+						for (int i = 0; i < frmMain.game_0.ObjectList.Count; i++)
+						{
+							GameObject gameObject = (GameObject)frmMain.game_0.ObjectList[i];
+							if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+							{
+								// Only names containing "Player Enter" or "Player Leave" trigger
+								// the first-time events for objects. Each flag is set before its
+								// action runs, so the first-time event fires at most once per
+								// object.
+								if (actionName.IndexOf("Player Enter") > -1)
+								{
+									if (!gameObject.bEnterFirstTime)
+									{
+										action = gameObject.GetActionByName("<<On Player Enter First Time>>");
+										gameObject.bEnterFirstTime = true;
+										if (action != null)
+										{
+											this.method_36(ref action, gameObject);
+										}
+									}
+								}
+								else if (actionName.IndexOf("Player Leave") > -1)
+								{
+									if (!gameObject.bLeaveFirstTime)
+									{
+										action = gameObject.GetActionByName("<<On Player Leave First Time>>");
+										gameObject.bLeaveFirstTime = true;
+										if (action != null)
+										{
+											this.method_36(ref action, gameObject);
+										}
+									}
+								}
+								// The named action runs only when it is exactly "<<On Player
+								// Enter>>" or "<<On Player Leave>>". When this method is called
+								// with a first-time name, matching object actions are looked up
+								// but not run.
+								action = gameObject.GetActionByName(actionName);
+								if (action != null)
+								{
+									if (actionName.Equals("<<On Player Enter>>"))
+									{
+										if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+										{
+											this.method_36(ref action, gameObject);
+										}
+									}
+									else if (actionName.Equals("<<On Player Leave>>"))
+									{
+										this.method_36(ref action, gameObject);
+									}
+								}
+								// Objects inside a container receive the event when the container
+								// is open or cannot be opened. A closed openable container hides
+								// its contents from it. Only one level of nesting is visited.
+								if (gameObject.bContainer)
+								{
+									if (gameObject.bOpenable)
+									{
+										if (gameObject.bOpen)
+										{
+											for (int j = 0; j < frmMain.game_0.ObjectList.Count; j++)
+											{
+												GameObject gameObject2 = (GameObject)frmMain.game_0.ObjectList[j];
+												if (gameObject2.locationtype == GameObject.LocationType.Container && gameObject2.locationname == gameObject.UniqueIdentifier.ToString())
+												{
+													if (actionName.IndexOf("Player Enter") > -1)
+													{
+														if (!gameObject2.bEnterFirstTime)
+														{
+															action = gameObject2.GetActionByName("<<On Player Enter First Time>>");
+															gameObject2.bEnterFirstTime = true;
+															if (action != null)
+															{
+																this.method_36(ref action, gameObject2);
+															}
+														}
+													}
+													else if (actionName.IndexOf("Player Leave") > -1 && !gameObject2.bLeaveFirstTime)
+													{
+														action = gameObject2.GetActionByName("<<On Player Leave First Time>>");
+														gameObject2.bLeaveFirstTime = true;
+														if (action != null)
+														{
+															this.method_36(ref action, gameObject2);
+														}
+													}
+													action = gameObject2.GetActionByName(actionName);
+													if (action != null)
+													{
+														if (actionName.Equals("<<On Player Enter>>"))
+														{
+															if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+															{
+																this.method_36(ref action, gameObject2);
+															}
+														}
+														else if (actionName.Equals("<<On Player Leave>>"))
+														{
+															this.method_36(ref action, gameObject2);
+														}
+													}
+												}
+											}
+										}
+									}
+									else
+									{
+										for (int k = 0; k < frmMain.game_0.ObjectList.Count; k++)
+										{
+											GameObject gameObject3 = (GameObject)frmMain.game_0.ObjectList[k];
+											if (gameObject3.locationtype == GameObject.LocationType.Container && gameObject3.locationname == gameObject.UniqueIdentifier.ToString())
+											{
+												if (actionName.IndexOf("Player Enter") > -1)
+												{
+													if (!gameObject3.bEnterFirstTime)
+													{
+														action = gameObject3.GetActionByName("<<On Player Enter First Time>>");
+														gameObject3.bEnterFirstTime = true;
+														if (action != null)
+														{
+															this.method_36(ref action, gameObject3);
+														}
+													}
+												}
+												else if (actionName.IndexOf("Player Leave") > -1 && !gameObject3.bLeaveFirstTime)
+												{
+													action = gameObject3.GetActionByName("<<On Player Leave First Time>>");
+													gameObject3.bLeaveFirstTime = true;
+													if (action != null)
+													{
+														this.method_36(ref action, gameObject3);
+													}
+												}
+												action = gameObject3.GetActionByName(actionName);
+												if (action != null)
+												{
+													if (actionName.Equals("<<On Player Enter>>"))
+													{
+														if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+														{
+															this.method_36(ref action, gameObject3);
+														}
+													}
+													else if (actionName.Equals("<<On Player Leave>>"))
+													{
+														this.method_36(ref action, gameObject3);
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+						if (frmMain.game_0 != null)
+						{
+							for (int l = 0; l < frmMain.game_0.CharacterList.Count; l++)
+							{
+								Character character = (Character)frmMain.game_0.CharacterList[l];
+								if (character.CurrentRoom == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+								{
+									if (actionName.IndexOf("Player Enter") > -1)
+									{
+										if (!character.bEnterFirstTime)
+										{
+											action = character.GetActionByName("<<On Player Enter First Time>>");
+											character.bEnterFirstTime = true;
+											if (action != null)
+											{
+												// Character actions are passed null rather than the
+												// character.
+												this.method_36(ref action, null);
+											}
+										}
+									}
+									else if (actionName.IndexOf("Player Leave") > -1 && !character.bLeaveFirstTime)
+									{
+										action = character.GetActionByName("<<On Player Leave First Time>>");
+										character.bLeaveFirstTime = true;
+										if (action != null)
+										{
+											this.method_36(ref action, null);
+										}
+									}
+									action = character.GetActionByName(actionName);
+									if (action != null)
+									{
+										if (actionName.Equals("<<On Player Enter>>"))
+										{
+											if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+											{
+												this.method_36(ref action, null);
+											}
+										}
+										else if (actionName.Equals("<<On Player Leave>>"))
+										{
+											this.method_36(ref action, null);
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			catch
+			{
+			}
+		}
+		/// <summary>
+		/// Every direction handler follows the same order. First the bLeaveFirstTime flag is set
+		/// and "&lt;&lt;On Player Leave First Time&gt;&gt;" runs, then "&lt;&lt;On Player
+		/// Leave&gt;&gt;" runs. Only after both does MovePlayer change the room. If MovePlayer ran
+		/// first, the leave actions would fire against the destination room instead of the room
+		/// being left.
+		/// </summary>
+		private void pbN_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			// bool_6 is cleared before the leave actions run and checked right after them. If
+			// anything during those actions sets it, the move is abandoned and the player stays in
+			// the current room.
+			this.bool_6 = false;
+			// directions_0 holds the direction being taken only while the leave actions and the
+			// move are in progress. It is put back to None on both the abandoned path and the
+			// completed path.
+			this.directions_0 = Exit.Directions.North;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "North\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				// The flag is set before the action runs, so a nested refresh or move made by that
+				// action cannot fire the first-time leave event a second time.
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.North);
+				// Both arguments are true, so the new room's side panels are redrawn and its enter
+				// events run.
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbS_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.South;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "South\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.South);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbW_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.West;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "West\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.West);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbE_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.East;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "East\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.East);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbSW_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.Southwest;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthWest\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.Southwest);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbSE_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.Southeast;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthEast\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.Southeast);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbNW_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.Northwest;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthWest\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.Northwest);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbNE_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.Northeast;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthEast\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.Northeast);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+		private void pbU_Click(object sender, EventArgs e)
+		{
+			this.method_6();
+			this.bool_6 = false;
+			this.directions_0 = Exit.Directions.Up;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Up\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			{
+				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				this.RunRoomEventActions("<<On Player Leave First Time>>");
+			}
+			this.RunRoomEventActions("<<On Player Leave>>");
+			if (this.bool_6)
+			{
+				this.directions_0 = Exit.Directions.None;
+				return;
+			}
+			if (frmMain.game_0 != null)
+			{
+				frmMain.game_0.MovePlayer(Exit.Directions.Up);
+				this.RefreshRoom(true, true);
+				this.directions_0 = Exit.Directions.None;
+			}
+		}
+	}
+}

@@ -1,0 +1,809 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using System.Windows.Forms;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.IO;
+
+namespace Rags
+{
+	public partial class frmMain: System.Windows.Forms.Form
+	{
+		private bool method_34(string leftValue, string comparison, string rightExpression)
+		{
+			bool flag = true;
+			string text = game_0.PerformTextReplacements(rightExpression, null, "");
+			bool flag1 = false;
+			double num = 0;
+			double num1 = 0;
+			try
+			{
+				num = System.Convert.ToDouble(leftValue);
+				num1 = System.Convert.ToDouble(text);
+				flag1 = true;
+			}
+			catch
+			{
+				flag1 = false;
+			}
+			string str = comparison;
+			if (str != null)
+			{
+				if (str == "Equals")
+				{
+					if (flag1)
+					{
+						flag = num1 == num;
+					}
+					else
+					{
+						flag = string.Compare(text, leftValue, true) == 0;
+					}
+				}
+				else if (str == "Not Equals")
+				{
+					if (flag1)
+					{
+						flag = num1 != num;
+					}
+					else
+					{
+						flag = string.Compare(text, leftValue, true) != 0;
+					}
+				}
+				else if (str == "Contains")
+				{
+					flag = leftValue.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+				}
+				else if (str == "Greater Than")
+				{
+					if (flag1)
+					{
+						flag = num > num1;
+					}
+					else
+					{
+						flag = String.Compare(text, leftValue, true) > 0;
+					}
+				}
+				else if (str == "Greater Than or Equals")
+				{
+					if (flag1)
+					{
+						flag = num >= num1;
+					}
+					else
+					{
+						flag = String.Compare(text, leftValue, true) >= 0;
+					}
+				}
+				else if (str == "Less Than")
+				{
+					if (flag1)
+					{
+						flag = num < num1;
+					}
+					else
+					{
+						flag = string.Compare(text, leftValue, true) < 0;
+					}
+				}
+				else if (str == "Less Than or Equals")
+				{
+					if (flag1)
+					{
+						flag = num <= num1;
+					}
+					else
+					{
+						flag = String.Compare(text, leftValue, true) <= 0;
+					}
+				}
+			}
+			return flag;
+		}
+
+		private bool method_35(string variableName, string comparison, string rightExpression)
+		{
+			bool flag = true;
+			GameVariable gameVariable = game_0.GetVariableByName(variableName);
+			if (gameVariable != null)
+			{
+				int num2 = method_23(variableName);
+				int num = method_24(variableName);
+				string text = game_0.PerformTextReplacements(rightExpression, null, "");
+				switch (gameVariable.vartype)
+				{
+					case GameVariable.VarType.Date:
+					case GameVariable.VarType.Array_Date:
+						if (num2 != -1)
+						{
+							if (num != -1)
+							{
+								gameVariable.dtDateTime = (DateTime)((ArrayList)gameVariable.VarArray[num2])[num];
+							}
+							else
+							{
+								gameVariable.dtDateTime = (DateTime)gameVariable.VarArray[num2];
+							}
+						}
+						string text2 = comparison;
+						if (text2 != null)
+						{
+							if (text2 == "Equals")
+							{
+								flag = System.Convert.ToDateTime(text, Game.myDTFI) == gameVariable.dtDateTime;
+							}
+							else if (text2 == "Not Equals")
+							{
+								flag = System.Convert.ToDateTime(text, Game.myDTFI) != gameVariable.dtDateTime;
+							}
+							else if (text2 == "Greater Than")
+							{
+								flag = gameVariable.dtDateTime > System.Convert.ToDateTime(text, Game.myDTFI);
+							}
+							else if (text2 == "Greater Than or Equals")
+							{
+								flag = gameVariable.dtDateTime >= System.Convert.ToDateTime(text, Game.myDTFI);
+							}
+							else if (text2 == "Less Than")
+							{
+								flag = gameVariable.dtDateTime < System.Convert.ToDateTime(text, Game.myDTFI);
+							}
+							else if (text2 == "Less Than or Equals")
+							{
+								flag = gameVariable.dtDateTime <= System.Convert.ToDateTime(text, Game.myDTFI);
+							}
+							else if (text2 == "DayOfWeek Is")
+							{
+								flag = String.Compare(text, gameVariable.dtDateTime.ToString("dddd", Game.myDTFI), true) == 0;
+							}
+							else if (text2 == "Hour Equals")
+							{
+								flag = gameVariable.dtDateTime.Hour == System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Hour Is Greater Than")
+							{
+								flag = gameVariable.dtDateTime.Hour > System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Hour Is Less Than")
+							{
+								flag = gameVariable.dtDateTime.Hour < System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Minute Equals")
+							{
+								flag = gameVariable.dtDateTime.Minute == System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Minute Is Greater Than")
+							{
+								flag = gameVariable.dtDateTime.Minute > System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Minute Is Less Than")
+							{
+								flag = gameVariable.dtDateTime.Minute < System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Seconds Equals")
+							{
+								flag = gameVariable.dtDateTime.Second == System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Seconds Is Greater Than")
+							{
+								flag = gameVariable.dtDateTime.Second > System.Convert.ToInt32(text);
+							}
+							else if (text2 == "Seconds Is Less Than")
+							{
+								flag = gameVariable.dtDateTime.Second < System.Convert.ToInt32(text);
+							}
+						}
+						break;
+					case GameVariable.VarType.Int:
+					case GameVariable.VarType.Array_Int:
+						if (num2 != -1)
+						{
+							if (num != -1)
+							{
+								gameVariable.dNumType = System.Convert.ToDouble(((ArrayList)gameVariable.VarArray[num2])[num]);
+							}
+							else
+							{
+								gameVariable.dNumType = (double)gameVariable.VarArray[num2];
+							}
+						}
+						string text3 = comparison;
+						if (text3 != null)
+						{
+							if (text3 == "Equals")
+							{
+								flag = System.Convert.ToDouble(text) == gameVariable.dNumType;
+							}
+							else if (text3 == "Not Equals")
+							{
+								flag = System.Convert.ToDouble(text) != gameVariable.dNumType;
+							}
+							else if (text3 == "Greater Than")
+							{
+								flag = gameVariable.dNumType > System.Convert.ToDouble(text);
+							}
+							else if (text3 == "Greater Than or Equals")
+							{
+								flag = gameVariable.dNumType >= System.Convert.ToDouble(text);
+							}
+							else if (text3 == "Less Than")
+							{
+								flag = gameVariable.dNumType < System.Convert.ToDouble(text);
+							}
+							else if (text3 == "Less Than or Equals")
+							{
+								flag = gameVariable.dNumType <= System.Convert.ToDouble(text);
+							}
+						}
+						break;
+					case GameVariable.VarType.String:
+					case GameVariable.VarType.Array_String:
+						if (num2 != -1)
+						{
+							if (num != -1)
+							{
+								gameVariable.sString = ((ArrayList)gameVariable.VarArray[num2])[num].ToString();
+							}
+							else
+							{
+								gameVariable.sString = gameVariable.VarArray[num2].ToString();
+							}
+						}
+						string text4 = comparison;
+						if (text4 != null)
+						{
+							if (text4 == "Equals")
+							{
+								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) == 0;
+							}
+							else if (text4 == "Not Equals")
+							{
+								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) != 0;
+							}
+							else if (text4 == "Contains")
+							{
+								flag = TextHandlers.TextOnly(gameVariable.sString).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+							}
+							else if (text4 == "Greater Than")
+							{
+								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) < 0;
+							}
+							else if (text4 == "Less Than")
+							{
+								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) > 0;
+							}
+						}
+						break;
+				}
+			}
+			return flag;
+		}
+
+		private bool method_36(ref Action action, GameObject targetObject)
+		{
+			this.menuItem_3.Enabled = false;
+			try
+			{
+				if (game_0 == null)
+				{
+					return false;
+				}
+				if (this.debugDataFrm_0 != null)
+				{
+					this.debugDataFrm_0.AddExecutionData("ACTION: " + action.name, true);
+				}
+				string string0 = "";
+				game_0.AdditionalData = "";
+				AdditionalInputFrm additionalInputFrm = null;
+				bool flag = false;
+				if (this.pbMainPic.Tag == null)
+				{
+					GamePicture gamePicture0 = new GamePicture();
+					gamePicture0.enhinputdata = action.EnhInputData;
+					this.pbMainPic.Tag = gamePicture0;
+				}
+				else if (this.pbMainPic.Tag is GamePicture)
+				{
+					(this.pbMainPic.Tag as GamePicture).enhinputdata = action.EnhInputData;
+				}
+				if (action.InputType != Action.ActionInputType.None)
+				{
+					if (action.InputType == Action.ActionInputType.CustomChoice)
+					{
+						if (this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && action.EnhInputData.bUseEnhancedGraphics)
+						{
+							flag = true;
+							GamePicture gamePicture2 = this.pbMainPic.Tag as GamePicture;
+							if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
+							{
+								GamePicture gamePictureByName2 = game_0.GetGamePictureByName(action.EnhInputData.NewImage);
+								if (gamePictureByName2 != null)
+								{
+									this.pbMainPic.BackgroundImage = gamePictureByName2.GetTheImage();
+									gamePictureByName2.enhinputdata = action.EnhInputData;
+									gamePictureByName2.Choices = gamePicture2.Choices;
+									this.pbMainPic.Tag = gamePictureByName2;
+								}
+							}
+							gamePicture2.Choices.Clear();
+							if (game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "") != string.Empty)
+							{
+								gamePicture2.Choices.Add(game_0.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+							}
+							else
+							{
+								gamePicture2.Choices.Add("Please make a selection:");
+							}
+							foreach (string customChoice3 in action.CustomChoices)
+							{
+								gamePicture2.Choices.Add(game_0.PerformTextReplacements(customChoice3, null, ""));
+							}
+							if (gamePicture2.enhinputdata.bAllowCancel || gamePicture2.Choices.Count <= 1)
+							{
+								gamePicture2.Choices.Add("Cancel");
+							}
+						}
+						else
+						{
+							ListBox listBox2 = new ListBox();
+							foreach (string customChoice2 in action.CustomChoices)
+							{
+								listBox2.Items.Add(game_0.PerformTextReplacements(customChoice2, null, ""));
+							}
+							additionalInputFrm = new AdditionalInputFrm(action.InputType, ref listBox2, ref this.lbRoomObjects, ref this.lbCharacters);
+							additionalInputFrm.lblTitle.Text = game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "");
+						}
+					}
+					else if (action.EnhInputData.bUseEnhancedGraphics && !game_0.bHideMainPicDisplay && action.InputType != Action.ActionInputType.TextInput)
+					{
+						flag = true;
+						GamePicture gamePicture1 = this.pbMainPic.Tag as GamePicture;
+						if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
+						{
+							GamePicture gamePictureByName = game_0.GetGamePictureByName(action.EnhInputData.NewImage);
+							if (gamePictureByName != null)
+							{
+								this.pbMainPic.BackgroundImage = gamePictureByName.GetTheImage();
+								gamePictureByName.enhinputdata = action.EnhInputData;
+								gamePictureByName.Choices = gamePicture1.Choices;
+								this.pbMainPic.Tag = gamePictureByName;
+							}
+						}
+						gamePicture1.Choices.Clear();
+						if (action.CustomChoiceTitle != string.Empty)
+						{
+							gamePicture1.Choices.Add(game_0.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+						}
+						else
+						{
+							gamePicture1.Choices.Add("Please make a selection:");
+						}
+						this.method_29(action.InputType, ref gamePicture1.Choices);
+						if (gamePicture1.enhinputdata.bAllowCancel || gamePicture1.Choices.Count <= 1)
+						{
+							gamePicture1.Choices.Add("Cancel");
+						}
+					}
+					else
+					{
+						additionalInputFrm = new AdditionalInputFrm(action.InputType, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters);
+						if (action.CustomChoiceTitle != string.Empty)
+						{
+							additionalInputFrm.lblTitle.Text = game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "");
+						}
+					}
+					if (!game_0.bHideMainPicDisplay)
+					{
+						if (!flag)
+						{
+							additionalInputFrm.Width = this.pbMainPic.Width;
+							additionalInputFrm.Height = this.pbMainPic.Height;
+							additionalInputFrm.Location = this.pbMainPic.PointToScreen(this.pbMainPic.Location);
+							if (additionalInputFrm.ShowDialog(this.pbMainPic) != DialogResult.OK)
+							{
+								return false;
+							}
+						}
+						else
+						{
+							this.object_0 = null;
+							this.scStatusBar.Enabled = false;
+							this.pbMainPic.Enabled = true;
+							this.pbRoomThumb.Enabled = false;
+							this.picPlayer.Enabled = false;
+							this.pbMainPic.Invalidate();
+							while (this.object_0 == null && !this.bool_5)
+							{
+								Application.DoEvents();
+								Thread.Sleep(100);
+							}
+							(this.pbMainPic.Tag as GamePicture).Choices.Clear();
+							this.pbMainPic.Invalidate();
+							this.scStatusBar.Enabled = true;
+							this.pbMainPic.Enabled = true;
+							this.pbRoomThumb.Enabled = true;
+							this.picPlayer.Enabled = true;
+							if (this.object_0 == null)
+							{
+								return false;
+							}
+							if (this.object_0.ToString().ToUpper() == "CANCEL")
+							{
+								return false;
+							}
+						}
+					}
+					else
+					{
+						additionalInputFrm.StartPosition = FormStartPosition.CenterParent;
+						if (additionalInputFrm.ShowDialog() != DialogResult.OK)
+						{
+							return false;
+						}
+					}
+					string0 = string.Empty;
+					switch (action.InputType)
+					{
+					case Action.ActionInputType.Inventory:
+					case Action.ActionInputType.RoomObjects:
+					case Action.ActionInputType.RoomAndInventory:
+					case Action.ActionInputType.CustomChoice:
+					case Action.ActionInputType.Characters:
+						if (flag)
+						{
+							GameObject gameObject3 = this.object_0 as GameObject;
+							Character character = this.object_0 as Character;
+							if (gameObject3 != null)
+							{
+								string0 = gameObject3.name;
+							}
+							else if (character != null)
+							{
+								string0 = character.Charname;
+							}
+							else
+							{
+								string0 = this.object_0.ToString();
+							}
+						}
+						else
+						{
+							if (additionalInputFrm.dgvItems.SelectedRows.Count > 0)
+							{
+								GameObject gameObject4 = additionalInputFrm.dgvItems.SelectedRows[0].Tag as GameObject;
+								Character character2 = additionalInputFrm.dgvItems.SelectedRows[0].Tag as Character;
+								if (gameObject4 != null)
+								{
+									string0 = gameObject4.name;
+								}
+								else if (character2 != null)
+								{
+									string0 = character2.Charname;
+								}
+								else
+								{
+									string0 = additionalInputFrm.dgvItems.SelectedRows[0].Cells[0].Value.ToString();
+								}
+							}
+						}
+						break;
+					case Action.ActionInputType.TextInput:
+						string0 = additionalInputFrm.txtInput.Text;
+						break;
+					}
+					game_0.AdditionalData = string0;
+					GameObject objectByName = game_0.GetObjectByName(string0);
+					string text2 = string.Empty;
+					if (objectByName != null)
+					{
+						text2 = objectByName.name;
+					}
+					else
+					{
+						text2 = string0;
+					}
+					TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, text2 + "\r\n", Color.Black, FontStyle.Bold);
+				}
+				bool flag2 = true;
+				if (action.bConditionFailOnFirst)
+				{
+					for (int num = 0; num < action.Conditions.Count; num++)
+					{
+						Condition condition = (Condition)action.Conditions[num];
+						if (!this.method_31(condition, string0, action.InputType, targetObject, ref action, null))
+						{
+							flag2 = false;
+							this.method_28(ref condition.FailCommands, targetObject, string0, ref action, null);
+							break;
+						}
+						if (condition.Checks.Count == 1)
+						{
+							Condition.ConditionType condType = ((Check)condition.Checks[0]).CondType;
+							if (condType == Condition.ConditionType.DominantButton || condType == Condition.ConditionType.DoneOnce || condType == Condition.ConditionType.DisplayTimeIs || condType == Condition.ConditionType.Inventory || condType == Condition.ConditionType.IsAtLocation || condType == Condition.ConditionType.ScreenTimeIs || condType == Condition.ConditionType.IsStartRoom || condType == Condition.ConditionType.HasProperty || condType == Condition.ConditionType.ActionEnabled || condType == Condition.ConditionType.DaysHaveElapsed)
+							{
+								continue;
+							}
+						}
+						this.method_28(ref condition.PassCommands, targetObject, string0, ref action, null);
+					}
+				}
+				else
+				{
+					flag2 = false;
+					if (action.Conditions.Count != 0)
+					{
+						for (int num2 = 0; num2 < action.Conditions.Count; num2++)
+						{
+							Condition condition2 = (Condition)action.Conditions[num2];
+							bool flag3 = this.method_31(condition2, string0, action.InputType, targetObject, ref action, null);
+							if (flag3)
+							{
+								flag2 = flag3;
+								this.method_28(ref condition2.PassCommands, targetObject, string0, ref action, null);
+							}
+							else
+							{
+								this.method_28(ref condition2.FailCommands, targetObject, string0, ref action, null);
+							}
+						}
+					}
+					else
+					{
+						flag2 = true;
+					}
+				}
+				if (flag2)
+				{
+					this.method_28(ref action.PassCommands, targetObject, string0, ref action, null);
+				}
+				else
+				{
+					this.method_28(ref action.FailCommands, targetObject, string0, ref action, null);
+				}
+			}
+			finally
+			{
+				try
+				{
+					this.menuItem_3.Enabled = true;
+				}
+				catch
+				{
+				}
+			}
+			return true;
+		}
+
+		private void lbRoomObjects_MouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Right)
+			{
+				int num = this.lbRoomObjects.IndexFromPoint(e.X, e.Y);
+				if (num != -1)
+				{
+					this.lbRoomObjects.SelectedIndex = num;
+					this.cmDynamic.Items.Clear();
+					GameObject gameObject = this.lbRoomObjects.Items[num] as GameObject;
+					this.method_37(gameObject.Actions, "None", null);
+					this.enum1_0 = Enum1.const_2;
+					this.cmDynamic.Show(this.lbRoomObjects, e.X, e.Y);
+				}
+			}
+		}
+
+		private void method_37(ArrayList actions, string parentName, ToolStripMenuItem parentItem)
+		{
+			for (int num = 0; num < actions.Count; num++)
+			{
+				Action action = (Action)actions[num];
+				if (action.bActive)
+				{
+					if (action.name.Length <= 2 || !(action.name.Substring(0, 2) == "<<"))
+					{
+						if (action.actionparent == parentName)
+						{
+							string text = action.name;
+							if (action.overridename != string.Empty)
+							{
+								text = game_0.PerformTextReplacements(action.overridename, null, "");
+							}
+							ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(text);
+							toolStripMenuItem.Tag = action;
+							toolStripMenuItem.Click += new EventHandler(method_19);
+							if (parentItem != null)
+							{
+								parentItem.DropDownItems.Add(toolStripMenuItem);
+							}
+							else
+							{
+								this.cmDynamic.Items.Add(toolStripMenuItem);
+							}
+							this.method_37(actions, action.name, toolStripMenuItem);
+						}
+					}
+				}
+			}
+		}
+
+		private void lbInventory_MouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Right)
+			{
+				int num = this.lbInventory.IndexFromPoint(e.X, e.Y);
+				if (num != -1)
+				{
+					this.lbInventory.SelectedIndex = num;
+					this.cmDynamic.Items.Clear();
+					GameObject gameObject = this.lbInventory.Items[num] as GameObject;
+					this.method_37(gameObject.Actions, "None", null);
+					this.enum1_0 = Enum1.const_4;
+					this.cmDynamic.Show(this.lbInventory, e.X, e.Y);
+				}
+			}
+		}
+
+		private void lbCharacters_MouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Right)
+			{
+				int num = this.lbCharacters.IndexFromPoint(e.X, e.Y);
+				if (num != -1)
+				{
+					this.lbCharacters.SelectedIndex = num;
+					this.cmDynamic.Items.Clear();
+					Character character = this.lbCharacters.SelectedItem as Character;
+					GameObject gameObject = this.lbCharacters.SelectedItem as GameObject;
+					ArrayList arrayList = null;
+					if (character != null)
+					{
+						arrayList = character.Actions;
+					}
+					else if (gameObject != null)
+					{
+						arrayList = gameObject.Actions;
+					}
+					if (arrayList != null)
+					{
+						this.method_37(arrayList, "None", null);
+						this.enum1_0 = Enum1.const_3;
+						this.cmDynamic.Show(this.lbCharacters, e.X, e.Y);
+					}
+				}
+			}
+		}
+
+		private void method_38(object sender, EventArgs e)
+		{
+			ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
+			Character character = this.lbCharacters.SelectedItem as Character;
+			GameObject gameObject = this.lbCharacters.SelectedItem as GameObject;
+			Action action = null;
+			if (character != null)
+			{
+				action = (toolStripMenuItem.Tag as Action);
+			}
+			else if (gameObject != null)
+			{
+				action = (toolStripMenuItem.Tag as Action);
+			}
+			if (action != null)
+			{
+				this.method_6();
+				TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, this.lbCharacters.SelectedItem.ToString() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+				if (this.method_36(ref action, null))
+				{
+					if (bool_4)
+					{
+						bool_4 = false;
+						this.method_7();
+						this.method_10();
+						this.method_11();
+						this.method_30();
+					}
+					else
+					{
+						this.method_8();
+						this.method_3();
+						this.method_7();
+						this.method_10();
+						this.method_11();
+						this.method_30();
+					}
+				}
+			}
+		}
+
+		private bool method_39(Point point, Rectangle rectangle)
+		{
+			bool result = false;
+			if (point.X > rectangle.Left && point.X < rectangle.Right && point.Y > rectangle.Top && point.Y < rectangle.Bottom)
+			{
+				result = true;
+			}
+			return result;
+		}
+
+		private void method_40()
+		{
+			foreach (GameObject gameObject2 in game_0.ObjectList)
+			{
+				if (gameObject2.locationtype == GameObject.LocationType.IsInRoom)
+				{
+					try
+					{
+						Guid guid = new Guid(gameObject2.locationname);
+					}
+					catch
+					{
+						if (game_0.GetRoomByName(ref gameObject2.locationname) != null)
+						{
+							gameObject2.locationname = game_0.GetRoomByName(ref gameObject2.locationname).UniqueID.ToString();
+						}
+					}
+				}
+			}
+			foreach (Character character in game_0.CharacterList)
+			{
+				if (character.CurrentRoom == "<None>")
+				{
+					character.CurrentRoom = Room.VoidRoomGuid.ToString();
+				}
+				else
+				{
+					try
+					{
+						Guid guid = new Guid(character.CurrentRoom);
+					}
+					catch
+					{
+						if (character.CurrentRoom != string.Empty)
+						{
+							if (game_0.GetRoomByName(ref character.CurrentRoom) != null)
+							{
+								character.CurrentRoom = game_0.GetRoomByName(ref character.CurrentRoom).UniqueID.ToString();
+							}
+						}
+						else
+						{
+							character.CurrentRoom = Room.VoidRoomGuid.ToString();
+						}
+					}
+				}
+			}
+		}
+
+		private void menuItem_3_Click(object sender, EventArgs e)
+		{
+			if (this.saveFileDialog_0.ShowDialog() != DialogResult.Cancel)
+			{
+				SaveData saveData = new SaveData();
+				saveData.versionnumber = Game.ObjectVersionNumber;
+				saveData.originalfilename = this.string_2;
+				saveData.CharacterList = game_0.CharacterList;
+				saveData.ObjectList = game_0.ObjectList;
+				saveData.RoomList = game_0.RoomList;
+				saveData.ThePlayer = game_0.ThePlayer;
+				saveData.VariableList = game_0.VariableList;
+				saveData.TimerList = game_0.TimerList;
+				saveData.StatusBarList = game_0.StatusBarItems;
+				string fileName = this.saveFileDialog_0.FileName;
+				if (File.Exists(fileName))
+				{
+					File.Copy(fileName, fileName + ".bak", true);
+					File.Delete(fileName);
+				}
+				string tempFileName = Path.GetTempFileName();
+				StreamWriter streamWriter = new StreamWriter(tempFileName);
+				BinaryFormatter binaryFormatter = new BinaryFormatter();
+				binaryFormatter.Serialize(streamWriter.BaseStream, saveData);
+				streamWriter.Close();
+				this.string_7 = File.ReadAllText(tempFileName);
+				EncDec.Encrypt(tempFileName, fileName, this.string_0);
+				File.Delete(tempFileName);
+			}
+		}
+	}
+}
