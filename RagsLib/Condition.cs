@@ -1,0 +1,110 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace RagsLib
+{
+	/// <summary>How a check joins the result of the checks before it.</summary>
+	public enum CheckType
+	{
+		And,
+		Or
+	}
+
+	/// <summary>
+	/// A list of checks and the commands to run when they pass or fail. PassCommands and
+	/// FailCommands hold Command and nested Condition entries.
+	/// </summary>
+	[Serializable]
+	public class Condition
+	{
+		/// <summary>
+		/// What a check tests. The ten loop kinds (LoopWhile, Foreach...Do) run their condition's
+		/// PassCommands themselves; two parts of the program name those ten by other spellings,
+		/// declared at the end as aliases of them.
+		/// </summary>
+		public enum ConditionType
+		{
+			CharCurPos,
+			CharCurPosGroup,
+			CharGenderIs,
+			CommandIs,
+			CustomPropOfCharIs,
+			CustomPropOfItemIs,
+			CustomPropOfPlayerIs,
+			CustomPropOfRoomIs,
+			CustomPropOfTimerIs,
+			CustomPropOfVariableIs,
+			ExpressionIs,
+			IsInCurPos,
+			ItemHeldByChar,
+			ItemInContainer,
+			ItemInGroup,
+			ItemInRoom,
+			ItemInRoomGroup,
+			ItemNotHeldByChar,
+			ItemNotHeldByPlayer,
+			ItemStateIs,
+			MediaInGroup,
+			PlayerExitIs,
+			PlayerGenderIs,
+			PlayerIsInCharPos,
+			PlayerIsInGroup,
+			PlayerIsInRoom,
+			VariableIs,
+			LoopWhile,
+			ForeachRoomDo,
+			ForeachRoomInRoomExitsDo,
+			ForeachCharDo,
+			ForeachObjectInGroupDo,
+			ForeachObjectInContainerDo,
+			ForeachObjectInCharDo,
+			ForeachObjectInPlayerDo,
+			ForeachObjectInRoomDo,
+			ForeachObjectDo,
+
+			// Spellings of the loop kinds used by RunCommand (frmMain.5.cs).
+			TIMER_PROPERTY_VALUE_EQUALS = LoopWhile,
+			TIMER_PROPERTY_VALUE_STARTS_WITH = ForeachRoomDo,
+			TIMER_PROPERTY_VALUE_ENDS_WITH = ForeachRoomInRoomExitsDo,
+			TIMER_PROPERTY_VALUE_CONTAINS = ForeachCharDo,
+			VARIABLE_PROPERTY_VALUE_EQUALS = ForeachObjectInGroupDo,
+			VARIABLE_PROPERTY_VALUE_STARTS_WITH = ForeachObjectInContainerDo,
+			VARIABLE_PROPERTY_VALUE_ENDS_WITH = ForeachObjectInCharDo,
+			VARIABLE_PROPERTY_VALUE_CONTAINS = ForeachObjectInPlayerDo,
+			SCRIPT_TRUE = ForeachObjectInRoomDo,
+			SCRIPT_FALSE = ForeachObjectDo,
+
+			// Spellings of the loop kinds used by the action runner (frmMain.8.cs).
+			DominantButton = LoopWhile,
+			DoneOnce = ForeachRoomDo,
+			DisplayTimeIs = ForeachRoomInRoomExitsDo,
+			Inventory = ForeachCharDo,
+			IsAtLocation = ForeachObjectInGroupDo,
+			ScreenTimeIs = ForeachObjectInContainerDo,
+			IsStartRoom = ForeachObjectInCharDo,
+			HasProperty = ForeachObjectInPlayerDo,
+			ActionEnabled = ForeachObjectInRoomDo,
+			DaysHaveElapsed = ForeachObjectDo
+		}
+
+		public string conditionname = "";
+		public List<Check> Checks = new List<Check>();
+		public ArrayList PassCommands = new ArrayList();
+		public ArrayList FailCommands = new ArrayList();
+	}
+
+	/// <summary>
+	/// One test of a condition. The step strings go through text replacement (with the current
+	/// loop object) before they are used.
+	/// </summary>
+	[Serializable]
+	public class Check
+	{
+		public Condition.ConditionType CondType;
+		public CheckType CkType = CheckType.And;
+		public string ConditionStep2 = "";
+		public string ConditionStep3 = "";
+		public string ConditionStep4 = "";
+	}
+}
