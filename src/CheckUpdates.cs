@@ -35,7 +35,7 @@ namespace Rags
 		/// </summary>
 		public CheckUpdates()
 		{
-			this.Url = global::Rags.Properties.Settings.Default.Rags_lorsator_com_CheckUpdates;
+			this.Url = global::Rags.Properties.Settings.Default.Rags_ragsgame_com_CheckUpdates;
 			if (!this.IsLocalFileSystemWebService(this.Url))
 			{
 				this.useDefaultCredentialsSetExplicitly = true;

@@ -5,6 +5,9 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using RagsLib;
+using RagsLib.Objects;
+using Timer = RagsLib.Timer;
 
 namespace Rags
 {
@@ -31,6 +34,14 @@ namespace Rags
 			//
 			myGame = curgame;
 			this.InitializeComponent();
+		}
+
+		/// <summary>
+		/// The game this window shows.
+		/// </summary>
+		public Game TheGame
+		{
+			get { return myGame; }
 		}
 
 		private void DebugDataFrm_Load(object sender, EventArgs e)

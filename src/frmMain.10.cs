@@ -3,15 +3,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
 using RagsLib;
-using RagsLib.Configurations;
-using RagsLib.Parsers.Enhanced;
 using System.Collections.Generic;
 using RagsLib.Objects;
 using System.IO;
 using System.Drawing.Drawing2D;
 using System.Xml;
 using System.Linq;
-using Rags.Parsers.Enhanced;
 
 namespace Rags
 {
@@ -19,33 +16,34 @@ namespace Rags
 	{
 			private void pbOut_Click(object sender, System.EventArgs e)
 			{
-				if (VarPool.game != null)
+				if (game_0 != null)
 				{
-					this.ClearDynamicPanel();
+					this.IncrementTurnCount();
 					// Reset before the leave blocks run, so only a lock set by those blocks
 					// cancels the move.
-					panelLock = false;
-					VarPool.direction = RagsLib.Objects.Exit.Directions.Out;				
-					TextHandlers.AddTextToRTF(ref rtMain, ref game, "Out\r\n", System.Drawing.Color.Black, System.Drawing.FontStyle.Bold);
+					bool_6 = false;
+					directions_0 = RagsLib.Objects.Exit.Directions.Out;				
+					TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "Out\r\n", System.Drawing.Color.Black, System.Drawing.FontStyle.Bold);
 					// The first-time leave block runs before the general leave block, and the flag
 					// is set before it runs, so it fires only once per room even if the block
 					// re-enters movement.
-					if (game.ThePlayer.CurrentRoom.bLeaveFirstTime == false)
+					if (game_0.ThePlayer.CurrentRoom.bLeaveFirstTime == false)
 					{
-						game.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
-                        ExecuteBlock("<<On Player Leave First Time>>");
+						game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+                        RunRoomEventActions("<<On Player Leave First Time>>");
 					}
-                    ExecuteBlock("<<On Player Leave>>");
+                    RunRoomEventActions("<<On Player Leave>>");
 
-					// A leave block can set panelLock, for example by opening a choice panel. The
+					// A leave block can set bool_6, for example by opening a choice panel. The
 					// move is then abandoned and the player stays in the room.
-					if (panelLock == true)
+					if (bool_6 == true)
 					{
+						directions_0 = RagsLib.Objects.Exit.Directions.None;
 						return;
 					}	
-					game.MovePlayer(RagsLib.Objects.Exit.Directions.Out);
-					this.RefreshWindow();
-					VarPool.direction = RagsLib.Objects.Exit.Directions.Out;
+					game_0.MovePlayer(RagsLib.Objects.Exit.Directions.Out);
+					this.RefreshRoom(true, true);
+					directions_0 = RagsLib.Objects.Exit.Directions.None;
 				}
 			}
 
@@ -332,7 +330,7 @@ namespace Rags
         private bool FindRoomTravel(ref GameObject gameObject)
         {
             GameObject room = null;
-            foreach (GameObject gameobject in game.ObjectList)
+            foreach (GameObject gameobject in game_0.ObjectList)
             {
                 if (gameobject.name == gameObject.locationname)
                 {
@@ -351,9 +349,9 @@ namespace Rags
         /// </summary>
 		private void menuItem_13_Click(object sender, System.EventArgs e)
 		{
-			if (game != null)
+			if (game_0 != null)
 			{
-				this.fontDialog1.Font = game.GameFont;
+				this.fontDialog1.Font = game_0.GameFont;
 				if (this.fontDialog1.ShowDialog() == DialogResult.OK)
 				{
 					this.rtMain.Font = this.fontDialog1.Font;
@@ -371,9 +369,9 @@ namespace Rags
 			if (this.menuItem_14.Checked == false)
 			{
 				Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Rags", "OverrideGameFont", "false");
-				if (game != null)
+				if (game_0 != null)
 				{
-					this.rtMain.Font = game.GameFont;
+					this.rtMain.Font = game_0.GameFont;
 				}
 			}
 			else
@@ -416,9 +414,9 @@ namespace Rags
 
 		private void menuItem_15_Click(object sender, System.EventArgs e)
 		{
-			if (game != null)
+			if (game_0 != null)
 			{
-				RagsLib.GameInfoFrm gameInfo = new RagsLib.GameInfoFrm(game.AuthorName, game.GameVersion, game.GameInformation);
+				RagsLib.GameInfoFrm gameInfo = new RagsLib.GameInfoFrm(game_0.AuthorName, game_0.GameVersion, game_0.GameInformation);
 				gameInfo.ShowDialog();
 			}
 		}
@@ -482,10 +480,10 @@ namespace Rags
 			if (e.nButton == 2)
 			{
 				this.cmDynamic.Items.Clear();
-				if (game != null)
+				if (game_0 != null)
 				{
-					this.AddDynamicActionsToPopup(game.ThePlayer.CurrentRoom.Actions, "None", null);
-					this.current_object = Enum1.Room;
+					this.method_37(game_0.ThePlayer.CurrentRoom.Actions, "None", null);
+					this.enum1_0 = Enum1.Room;
 					// Adds the thumbnail's Top to the Y offset to place the menu relative to the
 					// control.
 					cmDynamic.Show(this.axRoomThumb, e.fX, this.axRoomThumb.Top + e.fY);
@@ -498,10 +496,10 @@ namespace Rags
 			if (e.nButton == 2)
 			{
 				this.cmDynamic.Items.Clear();
-				if (game != null)
+				if (game_0 != null)
 				{
-					this.AddDynamicActionsToPopup(game.ThePlayer.Actions, "None", null);
-					this.current_object = Enum1.Player;
+					this.method_37(game_0.ThePlayer.Actions, "None", null);
+					this.enum1_0 = Enum1.Player;
 					cmDynamic.Show(this.axPlayerPortrait, e.fX, e.fY);
 				}
 			}
@@ -547,7 +545,7 @@ namespace Rags
 
 		private void pbMainPic_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			if (game == null || sender == null)
+			if (game_0 == null || sender == null)
 				return;
 
 			PictureBox pb = sender as PictureBox;
@@ -564,7 +562,7 @@ namespace Rags
 			//Draw images
 			foreach (string s in gp.LayeredImages)
 			{
-				Image img = game.GetPictureByName((string)s) as Image;
+				Image img = game_0.GetPictureByName((string)s) as Image;
 				if (img != null)
 					e.Graphics.DrawImage(img, TextHandlers.ScaleToFit(pb.ClientRectangle, img));
 			}
@@ -649,9 +647,43 @@ namespace Rags
 			this.debugWindows();
 		}
 
+		/// <summary>
+		/// Shows the debug data window for the current game, made anew when there is none or it
+		/// belongs to another game.
+		/// </summary>
+		private void debugMain()
+		{
+			if (game_0 == null)
+				return;
+			if (this.debugDataFrm_0 != null && !this.debugDataFrm_0.IsDisposed && this.debugDataFrm_0.TheGame != game_0)
+			{
+				this.debugDataFrm_0.Close();
+				this.debugDataFrm_0 = null;
+			}
+			if (this.debugDataFrm_0 == null || this.debugDataFrm_0.IsDisposed)
+			{
+				this.debugDataFrm_0 = new DebugDataFrm(ref game_0);
+				this.debugDataFrm_0.Show(this);
+			}
+			this.debugDataFrm_0.Visible = true;
+			this.debugDataFrm_0.RefreshVars();
+			this.debugDataFrm_0.Activate();
+		}
+
+		/// <summary>
+		/// Shows the debug data window when it is hidden or not yet open, and hides it otherwise.
+		/// </summary>
+		private void debugWindows()
+		{
+			if (this.debugDataFrm_0 == null || this.debugDataFrm_0.IsDisposed || !this.debugDataFrm_0.Visible)
+				this.debugMain();
+			else
+				this.debugDataFrm_0.Visible = false;
+		}
+
 		private void picPlayer_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			if (game == null || sender == null)
+			if (game_0 == null || sender == null)
 				return;
 
 			PictureBox pb = sender as PictureBox;
@@ -665,7 +697,7 @@ namespace Rags
 			//Draw images
 			foreach (string s in gp.LayeredImages)
 			{
-				Image img = game.GetPictureByName((string)s) as Image;
+				Image img = game_0.GetPictureByName((string)s) as Image;
 				if (img != null)
 					e.Graphics.DrawImage(img, TextHandlers.ScaleToFit(pb.ClientRectangle, img));
 			}
@@ -732,9 +764,9 @@ namespace Rags
 				if(newRect.Contains(mousePosition))
 				{
 					// A click on the bottom-most entry (index 0) returns without setting
-					// object_choice.
+					// object_0.
 					if (i - 1 != 0)
-						this.object_choice = var;
+						this.object_0 = var;
 					return;
 				}
 				ypos += newRect.Height + 5;
@@ -759,8 +791,8 @@ namespace Rags
 
 				if(tempList != null)
 				{
-					this.AddDynamicActionsToPopup(tempList, "None", null);
-					this.current_object = Enum1.Cabinet;
+					this.method_37(tempList, "None", null);
+					this.enum1_0 = Enum1.Cabinet;
 					cmDynamic.Show(this.lbCharacters, e.X, e.Y);
 				}
 			}
@@ -774,8 +806,8 @@ namespace Rags
 				this.lbRoomObjects.SelectedIndex = index;
                 this.cmDynamic.Items.Clear();
 				GameObject theObject = lbRoomObjects.Items[index] as GameObject;
-				this.AddDynamicActionsToPopup(theObject.Actions, "None", null);
-				this.current_object = Enum1.RoomObject;
+				this.method_37(theObject.Actions, "None", null);
+				this.enum1_0 = Enum1.RoomObject;
 				cmDynamic.Show(this.lbRoomObjects, e.X, e.Y);
 			}
 		}
@@ -783,10 +815,10 @@ namespace Rags
 		private void pbRoomThumb_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			this.cmDynamic.Items.Clear();
-			if (game != null)
+			if (game_0 != null)
 			{
-				this.AddDynamicActionsToPopup(game.ThePlayer.CurrentRoom.Actions, "None", null);
-				this.current_object = Enum1.Room;
+				this.method_37(game_0.ThePlayer.CurrentRoom.Actions, "None", null);
+				this.enum1_0 = Enum1.Room;
 				cmDynamic.Show(this.pbRoomThumb, e.X, e.Y);
 			}		
 		}
@@ -794,10 +826,10 @@ namespace Rags
 		private void picPlayer_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			this.cmDynamic.Items.Clear();
-			if (game != null)
+			if (game_0 != null)
 			{
-				this.AddDynamicActionsToPopup(game.ThePlayer.Actions, "None", null);
-				this.current_object = Enum1.Player;
+				this.method_37(game_0.ThePlayer.Actions, "None", null);
+				this.enum1_0 = Enum1.Player;
 				cmDynamic.Show(this.picPlayer, e.X, e.Y);
 			}
 		}
@@ -810,8 +842,8 @@ namespace Rags
 				this.lbInventory.SelectedIndex = index;
                 this.cmDynamic.Items.Clear();
 				GameObject theObject = lbInventory.Items[index] as GameObject;
-				this.AddDynamicActionsToPopup(theObject.Actions, "None", null);
-				this.current_object = Enum1.Inventory;
+				this.method_37(theObject.Actions, "None", null);
+				this.enum1_0 = Enum1.Inventory;
 				cmDynamic.Show(this.lbInventory, e.X, e.Y);
 			}
 		}

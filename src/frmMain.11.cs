@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Timer = RagsLib.Timer;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
 
 namespace Rags
 {
@@ -66,16 +68,24 @@ namespace Rags
 
 		private static bool bool_4 = false;
 
-		private static Game theGame = null;
+		private static Game game_0 = null;
 
 		private static Action action_0 = null;
+
+		private bool bQuitting = false;
+
+		private bool bRestartGame = false;
+
+		private int iActionDepth = 0;
 
 		public delegate void LiveTimer(object sender);
 
 		private enum Enum0
 		{
 			const_0,
-			const_1
+			const_1,
+			Item = const_0,
+			Media = const_1
 		}
 
 		private enum Enum1
@@ -84,7 +94,12 @@ namespace Rags
 			const_1,
 			const_2,
 			const_3,
-			const_4
+			const_4,
+			Room = const_0,
+			Player = const_1,
+			RoomObject = const_2,
+			Cabinet = const_3,
+			Inventory = const_4
 		}
 
 		/// <summary>
@@ -101,8 +116,8 @@ namespace Rags
 			}
 			else
 			{
-				double num = Convert.ToDouble(theGame.PerformTextReplacements(variable.dMin, null, ""));
-				double num2 = Convert.ToDouble(theGame.PerformTextReplacements(variable.dMax, null, ""));
+				double num = Convert.ToDouble(game_0.PerformTextReplacements(variable.dMin, null, ""));
+				double num2 = Convert.ToDouble(game_0.PerformTextReplacements(variable.dMax, null, ""));
 				if (Convert.ToDouble(value) >= num && Convert.ToDouble(value) <= num2)
 				{
 					result = Convert.ToDouble(value);
@@ -132,7 +147,7 @@ namespace Rags
 			this.string_2 = saveData.originalfilename;
 			foreach (Character savedCharacter in saveData.CharacterList)
 			{
-				Character characterByName = theGame.GetCharacterByName(savedCharacter.Charname);
+				Character characterByName = game_0.GetCharacterByName(savedCharacter.Charname);
 				if (characterByName != null)
 				{
 					characterByName.UpdateFromSave(savedCharacter);
@@ -140,7 +155,7 @@ namespace Rags
 			}
 			foreach (GameObject savedObject in saveData.ObjectList)
 			{
-				GameObject objectByName = theGame.GetObjectByName(savedObject.UniqueIdentifier.ToString());
+				GameObject objectByName = game_0.GetObjectByName(savedObject.UniqueIdentifier.ToString());
 				if (objectByName != null)
 				{
 					objectByName.UpdateFromSave(savedObject);
@@ -148,7 +163,7 @@ namespace Rags
 			}
 			foreach (Room savedRoom in saveData.RoomList)
 			{
-				Room roomByID = theGame.GetRoomByID(savedRoom.UniqueID);
+				Room roomByID = game_0.GetRoomByID(savedRoom.UniqueID);
 				if (roomByID != null)
 				{
 					roomByID.UpdateFromSave(savedRoom);
@@ -156,10 +171,10 @@ namespace Rags
 			}
 			// The player has no lookup and is always overwritten, so ThePlayer must exist in both
 			// the game and the save.
-			theGame.ThePlayer.UpdateFromSave(saveData.ThePlayer);
+			game_0.ThePlayer.UpdateFromSave(saveData.ThePlayer);
 			foreach (GameVariable savedVariable in saveData.VariableList)
 			{
-				GameVariable variableByName = theGame.GetVariableByName(savedVariable.varname);
+				GameVariable variableByName = game_0.GetVariableByName(savedVariable.varname);
 				if (variableByName != null)
 				{
 					variableByName.UpdateFromSave(savedVariable);
@@ -167,7 +182,7 @@ namespace Rags
 			}
 			foreach (Timer savedTimer in saveData.TimerList)
 			{
-				Timer timerByName = theGame.GetTimerByName(savedTimer.Name);
+				Timer timerByName = game_0.GetTimerByName(savedTimer.Name);
 				if (timerByName != null)
 				{
 					timerByName.UpdateFromSave(savedTimer);
@@ -175,7 +190,7 @@ namespace Rags
 			}
 			foreach (StatusBarItem savedStatusBarItem in saveData.StatusBarList)
 			{
-				StatusBarItem statusBarItemByName = theGame.GetStatusBarItemByName(savedStatusBarItem.Name);
+				StatusBarItem statusBarItemByName = game_0.GetStatusBarItemByName(savedStatusBarItem.Name);
 				if (statusBarItemByName != null)
 				{
 					statusBarItemByName.UpdateFromSave(savedStatusBarItem);

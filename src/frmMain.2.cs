@@ -9,6 +9,10 @@ namespace Rags
     using System.Security.Cryptography;
     using System.Threading;
     using System.Windows.Forms;
+    using RagsLib;
+    using RagsLib.Objects;
+    using Action = RagsLib.Action;
+    using Timer = RagsLib.Timer;
 
     public partial class frmMain : Form
     {
@@ -89,13 +93,13 @@ namespace Rags
                 {
                     this.menuItem_3_Click(null, null);
                     this.bool_5 = true;
-                    this.method_47();
+                    this.SavePlayerConfiguration();
                     this.bool_5 = true;
                     this.StopThreads();
                 }
                 else if (result != DialogResult.Cancel)
                 {
-                    this.method_47();
+                    this.SavePlayerConfiguration();
                     this.bool_5 = true;
                     this.StopThreads();
                 }
@@ -267,8 +271,8 @@ namespace Rags
             this.RefreshRoomObjects();
             this.method_45(game_0.ThePlayer.PlayerPortrait, false);
             this.method_45(game_0.ThePlayer.PlayerLayeredImage, true);
-            this.method_14(true, true);
-            this.method_18("<<On Game Start>>");
+            this.RefreshRoom(true, true);
+            this.RunRoomEventActions("<<On Game Start>>");
             if (game_0.bgMusic != "")
             {
                 object pictureByName = game_0.GetPictureByName(game_0.bgMusic);
@@ -277,7 +281,7 @@ namespace Rags
                     string musicUrl = pictureByName as string;
                     if (musicUrl != null)
                     {
-                        this.method_52(this.axBackgroundMusic);
+                        this.FadeSoundEffect(this.axBackgroundMusic);
                         this.axBackgroundMusic.URL = musicUrl;
                     }
                 }
@@ -317,6 +321,7 @@ namespace Rags
                 this.saveData_1.ThePlayer = game_0.ThePlayer;
                 this.saveData_1.VariableList = game_0.VariableList;
                 this.saveData_1.TimerList = game_0.TimerList;
+                this.memoryStream_1.SetLength(0L);
                 formatter3.Serialize(this.memoryStream_1, this.saveData_1);
             }
             catch
@@ -344,6 +349,7 @@ namespace Rags
                     this.saveData_1.ThePlayer = game_0.ThePlayer;
                     this.saveData_1.VariableList = game_0.VariableList;
                     this.saveData_1.TimerList = game_0.TimerList;
+                    this.memoryStream_1.SetLength(0L);
                     formatter2.Serialize(this.memoryStream_1, this.saveData_1);
                 }
                 catch
@@ -487,11 +493,11 @@ namespace Rags
             this.method_45(game_0.ThePlayer.PlayerPortrait, false);
             this.method_45(game_0.ThePlayer.PlayerLayeredImage, true);
             this.bool_5 = false;
-            this.method_14(true, true);
+            this.RefreshRoom(true, true);
             this.RefreshInventory();
             this.RefreshRoomObjects();
             this.method_30();
-            this.method_18("<<On Game Start>>");
+            this.RunRoomEventActions("<<On Game Start>>");
             if (game_0.bgMusic != "")
             {
                 object obj2 = game_0.GetPictureByName(game_0.bgMusic);
@@ -500,7 +506,7 @@ namespace Rags
                     string musicUrl = obj2 as string;
                     if (musicUrl != null)
                     {
-                        this.method_52(this.axBackgroundMusic);
+                        this.FadeSoundEffect(this.axBackgroundMusic);
                         this.axBackgroundMusic.URL = musicUrl;
                     }
                 }

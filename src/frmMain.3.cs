@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RagsLib;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
 namespace Rags
 {
 	public partial class frmMain : Form
@@ -176,8 +179,8 @@ namespace Rags
 					// still in the room whose enter events just ran.
 					if (roomID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
 					{
-						// method_11 is called both before and after the other refresh steps.
-						this.method_11();
+						// RefreshRoomObjects is called both before and after the other refresh steps.
+						this.RefreshRoomObjects();
 						// When bTurnOffNotifications is set, the "You can see" text is not
 						// printed. The character list is still rebuilt, and it skips its own text
 						// under the same flag.
@@ -189,12 +192,12 @@ namespace Rags
 						this.RefreshExitButtons();
 						if (bUpdatePanels)
 						{
-							this.method_8();
+							this.RunTimers();
 						}
-						this.method_3();
-						this.method_7();
-						this.method_10();
-						this.method_11();
+						this.RefreshStatusBar();
+						this.UpdateActionIcons();
+						this.RefreshInventory();
+						this.RefreshRoomObjects();
 						this.method_30();
 					}
 				}
@@ -752,7 +755,7 @@ namespace Rags
 		/// </summary>
 		private void pbN_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			// bool_6 is cleared before the leave actions run and checked right after them. If
 			// anything during those actions sets it, the move is abandoned and the player stays in
 			// the current room.
@@ -786,7 +789,7 @@ namespace Rags
 		}
 		private void pbS_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.South;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "South\r\n", Color.Black, FontStyle.Bold);
@@ -810,7 +813,7 @@ namespace Rags
 		}
 		private void pbW_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.West;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "West\r\n", Color.Black, FontStyle.Bold);
@@ -834,7 +837,7 @@ namespace Rags
 		}
 		private void pbE_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.East;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "East\r\n", Color.Black, FontStyle.Bold);
@@ -858,7 +861,7 @@ namespace Rags
 		}
 		private void pbSW_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.Southwest;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthWest\r\n", Color.Black, FontStyle.Bold);
@@ -882,7 +885,7 @@ namespace Rags
 		}
 		private void pbSE_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.Southeast;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthEast\r\n", Color.Black, FontStyle.Bold);
@@ -906,7 +909,7 @@ namespace Rags
 		}
 		private void pbNW_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.Northwest;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthWest\r\n", Color.Black, FontStyle.Bold);
@@ -930,7 +933,7 @@ namespace Rags
 		}
 		private void pbNE_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.Northeast;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthEast\r\n", Color.Black, FontStyle.Bold);
@@ -954,7 +957,7 @@ namespace Rags
 		}
 		private void pbU_Click(object sender, EventArgs e)
 		{
-			this.method_6();
+			this.IncrementTurnCount();
 			this.bool_6 = false;
 			this.directions_0 = Exit.Directions.Up;
 			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Up\r\n", Color.Black, FontStyle.Bold);

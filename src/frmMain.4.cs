@@ -6,6 +6,10 @@ using System.Drawing;
 using System.Threading;
 using Microsoft.JScript;
 using System.Media;
+using RagsLib;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
+using Timer = RagsLib.Timer;
 
 namespace Rags
 {
@@ -18,7 +22,7 @@ namespace Rags
         /// </summary>
         private void pbD_Click(System.Object sender, System.EventArgs e)
         {
-            this.method_6();
+            this.IncrementTurnCount();
 
             // The leave scripts below can set bool_6 to stop the move, so it is cleared before
             // they run.
@@ -29,7 +33,7 @@ namespace Rags
             // script runs before the general leave script.
             if (game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
             {
-                this.method_18("<<On Player Leave>>");
+                this.RunRoomEventActions("<<On Player Leave>>");
                 if (this.bool_6)
                 {
                     // The direction is reset when the move is cancelled so a later step does not
@@ -41,8 +45,8 @@ namespace Rags
             else
             {
                 game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
-                this.method_18("<<On Player Leave First Time>>");
-                this.method_18("<<On Player Leave>>");
+                this.RunRoomEventActions("<<On Player Leave First Time>>");
+                this.RunRoomEventActions("<<On Player Leave>>");
                 if (this.bool_6)
                 {
                     this.directions_0 = Exit.Directions.Unknown;
@@ -52,7 +56,7 @@ namespace Rags
             if (game_0 != null)
             {
                 game_0.MovePlayer(Exit.Directions.Down);
-                this.method_14(true, true);
+                this.RefreshRoom(true, true);
                 this.directions_0 = Exit.Directions.Unknown;
             }
         }
@@ -103,14 +107,14 @@ namespace Rags
             }
             else
             {
-                this.method_6();
+                this.IncrementTurnCount();
                 TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, text, Color.Black, FontStyle.Bold);
                 // When method_36 returns false the refresh steps and menu hide are skipped.
                 if (!this.method_36(ref action, gameObject))
                 {
                     return;
                 }
-                // When bool_4 is set, this run skips method_8 and method_3 once and the flag is
+                // When bool_4 is set, this run skips RunTimers and RefreshStatusBar once and the flag is
                 // cleared so the next action refreshes normally.
                 if (Rags.frmMain.bool_4)
                 {
@@ -118,12 +122,12 @@ namespace Rags
                 }
                 else
                 {
-                    this.method_8();
-                    this.method_3();
+                    this.RunTimers();
+                    this.RefreshStatusBar();
                 }
-                this.method_7();
-                this.method_10();
-                this.method_11();
+                this.UpdateActionIcons();
+                this.RefreshInventory();
+                this.RefreshRoomObjects();
                 this.method_30();
                 this.cmDynamic.Hide();
             }
@@ -137,7 +141,7 @@ namespace Rags
             {
                 return;
             }
-            this.method_6();
+            this.IncrementTurnCount();
             TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, "Player - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
             if (!this.method_36(ref action, null))
             {
@@ -149,12 +153,12 @@ namespace Rags
             }
             else
             {
-                this.method_8();
-                this.method_3();
+                this.RunTimers();
+                this.RefreshStatusBar();
             }
-            this.method_7();
-            this.method_10();
-            this.method_11();
+            this.UpdateActionIcons();
+            this.RefreshInventory();
+            this.RefreshRoomObjects();
             this.method_30();
         }
 
@@ -176,7 +180,7 @@ namespace Rags
             {
                 return;
             }
-            this.method_6();
+            this.IncrementTurnCount();
             TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, this.method_20(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
             if (!this.method_36(ref action, gameObject))
             {
@@ -188,12 +192,12 @@ namespace Rags
             }
             else
             {
-                this.method_8();
-                this.method_3();
+                this.RunTimers();
+                this.RefreshStatusBar();
             }
-            this.method_7();
-            this.method_10();
-            this.method_11();
+            this.UpdateActionIcons();
+            this.RefreshInventory();
+            this.RefreshRoomObjects();
             this.method_30();
         }
         #endregion
@@ -349,7 +353,7 @@ namespace Rags
             // The portrait and display are refreshed even when no array was passed, so this call
             // always redraws.
             this.method_45(game_0.ThePlayer.PlayerPortrait, false);
-            this.method_16();
+            this.RefreshExitButtons();
         }
         
         /// <summary>

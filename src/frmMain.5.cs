@@ -14,6 +14,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Resources;
 using System.Data.SqlServerCe;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
 
 namespace Rags
 {
@@ -106,8 +108,8 @@ namespace Rags
 		/// </summary>
 		private void AssignVariableFromProperty(GameVariable tmpVar, string strVarName, string strValue, string strSource)
 		{
-			int varIndex = GetArrayVarIndexFromName(strVarName);
-			int varInnerIndex = GetArrayVarInnerIndexFromName(strVarName);
+			int varIndex = method_23(strVarName);
+			int varInnerIndex = method_24(strVarName);
 			switch(tmpVar.vartype)
 			{
 				case GameVariable.VarType.STRING:
@@ -150,9 +152,9 @@ namespace Rags
 					}
 					catch
 					{
-						if(debugDataForm != null)
+						if(debugDataFrm_0 != null)
 						{
-							debugDataForm.AddErrorData("ERROR: Set Variable with " + strSource + " Property Value " + strValue + " is not a valid number.");
+							debugDataFrm_0.AddErrorData("ERROR: Set Variable with " + strSource + " Property Value " + strValue + " is not a valid number.");
 						}
 					}
 					break;
@@ -178,10 +180,20 @@ namespace Rags
 						MathEval.EvaluateString(ref oResult, strValue);
 						strValue = oResult.ToString();
 					}
-					ChangeCustomProperty(ref tmpProp, strOperation, strValue);
+					perform_math_custom_property(ref tmpProp, strOperation, strValue);
 					break;
 				}
 			}
+		}
+
+		/// <summary>
+		/// "Ignore" on the end-of-game dialog: the ended game is already unloaded, and the player
+		/// goes on regardless by opening another game. The open dialog is posted, so it comes up
+		/// once the running command list has finished and that list still sees no game.
+		/// </summary>
+		private void tsbGameRegardless_Click(object sender, EventArgs e)
+		{
+			BeginInvoke(new EventHandler(frmMain_Click), new object[] { sender, e });
 		}
 
 		/// <summary>
@@ -203,7 +215,7 @@ namespace Rags
 				{
 					// A failed condition runs its fail list in place. Its result replaces bReturn,
 					// so a later entry can override an earlier win flag.
-					if(!RunCondition(tmpCondition, strX, ActionToRun.InputType, grabObj, ref ActionToRun, UserInput))
+					if(!method_31(tmpCondition, strX, ActionToRun.InputType, grabObj, ref ActionToRun, UserInput))
 					{
 						bReturn = RunCommand(ref tmpCondition.FailCommands, grabObj, strX, ref ActionToRun, UserInput);
 					}
@@ -241,20 +253,20 @@ namespace Rags
 				{
 					// The game can be torn down partway through a list, for example by CT_EndGame
 					// in a nested list. The rest of the list is then dropped.
-					if(currentGame == null)
+					if(game_0 == null)
 					{
 						return false;
 					}
 					// All four command fields get text replacements before the switch runs, so
 					// every case below sees the expanded values. Some cases expand a field a
 					// second time.
-					string strX1 = currentGame.PerformTextReplacements(tmpCommand.CommandPart2, UserInput, "");
-					string strX2 = currentGame.PerformTextReplacements(tmpCommand.CommandPart3, UserInput, "");
-					string strX3 = currentGame.PerformTextReplacements(tmpCommand.CommandPart4, UserInput, "");
-					string strX4 = currentGame.PerformTextReplacements(tmpCommand.CommandText, UserInput, "");
-					if(debugDataForm != null)
+					string strX1 = game_0.PerformTextReplacements(tmpCommand.CommandPart2, UserInput, "");
+					string strX2 = game_0.PerformTextReplacements(tmpCommand.CommandPart3, UserInput, "");
+					string strX3 = game_0.PerformTextReplacements(tmpCommand.CommandPart4, UserInput, "");
+					string strX4 = game_0.PerformTextReplacements(tmpCommand.CommandText, UserInput, "");
+					if(debugDataFrm_0 != null)
 					{
-						debugDataForm.AddExecutionData("COMMAND: " + tmpCommand.cmdtype.ToString() + ":" + strX1 + ":" + strX2 + ":" + strX3 + " Executing", false);
+						debugDataFrm_0.AddExecutionData("COMMAND: " + tmpCommand.cmdtype.ToString() + ":" + strX1 + ":" + strX2 + ":" + strX3 + " Executing", false);
 					}
 					try
 					{
@@ -262,37 +274,37 @@ namespace Rags
 						{
 							// Yes quits the program. Ignore unloads the game and then calls the
 							// handler of the "game regardless" toolbar button. Any other result
-							// just unloads the game. After either unload, currentGame is null, so
+							// just unloads the game. After either unload, game_0 is null, so
 							// the next command in the list returns false.
 							case Command.CommandType.CT_EndGame:
 							{
-								TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, strX4 + "\r\n");
+								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
 								EndGameDialog dlgEnd = new EndGameDialog();
 								System.Windows.Forms.DialogResult dlgResult = dlgEnd.ShowDialog();
 								if(dlgResult == System.Windows.Forms.DialogResult.Yes)
 								{
 									bQuitting = true;
-									TerminateGame();
+									menuItem_2_Click(null, null);
 									return false;
 								}
 								else if(dlgResult == System.Windows.Forms.DialogResult.Ignore)
 								{
-									currentGame = null;
-									strGameFilePath = "";
+									game_0 = null;
+									string_2 = "";
 									panel4.Enabled = false;
 									tsbGameRegardless_Click(null, null);
 								}
 								else
 								{
-									currentGame = null;
-									strGameFilePath = "";
+									game_0 = null;
+									string_2 = "";
 									panel4.Enabled = false;
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetVarRndClass:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								System.Collections.Generic.List<string> classnames;
 								if(tmpVar != null)
 								{
@@ -300,7 +312,7 @@ namespace Rags
 									// variable is set to an empty string rather than keeping its
 									// old value.
 									classnames = new System.Collections.Generic.List<string>();
-									FillCommandDropdown(ref classnames, strX2, enFillType.Classes);
+									method_33(ref classnames, strX2, Enum0.Item);
 									if(classnames.Count > 0)
 									{
 										tmpVar.sString = classnames[randomGenerator.Next(0, classnames.Count)];
@@ -314,12 +326,12 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarRndEnum:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								System.Collections.Generic.List<string> enumnames;
 								if(tmpVar != null)
 								{
 									enumnames = new System.Collections.Generic.List<string>();
-									FillCommandDropdown(ref enumnames, strX2, enFillType.Enums);
+									method_33(ref enumnames, strX2, Enum0.Media);
 									if(enumnames.Count > 0)
 									{
 										tmpVar.sString = enumnames[randomGenerator.Next(0, enumnames.Count)];
@@ -333,7 +345,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ToggleStatusBarItem:
 							{
-								foreach(StatusBarItem sb in currentGame.StatusBarItems)
+								foreach(StatusBarItem sb in game_0.StatusBarItems)
 								{
 									// Names are compared without regard to case, and only the
 									// first matching item changes. Any second value other than
@@ -364,21 +376,21 @@ namespace Rags
 								{
 									if(grabObj != null)
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, grabObj.Display(ref currentGame.ObjectList));
+										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabObj.Display(ref game_0.ObjectList));
 										break;
 									}
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
 								{
-									TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, grabO.Display(ref currentGame.ObjectList));
+									TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabO.Display(ref game_0.ObjectList));
 								}
 								break;
 							}
@@ -394,16 +406,16 @@ namespace Rags
 							{
 								// The export dialog is shared with another use. Its filter is set
 								// back to rich text once this case is done.
-								saveExportDialog.Title = "Export Game Data";
-								saveExportDialog.Filter = "Rags Export|*.rxp|All Files|*.*";
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								saveFileDialog_1.Title = "Export Game Data";
+								saveFileDialog_1.Filter = "Rags Export|*.rxp|All Files|*.*";
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
-									if(saveExportDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+									if(saveFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 									{
 										try
 										{
-											StreamWriter objw = new StreamWriter(saveExportDialog.FileName);
+											StreamWriter objw = new StreamWriter(saveFileDialog_1.FileName);
 											BinaryFormatter bf = new BinaryFormatter();
 											// The whole variable object, with its values and
 											// custom properties, is written with BinaryFormatter.
@@ -417,19 +429,19 @@ namespace Rags
 										}
 									}
 								}
-								saveExportDialog.Filter = "Rich Text File|*.rtf|All Files|*.*";
+								saveFileDialog_1.Filter = "Rich Text File|*.rtf|All Files|*.*";
 								break;
 							}
 							case Command.CommandType.CT_LoadDataFrom:
 							{
-								openImportDialog.Title = "Import Game Data";
-								string oldFilter = openImportDialog.Filter;
-								openImportDialog.Filter = "Rags Export|*.rxp|All Files|*.*";
-								if(openImportDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+								openFileDialog_1.Title = "Import Game Data";
+								string oldFilter = openFileDialog_1.Filter;
+								openFileDialog_1.Filter = "Rags Export|*.rxp|All Files|*.*";
+								if(openFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 								{
 									try
 									{
-										StreamReader objr = new StreamReader(openImportDialog.FileName);
+										StreamReader objr = new StreamReader(openFileDialog_1.FileName);
 										objr.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
 										BinaryFormatter bf = new BinaryFormatter();
 										// The binder restricts which types the file may create. A
@@ -440,12 +452,12 @@ namespace Rags
 										// An imported variable replaces any existing variable of
 										// the same name, so the list never holds two with that
 										// name. Its position in the list changes to the end.
-										GameVariable delVar = currentGame.GetVariableByName(tmpVar.varname);
+										GameVariable delVar = game_0.GetVariableByName(tmpVar.varname);
 										if(delVar != null)
 										{
-											currentGame.VariableList.Remove(delVar);
+											game_0.VariableList.Remove(delVar);
 										}
-										currentGame.VariableList.Add(tmpVar);
+										game_0.VariableList.Add(tmpVar);
 									}
 									catch
 									{
@@ -454,21 +466,21 @@ namespace Rags
 								}
 								// The previous filter is put back, so other uses of the shared
 								// dialog keep their own filter.
-								openImportDialog.Filter = oldFilter;
+								openFileDialog_1.Filter = oldFilter;
 								break;
 							}
 								//Set Variable with Random Value
 							case Command.CommandType.CT_SetVarRndNum:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									// Random.Next excludes its upper bound, which is why every
 									// call below adds 1 to make dMax reachable. Min "1" and max
 									// "6" give Next(1, 7), so 1 to 6. The limits are text and go
 									// through replacements, then double, then int.
-									int iIndex = GetArrayVarIndexFromName(strX1);
-									int iIndex2 = GetArrayVarInnerIndexFromName(strX1);
+									int iIndex = method_23(strX1);
+									int iIndex2 = method_24(strX1);
 									if(iIndex != -1)
 									{
 										// Slots of a nested list hold text, so the number is
@@ -477,21 +489,21 @@ namespace Rags
 										if(iIndex2 != -1)
 										{
 											((ArrayList)tmpVar.VarArray[iIndex])[iIndex2] = 
-												randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
-												System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1).ToString();
+												randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
+												System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1).ToString();
 										}
 										else
 										{
 											tmpVar.VarArray[iIndex] = 
-												System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
-												System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
+												System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
+												System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
 										}
 										
 									}
 									else
 									{
-										tmpVar.dNumType = System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
-											System.Convert.ToInt32(System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
+										tmpVar.dNumType = System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
+											System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
 									}
 								}
 								break;
@@ -512,11 +524,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
+									thisAct = method_25(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -532,11 +544,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
+									thisAct = method_25(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -564,11 +576,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
+									thisAct = method_25(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -582,18 +594,18 @@ namespace Rags
 							{
 								// Parsing ignores case. A name that isn't a gender throws and ends
 								// up in the catch below.
-								currentGame.ThePlayer.PlayerGender = (Player.Gender)Enum.Parse(typeof(Player.Gender), strX1, true);
+								game_0.ThePlayer.PlayerGender = (Player.Gender)Enum.Parse(typeof(Player.Gender), strX1, true);
 								break;
 							}
 							case Command.CommandType.CT_BreakHere:
 							{
 								// The flag is cleared before the display refresh. If the refresh
 								// sets it again, the rest of the list is dropped.
-								bBreakHere = false;
-								TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, "--------------------------------\r\n",
+								bool_5 = false;
+								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "--------------------------------\r\n",
 									Color.Black, System.Drawing.FontStyle.Bold);
-								UpdateGameDisplay();
-								if(bBreakHere)
+								method_44();
+								if(bool_5)
 								{
 									return false;
 								}
@@ -601,19 +613,19 @@ namespace Rags
 							}
 							case Command.CommandType.CT_AddLayeredPicToPic:
 							{
-								GamePicture tmpPic1 = currentGame.GetGamePictureByName(strX1);
+								GamePicture tmpPic1 = game_0.GetGamePictureByName(strX1);
 								if(tmpPic1 != null)
 								{
 									// Duplicates are allowed, so the same layer can be stacked
 									// more than once.
 									tmpPic1.LayeredImages.Add(strX2);
-									UpdateRoomPhotoDisplay();
+									RefreshControls();
 								}
 								break;
 							}
 							case Command.CommandType.CT_RemoveLayeredPicToPic:
 							{
-								GamePicture tmpPic4 = currentGame.GetGamePictureByName(strX1);
+								GamePicture tmpPic4 = game_0.GetGamePictureByName(strX1);
 								if(tmpPic4 != null)
 								{
 									foreach(string s1 in tmpPic4.LayeredImages)
@@ -628,14 +640,14 @@ namespace Rags
 											break;
 										}
 									}
-									UpdateRoomPhotoDisplay();
+									RefreshControls();
 								}
 								break;
 							}
 							case Command.CommandType.CT_ReplaceLayeredPicToPic:
 							{
-								GamePicture tmpPic5 = currentGame.GetGamePictureByName(strX1);
-								GamePicture tmpPic7 = currentGame.GetGamePictureByName(strX3);
+								GamePicture tmpPic5 = game_0.GetGamePictureByName(strX1);
+								GamePicture tmpPic7 = game_0.GetGamePictureByName(strX3);
 								if(tmpPic5 != null && tmpPic7 != null)
 								{
 									// i ends as the position of the removed layer, so the new one
@@ -657,38 +669,38 @@ namespace Rags
 									if(bFound)
 									{
 										tmpPic5.LayeredImages.Insert(i, strX3);
-										UpdateRoomPhotoDisplay();
+										RefreshControls();
 									}
 								}
 								break;
 							}
 							case Command.CommandType.CT_ClearLayeredPictures:
 							{
-								GamePicture tmpPic6 = currentGame.GetGamePictureByName(strX1);
+								GamePicture tmpPic6 = game_0.GetGamePictureByName(strX1);
 								if(tmpPic6 != null)
 								{
 									tmpPic6.LayeredImages.Clear();
-									UpdateRoomPhotoDisplay();
+									RefreshControls();
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetPlayerName:
 							{
-								currentGame.ThePlayer.Name = currentGame.PerformTextReplacements(strX3, null, "");
+								game_0.ThePlayer.Name = game_0.PerformTextReplacements(strX3, null, "");
 								break;
 							}
 							case Command.CommandType.CT_ShowPlayerDesc:
 							{
-								string strX5 = currentGame.PerformTextReplacements(currentGame.ThePlayer.Description, null, "");
-								TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, strX5 + "\r\n");
+								string strX5 = game_0.PerformTextReplacements(game_0.ThePlayer.Description, null, "");
+								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX5 + "\r\n");
 								break;
 							}
 							case Command.CommandType.CT_RemoveItemWorn:
 							{
-								GameObject tmpO = currentGame.GetObjectByName(strX1);
+								GameObject tmpO = game_0.GetObjectByName(strX1);
 								if(tmpO == null)
 								{
-									tmpO = currentGame.GetObjectByNameOld(strX1);
+									tmpO = game_0.GetObjectByNameOld(strX1);
 								}
 								if(tmpO != null)
 								{
@@ -704,7 +716,7 @@ namespace Rags
 									foreach(string strZone in tmpO.LayeredZoneLevels)
 									{
 										string[] strsplit = strZone.Split(new string[]{":"}, StringSplitOptions.None);
-										foreach(GameObject tmpObj1 in currentGame.ObjectList)
+										foreach(GameObject tmpObj1 in game_0.ObjectList)
 										{
 											// Items worn by a character must also belong to that
 											// character by name. For other location types, sharing
@@ -785,28 +797,28 @@ namespace Rags
 									{
 										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, tmpLocName + " takes off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpLocName + " takes off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										else
 										{												
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, "You take off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "You take off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										tmpO.bWorn = false;
 									}
 									else
 									{
 										errors += " first.";
-										TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, errors + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, errors + "\r\n");
 									}
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetItemWorn:
 							{
-								GameObject tmpO = currentGame.GetObjectByName(strX1);
+								GameObject tmpO = game_0.GetObjectByName(strX1);
 								if(tmpO == null)
 								{
-									tmpO = currentGame.GetObjectByNameOld(strX1);
+									tmpO = game_0.GetObjectByNameOld(strX1);
 								}
 								if(tmpO != null)
 								{
@@ -822,7 +834,7 @@ namespace Rags
 									{
 										string[] strsplit = strZone.Split(new string[]{":"}, StringSplitOptions.None);
 
-										foreach(GameObject tmpObj1 in currentGame.ObjectList)
+										foreach(GameObject tmpObj1 in game_0.ObjectList)
 										{
 											if((tmpObj1.bWorn) && (tmpObj1.locationtype == tmpLoc))
 											{
@@ -895,18 +907,18 @@ namespace Rags
 									{
 										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, tmpLocName + " puts on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpLocName + " puts on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										else
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, "You put on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "You put on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										tmpO.bWorn = true;
 									}
 									else
 									{
 										errors += " first.";
-										TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, errors + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, errors + "\r\n");
 									}
 								}
 								break;
@@ -920,7 +932,7 @@ namespace Rags
 								{
 									if(args[2] == "DEBUG")
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, strX4 + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
 										break;
 									}
 								}
@@ -929,7 +941,7 @@ namespace Rags
 
 							case Command.CommandType.CT_WriteText:
 							{
-								TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, strX4 + "\r\n");
+								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
 								break;
 							}
 							case Command.CommandType.CT_SetItemCarry:
@@ -944,10 +956,10 @@ namespace Rags
 								}
 								else
 								{
-									tmpO = currentGame.GetObjectByName(strX1);
+									tmpO = game_0.GetObjectByName(strX1);
 									if(tmpO == null)
 									{
-										tmpO = currentGame.GetObjectByNameOld(strX1);
+										tmpO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(tmpO != null)
@@ -956,18 +968,18 @@ namespace Rags
 									// item and compares the total with the limit. A limit of 10
 									// with 8 held refuses an item of weight 3. Refusing also
 									// returns false, which drops the rest of the list.
-									if(currentGame.ThePlayer.bEnforceWeight)
+									if(game_0.ThePlayer.bEnforceWeight)
 									{
 										double tmpWeight = 0.0;
-										foreach(GameObject tmpGameObj in currentGame.ObjectList)
+										foreach(GameObject tmpGameObj in game_0.ObjectList)
 										{
 											if(tmpGameObj.locationtype == GameObject.LocationType.IN_PLAYER)
 											{
-												tmpWeight += currentGame.GetItemWeight(tmpGameObj.UniqueIdentifier);
+												tmpWeight += game_0.GetItemWeight(tmpGameObj.UniqueIdentifier);
 											}
 										}
-										tmpWeight += currentGame.GetItemWeight(tmpO.UniqueIdentifier);
-										if(tmpWeight > currentGame.ThePlayer.dWeightLimit)
+										tmpWeight += game_0.GetItemWeight(tmpO.UniqueIdentifier);
+										if(tmpWeight > game_0.ThePlayer.dWeightLimit)
 										{
 											MessageBox.Show("The " + tmpO.name + " is too heavy to lift at the moment.  unload some stuff first.");
 											bReturn = false;
@@ -992,10 +1004,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								GameObject grabO2 = null;
@@ -1008,10 +1020,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO2 = currentGame.GetObjectByName(strX2);
+									grabO2 = game_0.GetObjectByName(strX2);
 									if(grabO2 == null)
 									{
-										grabO2 = currentGame.GetObjectByNameOld(strX2);
+										grabO2 = game_0.GetObjectByNameOld(strX2);
 									}
 								}
 								if(grabO != null && grabO2 != null)
@@ -1019,7 +1031,7 @@ namespace Rags
 									// Moves every object inside the first container into the
 									// second by rewriting the container id on each one. Objects
 									// nested deeper stay where they are.
-									foreach(GameObject tmpO in currentGame.ObjectList)
+									foreach(GameObject tmpO in game_0.ObjectList)
 									{
 										if(tmpO.locationtype == GameObject.LocationType.IN_OBJECT)
 										{
@@ -1044,10 +1056,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1061,13 +1073,13 @@ namespace Rags
 									{
 										grabO.bVisible = false;
 									}
-									UpdateInventoryDisplay();
+									RefreshInventory();
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetAllItemsInRoom:
 							{
-								foreach(GameObject tmpO in currentGame.ObjectList)
+								foreach(GameObject tmpO in game_0.ObjectList)
 								{
 									// Everything the player holds is handed to the character whose
 									// name is given. No check is made that such a character
@@ -1082,7 +1094,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetAllItemsInVoid:
 							{
-								foreach(GameObject tmpO in currentGame.ObjectList)
+								foreach(GameObject tmpO in game_0.ObjectList)
 								{
 									if(tmpO.locationtype == GameObject.LocationType.IN_PLAYER)
 									{
@@ -1092,7 +1104,7 @@ namespace Rags
 										if(strX1 == Room.CurrentRoomGuid.ToString())
 										{
 											tmpO.locationtype = GameObject.LocationType.IN_ROOM;
-											tmpO.locationname = currentGame.ThePlayer.CurrentRoom.UniqueID.ToString();
+											tmpO.locationname = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
 										}
 										else if(strX1 == Room.VoidRoomGuid.ToString())
 										{
@@ -1110,10 +1122,10 @@ namespace Rags
 							case Command.CommandType.CT_SetAllItemsInCharacter:
 							{
 								Character grabChar = null;
-								grabChar = currentGame.GetCharacterByName(strX1);
+								grabChar = game_0.GetCharacterByName(strX1);
 								if(grabChar != null)
 								{
-									foreach(GameObject tmpO in currentGame.ObjectList)
+									foreach(GameObject tmpO in game_0.ObjectList)
 									{
 										// Only carryable, visible items the character holds are
 										// taken. Anything else stays with the character.
@@ -1130,17 +1142,17 @@ namespace Rags
 								Room grabRoom = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabRoom = currentGame.ThePlayer.CurrentRoom;
+									grabRoom = game_0.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									// A value that isn't a valid GUID throws here. This command
 									// has no lookup by name.
-									grabRoom = currentGame.GetRoomByID(new System.Guid(strX1));
+									grabRoom = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								if(grabRoom != null)
 								{
-									foreach(GameObject tmpO in currentGame.ObjectList)
+									foreach(GameObject tmpO in game_0.ObjectList)
 									{
 										if(tmpO.locationtype == GameObject.LocationType.IN_ROOM && tmpO.locationname == grabRoom.UniqueID.ToString() && tmpO.bCarryable && tmpO.bVisible)
 										{
@@ -1160,43 +1172,43 @@ namespace Rags
 									// try-then-name pattern repeats in many cases below.
 									try
 									{
-										tmpRm = currentGame.GetRoomByID(new System.Guid(strX1));
+										tmpRm = game_0.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										tmpRm = currentGame.GetRoomByName(ref strX1);
+										tmpRm = game_0.GetRoomByName(ref strX1);
 									}
 									if(tmpRm != null)
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, tmpRm.Description + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpRm.Description + "\r\n");
 									}
 								}
 								else
 								{
-									TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, currentGame.ThePlayer.CurrentRoom.Description + "\r\n");
+									TextHandlers.AddTextToRTF(ref rtMain, ref game_0, game_0.ThePlayer.CurrentRoom.Description + "\r\n");
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetPlayerCharacter:
 							{
 								Character grabC = null;
-								grabC = currentGame.GetCharacterByName(strX1);
+								grabC = game_0.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									// With the main picture panel hidden, the portrait can only
 									// appear pasted inline into the story text, and nothing else
 									// is done.
-									if(currentGame.bHideMainPicDisplay)
+									if(game_0.bHideMainPicDisplay)
 									{
 										//ask for inline image
-										if(this.currentGame.bUseInlineImages)
+										if(game_0.bUseInlineImages)
 										{
 											// The text box is made editable only for the paste,
 											// because Paste does nothing on a read-only
 											// RichTextBox. Pasting through the clipboard replaces
 											// what the user had copied.
 											this.rtMain.ReadOnly = false;
-											Clipboard.SetDataObject(currentGame.GetPictureByName(grabC.CharPortrait));
+											Clipboard.SetDataObject(game_0.GetPictureByName(grabC.CharPortrait));
 											this.rtMain.Paste();
 											this.rtMain.AppendText("\r\n");
 											this.rtMain.ReadOnly = true;
@@ -1207,15 +1219,15 @@ namespace Rags
 									// foreground image, so it replaces any room layer that was
 									// showing.
 									this.pbMainPic.Image = null;
-									Image answer = currentGame.GetPictureByName(grabC.CharPortrait) as Image;
+									Image answer = game_0.GetPictureByName(grabC.CharPortrait) as Image;
 									if(answer != null)
 									{
 										this.axWindowsMediaPlayer1.Visible = false;
 										this.pbMainPic.Visible = true;
-										this.pbMainPic.Tag = currentGame.GetGamePictureByName(grabC.CharPortrait);
+										this.pbMainPic.Tag = game_0.GetGamePictureByName(grabC.CharPortrait);
 										this.pbMainPic.BackgroundImage = answer;
 									}
-									Image answer2 = currentGame.GetPictureByName(grabC.CharPortrait) as Image;
+									Image answer2 = game_0.GetPictureByName(grabC.CharPortrait) as Image;
 									if(answer2 != null)
 									{
 										this.axWindowsMediaPlayer1.Visible = false;
@@ -1232,18 +1244,18 @@ namespace Rags
 								{
 									try
 									{
-										grabTmp = currentGame.GetRoomByID(new System.Guid(strX1));
+										grabTmp = game_0.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabTmp = currentGame.GetRoomByName(ref strX1);
+										grabTmp = game_0.GetRoomByName(ref strX1);
 									}
 									if(grabTmp != null)
 									{
-										if(!currentGame.bHideMainPicDisplay)
+										if(!game_0.bHideMainPicDisplay)
 										{
 											this.pbMainPic.Image = null;
-											object obj1 = currentGame.GetPictureByName(grabTmp.RoomPic);
+											object obj1 = game_0.GetPictureByName(grabTmp.RoomPic);
 											// GetPictureByName returns an Image for pictures and a
 											// string for media. A string is played in the media
 											// player in place of the picture box.
@@ -1252,7 +1264,7 @@ namespace Rags
 											{
 												this.axWindowsMediaPlayer1.Visible = false;
 												this.pbMainPic.Visible = true;
-												this.pbMainPic.Tag = currentGame.GetGamePictureByName(grabTmp.RoomPic);
+												this.pbMainPic.Tag = game_0.GetGamePictureByName(grabTmp.RoomPic);
 												this.pbMainPic.BackgroundImage = answer1;
 											}
 											else
@@ -1267,7 +1279,7 @@ namespace Rags
 
 											// The layered room picture is drawn as the foreground
 											// over the room background.
-											obj1 = currentGame.GetPictureByName(grabTmp.LayeredRoomPic);
+											obj1 = game_0.GetPictureByName(grabTmp.LayeredRoomPic);
 											answer1 = obj1 as Image;
 											if(answer1 != null)
 											{
@@ -1291,10 +1303,10 @@ namespace Rags
 										else
 										{
 											//ask for inline image
-											if(this.currentGame.bUseInlineImages)
+											if(game_0.bUseInlineImages)
 											{
 												this.rtMain.ReadOnly = false;
-												Clipboard.SetDataObject(currentGame.GetPictureByName(grabTmp.RoomPic));
+												Clipboard.SetDataObject(game_0.GetPictureByName(grabTmp.RoomPic));
 												this.rtMain.Paste();
 												this.rtMain.AppendText("\r\n");
 												this.rtMain.ReadOnly = true;
@@ -1304,16 +1316,16 @@ namespace Rags
 								}
 								else
 								{
-									if(!currentGame.bHideMainPicDisplay)
+									if(!game_0.bHideMainPicDisplay)
 									{
 										this.pbMainPic.Image = null;
-										object obj1 = currentGame.GetPictureByName(currentGame.ThePlayer.CurrentRoom.RoomPic);
+										object obj1 = game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
 										Image answer1 = obj1 as Image;
 										if(answer1 != null)
 										{
 											this.axWindowsMediaPlayer1.Visible = false;
 											this.pbMainPic.Visible = true;
-											this.pbMainPic.Tag = currentGame.GetGamePictureByName(currentGame.ThePlayer.CurrentRoom.RoomPic);
+											this.pbMainPic.Tag = game_0.GetGamePictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
 											this.pbMainPic.BackgroundImage = answer1;
 										}
 										else
@@ -1326,7 +1338,7 @@ namespace Rags
 											}
 										}
 
-										obj1 = currentGame.GetPictureByName(currentGame.ThePlayer.CurrentRoom.LayeredRoomPic);
+										obj1 = game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.LayeredRoomPic);
 										answer1 = obj1 as Image;
 										if(answer1 != null)
 										{
@@ -1334,7 +1346,7 @@ namespace Rags
 											{
 												this.axWindowsMediaPlayer1.Visible = false;
 												this.pbMainPic.Visible = true;
-												this.pbMainPic.Tag = currentGame.GetGamePictureByName(currentGame.ThePlayer.CurrentRoom.RoomPic);
+												this.pbMainPic.Tag = game_0.GetGamePictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
 												this.pbMainPic.Image = answer1;
 											}
 										}
@@ -1351,10 +1363,10 @@ namespace Rags
 									else
 									{
 										//ask for inline image
-										if(this.currentGame.bUseInlineImages)
+										if(game_0.bUseInlineImages)
 										{
 											this.rtMain.ReadOnly = false;
-											Clipboard.SetDataObject(this.currentGame.GetPictureByName(this.currentGame.ThePlayer.CurrentRoom.RoomPic));
+											Clipboard.SetDataObject(game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.RoomPic));
 											this.rtMain.Paste();
 											this.rtMain.AppendText("\r\n");
 											this.rtMain.ReadOnly = true;
@@ -1375,10 +1387,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1401,10 +1413,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1415,7 +1427,7 @@ namespace Rags
 									// other value is read as a GUID or a room name.
 									if(strX2 == Room.CurrentRoomGuid.ToString())
 									{
-										grabO.locationname = currentGame.ThePlayer.CurrentRoom.UniqueID.ToString();
+										grabO.locationname = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
 									}
 									else if(strX2 == Room.VoidRoomGuid.ToString())
 									{
@@ -1431,7 +1443,7 @@ namespace Rags
 										}
 										catch
 										{
-											Room tmpR = currentGame.GetRoomByName(ref strX2);
+											Room tmpR = game_0.GetRoomByName(ref strX2);
 											if(tmpR != null)
 											{
 												strRoomNameOrID = tmpR.UniqueID.ToString();
@@ -1460,10 +1472,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO2 = currentGame.GetObjectByName(strX1);
+									grabO2 = game_0.GetObjectByName(strX1);
 									if(grabO2 == null)
 									{
-										grabO2 = currentGame.GetObjectByNameOld(strX1);
+										grabO2 = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO2 != null)
@@ -1476,7 +1488,7 @@ namespace Rags
 									}
 									catch
 									{
-										GameObject grabO = currentGame.GetObjectByNameOld(strX2);
+										GameObject grabO = game_0.GetObjectByNameOld(strX2);
 										if(grabO != null)
 										{
 											strContainerID = grabO.UniqueIdentifier.ToString();
@@ -1495,11 +1507,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+									grabR = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = currentGame.GetRoomByName(ref strX1);
+									grabR = game_0.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -1536,7 +1548,7 @@ namespace Rags
 											break;
 										}
 									}
-									UpdateExitButtons();
+									RefreshExitButtons();
 								}
 								break;
 							}
@@ -1545,11 +1557,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+									grabR = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = currentGame.GetRoomByName(ref strX1);
+									grabR = game_0.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -1577,11 +1589,11 @@ namespace Rags
 											Room destRoom = null;
 											try
 											{
-												destRoom = currentGame.GetRoomByID(new System.Guid(strX3));
+												destRoom = game_0.GetRoomByID(new System.Guid(strX3));
 											}
 											catch
 											{
-												destRoom = currentGame.GetRoomByName(ref strX3);
+												destRoom = game_0.GetRoomByName(ref strX3);
 											}
 											if(destRoom != null)
 											{
@@ -1590,7 +1602,7 @@ namespace Rags
 											}
 										}
 									}
-									UpdateExitButtons();
+									RefreshExitButtons();
 								}
 								break;
 							}
@@ -1599,50 +1611,50 @@ namespace Rags
 								// The outer timer state is saved and put back afterwards, so
 								// running a timer from inside another timer's action doesn't leave
 								// the outer one marked as current.
-								bool bOldRunningTimer = bRunningTimer;
-								string strOldTimer = strCurrentTimer;
-								bRunningTimer = true;
-								bResetTimer = false;
-								strCurrentTimer = string.Empty;
-								var tmpTimer = currentGame.GetTimerByName(strX1);
+								bool bOldRunningTimer = bool_2;
+								string strOldTimer = string_1;
+								bool_2 = true;
+								bool_3 = false;
+								string_1 = string.Empty;
+								var tmpTimer = game_0.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
-									strCurrentTimer = tmpTimer.Name;
+									string_1 = tmpTimer.Name;
 									Action a = tmpTimer.GetActionByName("<<On Each Turn>>");
 									if(a != null)
 									{
-										RunAction(ref a, null);
+										method_36(ref a, null);
 										// A CT_ResetTimer on this same timer inside the action
-										// sets bResetTimer, and the turn action then runs again
+										// sets bool_3, and the turn action then runs again
 										// from the start. This loops for as long as every run ends
 										// in such a reset.
-										while(bResetTimer)
+										while(bool_3)
 										{
-											bResetTimer = false;
-											RunAction(ref a, null);
+											bool_3 = false;
+											method_36(ref a, null);
 										}
 									}
 								}
-								bRunningTimer = bOldRunningTimer;
-								strCurrentTimer = strOldTimer;
+								bool_2 = bOldRunningTimer;
+								string_1 = strOldTimer;
 								break;
 							}
 							case Command.CommandType.CT_ResetTimer:
 							{
-								var tmpTimer = currentGame.GetTimerByName(strX1);
+								var tmpTimer = game_0.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
 									// Resetting sets the turn count to zero and always stops the
 									// rest of this list. The rerun happens only when this timer is
 									// the one running now.
 									tmpTimer.TurnNumber = 0;
-									if(bRunningTimer && strCurrentTimer == tmpTimer.Name)
+									if(bool_2 && string_1 == tmpTimer.Name)
 									{
-										bResetTimer = true;
+										bool_3 = true;
 									}
 									else
 									{
-										bResetTimer = false;
+										bool_3 = false;
 									}
 									return false;
 								}
@@ -1650,7 +1662,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetTimerActive:
 							{
-								var tmpTimer = currentGame.GetTimerByName(strX1);
+								var tmpTimer = game_0.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
 									// Any value other than "Active", in any casing, deactivates
@@ -1678,10 +1690,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1692,12 +1704,12 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetPlayerDesc:
 							{
-								currentGame.ThePlayer.Description = strX4;
+								game_0.ThePlayer.Description = strX4;
 								break;
 							}
 							case Command.CommandType.CT_SetVarFromRoomProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									// The second value is "owner:property". Any other number of
@@ -1715,11 +1727,11 @@ namespace Rags
 										// other text is a room name.
 										if(strRoomName == "<CurrentRoom>")
 										{
-											tmpRoom = currentGame.ThePlayer.CurrentRoom;
+											tmpRoom = game_0.ThePlayer.CurrentRoom;
 										}
 										else
 										{
-											tmpRoom = currentGame.GetRoomByName(ref strRoomName);
+											tmpRoom = game_0.GetRoomByName(ref strRoomName);
 										}
 										if(tmpRoom != null)
 										{
@@ -1732,14 +1744,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromTimerProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										var tmpTimer = currentGame.GetTimerByName(arrProp[0]);
+										var tmpTimer = game_0.GetTimerByName(arrProp[0]);
 										if(tmpTimer != null)
 										{
 											strValue = GetCustomPropertyValue(tmpTimer.CustomProperties, arrProp[1]);
@@ -1751,14 +1763,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromVariableProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										GameVariable srcVar = currentGame.GetVariableByName(arrProp[0]);
+										GameVariable srcVar = game_0.GetVariableByName(arrProp[0]);
 										if(srcVar != null)
 										{
 											strValue = GetCustomPropertyValue(srcVar.CustomProperties, arrProp[1]);
@@ -1770,14 +1782,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromCharacterProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										Character srcChar = currentGame.GetCharacterByName(arrProp[0]);
+										Character srcChar = game_0.GetCharacterByName(arrProp[0]);
 										if(srcChar != null)
 										{
 											strValue = GetCustomPropertyValue(srcChar.CustomProperties, arrProp[1]);
@@ -1789,7 +1801,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromItemProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
@@ -1808,7 +1820,7 @@ namespace Rags
 										}
 										else
 										{
-											srcObj = currentGame.GetObjectByNameOld(arrProp[0]);
+											srcObj = game_0.GetObjectByNameOld(arrProp[0]);
 										}
 										if(srcObj != null)
 										{
@@ -1821,10 +1833,10 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromPlayerProperty:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
-									string strValue = GetCustomPropertyValue(currentGame.ThePlayer.CustomProperties, strX2);
+									string strValue = GetCustomPropertyValue(game_0.ThePlayer.CustomProperties, strX2);
 									AssignVariableFromProperty(tmpVar, strX1, strValue, "Player");
 								}
 								break;
@@ -1840,7 +1852,7 @@ namespace Rags
 								}
 								else
 								{
-									Image compassImage = currentGame.GetPictureByName(strX1) as Image;
+									Image compassImage = game_0.GetPictureByName(strX1) as Image;
 									if(compassImage != null)
 									{
 										panel1.BackgroundImage = compassImage;
@@ -1856,7 +1868,7 @@ namespace Rags
 								}
 								else
 								{
-									Image upDownImage = currentGame.GetPictureByName(strX1) as Image;
+									Image upDownImage = game_0.GetPictureByName(strX1) as Image;
 									if(upDownImage != null)
 									{
 										panel2.BackgroundImage = upDownImage;
@@ -1870,7 +1882,7 @@ namespace Rags
 								// The new value gets replacements a second time, and the target is
 								// "owner:property". The JS form of each command evaluates the
 								// value as an expression before it is stored.
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
@@ -1878,11 +1890,11 @@ namespace Rags
 									Room tmpRoom = null;
 									if(strRoomName == "<CurrentRoom>")
 									{
-										tmpRoom = currentGame.ThePlayer.CurrentRoom;
+										tmpRoom = game_0.ThePlayer.CurrentRoom;
 									}
 									else
 									{
-										tmpRoom = currentGame.GetRoomByName(ref strRoomName);
+										tmpRoom = game_0.GetRoomByName(ref strRoomName);
 									}
 									if(tmpRoom != null)
 									{
@@ -1894,11 +1906,11 @@ namespace Rags
 							case Command.CommandType.CT_SetTimerProperty:
 							case Command.CommandType.CT_SetTimerPropertyJS:
 							{
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									var tmpTimer = currentGame.GetTimerByName(arrProp[0]);
+									var tmpTimer = game_0.GetTimerByName(arrProp[0]);
 									if(tmpTimer != null)
 									{
 										ChangeObjectCustomProperty(tmpTimer.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetTimerPropertyJS);
@@ -1909,11 +1921,11 @@ namespace Rags
 							case Command.CommandType.CT_SetVariableProperty:
 							case Command.CommandType.CT_SetVariablePropertyJS:
 							{
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									GameVariable tmpPropVar = currentGame.GetVariableByName(arrProp[0]);
+									GameVariable tmpPropVar = game_0.GetVariableByName(arrProp[0]);
 									if(tmpPropVar != null)
 									{
 										ChangeObjectCustomProperty(tmpPropVar.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetVariablePropertyJS);
@@ -1924,7 +1936,7 @@ namespace Rags
 							case Command.CommandType.CT_SetItemProperty:
 							case Command.CommandType.CT_SetItemPropertyJS:
 							{
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
@@ -1938,7 +1950,7 @@ namespace Rags
 									}
 									else
 									{
-										tmpPropObj = currentGame.GetObjectByNameOld(arrProp[0]);
+										tmpPropObj = game_0.GetObjectByNameOld(arrProp[0]);
 									}
 									if(tmpPropObj != null)
 									{
@@ -1950,11 +1962,11 @@ namespace Rags
 							case Command.CommandType.CT_SetCharProperty:
 							case Command.CommandType.CT_SetCharPropertyJS:
 							{
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									Character tmpPropChar = currentGame.GetCharacterByName(arrProp[0]);
+									Character tmpPropChar = game_0.GetCharacterByName(arrProp[0]);
 									if(tmpPropChar != null)
 									{
 										ChangeObjectCustomProperty(tmpPropChar.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetCharPropertyJS);
@@ -1965,22 +1977,22 @@ namespace Rags
 							case Command.CommandType.CT_SetPlayerProperty:
 							case Command.CommandType.CT_SetPlayerPropertyJS:
 							{
-								string strValue = currentGame.PerformTextReplacements(strX3, null, "");
-								ChangeObjectCustomProperty(currentGame.ThePlayer.CustomProperties, strX1, strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetPlayerPropertyJS);
+								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								ChangeObjectCustomProperty(game_0.ThePlayer.CustomProperties, strX1, strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetPlayerPropertyJS);
 								break;
 							}
 							case Command.CommandType.CT_SetCharRoom:
 							{
-								Character tmpChar = currentGame.GetCharacterByName(strX1);
+								Character tmpChar = game_0.GetCharacterByName(strX1);
 								// The character's leave action runs only when the character starts
 								// out in the player's room. tmpChar is not checked for null, so an
 								// unknown name throws here and is reported by the catch.
-								if(tmpChar.CurrentRoom == currentGame.ThePlayer.CurrentRoom.UniqueID.ToString())
+								if(tmpChar.CurrentRoom == game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
 								{
 									Action a = tmpChar.GetActionByName("<<On Character Leave>>");
 									if(!(a == null))
 									{
-										RunAction(ref a, null);
+										method_36(ref a, null);
 									}
 								}
 								string strRoomNameOrID = string.Empty;
@@ -1991,7 +2003,7 @@ namespace Rags
 								}
 								catch
 								{
-									Room tmpR = currentGame.GetRoomByName(ref strX2);
+									Room tmpR = game_0.GetRoomByName(ref strX2);
 									if(tmpR != null)
 									{
 										strRoomNameOrID = tmpR.UniqueID.ToString();
@@ -2005,22 +2017,22 @@ namespace Rags
 								// matches the player's room.
 								if(strX2 == Room.CurrentRoomGuid.ToString())
 								{
-									currentGame.GetCharacterByName(strX1).CurrentRoom = currentGame.ThePlayer.CurrentRoom.UniqueID.ToString();
+									game_0.GetCharacterByName(strX1).CurrentRoom = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
 									Action a = tmpChar.GetActionByName("<<On Character Enter>>");
 									if(!(a == null))
 									{
-										RunAction(ref a, null);
+										method_36(ref a, null);
 									}
 								}
 								else if(strX2 == Room.VoidRoomGuid.ToString())
 								{
-									currentGame.GetCharacterByName(strX1).CurrentRoom = Room.VoidRoomGuid.ToString();
+									game_0.GetCharacterByName(strX1).CurrentRoom = Room.VoidRoomGuid.ToString();
 								}
 								else
 								{
 									if(strRoomNameOrID != string.Empty)
 									{
-										currentGame.GetCharacterByName(strX1).CurrentRoom = strRoomNameOrID;
+										game_0.GetCharacterByName(strX1).CurrentRoom = strRoomNameOrID;
 									}
 									else
 									{
@@ -2030,15 +2042,15 @@ namespace Rags
 										break;
 									}
 								}										
-								if(strX2 == currentGame.ThePlayer.CurrentRoom.UniqueID.ToString())
+								if(strX2 == game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
 								{
 									Action a = tmpChar.GetActionByName("<<On Character Enter>>");
 									if(!(a == null))
 									{
-										RunAction(ref a, null);
+										method_36(ref a, null);
 									}
 								}
-								UpdateCharacterInRoomDisplay();
+								method_30();
 								break;
 							}
 							case Command.CommandType.CT_Teleport:
@@ -2047,15 +2059,15 @@ namespace Rags
 								{
 									// A lookup that finds nothing sets the player's room to null,
 									// and the display is then not refreshed.
-									currentGame.ThePlayer.CurrentRoom = currentGame.GetRoomByID(new System.Guid(strX1));
+									game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									currentGame.ThePlayer.CurrentRoom = currentGame.GetRoomByName(ref strX1);
+									game_0.ThePlayer.CurrentRoom = game_0.GetRoomByName(ref strX1);
 								}
-								if(currentGame.ThePlayer.CurrentRoom != null)
+								if(game_0.ThePlayer.CurrentRoom != null)
 								{
-									UpdatePlayerRoomDisplay(false, true);
+									RefreshRoom(false, true);
 								}
 								break;
 							}
@@ -2064,18 +2076,18 @@ namespace Rags
 								try
 								{
 									Character tmpC = null;
-									tmpC = currentGame.GetCharacterByName(strX1);
+									tmpC = game_0.GetCharacterByName(strX1);
 									if(tmpC != null)
 									{
 										// The special void and current-room ids aren't real rooms,
 										// so following a character there is skipped.
 										if(tmpC.CurrentRoom != Room.VoidRoomGuid.ToString() && tmpC.CurrentRoom != Room.CurrentRoomGuid.ToString())
 										{
-											currentGame.ThePlayer.CurrentRoom = currentGame.GetRoomByID(new System.Guid(tmpC.CurrentRoom));
+											game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(tmpC.CurrentRoom));
 										}
-										if(currentGame.ThePlayer.CurrentRoom != null)
+										if(game_0.ThePlayer.CurrentRoom != null)
 										{
-											UpdatePlayerRoomDisplay(false, true);
+											RefreshRoom(false, true);
 										}
 									}
 								}
@@ -2088,16 +2100,16 @@ namespace Rags
 							{
 								try
 								{
-									GameObject tmpG = currentGame.GetObjectByName(strX1);
+									GameObject tmpG = game_0.GetObjectByName(strX1);
 									if(tmpG != null)
 									{
 										if(tmpG.locationtype == GameObject.LocationType.IN_ROOM)
 										{
-											currentGame.ThePlayer.CurrentRoom = currentGame.GetRoomByID(new System.Guid(tmpG.locationname));
+											game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(tmpG.locationname));
 										}
-										if(currentGame.ThePlayer.CurrentRoom != null)
+										if(game_0.ThePlayer.CurrentRoom != null)
 										{
-											UpdatePlayerRoomDisplay(false, true);
+											RefreshRoom(false, true);
 										}
 									}
 								}
@@ -2110,8 +2122,8 @@ namespace Rags
 							{
 								try
 								{
-									Character grabC = currentGame.GetCharacterByName(strX1);
-									GameObject grabO = currentGame.GetObjectByName(strX2);
+									Character grabC = game_0.GetCharacterByName(strX1);
+									GameObject grabO = game_0.GetObjectByName(strX2);
 									if(grabO != null && grabC != null)
 									{
 										// The character follows only to an object that lies in a
@@ -2121,9 +2133,9 @@ namespace Rags
 										{
 											grabC.CurrentRoom = grabO.locationname;
 										}
-										if(currentGame.ThePlayer.CurrentRoom.UniqueID.ToString() == grabO.locationname)
+										if(game_0.ThePlayer.CurrentRoom.UniqueID.ToString() == grabO.locationname)
 										{
-											UpdatePlayerRoomDisplay(false, false);
+											RefreshRoom(false, false);
 										}
 									}
 								}
@@ -2134,7 +2146,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharDesc:
 							{
-								currentGame.GetCharacterByName(strX1).Description = strX4;
+								game_0.GetCharacterByName(strX1).Description = strX4;
 								break;
 							}
 							case Command.CommandType.CT_SetRoomDesc:
@@ -2142,17 +2154,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = currentGame.ThePlayer.CurrentRoom;
+									grabR = game_0.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+										grabR = game_0.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = currentGame.GetRoomByName(ref strX1);
+										grabR = game_0.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR != null)
@@ -2164,12 +2176,12 @@ namespace Rags
 							case Command.CommandType.CT_EvaluateExpression:
 							{
 								// The expression gets a second round of replacements before it is
-								// evaluated. ProcessEvaluationResult decides where the result
+								// evaluated. method_26 decides where the result
 								// goes.
-								strX4 = currentGame.PerformTextReplacements(strX4, null, "");
+								strX4 = game_0.PerformTextReplacements(strX4, null, "");
 								object oReturn = null;
 								MathEval.EvaluateString(ref oReturn, strX4);
-								ProcessEvaluationResult(ref oReturn);
+								method_26(ref oReturn);
 								break;
 							}
 							case Command.CommandType.CT_GetUserInput:
@@ -2204,7 +2216,7 @@ namespace Rags
 								bool bEnhanced = false;
 								if(inType == Action.ActionInputType.CUSTOM)
 								{
-									if(this.pbMainPic.Tag is GamePicture && !currentGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
+									if(this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
 										bEnhanced = true;
 										GamePicture p = this.pbMainPic.Tag as GamePicture;
@@ -2215,8 +2227,8 @@ namespace Rags
 										{
 											if(p.enhinputdata.NewImage != "No Change")
 											{
-												this.pbMainPic.Image = (Image)this.currentGame.GetPictureByName(p.enhinputdata.NewImage);
-												GamePicture ppTemp2 = this.currentGame.GetGamePictureByName(p.enhinputdata.NewImage);
+												this.pbMainPic.Image = (Image)game_0.GetPictureByName(p.enhinputdata.NewImage);
+												GamePicture ppTemp2 = game_0.GetGamePictureByName(p.enhinputdata.NewImage);
 												if(ppTemp2 != null)
 												{
 													this.pbMainPic.BackgroundImage = ppTemp2.GetTheImage();
@@ -2230,17 +2242,17 @@ namespace Rags
 										// when the third value is empty. The custom choices follow
 										// it.
 										p.Choices.Clear();
-										if(currentGame.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											p.Choices.Add("Please make a selection:");
 										}
 										else
 										{
-											p.Choices.Add(currentGame.PerformTextReplacements(strX3, null, ""));
+											p.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
 										}
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											p.Choices.Add(currentGame.PerformTextReplacements(strCustom, null, ""));
+											p.Choices.Add(game_0.PerformTextReplacements(strCustom, null, ""));
 										}
 										if(p.enhinputdata.bAllowCancel)
 										{
@@ -2262,7 +2274,7 @@ namespace Rags
 										ListBox lbCustom = new ListBox();
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											lbCustom.Items.Add(currentGame.PerformTextReplacements(strCustom, null, ""));
+											lbCustom.Items.Add(game_0.PerformTextReplacements(strCustom, null, ""));
 										}
 										dlgAdd = new AdditionalInputFrm(inType, ref lbCustom, ref lbRoomObjects, ref lbCharacters);
 									}
@@ -2273,13 +2285,13 @@ namespace Rags
 								}
 								if(dlgAdd != null)
 								{
-									dlgAdd.lblTitle.Text = currentGame.PerformTextReplacements(strX3, null, "");
+									dlgAdd.lblTitle.Text = game_0.PerformTextReplacements(strX3, null, "");
 									dlgAdd.btnCancel.Enabled = tmpCommand.EnhInputData.bAllowCancel;
 								}
 								// This branch uses dlgAdd with no null check. The enhanced path
 								// leaves it null, but it is never taken while the main picture is
 								// hidden, because bEnhanced requires the picture to be shown.
-								if(currentGame.bHideMainPicDisplay)
+								if(game_0.bHideMainPicDisplay)
 								{
 									dlgAdd.StartPosition = FormStartPosition.CenterParent;
 									bool bValid = false;
@@ -2314,17 +2326,17 @@ namespace Rags
 								}
 								else if(bEnhanced)
 								{
-									selectedEnhancedChoice = null;
+									object_0 = null;
 									scStatusBar.Enabled = false;
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = false;
 									this.picPlayer.Enabled = false;
 									this.pbMainPic.Invalidate();
 									// Waits for a click on the picture to set
-									// selectedEnhancedChoice. DoEvents keeps the window
+									// object_0. DoEvents keeps the window
 									// responsive, and the sleep keeps the wait from using a full
 									// CPU core.
-									while(selectedEnhancedChoice == null)
+									while(object_0 == null)
 									{
 										System.Windows.Forms.Application.DoEvents();
 										System.Threading.Thread.Sleep(100);
@@ -2338,7 +2350,7 @@ namespace Rags
 									this.picPlayer.Enabled = true;
 									// A choice whose text is "Cancel", in any casing, returns
 									// false and drops the rest of the list.
-									if(selectedEnhancedChoice.ToString().ToUpper() == "CANCEL")
+									if(object_0.ToString().ToUpper() == "CANCEL")
 									{
 										return false;
 									}
@@ -2388,26 +2400,26 @@ namespace Rags
 										}
 									}
 								}
-								GameVariable tmpVar = currentGame.GetVariableByName(strX2);
-								int varIndex = GetArrayVarIndexFromName(strX2);
-								int varInnerIndex = GetArrayVarInnerIndexFromName(strX2);
+								GameVariable tmpVar = game_0.GetVariableByName(strX2);
+								int varIndex = method_23(strX2);
+								int varInnerIndex = method_24(strX2);
 								if(tmpVar != null)
 								{
 									if(inType == Action.ActionInputType.TEXT)
 									{
 										if(varIndex == -1)
 										{
-											tmpVar.dNumType = ConvertTextToVarEnhanced(tmpVar, dlgAdd.txtInput.Text);
+											tmpVar.dNumType = GetRestrictedValue(tmpVar, dlgAdd.txtInput.Text);
 										}
 										else if(varInnerIndex == -1)
 										{
 											// Array slots get the converted number as text, while
 											// the scalar value gets the number itself.
-											tmpVar.VarArray[varIndex] = this.ConvertTextToVarEnhanced(tmpVar, dlgAdd.txtInput.Text).ToString();
+											tmpVar.VarArray[varIndex] = this.GetRestrictedValue(tmpVar, dlgAdd.txtInput.Text).ToString();
 										}
 										else
 										{
-											((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = this.ConvertTextToVarEnhanced(tmpVar, dlgAdd.txtInput.Text).ToString();
+											((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = this.GetRestrictedValue(tmpVar, dlgAdd.txtInput.Text).ToString();
 										}
 									}
 									else if(inType == Action.ActionInputType.CUSTOM)
@@ -2419,17 +2431,17 @@ namespace Rags
 										}
 										else
 										{
-											if(selectedEnhancedChoice is GameObject)
+											if(object_0 is GameObject)
 											{
-												strTemp = ((GameObject)selectedEnhancedChoice).name;
+												strTemp = ((GameObject)object_0).name;
 											}
-											else if(selectedEnhancedChoice is Character)
+											else if(object_0 is Character)
 											{
-												strTemp = ((Character)selectedEnhancedChoice).Charname;
+												strTemp = ((Character)object_0).Charname;
 											}
 											else
 											{
-												strTemp = selectedEnhancedChoice.ToString();
+												strTemp = object_0.ToString();
 											}
 										}
 										// The string part is cleared first. An empty selection
@@ -2440,19 +2452,19 @@ namespace Rags
 										{
 											if(varIndex == -1)
 											{
-												tmpVar.dNumType = ConvertTextToVarEnhanced(tmpVar, strTemp);
+												tmpVar.dNumType = GetRestrictedValue(tmpVar, strTemp);
 											}
 											else
 											{
 												if(varInnerIndex != -1)
 												{
 													((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = string.Empty;
-													((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = this.ConvertTextToVarEnhanced(tmpVar, strTemp).ToString();
+													((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = this.GetRestrictedValue(tmpVar, strTemp).ToString();
 												}
 												else
 												{
 													tmpVar.VarArray[varIndex] = string.Empty;
-													tmpVar.VarArray[varIndex] = this.ConvertTextToVarEnhanced(tmpVar, strTemp).ToString();
+													tmpVar.VarArray[varIndex] = this.GetRestrictedValue(tmpVar, strTemp).ToString();
 												}
 											}
 										}
@@ -2505,7 +2517,7 @@ namespace Rags
 								bool bEnhanced = false;
 								if(inType == Action.ActionInputType.CUSTOM)
 								{
-									if(this.pbMainPic.Tag is GamePicture && !currentGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
+									if(this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
 										bEnhanced = true;
 										GamePicture p = this.pbMainPic.Tag as GamePicture;
@@ -2513,8 +2525,8 @@ namespace Rags
 										{
 											if(p.enhinputdata.NewImage != "No Change")
 											{
-												this.pbMainPic.Image = (Image)this.currentGame.GetPictureByName(p.enhinputdata.NewImage);
-												GamePicture ppTemp2 = this.currentGame.GetGamePictureByName(p.enhinputdata.NewImage);
+												this.pbMainPic.Image = (Image)game_0.GetPictureByName(p.enhinputdata.NewImage);
+												GamePicture ppTemp2 = game_0.GetGamePictureByName(p.enhinputdata.NewImage);
 												if(ppTemp2 != null)
 												{
 													this.pbMainPic.BackgroundImage = ppTemp2.GetTheImage();
@@ -2525,17 +2537,17 @@ namespace Rags
 											}
 										}
 										p.Choices.Clear();
-										if(currentGame.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											p.Choices.Add("Please make a selection:");
 										}
 										else
 										{
-											p.Choices.Add(currentGame.PerformTextReplacements(strX3, null, ""));
+											p.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
 										}
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											p.Choices.Add(currentGame.PerformTextReplacements(strCustom, null, ""));
+											p.Choices.Add(game_0.PerformTextReplacements(strCustom, null, ""));
 										}
 										if(p.enhinputdata.bAllowCancel)
 										{
@@ -2554,7 +2566,7 @@ namespace Rags
 										ListBox lbCustom = new ListBox();
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											lbCustom.Items.Add(currentGame.PerformTextReplacements(strCustom, null, ""));
+											lbCustom.Items.Add(game_0.PerformTextReplacements(strCustom, null, ""));
 										}
 										dlgAdd = new AdditionalInputFrm(inType, ref lbCustom, ref lbRoomObjects, ref lbCharacters);
 									}
@@ -2563,8 +2575,8 @@ namespace Rags
 								{
 									// Every choice kind except free text can use the enhanced
 									// picture list, which is filled from inventory, room objects
-									// or characters by FillEnhancedChoices.
-									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !currentGame.bHideMainPicDisplay && inType != Action.ActionInputType.TEXT)
+									// or characters by GetActionInputs.
+									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !game_0.bHideMainPicDisplay && inType != Action.ActionInputType.TEXT)
 									{
 										bEnhanced = true;
 										GamePicture tmpPicL = pbMainPic.Tag as GamePicture;
@@ -2572,8 +2584,8 @@ namespace Rags
 										{
 											if(tmpPicL.enhinputdata.NewImage != "No Change")
 											{
-												pbMainPic.Image = (Image)currentGame.GetPictureByName(tmpPicL.enhinputdata.NewImage);
-												GamePicture ppTemp = currentGame.GetGamePictureByName(tmpPicL.enhinputdata.NewImage);
+												pbMainPic.Image = (Image)game_0.GetPictureByName(tmpPicL.enhinputdata.NewImage);
+												GamePicture ppTemp = game_0.GetGamePictureByName(tmpPicL.enhinputdata.NewImage);
 												if(ppTemp != null)
 												{
 													pbMainPic.BackgroundImage = ppTemp.GetTheImage();
@@ -2584,15 +2596,15 @@ namespace Rags
 											}
 										}
 										tmpPicL.Choices.Clear();
-										if(currentGame.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											tmpPicL.Choices.Add("Please make a selection");
 										}
 										else
 										{
-											tmpPicL.Choices.Add(currentGame.PerformTextReplacements(strX3, null, ""));
+											tmpPicL.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
 										}
-										FillEnhancedChoices(inType, ref tmpPicL.Choices);
+										GetActionInputs(inType, ref tmpPicL.Choices);
 										if(tmpPicL.enhinputdata.bAllowCancel)
 										{
 											tmpPicL.Choices.Add("Cancel");
@@ -2612,11 +2624,11 @@ namespace Rags
 								}
 								if(dlgAdd != null)
 								{
-									dlgAdd.lblTitle.Text = currentGame.PerformTextReplacements(strX3, null, "");
+									dlgAdd.lblTitle.Text = game_0.PerformTextReplacements(strX3, null, "");
 									// Cancel is always disabled in this dialog. Only OK continues.
 									dlgAdd.btnCancel.Enabled = false;
 								}
-								if(currentGame.bHideMainPicDisplay)
+								if(game_0.bHideMainPicDisplay)
 								{
 									dlgAdd.StartPosition = FormStartPosition.CenterParent;
 									System.Windows.Forms.DialogResult dlgResult = dlgAdd.ShowDialog();
@@ -2631,15 +2643,15 @@ namespace Rags
 								}
 								else if(bEnhanced)
 								{
-									selectedEnhancedChoice = null;
+									object_0 = null;
 									scStatusBar.Enabled = false;
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = false;
 									this.picPlayer.Enabled = false;
 									this.pbMainPic.Invalidate();
-									// Unlike CT_GetUserInput, this wait also ends when bBreakHere
+									// Unlike CT_GetUserInput, this wait also ends when bool_5
 									// is raised, so a break isn't stuck waiting for a click.
-									while(selectedEnhancedChoice == null && !bBreakHere)
+									while(object_0 == null && !bool_5)
 									{
 										System.Windows.Forms.Application.DoEvents();
 										System.Threading.Thread.Sleep(100);
@@ -2651,7 +2663,7 @@ namespace Rags
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = true;
 									this.picPlayer.Enabled = true;
-									if(selectedEnhancedChoice.ToString().ToUpper() == "CANCEL")
+									if(object_0.ToString().ToUpper() == "CANCEL")
 									{
 										bReturn = false;
 										return bReturn;
@@ -2667,9 +2679,9 @@ namespace Rags
 										return false;
 									}
 								}
-								GameVariable tmpVar = currentGame.GetVariableByName(strX2);
-								int varIndex = GetArrayVarIndexFromName(strX2);
-								int varInnerIndex = GetArrayVarInnerIndexFromName(strX2);
+								GameVariable tmpVar = game_0.GetVariableByName(strX2);
+								int varIndex = method_23(strX2);
+								int varInnerIndex = method_24(strX2);
 								if(tmpVar != null)
 								{
 									switch(inType)
@@ -2687,17 +2699,17 @@ namespace Rags
 											}
 											else
 											{
-												if(selectedEnhancedChoice is GameObject)
+												if(object_0 is GameObject)
 												{
-													strTemp = ((GameObject)selectedEnhancedChoice).name;
+													strTemp = ((GameObject)object_0).name;
 												}
-												else if(selectedEnhancedChoice is Character)
+												else if(object_0 is Character)
 												{
-													strTemp = ((Character)selectedEnhancedChoice).Charname;
+													strTemp = ((Character)object_0).Charname;
 												}
 												else
 												{
-													strTemp = selectedEnhancedChoice.ToString();
+													strTemp = object_0.ToString();
 												}
 											}
 											// The string part is cleared before the new value is
@@ -2749,7 +2761,7 @@ namespace Rags
 							case Command.CommandType.CT_SetCharPortrait:
 							{
 								Character grabC = null;
-								grabC = currentGame.GetCharacterByName(strX1);
+								grabC = game_0.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									grabC.CharPortrait = strX2;
@@ -2761,17 +2773,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = currentGame.ThePlayer.CurrentRoom;
+									grabR = game_0.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+										grabR = game_0.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = currentGame.GetRoomByName(ref strX1);
+										grabR = game_0.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR == null)
@@ -2781,26 +2793,26 @@ namespace Rags
 								grabR.RoomPic = strX2;
 								// The stored picture always changes. The screen is updated only
 								// when the room is the one the player is in.
-								if(grabR != currentGame.ThePlayer.CurrentRoom)
+								if(grabR != game_0.ThePlayer.CurrentRoom)
 								{
 									break;
 								}
-								if(currentGame.bHideMainPicDisplay)
+								if(game_0.bHideMainPicDisplay)
 								{
 									//ask for inline image
-									if(currentGame.bUseInlineImages)
+									if(game_0.bUseInlineImages)
 									{
 										this.rtMain.ReadOnly = false;
-										Clipboard.SetDataObject(currentGame.GetPictureByName(grabR.RoomPic));
+										Clipboard.SetDataObject(game_0.GetPictureByName(grabR.RoomPic));
 										this.rtMain.Paste();
 										this.rtMain.AppendText("\r\n");
 										this.rtMain.ReadOnly = true;
 									}
 									break;
 								}
-								this.pbMainPic.Tag = currentGame.GetGamePictureByName(grabR.RoomPic);
-								this.pbMainPic.BackgroundImage = currentGame.GetPictureByName(grabR.RoomPic) as Image;
-								this.pbMainPic.Image = currentGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbMainPic.Tag = game_0.GetGamePictureByName(grabR.RoomPic);
+								this.pbMainPic.BackgroundImage = game_0.GetPictureByName(grabR.RoomPic) as Image;
+								this.pbMainPic.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
 								break;
 							}
 							case Command.CommandType.CT_SetLayeredRoomPic:
@@ -2808,17 +2820,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = currentGame.ThePlayer.CurrentRoom;
+									grabR = game_0.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+										grabR = game_0.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = currentGame.GetRoomByName(ref strX1);
+										grabR = game_0.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR == null)
@@ -2831,20 +2843,20 @@ namespace Rags
 									strX2 = "";
 								}
 								grabR.LayeredRoomPic = strX2;
-								if(grabR != currentGame.ThePlayer.CurrentRoom || currentGame.bHideMainPicDisplay)
+								if(grabR != game_0.ThePlayer.CurrentRoom || game_0.bHideMainPicDisplay)
 								{
 									break;
 								}
-								this.pbMainPic.Tag = currentGame.GetGamePictureByName(grabR.RoomPic);
-								this.pbMainPic.BackgroundImage = currentGame.GetPictureByName(grabR.RoomPic) as Image;
-								this.pbMainPic.Image = currentGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
-								this.pbRoomThumb.Image = currentGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbMainPic.Tag = game_0.GetGamePictureByName(grabR.RoomPic);
+								this.pbMainPic.BackgroundImage = game_0.GetPictureByName(grabR.RoomPic) as Image;
+								this.pbMainPic.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbRoomThumb.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
 								break;
 							}
 							case Command.CommandType.CT_SetPlayerPic:
 							{
-								this.currentGame.ThePlayer.PlayerPortrait = strX1;
-								this.ChangePicture(strX1, false);
+								game_0.ThePlayer.PlayerPortrait = strX1;
+								this.method_45(strX1, false);
 								break;
 							}
 							case Command.CommandType.CT_SetLayeredPlayerPic:
@@ -2853,8 +2865,8 @@ namespace Rags
 								{
 									strX1 = "";
 								}
-								this.currentGame.ThePlayer.PlayerLayeredImage = strX1;
-								ChangePicture(strX1, true);
+								game_0.ThePlayer.PlayerLayeredImage = strX1;
+								method_45(strX1, true);
 								break;
 							}
 							case Command.CommandType.CT_PictureDisplay:
@@ -2862,16 +2874,16 @@ namespace Rags
 								// An Image goes to the picture box. Anything else is handed to the
 								// media player as a URL, and that includes null for an unknown
 								// name.
-								if(!currentGame.bHideMainPicDisplay)
+								if(!game_0.bHideMainPicDisplay)
 								{
 									this.pbMainPic.Image = null;
-									object obj = currentGame.GetPictureByName(strX1);
+									object obj = game_0.GetPictureByName(strX1);
 									Image answer = obj as Image;
 									if(answer != null)
 									{
 										this.axWindowsMediaPlayer1.Visible = false;
 										this.pbMainPic.Visible = true;
-										this.pbMainPic.Tag = currentGame.GetGamePictureByName(strX1);
+										this.pbMainPic.Tag = game_0.GetGamePictureByName(strX1);
 										this.pbMainPic.BackgroundImage = answer;
 									}
 									else
@@ -2884,10 +2896,10 @@ namespace Rags
 								else
 								{
 									//ask for inline image
-									if(this.currentGame.bUseInlineImages)
+									if(game_0.bUseInlineImages)
 									{
 										this.rtMain.ReadOnly = false;
-										Clipboard.SetDataObject(currentGame.GetPictureByName(strX1));
+										Clipboard.SetDataObject(game_0.GetPictureByName(strX1));
 										this.rtMain.Paste();
 										this.rtMain.AppendText("\r\n");
 										this.rtMain.ReadOnly = true;
@@ -2897,25 +2909,25 @@ namespace Rags
 							}
 							case Command.CommandType.CT_PlayBackgroundMusic:
 							{
-								object obj = currentGame.GetPictureByName(strX1);
+								object obj = game_0.GetPictureByName(strX1);
 								// Music and sound must come back as a media path. A name that
 								// resolves to an image is ignored.
 								if(!(obj is Image))
 								{
-									StopAudio(this.axBackgroundMusic);
+									FadeSoundEffect(this.axBackgroundMusic);
 									this.axBackgroundMusic.URL = obj as string;
 								}
 								break;
 							}
 							case Command.CommandType.CT_StopBackgroundMusic:
 							{
-								StopAudio(this.axBackgroundMusic);
+								FadeSoundEffect(this.axBackgroundMusic);
 								this.axBackgroundMusic.Ctlcontrols.stop();
 								break;
 							}
 							case Command.CommandType.CT_PlaySoundEffect:
 							{
-								object obj = currentGame.GetPictureByName(strX1);
+								object obj = game_0.GetPictureByName(strX1);
 								if(!(obj is Image))
 								{
 									this.axSoundEffect.URL = obj as string;
@@ -2924,9 +2936,9 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ShowOnlyMainPicture:
 							{
-								if(!currentGame.bHideMainPicDisplay)
+								if(!game_0.bHideMainPicDisplay)
 								{
-									this.pbMainPic.Image = currentGame.GetPictureByName(strX1) as Image;
+									this.pbMainPic.Image = game_0.GetPictureByName(strX1) as Image;
 								}
 								break;
 							}
@@ -2942,10 +2954,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = currentGame.GetObjectByName(strX1);
+									grabObj2 = game_0.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = currentGame.GetObjectByNameOld(strX1);
+										grabObj2 = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -2973,7 +2985,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharActionActive:
 							{
-								Character grabChar = currentGame.GetCharacterByName(strX1);
+								Character grabChar = game_0.GetCharacterByName(strX1);
 								if(grabChar != null)
 								{
 									string actionname = strX2.Substring(0, strX2.LastIndexOf('-'));
@@ -2995,7 +3007,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharGender:
 							{
-								Character grabC = currentGame.GetCharacterByName(strX1);
+								Character grabC = game_0.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									// Unlike CT_SetPlayerGender, this parse is case-sensitive.
@@ -3005,7 +3017,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharNameOverride:
 							{
-								Character grabC = currentGame.GetCharacterByName(strX1);
+								Character grabC = game_0.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									grabC.CharnameOverride = strX3;
@@ -3017,11 +3029,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+									grabR = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = currentGame.GetRoomByName(ref strX1);
+									grabR = game_0.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -3037,11 +3049,11 @@ namespace Rags
 									// A name that parses as a GUID uses the id lookup. Anything
 									// else uses the old-style lookup by name.
 									System.Guid newGuid = new System.Guid(strX1);
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 								}
 								catch
 								{
-									grabO = currentGame.GetObjectByNameOld(strX1);
+									grabO = game_0.GetObjectByNameOld(strX1);
 								}
 								if(grabO != null)
 								{
@@ -3051,11 +3063,11 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetPlayerActionActive:
 							{
-								if(currentGame.ThePlayer != null)
+								if(game_0.ThePlayer != null)
 								{
 									string actionname = strX2.Substring(0, strX2.LastIndexOf('-'));
 									string actionActivation = strX2.Substring(strX2.LastIndexOf('-')+1);
-									Action grabAct = currentGame.ThePlayer.GetActionByName(actionname);
+									Action grabAct = game_0.ThePlayer.GetActionByName(actionname);
 									if(grabAct != null)
 									{
 										if(actionActivation == "Active")
@@ -3075,11 +3087,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = currentGame.GetRoomByID(new System.Guid(strX1));
+									grabR = game_0.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = currentGame.GetRoomByName(ref strX1);
+									grabR = game_0.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -3112,10 +3124,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = currentGame.GetObjectByName(strX1);
+									grabObj2 = game_0.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = currentGame.GetObjectByNameOld(strX1);
+										grabObj2 = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -3143,10 +3155,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = currentGame.GetObjectByName(strX1);
+									grabObj2 = game_0.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = currentGame.GetObjectByNameOld(strX1);
+										grabObj2 = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -3174,10 +3186,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = currentGame.GetObjectByName(strX1);
+									grabO = game_0.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = currentGame.GetObjectByNameOld(strX1);
+										grabO = game_0.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -3198,16 +3210,16 @@ namespace Rags
 							case Command.CommandType.CT_DisplayCharacterInfo:
 							{
 								Character grabChar = null;
-								grabChar = currentGame.GetCharacterByName(strX1);
-								TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, grabChar.Description + "\r\n");
+								grabChar = game_0.GetCharacterByName(strX1);
+								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.Description + "\r\n");
 								bool bFirst = false;
 								// With notifications turned off, only the description is shown.
 								// Otherwise worn items are listed first, then carried ones. Each
 								// heading appears only when at least one visible item falls under
 								// it.
-								if(!currentGame.bTurnOffNotifications)
+								if(!game_0.bTurnOffNotifications)
 								{
-									foreach(GameObject tmpObj in currentGame.ObjectList)
+									foreach(GameObject tmpObj in game_0.ObjectList)
 									{
 										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
 										{
@@ -3220,9 +3232,9 @@ namespace Rags
 														if(!bFirst)
 														{
 															bFirst = true;
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, grabChar.ToString() + " is wearing:\r\n");
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.ToString() + " is wearing:\r\n");
 														}
-														TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, tmpObj.GetDisplayString() + "\r\n");
+														TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpObj.GetDisplayString() + "\r\n");
 													}
 												}
 											}
@@ -3230,7 +3242,7 @@ namespace Rags
 									}
 
 									bFirst = false;
-									foreach(GameObject tmpObj in currentGame.ObjectList)
+									foreach(GameObject tmpObj in game_0.ObjectList)
 									{
 										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
 										{
@@ -3243,9 +3255,9 @@ namespace Rags
 														if(!bFirst)
 														{
 															bFirst = true;
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, grabChar.ToString() + " is carrying:\r\n");
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.ToString() + " is carrying:\r\n");
 														}
-														TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, tmpObj.GetDisplayString() + "\r\n");
+														TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpObj.GetDisplayString() + "\r\n");
 													}
 												}
 											}
@@ -3261,14 +3273,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetNumVar:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								// The value comes from another variable named in the third value.
 								// It is read both as an int, for the date operations, and as a
 								// double, for arithmetic. Int conversion rounds, so 2.5 becomes 2
 								// for a date offset.
-								GameVariable tmpVar2 = currentGame.GetVariableByName(strX3);
-								int fromVarIndex = GetArrayVarIndexFromName(strX3);
-								int fromVarInnerIndex = GetArrayVarInnerIndexFromName(strX3);
+								GameVariable tmpVar2 = game_0.GetVariableByName(strX3);
+								int fromVarIndex = method_23(strX3);
+								int fromVarInnerIndex = method_24(strX3);
 								int fromTmpInt = 0;
 								double fromTmpDbl = 0;
 								if(fromVarIndex != -1)
@@ -3289,8 +3301,8 @@ namespace Rags
 									fromTmpInt = System.Convert.ToInt32(tmpVar2.dNumType);
 									fromTmpDbl = System.Convert.ToDouble(tmpVar2.dNumType);
 								}
-								int toVarIndex = GetArrayVarIndexFromName(strX1);
-								int toVarInnerIndex = GetArrayVarInnerIndexFromName(strX1);
+								int toVarIndex = method_23(strX1);
+								int toVarInnerIndex = method_24(strX1);
 								if(tmpVar != null)
 								{
 									switch(tmpVar.vartype)
@@ -3641,35 +3653,35 @@ namespace Rags
 											{
 												if(toVarIndex == -1)
 												{
-													if(tmpVar.dNumType < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if(tmpVar.dNumType < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														tmpVar.dNumType = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""));
+														tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if(tmpVar.dNumType > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if(tmpVar.dNumType > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														tmpVar.dNumType = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""));
+														tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}				
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""));
+														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""));
+														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}
 												}
 												else
 												{
-													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""));
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""));
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}
 												}
 											}
@@ -3693,15 +3705,15 @@ namespace Rags
 									bArrayFill = true;
 									strX1 = strX1.Remove(iArrayPos, 6);
 								}
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
 								if(tmpVar == null)
 								{
 									break;
 								}
-								int toVarIndex = GetArrayVarIndexFromName(strX1);
-								int toVarInnerIndex = GetArrayVarInnerIndexFromName(strX1);
-								string strX5 = currentGame.PerformTextReplacements(strX3, null, "");
-								strX4 = currentGame.PerformTextReplacements(strX4, null, "");
+								int toVarIndex = method_23(strX1);
+								int toVarInnerIndex = method_24(strX1);
+								string strX5 = game_0.PerformTextReplacements(strX3, null, "");
+								strX4 = game_0.PerformTextReplacements(strX4, null, "");
 								object oResult = null;
 								// The JS form evaluates the third value. An array fill keeps the
 								// raw result object, and other uses turn it into text.
@@ -3724,7 +3736,7 @@ namespace Rags
 											{
 												if(bArrayFill)
 												{
-													SetArrayFromResult(tmpVar, ref oResult);
+													method_27(tmpVar, ref oResult);
 												}
 												else if(toVarIndex == -1)
 												{
@@ -3965,7 +3977,7 @@ namespace Rags
 											{
 												if(bArrayFill)
 												{
-													SetArrayFromResult(tmpVar, ref oResult);
+													method_27(tmpVar, ref oResult);
 												}
 												else if(toVarIndex == -1)
 												{
@@ -4054,35 +4066,35 @@ namespace Rags
 										{
 											if(toVarIndex == -1)
 											{
-												if(tmpVar.dNumType < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if(tmpVar.dNumType < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													tmpVar.dNumType = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""));
+													tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
 												}
-												if(tmpVar.dNumType > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if(tmpVar.dNumType > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													tmpVar.dNumType = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""));
+													tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
 												}
 											}
 											else if(toVarInnerIndex == -1)
 											{
-												if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, ""));
+													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
 												}
-												if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, ""));
+													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
 												}
 											}
 											else
 											{
-												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = currentGame.PerformTextReplacements(tmpVar.dMin, null, "").ToString();
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = game_0.PerformTextReplacements(tmpVar.dMin, null, "").ToString();
 												}
-												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(currentGame.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = currentGame.PerformTextReplacements(tmpVar.dMax, null, "").ToString();
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = game_0.PerformTextReplacements(tmpVar.dMax, null, "").ToString();
 												}
 											}
 										}
@@ -4105,7 +4117,7 @@ namespace Rags
 										}
 										if(bArrayFill)
 										{
-											SetArrayFromResult(tmpVar, ref oResult);
+											method_27(tmpVar, ref oResult);
 										}
 										else if(toVarIndex == -1)
 										{
@@ -4126,9 +4138,9 @@ namespace Rags
 							}
 							case Command.CommandType.CT_DisplayVar:
 							{
-								GameVariable tmpVar = currentGame.GetVariableByName(strX1);
-								int iIndex = GetArrayVarIndexFromName(strX1);
-								int iIndex2 = GetArrayVarInnerIndexFromName(strX1);
+								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								int iIndex = method_23(strX1);
+								int iIndex2 = method_24(strX1);
 								if(tmpVar != null)
 								{
 									switch(tmpVar.vartype)
@@ -4147,12 +4159,12 @@ namespace Rags
 														{
 															// Format "dddd, MMMM, dd yyyy hh:mm:ss tt" shows,
 															// for example, "Monday, March, 04 2024 03:05:00 PM".
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 																((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 														}
 														break;
@@ -4161,12 +4173,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4175,12 +4187,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4189,12 +4201,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("dddd", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4209,25 +4221,25 @@ namespace Rags
 											{
 												case "Display Date & Time":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 														tmpVar.dtDateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Date Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 														tmpVar.dtDateTime.ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Time Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 														tmpVar.dtDateTime.ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Weekday Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame,
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
 														tmpVar.dtDateTime.ToString("dddd", Game.myDTFI) + "\r\n");
 													break;
 												}
@@ -4240,12 +4252,12 @@ namespace Rags
 											{
 												if(iIndex2 == -1)
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 														((double)tmpVar.VarArray[iIndex]).ToString() + "\r\n");
 												}
 												else
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 														((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 												}
 												rtMain.Select(rtMain.Text.Length, 0);
@@ -4256,7 +4268,7 @@ namespace Rags
 										}
 										case GameVariable.VarType.DOUBLE:
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 												tmpVar.dNumType.ToString() + "\r\n");
 											rtMain.Select(rtMain.Text.Length, 0);
 											rtMain.Focus();
@@ -4269,12 +4281,12 @@ namespace Rags
 											{
 												if(iIndex2 == -1)
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 														tmpVar.VarArray[iIndex].ToString() + "\r\n");
 												}
 												else
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 														((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 												}
 												rtMain.Select(rtMain.Text.Length, 0);
@@ -4284,7 +4296,7 @@ namespace Rags
 										}
 										case GameVariable.VarType.STRING:
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref currentGame, 
+											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
 												tmpVar.sString + "\r\n");
 											rtMain.Select(rtMain.Text.Length, 0);
 											rtMain.Focus();
@@ -4310,7 +4322,7 @@ namespace Rags
 							System.Windows.Forms.MessageBox.Show("Rags can not process the command correctly.  Please try running one of the RAGS legacy versions.  This game was created using Rags version " + Game.CurrentObjectVersionNumber + ".  Rags Legacy versions are available at http://www.legacy-downloads.example/downloads.aspx");
 							System.Windows.Forms.MessageBox.Show(tmpCommand.cmdtype.ToString() + ":" + tmpCommand.CommandPart2 + ":" + tmpCommand.CommandPart3 + ":" + tmpCommand.CommandPart4 + ":" + tmpCommand.CommandText);
 						}
-						else if(!bBreakHere)
+						else if(!bool_5)
 						{
 							System.Windows.Forms.MessageBox.Show("Rags can not process the command correctly.  If you are the game author, please correct the error in this command:" + tmpCommand.cmdtype.ToString());
 						}

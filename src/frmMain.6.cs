@@ -9,6 +9,8 @@ using System.Web;
 using System.Web.Services.Description;
 using System.Windows.Forms;
 using WMPLib;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
 
 namespace Rags
 {
@@ -63,7 +65,7 @@ namespace Rags
 
         }
 
-        void RefreshCharacterList()
+        void method_30()
         {
             // With no game loaded, the list keeps its current contents.
             if (game_0 != null)

@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Windows.Forms;
+using RagsLib;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
+using Timer = RagsLib.Timer;
 
 namespace Rags
 {
@@ -120,9 +124,9 @@ namespace Rags
                                 }
                                 else
                                 {
-                                    // An item held by a character is settled by method_49, which
+                                    // An item held by a character is settled by FindRoomTravel, which
                                     // receives the item by reference.
-                                    passed = this.method_49(ref item);
+                                    passed = this.FindRoomTravel(ref item);
                                 }
                                 break;
                             }
@@ -339,7 +343,7 @@ namespace Rags
                                 {
                                     // The pass commands run with the same loop object this
                                     // condition received.
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, loopObject) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, loopObject) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -349,11 +353,11 @@ namespace Rags
                         case Condition.ConditionType.ForeachRoomDo:
                             {
                                 // Each room in turn becomes the loop object for the pass commands.
-                                // A true return from method_28, or bool_5, stops the iteration
+                                // A true return from RunCommand, or bool_5, stops the iteration
                                 // early.
                                 foreach (Room current in game_0.RoomList)
                                 {
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -377,7 +381,7 @@ namespace Rags
                                 {
                                     foreach (Exit current in room.Exits)
                                     {
-                                        if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                        if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                         {
                                             break;
                                         }
@@ -389,7 +393,7 @@ namespace Rags
                             {
                                 foreach (Character current in game_0.CharacterList)
                                 {
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -406,7 +410,7 @@ namespace Rags
                                     {
                                         continue;
                                     }
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -421,7 +425,7 @@ namespace Rags
                                     {
                                         continue;
                                     }
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -436,7 +440,7 @@ namespace Rags
                                     {
                                         continue;
                                     }
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -451,7 +455,7 @@ namespace Rags
                                     {
                                         continue;
                                     }
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -466,7 +470,7 @@ namespace Rags
                                     {
                                         continue;
                                     }
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }
@@ -477,7 +481,7 @@ namespace Rags
                             {
                                 foreach (GameObject current in game_0.ObjectList)
                                 {
-                                    if (this.method_28(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
                                     {
                                         break;
                                     }

@@ -5,6 +5,9 @@ using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.IO;
+using RagsLib;
+using RagsLib.Objects;
+using Action = RagsLib.Action;
 
 namespace Rags
 {
@@ -285,6 +288,7 @@ namespace Rags
 		private bool method_36(ref Action action, GameObject targetObject)
 		{
 			this.menuItem_3.Enabled = false;
+			this.iActionDepth++;
 			try
 			{
 				if (game_0 == null)
@@ -381,7 +385,7 @@ namespace Rags
 						{
 							gamePicture1.Choices.Add("Please make a selection:");
 						}
-						this.method_29(action.InputType, ref gamePicture1.Choices);
+						this.GetActionInputs(action.InputType, ref gamePicture1.Choices);
 						if (gamePicture1.enhinputdata.bAllowCancel || gamePicture1.Choices.Count <= 1)
 						{
 							gamePicture1.Choices.Add("Cancel");
@@ -516,7 +520,7 @@ namespace Rags
 						if (!this.method_31(condition, string0, action.InputType, targetObject, ref action, null))
 						{
 							flag2 = false;
-							this.method_28(ref condition.FailCommands, targetObject, string0, ref action, null);
+							this.RunCommand(ref condition.FailCommands, targetObject, string0, ref action, null);
 							break;
 						}
 						if (condition.Checks.Count == 1)
@@ -527,7 +531,7 @@ namespace Rags
 								continue;
 							}
 						}
-						this.method_28(ref condition.PassCommands, targetObject, string0, ref action, null);
+						this.RunCommand(ref condition.PassCommands, targetObject, string0, ref action, null);
 					}
 				}
 				else
@@ -542,11 +546,11 @@ namespace Rags
 							if (flag3)
 							{
 								flag2 = flag3;
-								this.method_28(ref condition2.PassCommands, targetObject, string0, ref action, null);
+								this.RunCommand(ref condition2.PassCommands, targetObject, string0, ref action, null);
 							}
 							else
 							{
-								this.method_28(ref condition2.FailCommands, targetObject, string0, ref action, null);
+								this.RunCommand(ref condition2.FailCommands, targetObject, string0, ref action, null);
 							}
 						}
 					}
@@ -557,15 +561,16 @@ namespace Rags
 				}
 				if (flag2)
 				{
-					this.method_28(ref action.PassCommands, targetObject, string0, ref action, null);
+					this.RunCommand(ref action.PassCommands, targetObject, string0, ref action, null);
 				}
 				else
 				{
-					this.method_28(ref action.FailCommands, targetObject, string0, ref action, null);
+					this.RunCommand(ref action.FailCommands, targetObject, string0, ref action, null);
 				}
 			}
 			finally
 			{
+				this.iActionDepth--;
 				try
 				{
 					this.menuItem_3.Enabled = true;
@@ -573,6 +578,13 @@ namespace Rags
 				catch
 				{
 				}
+			}
+			// CT_RestartGame only raises the flag; the restart runs once the outermost action
+			// has finished its commands.
+			if (this.bRestartGame && this.iActionDepth == 0 && game_0 != null)
+			{
+				this.bRestartGame = false;
+				this.RestartGame();
 			}
 			return true;
 		}
@@ -691,25 +703,25 @@ namespace Rags
 			}
 			if (action != null)
 			{
-				this.method_6();
+				this.IncrementTurnCount();
 				TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, this.lbCharacters.SelectedItem.ToString() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
 				if (this.method_36(ref action, null))
 				{
 					if (bool_4)
 					{
 						bool_4 = false;
-						this.method_7();
-						this.method_10();
-						this.method_11();
+						this.UpdateActionIcons();
+						this.RefreshInventory();
+						this.RefreshRoomObjects();
 						this.method_30();
 					}
 					else
 					{
-						this.method_8();
-						this.method_3();
-						this.method_7();
-						this.method_10();
-						this.method_11();
+						this.RunTimers();
+						this.RefreshStatusBar();
+						this.UpdateActionIcons();
+						this.RefreshInventory();
+						this.RefreshRoomObjects();
 						this.method_30();
 					}
 				}

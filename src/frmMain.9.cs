@@ -11,12 +11,13 @@ using System.Data.SqlServerCe;
 using System.Threading;
 using System.Resources;
 
-using Action = Rags.Action;
-using Condition = Rags.Condition;
+using Action = RagsLib.Action;
+using Condition = RagsLib.Condition;
 using FontStyle = System.Drawing.FontStyle;
 using File = System.IO.File;
-using ns0;
 using Application = System.Windows.Forms.Application;
+using RagsLib;
+using RagsLib.Objects;
 
 namespace Rags
 {
@@ -113,17 +114,17 @@ namespace Rags
                     {
                         return;
                     }
-                    this.method_47();
+                    this.SavePlayerConfiguration();
                     this.bool_5 = true;
-                    this.method_1();
+                    this.StopThreads();
                 }
                 else
                 {
                     menuItem_3_Click(null, null);
                     bool_5 = true;
-                    this.method_47();
+                    this.SavePlayerConfiguration();
                     this.bool_5 = true;
-                    this.method_1();
+                    this.StopThreads();
                 }
             }
             if (this.openFileDialog_1.ShowDialog() != DialogResult.OK)
@@ -132,7 +133,7 @@ namespace Rags
             }
             this.bool_5 = true;
             this.btnPause_Click(null, null);
-            this.method_1();
+            this.StopThreads();
             MemoryStream memoryStream2 = new MemoryStream();
             CryptoStream cryptoStream = null;
             EncDec.Decrypt(this.openFileDialog_1.FileName, ref memoryStream2, ref cryptoStream, this.string_0);
@@ -192,6 +193,7 @@ namespace Rags
                                 this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
                                 this.saveData_1.VariableList = frmMain.game_0.VariableList;
                                 this.saveData_1.TimerList = frmMain.game_0.TimerList;
+                                this.memoryStream_1.SetLength(0L);
                                 binaryFormatter4.Serialize(this.memoryStream_1, this.saveData_1);
                             }
                             catch
@@ -275,16 +277,16 @@ namespace Rags
             }
             else
             {
-                this.method_55(ref saveData);
+                this.ApplySaveData(ref saveData);
             }
 
             this.Text = "Rapid Game Development System " + Path.GetFileName(saveData.originalfilename) + " " + Game.CurrentObjectVersionNumber;
-            this.method_2();
-            this.method_10();
-            this.method_11();
+            this.SetupStatusBarAndTimers();
+            this.RefreshInventory();
+            this.RefreshRoomObjects();
             this.method_45(frmMain.game_0.ThePlayer.PlayerPortrait, false);
             this.method_45(frmMain.game_0.ThePlayer.PlayerLayeredImage, true);
-            this.method_14(true, false);
+            this.RefreshRoom(true, false);
             if (frmMain.game_0.bgMusic != string.Empty)
             {
                 object objectValue = frmMain.game_0.GetPictureByName(frmMain.game_0.bgMusic);
@@ -305,7 +307,7 @@ namespace Rags
             {
                 this.bool_5 = true;
                 this.btnPause_Click(null, null);
-                this.method_1();
+                this.StopThreads();
                 MemoryStream memoryStream = new MemoryStream();
                 CryptoStream cryptoStream = null;
                 string path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Rags");
@@ -444,15 +446,15 @@ namespace Rags
                 }
                 else
                 {
-                    this.method_55(ref saveData);
+                    this.ApplySaveData(ref saveData);
                 }
                 this.Text = "Rapid Game Development System " + Path.GetFileName(saveData.originalfilename) + " " + Game.CurrentObjectVersionNumber;
-                this.method_2();
-                this.method_10();
-                this.method_11();
+                this.SetupStatusBarAndTimers();
+                this.RefreshInventory();
+                this.RefreshRoomObjects();
                 this.method_45(frmMain.game_0.ThePlayer.PlayerPortrait, false);
                 this.method_45(frmMain.game_0.ThePlayer.PlayerLayeredImage, true);
-                this.method_14(true, false);
+                this.RefreshRoom(true, false);
                 if (frmMain.game_0.bgMusic != string.Empty)
                 {
                     object objectValue = frmMain.game_0.GetPictureByName(frmMain.game_0.bgMusic);
@@ -504,7 +506,7 @@ namespace Rags
         }
         private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
-            this.method_47();
+            this.SavePlayerConfiguration();
             bool flag = true;
             if (this.string_7 != string.Empty)
             {
@@ -543,7 +545,7 @@ namespace Rags
                 }
             }
             string[] commandLineArgs = System.Environment.GetCommandLineArgs();
-            if (commandLineArgs.Length >= 3 && commandLineArgs[2] == "DEBUG")
+            if (this.bQuitting || commandLineArgs.Length >= 3 && commandLineArgs[2] == "DEBUG")
             {
                 flag = false;
             }
@@ -558,9 +560,9 @@ namespace Rags
                     }
                     else
                     {
-                        this.method_47();
+                        this.SavePlayerConfiguration();
                         this.bool_5 = true;
-                        this.method_1();
+                        this.StopThreads();
                     }
                 }
                 else
@@ -568,12 +570,12 @@ namespace Rags
                     this.menuItem_3_Click(null, null);
                     this.bool_5 = true;
                     this.bool_5 = true;
-                    this.method_1();
+                    this.StopThreads();
                 }
             }
             else
             {
-                this.method_1();
+                this.StopThreads();
             }
             if (frmMain.game_0 != null)
             {
@@ -596,7 +598,7 @@ namespace Rags
         }
         private void frmMain_Load(object sender, EventArgs e)
         {  
-            this.method_48();
+            this.LoadPlayerConfiguration();
             this.string_0 = ("²µ±±³àòå²²");
             string text = (string)Registry.GetValue("HKEY_CURRENT_USER\\Software\\Rags", "CheckForUpdates", "true");
             if (text == null)
@@ -741,9 +743,9 @@ namespace Rags
                     this.string_2 = text;
                     if (File.Exists(text))
                     {
-                        this.method_5(text);
-                        this.method_2();
-                        this.method_3();
+                        this.LoadGame(text);
+                        this.SetupStatusBarAndTimers();
+                        this.RefreshStatusBar();
                     }
                     else
                     {
@@ -778,8 +780,7 @@ namespace Rags
                 this.cmDynamic.Items.Clear();
                 if (frmMain.game_0 != null)
                 {
-                    Exit exit = null;
-                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", exit);
+                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", null);
                     this.enum1_0 = Enum1.const_0;
                     this.cmDynamic.Show(this.pbRoomThumb, e.X, e.Y);
                 }
@@ -792,8 +793,7 @@ namespace Rags
                 this.cmDynamic.Items.Clear();
                 if (frmMain.game_0 != null)
                 {
-                    Exit exit = null;
-                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", exit);
+                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", null);
                     this.enum1_0 = Enum1.const_0;
                     this.cmDynamic.Show(this.lblCurrentRoom, e.X, e.Y);
                 }
@@ -805,7 +805,7 @@ namespace Rags
             Action action = toolStripMenuItem.Tag as Action;
             if (action != null)
             {
-                this.method_6();
+                this.IncrementTurnCount();
                 TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Room: " + frmMain.game_0.ThePlayer.CurrentRoom.GetName() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
                 if (this.method_36(ref action, null))
                 {
@@ -815,12 +815,12 @@ namespace Rags
                     }
                     else
                     {
-                        this.method_8();
-                        this.method_3();
+                        this.RunTimers();
+                        this.RefreshStatusBar();
                     }
-                    this.method_7();
-                    this.method_10();
-                    this.method_11();
+                    this.UpdateActionIcons();
+                    this.RefreshInventory();
+                    this.RefreshRoomObjects();
                     this.method_30();
                 }
             }
@@ -837,13 +837,13 @@ namespace Rags
         {
             if (frmMain.game_0 != null)
             {
-                this.method_6();
+                this.IncrementTurnCount();
                 this.bool_6 = false;
                 this.directions_0 = Exit.Directions.const_11;
                 TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "In\r\n", Color.Black, FontStyle.Bold);
                 if (frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
                 {
-                    this.method_18("<<On Player Leave>>");
+                    this.RunRoomEventActions("<<On Player Leave>>");
                     if (this.bool_6)
                     {
                         this.directions_0 = Exit.Directions.const_0;
@@ -853,8 +853,8 @@ namespace Rags
                 else
                 {
                     frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
-                    this.method_18("<<On Player Leave First Time>>");
-                    this.method_18("<<On Player Leave>>");
+                    this.RunRoomEventActions("<<On Player Leave First Time>>");
+                    this.RunRoomEventActions("<<On Player Leave>>");
                     if (this.bool_6)
                     {
                         this.directions_0 = Exit.Directions.const_0;
@@ -862,7 +862,7 @@ namespace Rags
                     }
                 }
                 frmMain.game_0.MovePlayer(Exit.Directions.const_11);
-                this.method_14(true, true);
+                this.RefreshRoom(true, true);
                 this.directions_0 = Exit.Directions.const_0;
             }
         }

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AxWMPLib;
 using RagsLib;
+using RagsLib.Objects;
 using Timer = RagsLib.Timer;
 
 namespace Rags
@@ -15,11 +16,11 @@ namespace Rags
     {
         #region Fields
 
-        private bool _bACTIVE;
+        private bool positionsreset;
 
-        private bool _bSTANDALONE;
+        private bool bool_5;
 
-        private DebugDataFrm _debugDataFrm;
+        private DebugDataFrm debugDataFrm_0;
 
         private MainMenu _mmMain;
 
@@ -29,29 +30,29 @@ namespace Rags
 
         private MenuItem _menuItem3;
 
-        private MenuItem _menuItem4;
+        private MenuItem menuItem_3;
 
         private IContainer _components;
 
-        private OpenFileDialog _ofdLoad;
+        private OpenFileDialog openFileDialog_0;
 
-        private String _sApplicationPath = String.Empty;
+        private String string_0 = String.Empty;
 
-        private String _sTemp1 = String.Empty;
+        private String string_2 = String.Empty;
 
-        private ContextMenuStrip _cmsMain;
+        private ContextMenuStrip cmDynamic;
 
-        private Color _clrTextColor = Color.ForestGreen;
+        private Color color_0 = Color.ForestGreen;
 
-        private SplitContainer _split1;
+        private SplitContainer splitContainer1;
 
-        private SplitContainer _split2;
+        private SplitContainer splitContainer2;
 
-        private PictureBox _pbMainPic;
+        private PictureBox pbMainPic;
 
-        private RichTextBox _rtbMain;
+        private RichTextBox rtMain;
 
-        private Random _rnd = new Random();
+        private Random randomGenerator = new Random();
 
         private Label _label3;
 
@@ -65,45 +66,45 @@ namespace Rags
 
         public ListBox lbInventory;
 
-        private PictureBox _pbPlayer;
+        private PictureBox picPlayer;
 
         private Panel panel4;
 
         private Panel _pnTextPanel;
 
-        private SplitContainer _scStatusBar;
+        private SplitContainer scStatusBar;
 
-        private SplitContainer _split3;
+        private SplitContainer splitContainer3;
 
-        private SplitContainer _split4;
+        private SplitContainer splitContainer4;
 
-        private SplitContainer _split5;
+        private SplitContainer splitContainer5;
 
-        private PictureBox _pbS;
+        private PictureBox pbS;
 
-        private PictureBox _pbN;
+        private PictureBox pbN;
 
-        private PictureBox _pbW;
+        private PictureBox pbW;
 
-        private PictureBox _pbE;
+        private PictureBox pbE;
 
-        private PictureBox _pbNW;
+        private PictureBox pbNW;
 
-        private PictureBox _pbSE;
+        private PictureBox pbSE;
 
-        private PictureBox _pbSW;
+        private PictureBox pbSW;
 
-        private PictureBox _pbNE;
+        private PictureBox pbNE;
 
-        private PictureBox _pbD;
+        private PictureBox pbD;
 
-        private PictureBox _pbUp;
+        private PictureBox pbU;
 
         private MenuItem _menuItem7;
 
-        private SaveFileDialog _sfdSaveGame;
+        private SaveFileDialog saveFileDialog_0;
 
-        private OpenFileDialog _ofdLoadGame;
+        private OpenFileDialog openFileDialog_1;
 
         private Panel panel1;
 
@@ -113,23 +114,23 @@ namespace Rags
 
         private RichTextBox _rtfTemp;
 
-        private StatusStrip _stsStatusBar;
+        private StatusStrip statusStrip1;
 
-        private string _sTemp2 = String.Empty;
+        private string string_3 = String.Empty;
 
-        private string _sTemp3 = String.Empty;
+        private string string_4 = String.Empty;
 
-        private string _sTemp4 = String.Empty;
+        private string string_5 = String.Empty;
 
-        private string _sTemp5 = String.Empty;
+        private string string_6 = String.Empty;
 
-        private string _sTemp6 = String.Empty;
+        private string string_7 = String.Empty;
 
-        private System.Windows.Forms.Timer _tmrMain;
+        private System.Windows.Forms.Timer timer_0;
 
         private MenuItem menuItem10;
 
-        private MenuItem _menuItem11;
+        private MenuItem menuItem_8;
 
         private Label lblCurrentRoom;
 
@@ -141,23 +142,23 @@ namespace Rags
 
         private MemoryStream _msSaveGame;
 
-        private MemoryStream _msBuffer = new MemoryStream();
+        private MemoryStream memoryStream_1 = new MemoryStream();
 
         private MenuItem menuItem13;
 
-        private SaveFileDialog _sfdSaveFile;
+        private SaveFileDialog saveFileDialog_1;
 
         private PictureBox pbRoomThumb;
 
         private MenuItem menuItem14;
 
-        private ToolTip _ttpToolTip;
+        private ToolTip toolTip_0;
 
-        private object _oContext;
+        private object object_0;
 
-        private bool _bNewGame;
+        private bool bool_6;
 
-        private Exit.Directions _enumLastDirection;
+        private Exit.Directions directions_0;
 
         private PictureBox pbOut;
 
@@ -169,13 +170,13 @@ namespace Rags
 
         private PictureBox pictureBox2;
 
-        private SaveData _oromData;
+        private SaveData saveData_1;
 
         private MenuItem menuItem16;
 
-        private FontDialog _fontDialog;
+        private FontDialog fontDialog1;
 
-        private MenuItem menuItem17;
+        private MenuItem menuItem_14;
 
         private MenuItem menuItem20;
 
@@ -187,7 +188,7 @@ namespace Rags
 
         private AxWindowsMediaPlayer axBackgroundMusic;
 
-        private bool _bMediaFlag;
+        private bool bPlayEnded;
 
         private AxWindowsMediaPlayer axPlayerPortrait;
 
@@ -197,13 +198,13 @@ namespace Rags
 
         private MenuItem _menuItem27;
 
-        private Thread _liveThread; 
+        private Thread thread_0; 
 
-        private Enum1 _enumState;
+        private Enum1 enum1_0;
 
         public event LiveTimer OnLiveTimerEvent;
 
-        private List<RagsThread> _ragsThreads = new List<RagsThread>();
+        private List<RagsThread> list_0 = new List<RagsThread>();
 
         #endregion Fields
        
@@ -286,9 +287,53 @@ namespace Rags
                 OnTimerElapsedHandler(timer);
             }
             RefreshControls();
-            DisplayCurrentDateAndTime();
-            DrawExitView();
+            RefreshStatusBar();
+            RefreshExitButtons();
             UpdateFightAnimation();
+        }
+
+        /// <summary>
+        /// Runs one turn of a live timer the way RunTimers runs the turn timers: RunTimer is
+        /// repeated while a CT_ResetTimer asks for it, then the lists are refreshed.
+        /// </summary>
+        private void OnTimerElapsedHandler(Timer timer)
+        {
+            try
+            {
+                bool_2 = true;
+                bool_3 = false;
+                string_1 = timer.Name;
+                bool flag = this.RunTimer(timer);
+                while (!flag)
+                {
+                    flag = this.RunTimer(timer);
+                }
+                if (game_0 == null)
+                {
+                    return;
+                }
+                if (this.debugDataFrm_0 != null)
+                {
+                    this.debugDataFrm_0.RefreshVars();
+                }
+                this.UpdateActionIcons();
+                this.RefreshInventory();
+                this.RefreshRoomObjects();
+                this.method_30();
+            }
+            finally
+            {
+                bool_2 = false;
+            }
+        }
+
+        /// <summary>
+        /// No fight code exists; each live tick repaints the main picture at once, so its layered
+        /// pictures show what the timer changed.
+        /// </summary>
+        private void UpdateFightAnimation()
+        {
+            this.pbMainPic.Refresh();
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace UpdateService {
+namespace Rags {
     
     /// <summary>
     /// Handlers must read the result only after confirming Error is null, since a failed call

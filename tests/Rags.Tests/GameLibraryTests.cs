@@ -18,7 +18,7 @@ namespace Rags.Tests
 		[Fact]
 		public void ExampleGameLoadsFromItsDatabaseWithAllItsParts()
 		{
-			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example.rags");
+			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example.rag");
 			TestGames.Example(path).Dispose();
 			Game.DBName = path;
 			Game.GetDBConnection();

@@ -24,7 +24,7 @@ namespace Rags.Tests
 		private readonly bool temporary;
 
 		/// <summary>An empty game database in a new temporary file, deleted on Dispose.</summary>
-		public TestGames() : this(Path.Combine(Path.GetTempPath(), "rags-test-" + Guid.NewGuid().ToString("N") + ".rags"))
+		public TestGames() : this(Path.Combine(Path.GetTempPath(), "rags-test-" + Guid.NewGuid().ToString("N") + ".rag"))
 		{
 			temporary = true;
 		}

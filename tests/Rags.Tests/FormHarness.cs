@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Rags.Tests
+{
+	/// <summary>
+	/// Runs the program's main form the way Main does, on one long-lived UI thread, for the tests
+	/// of the program's jobs. Modal dialogs are answered by the test: each one shown is handed to
+	/// the next queued answer (or closed with Cancel), and its text is kept in Dialogs.
+	/// </summary>
+	internal sealed class FormHarness : IDisposable
+	{
+		private static readonly BlockingCollection<System.Action> work = new BlockingCollection<System.Action>();
+		public static readonly string Home = Path.Combine(Path.GetTempPath(), "rags-test-home-" + Guid.NewGuid().ToString("N"));
+
+		static FormHarness()
+		{
+			// The player keeps its registry values and RagsConfig.xml under the user's folders.
+			Directory.CreateDirectory(Home);
+			Environment.SetEnvironmentVariable("HOME", Home);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+			Thread ui = new Thread(() => { foreach (System.Action a in work.GetConsumingEnumerable()) a(); });
+			ui.IsBackground = true;
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+		}
+
+		/// <summary>Runs body on the UI thread and waits for it, passing on its exception.</summary>
+		public static void Run(System.Action body)
+		{
+			Exception failure = null;
+			using (ManualResetEventSlim done = new ManualResetEventSlim())
+			{
+				work.Add(() => { try { body(); } catch (Exception e) { failure = e; } finally { done.Set(); } });
+				done.Wait();
+			}
+			if (failure != null) throw new Exception(failure.Message, failure);
+		}
+
+		public readonly frmMain Form;
+		public readonly List<string> Dialogs = new List<string>();
+		private readonly Queue<Func<Form, DialogResult>> answers = new Queue<Func<Form, DialogResult>>();
+		private readonly System.Windows.Forms.Timer watcher = new System.Windows.Forms.Timer { Interval = 30 };
+
+		public FormHarness()
+		{
+			watcher.Tick += delegate { AnswerDialogs(); };
+			watcher.Start();
+			Form = new frmMain();
+			Form.Show();
+			Pump(300);
+			// The test host's own arguments stand where a game file would; that message is not a test's.
+			Dialogs.Clear();
+		}
+
+		/// <summary>The next modal dialog is answered by answer (which may fill it in first).</summary>
+		public void Answer(Func<Form, DialogResult> answer) { answers.Enqueue(answer); }
+
+		public void Answer(DialogResult result) { Answer(f => result); }
+
+		private void AnswerDialogs()
+		{
+			foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? Cast(Application.OpenForms) : new List<Form>()))
+			{
+				if (f == Form || !f.Modal || !f.Visible) continue;
+				FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+				Dialogs.Add(text != null ? (string)text.GetValue(f) : f.GetType().Name + ":" + f.Text);
+				f.DialogResult = answers.Count > 0 ? answers.Dequeue()(f) : DialogResult.Cancel;
+			}
+		}
+
+		private static List<Form> Cast(FormCollection forms)
+		{
+			List<Form> list = new List<Form>();
+			foreach (Form f in forms) list.Add(f);
+			return list;
+		}
+
+		/// <summary>Lets the UI run for ms milliseconds, or until done holds.</summary>
+		public void Pump(int ms, Func<bool> done = null)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (DateTime.Now < end && (done == null || !done()))
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+
+		public T Get<T>(string name)
+		{
+			return (T)Member(name).GetValue(Form);
+		}
+
+		public void Set(string name, object value)
+		{
+			Member(name).SetValue(Form, value);
+		}
+
+		public object Call(string name, params object[] args)
+		{
+			foreach (MethodInfo m in typeof(frmMain).GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+			{
+				if (m.Name == name && m.GetParameters().Length == args.Length)
+				{
+					try { return m.Invoke(m.IsStatic ? null : Form, args); }
+					catch (TargetInvocationException e) { throw e.InnerException; }
+				}
+			}
+			throw new MissingMethodException(name);
+		}
+
+		private static FieldInfo Member(string name)
+		{
+			FieldInfo f = typeof(frmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+			if (f == null) throw new MissingFieldException(name);
+			return f;
+		}
+
+		/// <summary>The game as the command line gives it: frmMain_Shown's steps for args[1].</summary>
+		public void OpenFromCommandLine(string path)
+		{
+			Get<Panel>("panel4").Enabled = true;
+			Set("string_2", path);
+			Call("LoadGame", path);
+			Call("SetupStatusBarAndTimers");
+			Call("RefreshStatusBar");
+			Pump(100);
+		}
+
+		public string Story { get { return Get<RichTextBox>("rtMain").Text; } }
+
+		public void Dispose()
+		{
+			// Closing asks to save unsaved changes: answer No so the window closes.
+			answers.Clear();
+			Answer(DialogResult.No);
+			Form.Close();
+			Pump(200);
+			watcher.Dispose();
+			Form.Dispose();
+		}
+	}
+}

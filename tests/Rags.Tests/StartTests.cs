@@ -1,0 +1,63 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Rags.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void TheFormShowsAGameGivenOnTheCommandLine()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
+						Assert.Contains("The Example", h.Story);
+						Assert.Contains("You wake up in a hall.", h.Story);
+						Assert.Contains("A long hall.", h.Story);
+						Assert.Equal("Hall", h.Get<Label>("lblCurrentRoom").Text);
+						Assert.True(h.Get<PictureBox>("pbN").Visible);
+						Assert.False(h.Get<PictureBox>("pbS").Visible);
+						Assert.Equal("lamp", h.Get<ListBox>("lbRoomObjects").Items[0].ToString());
+						Assert.Empty(h.Dialogs);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void TheStartCommandOpensTheMainWindowWithTheGame()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rags.exe");
+				using (Process rags = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" \"" + game.FileName + "\"") { UseShellExecute = false }))
+				{
+					try
+					{
+						string found = "";
+						for (int i = 0; i < 120 && found == ""; i++)
+						{
+							System.Threading.Thread.Sleep(250);
+							Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name \"" + Path.GetFileName(game.FileName) + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+							found = search.StandardOutput.ReadToEnd().Trim();
+							search.WaitForExit();
+						}
+						Assert.NotEqual("", found);
+					}
+					finally
+					{
+						rags.Kill();
+					}
+				}
+			}
+		}
+	}
+}
