@@ -1,0 +1,140 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using RagsLib;
+using Xunit;
+
+namespace Rags.Tests
+{
+	public class PlayTests
+	{
+		private static readonly string[] Directions = { "N", "S", "E", "W", "NE", "NW", "SE", "SW", "U", "D", "In", "Out" };
+		private static readonly string[] DirectionNames = { "North", "South", "East", "West", "Northeast", "Northwest", "Southeast", "Southwest", "Up", "Down", "In", "Out" };
+
+		private static long Action(TestGames g, string ownerType, string owner, string name, params string[] texts)
+		{
+			long action = g.Add("Actions", "OwnerType", ownerType, "OwnerName", owner, "name", name, "actionparent", "None", "bActive", 1, "InputType", "None");
+			for (int i = 0; i < texts.Length; i++)
+				g.Add("Commands", "ActionID", action, "Branch", "Pass", "Position", i + 1, "cmdtype", texts[i].StartsWith("CT_") ? texts[i] : "CT_WriteText", "CommandText", texts[i]);
+			return action;
+		}
+
+		private static Game G(FormHarness h) { return h.Get<Game>("game_0"); }
+
+		private static void Play(TestGames game, Action<FormHarness> body)
+		{
+			FormHarness.Run(() =>
+			{
+				using (FormHarness h = new FormHarness())
+				{
+					h.OpenFromCommandLine(game.FileName);
+					body(h);
+				}
+			});
+		}
+
+		// Shows the menu of list entry index by a right click (or double click) on it, and returns the menu.
+		private static ContextMenuStrip Menu(FormHarness h, string list, int index, bool doubleClick = false)
+		{
+			ListBox box = h.Get<ListBox>(list);
+			Rectangle r = box.GetItemRectangle(index);
+			MouseEventArgs e = new MouseEventArgs(doubleClick ? MouseButtons.Left : MouseButtons.Right, doubleClick ? 2 : 1, r.X + 2, r.Y + 2, 0);
+			h.Call(list + (doubleClick ? "_MouseDoubleClick" : "_MouseDown"), box, e);
+			return h.Get<ContextMenuStrip>("cmDynamic");
+		}
+
+		[Fact]
+		public void MovingRunsLeaveAndEnterActionsAndRefreshesTheRoom()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Execute("update Rooms set bEnterFirstTime = 0, bLeaveFirstTime = 0, Description = Name || ' room.'");
+				Action(game, "Room", TestGames.Hall.ToString(), "<<On Player Leave First Time>>", "Leaving first.");
+				Action(game, "Room", TestGames.Hall.ToString(), "<<On Player Leave>>", "Leaving.");
+				Action(game, "Room", TestGames.Garden.ToString(), "<<On Player Enter First Time>>", "First visit.");
+				Action(game, "Room", TestGames.Garden.ToString(), "<<On Player Enter>>", "Welcome.");
+				Action(game, "Character", "Bob", "<<On Player Enter>>", "Bob waves.");
+				game.Add("Timers", "Name", "clock", "TType", "Continuous", "Active", 1, "Length", 0);
+				Play(game, h =>
+				{
+					int ticks = ((RagsLib.Timer)G(h).TimerList[0]).TurnNumber;
+					h.Call("frmMain_KeyDown", h.Form, new KeyEventArgs(Keys.Up));
+					string story = h.Story;
+					int[] at = { story.IndexOf("North"), story.IndexOf("Leaving first."), story.IndexOf("Leaving."), story.IndexOf("First visit."),
+						story.IndexOf("Welcome."), story.IndexOf("Bob waves."), story.IndexOf("Garden room."), story.IndexOf("Bob is here.") };
+					for (int i = 1; i < at.Length; i++)
+						Assert.True(at[i - 1] >= 0 && at[i - 1] < at[i], story);
+					Assert.Equal("The garden", h.Get<Label>("lblCurrentRoom").Text);
+					Assert.True(h.Get<PictureBox>("pbS").Visible);
+					Assert.False(h.Get<PictureBox>("pbN").Visible);
+					Assert.Equal("Hall", h.Get<ToolTip>("toolTip_0").GetToolTip(h.Get<PictureBox>("pbS")));
+					Assert.Equal("Bob", h.Get<ListBox>("lbCharacters").Items[0].ToString());
+					Assert.Equal(1, G(h).TurnCount);
+					Assert.Equal(ticks + 1, ((RagsLib.Timer)G(h).TimerList[0]).TurnNumber);
+					// Back south: the first-time actions do not run again.
+					h.Call("frmMain_KeyDown", h.Form, new KeyEventArgs(Keys.Down));
+					Assert.Equal("Hall", h.Get<Label>("lblCurrentRoom").Text);
+					Assert.Equal(2, G(h).TurnCount);
+					Assert.Equal(ticks + 2, ((RagsLib.Timer)G(h).TimerList[0]).TurnNumber);
+				});
+			}
+		}
+
+		[Fact]
+		public void EveryDirectionButtonMovesOnceAndCountsOneTurn()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Execute("delete from Exits");
+				foreach (string d in DirectionNames)
+				{
+					game.Add("Exits", "RoomID", TestGames.Hall.ToString(), "Direction", d, "bActive", 1, "DestinationRoom", TestGames.Garden.ToString(), "PortalObjectName", "<None>");
+					game.Add("Exits", "RoomID", TestGames.Garden.ToString(), "Direction", d, "bActive", 1, "DestinationRoom", TestGames.Hall.ToString(), "PortalObjectName", "<None>");
+				}
+				Action(game, "Room", TestGames.Hall.ToString(), "<<On Player Leave>>", "Leaving.");
+				Play(game, h =>
+				{
+					for (int i = 0; i < Directions.Length; i++)
+					{
+						Assert.True(h.Get<PictureBox>("pb" + Directions[i]).Visible, Directions[i]);
+						h.Call("pb" + Directions[i] + "_Click", null, EventArgs.Empty);
+						Assert.Equal("Garden", G(h).ThePlayer.CurrentRoom.Name);
+						Assert.Equal(2 * i + 1, G(h).TurnCount);
+						h.Call("pb" + Directions[i] + "_Click", null, EventArgs.Empty);
+						Assert.Equal("Hall", G(h).ThePlayer.CurrentRoom.Name);
+					}
+					Assert.Equal(12, h.Story.Split(new[] { "Leaving." }, StringSplitOptions.None).Length - 1);
+				});
+			}
+		}
+
+		[Fact]
+		public void AContextMenuActionRunsItsPassOrFailCommands()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				// Nested entry "Polish" under "Examine", a hidden event action, an override name with a replacement.
+				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Polish", "actionparent", "Examine", "bActive", 1, "InputType", "None");
+				Action(game, "Item", TestGames.Lamp.ToString(), "<<On Player Enter>>");
+				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Light", "overridename", "Light ([v: score])", "actionparent", "None", "bActive", 1, "InputType", "None");
+				Play(game, h =>
+				{
+					ContextMenuStrip menu = Menu(h, "lbRoomObjects", 0);
+					Assert.Equal(2, menu.Items.Count);
+					ToolStripMenuItem examine = (ToolStripMenuItem)menu.Items[0];
+					Assert.Equal("Examine", examine.Text);
+					Assert.Equal("Polish", examine.DropDownItems[0].Text);
+					Assert.StartsWith("Light (5", menu.Items[1].Text);
+					examine.PerformClick();
+					string story = h.Story.Replace("\r\n", "\n");
+					Assert.Contains("lamp - Examine\nThe lamp glows.\nIt lights the hall.\nYou look at the lamp.", story);
+					Assert.Equal(1, G(h).TurnCount);
+					// The score is 3 now: the condition fails, its fail command runs and then the action's fail list (empty).
+					h.Get<Game>("game_0").GetVariableByName("score").dNumType = 3;
+					Menu(h, "lbRoomObjects", 0, true).Items[0].PerformClick();
+					Assert.EndsWith("lamp - Examine\nThe lamp is dark.\n", h.Story.Replace("\r\n", "\n"));
+				});
+			}
+		}
+	}
+}
