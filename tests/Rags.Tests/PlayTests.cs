@@ -136,5 +136,76 @@ namespace Rags.Tests
 				});
 			}
 		}
+
+		[Fact]
+		public void PromptsAskThroughTheInputDialogAndCancelStopsTheAction()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				long say = Action(game, "Player", "", "Say", "You said [input].");
+				game.Execute("update Actions set InputType = 'Text' where ID = " + say);
+				long pick = Action(game, "Player", "", "Pick", "You picked [input].");
+				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoiceTitle = 'Colour?', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
+				long take = Action(game, "Player", "", "Take", "You took [input].");
+				game.Execute("update Actions set InputType = 'VisibleObject' where ID = " + take);
+				Play(game, h =>
+				{
+					string title = null;
+					Assert.True(h.Get<PictureBox>("pictureBox2").Visible);
+					h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "hello"; return DialogResult.OK; });
+					PlayerMenu(h).Items[0].PerformClick();
+					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; title = a.lblTitle.Text; a.dgvItems.Rows[1].Selected = true; return DialogResult.OK; });
+					PlayerMenu(h).Items[1].PerformClick();
+					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; a.dgvItems.Rows[0].Selected = true; return DialogResult.OK; });
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Answer(DialogResult.Cancel);
+					PlayerMenu(h).Items[1].PerformClick();
+					string story = h.Story.Replace("\r\n", "\n");
+					Assert.Contains("Player - Say\nhello\nYou said hello.", story);
+					Assert.Equal("Colour?", title);
+					Assert.Contains("Player - Pick\ngreen\nYou picked green.", story);
+					Assert.Contains("Player - Take\nlamp\nYou took lamp.", story);
+					Assert.EndsWith("Player - Pick\n", story);
+				});
+			}
+		}
+
+		private static ContextMenuStrip PlayerMenu(FormHarness h)
+		{
+			h.Call("picPlayer_MouseDown", h.Get<PictureBox>("picPlayer"), new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+			return h.Get<ContextMenuStrip>("cmDynamic");
+		}
+
+		[Fact]
+		public void APictureChoiceIsPickedByAClickOnTheMainPicture()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				long pick = Action(game, "Player", "", "Pick", "You picked [input].");
+				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
+				game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", pick.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
+				Play(game, h =>
+				{
+					PictureBox main = h.Get<PictureBox>("pbMainPic");
+					int choices = 0;
+					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is "red".
+					System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
+					clicker.Tick += delegate
+					{
+						clicker.Stop();
+						choices = ((GamePicture)main.Tag).Choices.Count;
+						for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+						{
+							Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
+							h.Call("pbMainPic_Click", main, EventArgs.Empty);
+						}
+					};
+					clicker.Start();
+					PlayerMenu(h).Items[0].PerformClick();
+					Assert.Equal(4, choices);
+					Assert.Contains("You picked red.", h.Story);
+				});
+			}
+		}
 	}
 }
