@@ -207,5 +207,38 @@ namespace Rags.Tests
 				});
 			}
 		}
+
+		[Fact]
+		public void PauseWaitsForContinueAndTheEndOfTheGameIsAnswered()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				Action(game, "Player", "", "Wait", "Before.", "CT_BreakHere", "After.");
+				Action(game, "Player", "", "Win", "CT_GameWin", "Not shown.");
+				Action(game, "Player", "", "Die", "CT_EndGame", "Not shown.");
+				game.Execute("update Commands set CommandText = 'You died.' where cmdtype = 'CT_EndGame'");
+				Play(game, h =>
+				{
+					System.Windows.Forms.Timer enter = new System.Windows.Forms.Timer { Interval = 300 };
+					bool waited = false;
+					enter.Tick += delegate { enter.Stop(); waited = !h.Story.Contains("After."); h.Call("frmMain_KeyDown", h.Form, new KeyEventArgs(Keys.Enter)); };
+					enter.Start();
+					PlayerMenu(h).Items[0].PerformClick();
+					Assert.True(waited);
+					Assert.Contains("Before.\n--------------------------------\nAfter.", h.Story.Replace("\r\n", "\n"));
+					PlayerMenu(h).Items[1].PerformClick();
+					Assert.DoesNotContain("Not shown.", h.Story);
+					// Play on regardless: the game is unloaded and the open-game dialog follows.
+					h.Answer(DialogResult.Ignore);
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Pump(1000, () => h.Dialogs.Count > 1);
+					Assert.Contains("EndGameDialog:", h.Dialogs[0]);
+					Assert.Contains("Open", h.Dialogs[1]);
+					Assert.Contains("You died.", h.Story);
+					Assert.DoesNotContain("Not shown.", h.Story);
+					Assert.Null(G(h));
+				});
+			}
+		}
 	}
 }
