@@ -120,11 +120,17 @@ namespace Rags.Tests
 		/// <summary>A blue PNG picture of the given size.</summary>
 		public static byte[] Png(int width, int height)
 		{
+			return Png(width, height, Color.SteelBlue);
+		}
+
+		/// <summary>A PNG picture of the given size in one colour.</summary>
+		public static byte[] Png(int width, int height, Color color)
+		{
 			using (Bitmap bitmap = new Bitmap(width, height))
 			using (Graphics graphics = Graphics.FromImage(bitmap))
 			using (MemoryStream stream = new MemoryStream())
 			{
-				graphics.Clear(Color.SteelBlue);
+				graphics.Clear(color);
 				bitmap.Save(stream, ImageFormat.Png);
 				return stream.ToArray();
 			}
