@@ -2866,6 +2866,8 @@ namespace Rags
 									strX1 = "";
 								}
 								game_0.ThePlayer.PlayerLayeredImage = strX1;
+								// The old layer is cleared first, so "<None>" (no layer) does not keep it.
+								this.picPlayer.Image = null;
 								method_45(strX1, true);
 								break;
 							}

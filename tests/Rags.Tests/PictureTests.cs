@@ -127,6 +127,7 @@ namespace Rags.Tests
 				AddAction(game, "only", "CT_ShowOnlyMainPicture", "bob.png", "", "");
 				AddAction(game, "bob", "CT_SetPlayerCharacter", "Bob", "", "");
 				AddAction(game, "me", "CT_SetPlayerPic", "film.avi", "", "", "CT_SetPlayerPic", "bob.png", "", "");
+				AddAction(game, "hat", "CT_SetLayeredPlayerPic", "bob.png", "", "", "CT_SetLayeredPlayerPic", "<None>", "", "");
 				Play(game, h =>
 				{
 					Run(h, "video");
@@ -152,6 +153,9 @@ namespace Rags.Tests
 					Assert.Equal(Media("film.avi"), Player(h, "axPlayerPortrait").URL);
 					Assert.Equal("bob.png", TagName(h, "picPlayer"));
 					Assert.Equal("bob.png", game_0().ThePlayer.PlayerPortrait);
+					Run(h, "hat");
+					Assert.Null(Box(h, "picPlayer").Image);
+					Assert.Equal("", game_0().ThePlayer.PlayerLayeredImage);
 				});
 			}
 		}
