@@ -4,6 +4,7 @@ using System.Linq;
 using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Web.Services.Protocols;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -24,14 +25,20 @@ namespace Rags.Tests
 
 		public UpdateServiceTests()
 		{
+			service = Start(RagsLib.Game.ObjectVersionNumber); // no update question unless a test starts a newer one
+		}
+
+		// A service on a free local port; the program's own CheckUpdates() reads the setting, so it is pointed there.
+		private ShareService Start(string version)
+		{
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			service = new ShareService(port, "2.5.0.0", folder);
-			service.Start();
-			// The program's own CheckUpdates() reads the setting: point it at this service.
-			Setting = service.Url;
+			ShareService started = new ShareService(port, version, folder);
+			started.Start();
+			Setting = started.Url;
+			return started;
 		}
 
 		public void Dispose()
@@ -61,7 +68,10 @@ namespace Rags.Tests
 		[Fact]
 		public void CheckVersionGivesTheVersionTheServiceWasStartedWith()
 		{
-			Assert.Equal("2.5.0.0", new CheckUpdates().CheckVersion());
+			using (Start("2.5.0.0"))
+			{
+				Assert.Equal("2.5.0.0", new CheckUpdates().CheckVersion());
+			}
 		}
 
 		[Fact]
@@ -104,6 +114,132 @@ namespace Rags.Tests
 		public void RegisterIsRefused()
 		{
 			Assert.Throws<SoapException>(() => new CheckUpdates().Register("key", "me@example.com", "name"));
+		}
+
+		private const string Key = "HKEY_CURRENT_USER\\Software\\Rags";
+
+		[Fact]
+		public void ANewerVersionIsOfferedAtStartUnlessTheOptionsItemSwitchedTheCheckOff()
+		{
+			using (Start("2.5.0.0"))
+			FormHarness.Run(() =>
+			{
+				Registry.SetValue(Key, "CheckForUpdates", "true"); // under the harness's home
+				using (FormHarness h = new FormHarness())
+				{
+					h.Answer(DialogResult.No); // Yes would start a browser on the download page
+					h.Pump(5000, () => h.Dialogs.Count > 0);
+					Assert.Contains("newer version", Assert.Single(h.Dialogs));
+					h.Call("menuItem_8_Click", null, EventArgs.Empty);
+					Assert.False(h.Get<MenuItem>("menuItem_8").Checked);
+					Assert.Equal("false", Registry.GetValue(Key, "CheckForUpdates", null));
+				}
+				using (FormHarness h = new FormHarness())
+				{
+					h.Pump(2500);
+					Assert.Empty(h.Dialogs);
+					Assert.False(h.Get<MenuItem>("menuItem_8").Checked);
+					h.Call("menuItem_8_Click", null, EventArgs.Empty);
+					Assert.True(h.Get<MenuItem>("menuItem_8").Checked);
+					Assert.Equal("true", Registry.GetValue(Key, "CheckForUpdates", null));
+				}
+			});
+		}
+
+		[Fact]
+		public void NoQuestionWhenTheServiceHasNoNewerVersion()
+		{
+			StringWriter log = new StringWriter();
+			service.Log = TextWriter.Synchronized(log);
+			FormHarness.Run(() =>
+			{
+				Registry.SetValue(Key, "CheckForUpdates", "true");
+				using (FormHarness h = new FormHarness())
+				{
+					h.Pump(2500);
+					Assert.Contains("CheckVersion: ok", log.ToString());
+					Assert.Empty(h.Dialogs);
+				}
+			});
+		}
+
+		[Fact]
+		public void TheShareGamesItemListsTheSharesAndRemovesOnesOwn()
+		{
+			new CheckUpdates().UploadShare(Share("me@example.com", "Cave"), new byte[] { 7 }, "secret");
+			FormHarness.Run(() =>
+			{
+				using (FormHarness h = new FormHarness())
+				{
+					string listed = null;
+					int left = -1;
+					h.Answer(f =>
+					{
+						DataGridView grid = Find<DataGridView>(f, c => true);
+						listed = grid.Rows[0].Cells[0].Value + "|" + grid.Rows[0].Cells[2].Value;
+						Find<TextBox>(f, c => c.Location.Y == 20 && c.Left < 200).Text = "me@example.com";
+						Find<TextBox>(f, c => c.UseSystemPasswordChar).Text = "secret";
+						Find<Button>(f, c => c.Text == "Remove selected share").PerformClick();
+						left = grid.Rows.Count;
+						return DialogResult.OK;
+					});
+					h.Call("m_playerMnuShareRichness_Click", null, EventArgs.Empty);
+					Assert.Equal("Cave|nick", listed);
+					Assert.Equal(0, left);
+					Assert.Empty(new CheckUpdates().GetShareDataSummary());
+				}
+			});
+		}
+
+		[Fact]
+		public void TheShareDialogUploadsDownloadsAndShowsTheServicesRefusal()
+		{
+			string game = Path.Combine(folder, "upload.rag"), copy = Path.Combine(folder, "copy.rag");
+			File.WriteAllBytes(game, new byte[] { 1, 2, 3 });
+			FormHarness.Run(() =>
+			{
+				using (FormHarness h = new FormHarness())
+				using (RagsShare share = new RagsShare())
+				{
+					share.Show(h.Form);
+					h.Pump(300);
+					Find<TextBox>(share, c => c.UseSystemPasswordChar).Text = "secret";
+					h.Answer(f => Pick(f, game));
+					Find<Button>(share, c => c.Text == "Upload game file...").PerformClick();
+					Assert.Equal("upload", Assert.IsType<ShareData>(Assert.Single(new CheckUpdates().GetShareDataSummary())).sharename);
+
+					h.Answer(f => Pick(f, copy));
+					Find<Button>(share, c => c.Text == "Download...").PerformClick();
+					Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(copy));
+					Assert.Equal("1", Find<DataGridView>(share, c => true).Rows[0].Cells[4].Value.ToString());
+
+					h.Dialogs.Clear();
+					Find<TextBox>(share, c => c.UseSystemPasswordChar).Text = "wrong";
+					Find<Button>(share, c => c.Text == "Remove selected share").PerformClick();
+					Assert.Contains("uploader", Assert.Single(h.Dialogs));
+					Assert.Single(new CheckUpdates().GetShareDataSummary());
+				}
+			});
+		}
+
+		// A file dialog's form (Mono's CommonDialog.DialogForm) answered as a user does: file name typed, Open/Save clicked.
+		private static DialogResult Pick(Form f, string path)
+		{
+			object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+			Func<string, Control> field = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+			field("fileNameComboBox").Text = path;
+			((Button)field("openSaveButton")).PerformClick();
+			return f.DialogResult;
+		}
+
+		private static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				T found = c as T != null && match((T)c) ? (T)c : Find(c, match);
+				if (found != null) return found;
+			}
+			return null;
 		}
 	}
 }
