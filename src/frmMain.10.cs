@@ -153,6 +153,7 @@ namespace Rags
 				Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmWidth","");
 				Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmHeight","");
 				Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Rags", "WindowState",FormWindowState.Normal.ToString());
+				File.Delete(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Rags"), "RagsConfig.xml"));
 			
                 // Stops SavePlayerConfiguration from writing the current layout back on exit,
                 // which would undo the reset.
@@ -262,6 +263,11 @@ namespace Rags
         {
             try
             {
+                // The debug window's bounds, which frmMain_Shown restores.
+                this.string_3 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmTop", string.Empty) ?? string.Empty;
+                this.string_4 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmLeft", string.Empty) ?? string.Empty;
+                this.string_5 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmWidth", string.Empty) ?? string.Empty;
+                this.string_6 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmHeight", string.Empty) ?? string.Empty;
                 // Manual start position is needed, or the restored Location would be ignored.
                 this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
                 List<string> fileList = new List<string>();
@@ -274,8 +280,7 @@ namespace Rags
                 XmlNodeList nodelist = null;
                 nodelist = configDoc.SelectNodes(@"Configuration/DisplaySettings");
                 XmlElement settingNode = configDoc.CreateElement("DisplaySettings");
-                // Splitter entries are not restored here, and unknown names are skipped. Any parse
-                // error aborts the rest of the loading silently.
+                // Unknown names are skipped. Any parse error aborts the rest of the loading silently.
                 if (nodelist.Count > 0)
                 {
                     foreach (XmlNode setting in nodelist[0].ChildNodes)
@@ -311,6 +316,24 @@ namespace Rags
                                     int newY = Convert.ToInt32(size[1].Substring(8, size[1].Length - 9));
                                     this.Size = new System.Drawing.Size(newX, newY);
                                 }
+                                break;
+                            case "PlayerSplitcontainer1":
+                                this.splitContainer1.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
+                                break;
+                            case "PlayerSplitcontainer2":
+                                this.splitContainer2.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
+                                break;
+                            case "PlayerSplitcontainer3":
+                                this.splitContainer3.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
+                                break;
+                            case "PlayerSplitcontainer4":
+                                this.splitContainer4.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
+                                break;
+                            case "PlayerSplitcontainer5":
+                                this.splitContainer5.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
+                                break;
+                            case "PlayerSCStatusBar":
+                                this.scStatusBar.SplitterDistance = Convert.ToInt32(setting.Attributes["Value"].Value);
                                 break;
                             case "WindowState":
                                 this.WindowState = (System.Windows.Forms.FormWindowState)(Enum.Parse(typeof(System.Windows.Forms.FormWindowState), setting.Attributes["Value"].Value.ToString()));

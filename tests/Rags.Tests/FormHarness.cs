@@ -27,6 +27,9 @@ namespace Rags.Tests
 			Directory.CreateDirectory(Home);
 			Environment.SetEnvironmentVariable("HOME", Home);
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+			// Mono read the registry's folder from the home it had at start: point it at Home too.
+			FieldInfo store = typeof(object).Assembly.GetType("Microsoft.Win32.KeyHandler").GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static);
+			store.SetValue(null, Path.Combine(Home, ".mono/registry"));
 			Thread ui = new Thread(() => { foreach (System.Action a in work.GetConsumingEnumerable()) a(); });
 			ui.IsBackground = true;
 			ui.SetApartmentState(ApartmentState.STA);
