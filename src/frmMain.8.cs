@@ -67,7 +67,7 @@ namespace Rags
 					}
 					else
 					{
-						flag = String.Compare(text, leftValue, true) > 0;
+						flag = String.Compare(leftValue, text, true) > 0;
 					}
 				}
 				else if (str == "Greater Than or Equals")
@@ -78,7 +78,7 @@ namespace Rags
 					}
 					else
 					{
-						flag = String.Compare(text, leftValue, true) >= 0;
+						flag = String.Compare(leftValue, text, true) >= 0;
 					}
 				}
 				else if (str == "Less Than")
@@ -89,7 +89,7 @@ namespace Rags
 					}
 					else
 					{
-						flag = string.Compare(text, leftValue, true) < 0;
+						flag = string.Compare(leftValue, text, true) < 0;
 					}
 				}
 				else if (str == "Less Than or Equals")
@@ -100,7 +100,7 @@ namespace Rags
 					}
 					else
 					{
-						flag = String.Compare(text, leftValue, true) <= 0;
+						flag = String.Compare(leftValue, text, true) <= 0;
 					}
 				}
 			}
