@@ -98,5 +98,61 @@ namespace Rags.Tests
 				Assert.Contains("conditon:exit check:PlayerExitIs - Nowhere", Assert.Single(h.Dialogs));
 			});
 		}
+
+		[Fact]
+		public void LoopsRunTheirPassCommandsThemselvesOncePerPass()
+		{
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "candle", "GroupName", "Lights", "locationtype", "InLocation",
+				"locationname", TestGames.Hall.ToString(), "bVisible", 1);
+			long each = If("each", "ForeachObjectInGroupDo", "And", "Lights", "", "");
+			Cmd(each, "Pass", "CT_WriteText", "", text: "<[loop]>");
+			long loop = If("while", "LoopWhile", "And", "score", "Less Than", "8");
+			Cmd(loop, "Pass", "CT_SetIntVar", "score", "Add", "1");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("+each|<candle>|+each|<lamp>|+while|+while|+while|", Out(h));
+				Assert.Equal(8, Var(h, "score").dNumType);
+			});
+		}
+
+		[Fact]
+		public void VariableCommandsSetNumbersTextDatesArraysAndReplacements()
+		{
+			g.Add("Variables", "varname", "hp", "vartype", "DOUBLE", "dNumType", 5.0, "dMin", "0", "dMax", "[v:score]", "bEnforceRestrictions", 1);
+			g.Add("Variables", "varname", "name", "vartype", "STRING", "sString", "");
+			g.Add("Variables", "varname", "when", "vartype", "DATETIME", "dtDateTime", "1/2/2000 10:30:00 AM");
+			g.Add("Variables", "varname", "list", "vartype", "DOUBLE_ARRAY");
+			g.Add("Variables", "varname", "grid", "vartype", "STRING_ARRAY");
+			g.Add("Variables", "varname", "pick", "vartype", "STRING");
+			Do("CT_SetIntVar", "hp", "Equals", "12");
+			Do("CT_DisplayVar", "hp");
+			Do("CT_SetIntVarJS", "hp", "Subtract", "2*[v:score]/5");
+			Do("CT_SetIntVar", "name", "Equals", "", "Hi [playername]");
+			Do("CT_SetIntVar", "when", "Add Days", "1");
+			Do("CT_DisplayVar", "when", "Display Date Only");
+			Do("CT_SetIntVarJS", "Array:list", "Equals", "[1, 2, 'x']");
+			Do("CT_SetIntVar", "list(1)", "Add", "5");
+			Do("CT_SetIntVarJS", "Array:grid", "Equals", "", "[['a', 'b'], ['c', 'd']]");
+			Do("CT_DisplayVar", "grid(1)(0)");
+			Do("CT_EvaluateExpression", "", text: "[['key', 'v' + 1]]");
+			Do("CT_WriteText", "", text: "[key]!");
+			Do("CT_SetVarRndClass", "pick", "Lights");
+			Do("CT_SetIntVar", "hp", "Equals", "lots");
+			Do("CT_SetIntVar", "nothing", "Equals", "1");
+			Do("CT_SetIntVarJS", "hp", "Equals", "1 +* 2");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("5|Monday, January, 03 2000|c|v1!|", Out(h));
+				Assert.Equal("Hi Ann", Var(h, "name").sString);
+				Assert.Equal(3, Var(h, "hp").dNumType);
+				Assert.Equal(new object[] { 1.0, 7.0, -1 }, Var(h, "list").VarArray.ToArray());
+				Assert.Equal("lamp", Var(h, "pick").sString);
+				// A non-number into a number variable and a bad expression are reported; an unknown variable is skipped.
+				Assert.Equal(2, h.Dialogs.Count);
+				Assert.All(h.Dialogs, d => Assert.Contains("please correct the error in this command:CT_SetIntVar", d));
+			});
+		}
 	}
 }
