@@ -70,6 +70,14 @@ namespace Rags.Tests
 
 		private static string Out(FormHarness h) { return h.Story.Replace("\r\n", "|").Replace("\n", "|"); }
 
+		// Answers a file dialog by pressing its Save or Open button on the file name it was given.
+		private static DialogResult Press(Form f)
+		{
+			foreach (Control c in f.Controls)
+				if (c is Button && (c.Text == "Save" || c.Text == "Open")) ((Button)c).PerformClick();
+			return f.DialogResult;
+		}
+
 		private static GameVariable Var(FormHarness h, string name) { return Game(h).GetVariableByName(name); }
 
 		[Fact]
@@ -153,6 +161,39 @@ namespace Rags.Tests
 				Assert.Equal(2, h.Dialogs.Count);
 				Assert.All(h.Dialogs, d => Assert.Contains("please correct the error in this command:CT_SetIntVar", d));
 			});
+		}
+
+		[Fact]
+		public void AVariableIsExportedAndImportedButAFileOfAnotherTypeIsRefused()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rxp");
+			g.Add("CustomProperties", "OwnerType", "Variable", "OwnerName", "score", "Name", "unit", "Value", "points");
+			Do("CT_SaveDataAs", "score");
+			Do("CT_SetIntVar", "score", "Equals", "9");
+			Do("CT_LoadDataFrom", "");
+			long load = g.Add("Actions", "OwnerType", "Player", "name", "Load", "actionparent", "None", "bActive", 1, "InputType", "None");
+			g.Add("Commands", "ActionID", load, "Branch", "Pass", "Position", 1, "cmdtype", "CT_LoadDataFrom");
+			Play(h =>
+			{
+				h.Get<SaveFileDialog>("saveFileDialog_1").FileName = file;
+				h.Get<OpenFileDialog>("openFileDialog_1").FileName = file;
+				h.Answer(Press);
+				h.Answer(Press);
+				Run(h);
+				GameVariable score = Var(h, "score");
+				Assert.Equal(5, score.dNumType);
+				Assert.Equal("points", score.CustomProperties[0].Value);
+				Assert.Same(score, Game(h).VariableList[Game(h).VariableList.Count - 1]);
+				Assert.Equal(new[] { "DialogForm:Export Game Data", "DialogForm:Import Game Data" }, h.Dialogs);
+				using (var stream = System.IO.File.Create(file))
+					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new Version(1, 2));
+				h.Dialogs.Clear();
+				h.Answer(Press);
+				Run(h, "Load");
+				Assert.Equal(5, Var(h, "score").dNumType);
+				Assert.Contains("Unable to load your game data.", h.Dialogs);
+			});
+			System.IO.File.Delete(file);
 		}
 	}
 }
