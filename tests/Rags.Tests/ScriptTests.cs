@@ -195,5 +195,78 @@ namespace Rags.Tests
 			});
 			System.IO.File.Delete(file);
 		}
+
+		// A timer with event actions, each a list of (cmdtype, part2, part3, part4, text) commands.
+		private long AddTimer(string name, string type, int active, int restart, int live, int length, int seconds, params string[][] actions)
+		{
+			g.Add("Timers", "Name", name, "TType", type, "Active", active, "Restart", restart, "LiveTimer", live, "Length", length,
+				"TurnNumber", 0, "TimerSeconds", seconds);
+			long id = 0;
+			foreach (string[] a in actions)
+			{
+				id = g.Add("Actions", "OwnerType", "Timer", "OwnerName", name, "name", a[0], "actionparent", "None", "bActive", 1, "InputType", "None");
+				for (int c = 1; c < a.Length; c += 5)
+					g.Add("Commands", "ActionID", id, "Branch", "Pass", "Position", c, "cmdtype", a[c], "CommandPart2", a[c + 1],
+						"CommandPart3", a[c + 2], "CommandPart4", a[c + 3], "CommandText", a[c + 4]);
+			}
+			return id;
+		}
+
+		[Fact]
+		public void TurnTimersRunTheirEventActionsCountDownRestartAndAreCommandedFromActions()
+		{
+			AddTimer("clock", "Countdown", 1, 1, 0, 2, 0, new[] { "<<On Each Turn>>", "CT_WriteText", "", "", "", "E" },
+				new[] { "<<On Turn 2>>", "CT_WriteText", "", "", "", "T2" }, new[] { "<<On Last Turn>>", "CT_WriteText", "", "", "", "L" });
+			long once = AddTimer("once", "Countdown", 0, 0, 0, 1, 0, new[] { "<<On Each Turn>>", "CT_WriteText", "", "", "", "O[v:score]",
+				"CT_SetIntVar", "score", "Add", "1", "" });
+			long reset = g.Add("Conditions", "ActionID", once, "Branch", "Pass", "Position", 20);
+			g.Add("Checks", "ConditionID", reset, "CondType", "ExpressionIs", "ConditionStep2", "score", "ConditionStep3", "Equals", "ConditionStep4", "6");
+			g.Add("Commands", "ActionID", once, "ParentID", reset, "Branch", "Pass", "Position", 1, "cmdtype", "CT_ResetTimer", "CommandPart2", "once");
+			g.Add("Commands", "ActionID", once, "ParentID", reset, "Branch", "Pass", "Position", 2, "cmdtype", "CT_WriteText", "CommandText", "never");
+			g.Add("StatusBarItems", "Name", "score", "Text", "Score: [v:score]", "Width", 120, "bVisisble", 1);
+			g.Add("StatusBarItems", "Name", "hint", "Text", "Hint", "Width", 0, "bVisisble", 1);
+			Do("CT_SetTimerActive", "once", "Active");
+			Do("CT_ExecuteTimer", "clock");
+			Do("CT_ToggleStatusBarItem", "HINT", "Invisible");
+			Do("CT_ResetTimer", "clock");
+			Do("CT_WriteText", "", text: "not reached");
+			Play(h =>
+			{
+				Assert.Equal(new[] { "Score: 5", "Hint" }, Labels(h));
+				Assert.Equal(120, h.Get<StatusStrip>("statusStrip1").Items[0].Width);
+				Run(h);
+				Assert.Equal("E|", Out(h));
+				h.Get<RichTextBox>("rtMain").Clear();
+				for (int turn = 0; turn < 4; turn++)
+					h.Call("RunTimers");
+				// "once" resets itself once and runs that turn again; its countdown then ends it.
+				Assert.Equal("E|O5|O6|E|T2|L|E|", Out(h));
+				Assert.False(Game(h).GetTimerByName("once").Active);
+				Assert.Equal(new[] { "Score: 7" }, Labels(h));
+			});
+		}
+
+		private static string[] Labels(FormHarness h)
+		{
+			var labels = new List<string>();
+			foreach (ToolStripItem item in h.Get<StatusStrip>("statusStrip1").Items) labels.Add(item.Text);
+			return labels.ToArray();
+		}
+
+		[Fact]
+		public void ALiveTimerFiresEverySecondsOnTheWindowUntilTheGameIsClosed()
+		{
+			AddTimer("live", "Continuous", 1, 0, 1, 0, 1, new[] { "<<On Each Turn>>", "CT_SetIntVar", "score", "Add", "1", "" });
+			g.Add("StatusBarItems", "Name", "score", "Text", "[v:score]", "Width", 0, "bVisisble", 1);
+			List<RagsThread> threads = null;
+			Play(h =>
+			{
+				threads = new List<RagsThread>(h.Get<List<RagsThread>>("list_0"));
+				Assert.Equal("live", Assert.Single(threads).CurTimer.Name);
+				h.Pump(2500, () => Var(h, "score").dNumType >= 7);
+				Assert.Equal(new[] { "7" }, Labels(h));
+			});
+			Assert.False(threads[0].TheThread.IsAlive);
+		}
 	}
 }
