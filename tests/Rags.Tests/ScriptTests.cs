@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using RagsLib;
+using RagsLib.Objects;
 using Xunit;
 using Action = RagsLib.Action;
 
@@ -267,6 +268,39 @@ namespace Rags.Tests
 				Assert.Equal(new[] { "7" }, Labels(h));
 			});
 			Assert.False(threads[0].TheThread.IsAlive);
+		}
+
+		[Fact]
+		public void WorldCommandsMoveItemsCharactersAndThePlayerAndSetExitsPropertiesAndActions()
+		{
+			g.Add("CustomProperties", "OwnerType", "Player", "OwnerName", "", "Name", "hp", "Value", "3");
+			Do("CT_SetItemInPlayer", "lamp");
+			Do("CT_SetItemInRoom", "lamp", "Cellar");
+			Do("CT_SetCharRoom", "Nobody", "Hall");
+			Do("CT_SetCharRoom", "Bob", "Hall");
+			Do("CT_SetExitActive", "Hall", "North-Inactive");
+			Do("CT_SetItemProperty", "lamp:fuel", "Equals", "half [playername]");
+			Do("CT_SetPlayerPropertyJS", "hp", "Add", "2*2");
+			Do("CT_ActionActive", "lamp", "Examine-Inactive");
+			Do("CT_WriteToDebug", "", text: "debug only");
+			Play(h =>
+			{
+				Run(h);
+				Game game = Game(h);
+				GameObject lamp = game.GetObjectByNameOld("lamp");
+				Assert.Equal(GameObject.LocationType.IN_ROOM, lamp.locationtype);
+				Assert.Equal(TestGames.Hall.ToString(), game.GetCharacterByName("Bob").CurrentRoom);
+				Assert.False(((Exit)game.ThePlayer.CurrentRoom.Exits[0]).bActive);
+				Assert.False(h.Get<PictureBox>("pbN").Visible);
+				Assert.Equal("half Ann", lamp.CustomProperties[0].Value);
+				Assert.Equal("7", game.ThePlayer.CustomProperties[0].Value);
+				Assert.False(lamp.GetActionByName("Examine").bActive);
+				Assert.DoesNotContain("debug only", h.Story);
+				// An unknown room and an unknown character are reported.
+				Assert.Equal(2, h.Dialogs.Count);
+				Assert.Contains("Could not locate a room called Cellar", h.Dialogs[0]);
+				Assert.Contains("error in this command:CT_SetCharRoom", h.Dialogs[1]);
+			});
 		}
 	}
 }
