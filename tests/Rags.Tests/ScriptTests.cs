@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using RagsLib;
+using RagsLib.Objects;
+using Xunit;
+using Action = RagsLib.Action;
+
+namespace Rags.Tests
+{
+	public class ScriptTests
+	{
+		// The example game with a player action "Go" whose lists the test fills with rows.
+		private readonly TestGames g = TestGames.Example();
+		private readonly long go;
+		private int position;
+
+		public ScriptTests()
+		{
+			go = g.Add("Actions", "OwnerType", "Player", "OwnerName", "", "name", "Go", "actionparent", "None", "bActive", 1,
+				"bConditionFailOnFirst", 1, "InputType", "None");
+		}
+
+		private void Cmd(object parent, string branch, string type, string p2, string p3 = "", string p4 = "", string text = "")
+		{
+			var row = new List<object> { "ActionID", go, "Branch", branch, "Position", ++position, "cmdtype", type,
+				"CommandPart2", p2, "CommandPart3", p3, "CommandPart4", p4, "CommandText", text };
+			if (parent != null) row.AddRange(new object[] { "ParentID", parent });
+			g.Add("Commands", row.ToArray());
+		}
+
+		private void Do(string type, string p2, string p3 = "", string p4 = "", string text = "") { Cmd(null, "Pass", type, p2, p3, p4, text); }
+
+		// A condition of checks given as (CondType, CkType, step2, step3, step4) groups; pass writes "+label", fail "-label".
+		private long If(string label, params string[] checks)
+		{
+			long c = g.Add("Conditions", "ActionID", go, "Branch", "Pass", "Position", ++position, "conditionname", label);
+			for (int i = 0; i < checks.Length; i += 5)
+				g.Add("Checks", "ConditionID", c, "CondType", checks[i], "CkType", checks[i + 1], "ConditionStep2", checks[i + 2],
+					"ConditionStep3", checks[i + 3], "ConditionStep4", checks[i + 4]);
+			Cmd(c, "Pass", "CT_WriteText", "", text: "+" + label);
+			Cmd(c, "Fail", "CT_WriteText", "", text: "-" + label);
+			return c;
+		}
+
+		private void Play(System.Action<FormHarness> test)
+		{
+			try
+			{
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(g.FileName);
+						test(h);
+					}
+				});
+			}
+			finally { g.Dispose(); }
+		}
+
+		private static Game Game(FormHarness h) { return h.Get<Game>("game_0"); }
+
+		private static void Run(FormHarness h, string name = "Go")
+		{
+			h.Get<RichTextBox>("rtMain").Clear();
+			object[] args = { Game(h).ThePlayer.GetActionByName(name), null };
+			h.Call("method_36", args);
+			h.Pump(50);
+		}
+
+		private static string Out(FormHarness h) { return h.Story.Replace("\r\n", "|").Replace("\n", "|"); }
+
+		// Answers a file dialog by pressing its Save or Open button on the file name it was given.
+		private static DialogResult Press(Form f)
+		{
+			foreach (Control c in f.Controls)
+				if (c is Button && (c.Text == "Save" || c.Text == "Open")) ((Button)c).PerformClick();
+			return f.DialogResult;
+		}
+
+		private static GameVariable Var(FormHarness h, string name) { return Game(h).GetVariableByName(name); }
+
+		[Fact]
+		public void ConditionsJoinChecksAndTestVariablesGroupsAndProperties()
+		{
+			g.Add("Variables", "varname", "name", "vartype", "STRING", "sString", "Gold");
+			g.Add("Variables", "varname", "when", "vartype", "DATETIME", "dtDateTime", "1/2/2000 10:30:00 AM");
+			g.Add("ItemGroups", "Name", "Lamps", "parent", "Lights");
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "torch", "GroupName", "Lamps", "locationtype", "InLocation",
+				"locationname", TestGames.Garden.ToString(), "bVisible", 1);
+			g.Add("MediaGroups", "Name", "Rooms", "parent", "");
+			If("or", "ExpressionIs", "And", "score", "Equals", "4", "PlayerIsInRoom", "Or", TestGames.Hall.ToString(), "", "");
+			If("and", "ExpressionIs", "And", "score", "Equals", "5", "PlayerIsInRoom", "And", TestGames.Garden.ToString(), "", "");
+			If("subgroup", "ItemInGroup", "And", "torch", "Lights", "");
+			If("media", "MediaInGroup", "And", "hall.png", "Lights", "", "MediaInGroup", "Or", "hall.png", "Rooms", "");
+			If("text", "ExpressionIs", "And", "name", "Greater Than", "apple", "ExpressionIs", "And", "name", "Contains", "OL");
+			If("date", "ExpressionIs", "And", "when", "DayOfWeek Is", "Sunday", "ExpressionIs", "And", "when", "Hour Equals", "10");
+			If("prop", "CustomPropOfItemIs", "And", "lamp:fuel", "Greater Than", "empty", "CustomPropOfItemIs", "And", "lamp:fuel", "Equals", "FULL");
+			If("varvar", "VariableIs", "And", "score", "Equals", "score");
+			If("exit", "PlayerExitIs", "And", "Nowhere", "", "");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("+or|-and|+subgroup|+media|+text|+date|+prop|+varvar|+exit|", Out(h));
+				// An exit name that is no direction is reported, and the condition keeps its result.
+				Assert.Contains("conditon:exit check:PlayerExitIs - Nowhere", Assert.Single(h.Dialogs));
+			});
+		}
+
+		[Fact]
+		public void LoopsRunTheirPassCommandsThemselvesOncePerPass()
+		{
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "candle", "GroupName", "Lights", "locationtype", "InLocation",
+				"locationname", TestGames.Hall.ToString(), "bVisible", 1);
+			long each = If("each", "ForeachObjectInGroupDo", "And", "Lights", "", "");
+			Cmd(each, "Pass", "CT_WriteText", "", text: "<[loop]>");
+			long loop = If("while", "LoopWhile", "And", "score", "Less Than", "8");
+			Cmd(loop, "Pass", "CT_SetIntVar", "score", "Add", "1");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("+each|<candle>|+each|<lamp>|+while|+while|+while|", Out(h));
+				Assert.Equal(8, Var(h, "score").dNumType);
+			});
+		}
+
+		[Fact]
+		public void VariableCommandsSetNumbersTextDatesArraysAndReplacements()
+		{
+			g.Add("Variables", "varname", "hp", "vartype", "DOUBLE", "dNumType", 5.0, "dMin", "0", "dMax", "[v:score]", "bEnforceRestrictions", 1);
+			g.Add("Variables", "varname", "name", "vartype", "STRING", "sString", "");
+			g.Add("Variables", "varname", "when", "vartype", "DATETIME", "dtDateTime", "1/2/2000 10:30:00 AM");
+			g.Add("Variables", "varname", "list", "vartype", "DOUBLE_ARRAY");
+			g.Add("Variables", "varname", "grid", "vartype", "STRING_ARRAY");
+			g.Add("Variables", "varname", "pick", "vartype", "STRING");
+			Do("CT_SetIntVar", "hp", "Equals", "12");
+			Do("CT_DisplayVar", "hp");
+			Do("CT_SetIntVarJS", "hp", "Subtract", "2*[v:score]/5");
+			Do("CT_SetIntVar", "name", "Equals", "", "Hi [playername]");
+			Do("CT_SetIntVar", "when", "Add Days", "1");
+			Do("CT_DisplayVar", "when", "Display Date Only");
+			Do("CT_SetIntVarJS", "Array:list", "Equals", "[1, 2, 'x']");
+			Do("CT_SetIntVar", "list(1)", "Add", "5");
+			Do("CT_SetIntVarJS", "Array:grid", "Equals", "", "[['a', 'b'], ['c', 'd']]");
+			Do("CT_DisplayVar", "grid(1)(0)");
+			Do("CT_EvaluateExpression", "", text: "[['key', 'v' + 1]]");
+			Do("CT_WriteText", "", text: "[key]!");
+			Do("CT_SetVarRndClass", "pick", "Lights");
+			Do("CT_SetIntVar", "hp", "Equals", "lots");
+			Do("CT_SetIntVar", "nothing", "Equals", "1");
+			Do("CT_SetIntVarJS", "hp", "Equals", "1 +* 2");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("5|Monday, January, 03 2000|c|v1!|", Out(h));
+				Assert.Equal("Hi Ann", Var(h, "name").sString);
+				Assert.Equal(3, Var(h, "hp").dNumType);
+				Assert.Equal(new object[] { 1.0, 7.0, -1 }, Var(h, "list").VarArray.ToArray());
+				Assert.Equal("lamp", Var(h, "pick").sString);
+				// A non-number into a number variable and a bad expression are reported; an unknown variable is skipped.
+				Assert.Equal(2, h.Dialogs.Count);
+				Assert.All(h.Dialogs, d => Assert.Contains("please correct the error in this command:CT_SetIntVar", d));
+			});
+		}
+
+		[Fact]
+		public void AVariableIsExportedAndImportedButAFileOfAnotherTypeIsRefused()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rxp");
+			g.Add("CustomProperties", "OwnerType", "Variable", "OwnerName", "score", "Name", "unit", "Value", "points");
+			Do("CT_SaveDataAs", "score");
+			Do("CT_SetIntVar", "score", "Equals", "9");
+			Do("CT_LoadDataFrom", "");
+			long load = g.Add("Actions", "OwnerType", "Player", "name", "Load", "actionparent", "None", "bActive", 1, "InputType", "None");
+			g.Add("Commands", "ActionID", load, "Branch", "Pass", "Position", 1, "cmdtype", "CT_LoadDataFrom");
+			Play(h =>
+			{
+				h.Get<SaveFileDialog>("saveFileDialog_1").FileName = file;
+				h.Get<OpenFileDialog>("openFileDialog_1").FileName = file;
+				h.Answer(Press);
+				h.Answer(Press);
+				Run(h);
+				GameVariable score = Var(h, "score");
+				Assert.Equal(5, score.dNumType);
+				Assert.Equal("points", score.CustomProperties[0].Value);
+				Assert.Same(score, Game(h).VariableList[Game(h).VariableList.Count - 1]);
+				Assert.Equal(new[] { "DialogForm:Export Game Data", "DialogForm:Import Game Data" }, h.Dialogs);
+				using (var stream = System.IO.File.Create(file))
+					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new Version(1, 2));
+				h.Dialogs.Clear();
+				h.Answer(Press);
+				Run(h, "Load");
+				Assert.Equal(5, Var(h, "score").dNumType);
+				Assert.Contains("Unable to load your game data.", h.Dialogs);
+			});
+			System.IO.File.Delete(file);
+		}
+
+		// A timer with event actions, each a list of (cmdtype, part2, part3, part4, text) commands.
+		private long AddTimer(string name, string type, int active, int restart, int live, int length, int seconds, params string[][] actions)
+		{
+			g.Add("Timers", "Name", name, "TType", type, "Active", active, "Restart", restart, "LiveTimer", live, "Length", length,
+				"TurnNumber", 0, "TimerSeconds", seconds);
+			long id = 0;
+			foreach (string[] a in actions)
+			{
+				id = g.Add("Actions", "OwnerType", "Timer", "OwnerName", name, "name", a[0], "actionparent", "None", "bActive", 1, "InputType", "None");
+				for (int c = 1; c < a.Length; c += 5)
+					g.Add("Commands", "ActionID", id, "Branch", "Pass", "Position", c, "cmdtype", a[c], "CommandPart2", a[c + 1],
+						"CommandPart3", a[c + 2], "CommandPart4", a[c + 3], "CommandText", a[c + 4]);
+			}
+			return id;
+		}
+
+		[Fact]
+		public void TurnTimersRunTheirEventActionsCountDownRestartAndAreCommandedFromActions()
+		{
+			AddTimer("clock", "Countdown", 1, 1, 0, 2, 0, new[] { "<<On Each Turn>>", "CT_WriteText", "", "", "", "E" },
+				new[] { "<<On Turn 2>>", "CT_WriteText", "", "", "", "T2" }, new[] { "<<On Last Turn>>", "CT_WriteText", "", "", "", "L" });
+			long once = AddTimer("once", "Countdown", 0, 0, 0, 1, 0, new[] { "<<On Each Turn>>", "CT_WriteText", "", "", "", "O[v:score]",
+				"CT_SetIntVar", "score", "Add", "1", "" });
+			long reset = g.Add("Conditions", "ActionID", once, "Branch", "Pass", "Position", 20);
+			g.Add("Checks", "ConditionID", reset, "CondType", "ExpressionIs", "ConditionStep2", "score", "ConditionStep3", "Equals", "ConditionStep4", "6");
+			g.Add("Commands", "ActionID", once, "ParentID", reset, "Branch", "Pass", "Position", 1, "cmdtype", "CT_ResetTimer", "CommandPart2", "once");
+			g.Add("Commands", "ActionID", once, "ParentID", reset, "Branch", "Pass", "Position", 2, "cmdtype", "CT_WriteText", "CommandText", "never");
+			g.Add("StatusBarItems", "Name", "score", "Text", "Score: [v:score]", "Width", 120, "bVisisble", 1);
+			g.Add("StatusBarItems", "Name", "hint", "Text", "Hint", "Width", 0, "bVisisble", 1);
+			Do("CT_SetTimerActive", "once", "Active");
+			Do("CT_ExecuteTimer", "clock");
+			Do("CT_ToggleStatusBarItem", "HINT", "Invisible");
+			Do("CT_ResetTimer", "clock");
+			Do("CT_WriteText", "", text: "not reached");
+			Play(h =>
+			{
+				Assert.Equal(new[] { "Score: 5", "Hint" }, Labels(h));
+				Assert.Equal(120, h.Get<StatusStrip>("statusStrip1").Items[0].Width);
+				Run(h);
+				Assert.Equal("E|", Out(h));
+				h.Get<RichTextBox>("rtMain").Clear();
+				for (int turn = 0; turn < 4; turn++)
+					h.Call("RunTimers");
+				// "once" resets itself once and runs that turn again; its countdown then ends it.
+				Assert.Equal("E|O5|O6|E|T2|L|E|", Out(h));
+				Assert.False(Game(h).GetTimerByName("once").Active);
+				Assert.Equal(new[] { "Score: 7" }, Labels(h));
+			});
+		}
+
+		private static string[] Labels(FormHarness h)
+		{
+			var labels = new List<string>();
+			foreach (ToolStripItem item in h.Get<StatusStrip>("statusStrip1").Items) labels.Add(item.Text);
+			return labels.ToArray();
+		}
+
+		[Fact]
+		public void ALiveTimerFiresEverySecondsOnTheWindowUntilTheGameIsClosed()
+		{
+			AddTimer("live", "Continuous", 1, 0, 1, 0, 1, new[] { "<<On Each Turn>>", "CT_SetIntVar", "score", "Add", "1", "" });
+			g.Add("StatusBarItems", "Name", "score", "Text", "[v:score]", "Width", 0, "bVisisble", 1);
+			List<RagsThread> threads = null;
+			Play(h =>
+			{
+				threads = new List<RagsThread>(h.Get<List<RagsThread>>("list_0"));
+				Assert.Equal("live", Assert.Single(threads).CurTimer.Name);
+				h.Pump(2500, () => Var(h, "score").dNumType >= 7);
+				Assert.Equal(new[] { "7" }, Labels(h));
+			});
+			Assert.False(threads[0].TheThread.IsAlive);
+		}
+
+		[Fact]
+		public void WorldCommandsMoveItemsCharactersAndThePlayerAndSetExitsPropertiesAndActions()
+		{
+			g.Add("CustomProperties", "OwnerType", "Player", "OwnerName", "", "Name", "hp", "Value", "3");
+			Do("CT_SetItemInPlayer", "lamp");
+			Do("CT_SetItemInRoom", "lamp", "Cellar");
+			Do("CT_SetCharRoom", "Nobody", "Hall");
+			Do("CT_SetCharRoom", "Bob", "Hall");
+			Do("CT_SetExitActive", "Hall", "North-Inactive");
+			Do("CT_SetItemProperty", "lamp:fuel", "Equals", "half [playername]");
+			Do("CT_SetPlayerPropertyJS", "hp", "Add", "2*2");
+			Do("CT_ActionActive", "lamp", "Examine-Inactive");
+			Do("CT_WriteToDebug", "", text: "debug only");
+			Play(h =>
+			{
+				Run(h);
+				Game game = Game(h);
+				GameObject lamp = game.GetObjectByNameOld("lamp");
+				Assert.Equal(GameObject.LocationType.IN_ROOM, lamp.locationtype);
+				Assert.Equal(TestGames.Hall.ToString(), game.GetCharacterByName("Bob").CurrentRoom);
+				Assert.False(((Exit)game.ThePlayer.CurrentRoom.Exits[0]).bActive);
+				Assert.False(h.Get<PictureBox>("pbN").Visible);
+				Assert.Equal("half Ann", lamp.CustomProperties[0].Value);
+				Assert.Equal("7", game.ThePlayer.CustomProperties[0].Value);
+				Assert.False(lamp.GetActionByName("Examine").bActive);
+				Assert.DoesNotContain("debug only", h.Story);
+				// An unknown room and an unknown character are reported.
+				Assert.Equal(2, h.Dialogs.Count);
+				Assert.Contains("Could not locate a room called Cellar", h.Dialogs[0]);
+				Assert.Contains("error in this command:CT_SetCharRoom", h.Dialogs[1]);
+			});
+		}
+	}
+}
