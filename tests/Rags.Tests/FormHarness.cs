@@ -66,6 +66,13 @@ namespace Rags.Tests
 
 		public void Answer(DialogResult result) { Answer(f => result); }
 
+		/// <summary>The next dialog, a file dialog, is answered with fileName through its own Open/Save button.</summary>
+		public void AnswerFile(FileDialog dialog, string fileName)
+		{
+			dialog.FileName = fileName;
+			Answer(f => { f.AcceptButton.PerformClick(); return f.DialogResult; });
+		}
+
 		private void AnswerDialogs()
 		{
 			foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? Cast(Application.OpenForms) : new List<Form>()))

@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Windows.Forms;
+using RagsLib;
+using RagsLib.Objects;
+using Xunit;
+
+namespace Rags.Tests
+{
+	/// <summary>Opening games, saves, quick saves, restart and exit, run from the File menu.</summary>
+	public class GameFileTests
+	{
+		private const string SaveCurrent = "Would you like to save your current game?";
+		private static readonly string QuickSave = Path.Combine(FormHarness.Home, ".config", "Rags", "QuickSave.rsv");
+
+		private static Game Game(FormHarness h) { return h.Get<Game>("game_0"); }
+
+		private static void Click(FormHarness h, string menuItem) { h.Get<MenuItem>(menuItem).PerformClick(); }
+
+		/// <summary>Plays on: north to the garden, the lamp taken, the score 7.</summary>
+		private static void Change(FormHarness h)
+		{
+			h.Call("pbN_Click", null, null);
+			Game(h).GetObjectByName(TestGames.Lamp.ToString()).locationtype = GameObject.LocationType.InPlayer;
+			Game(h).GetVariableByName("score").dNumType = 7;
+		}
+
+		private static void AssertState(FormHarness h, string room, GameObject.LocationType lamp, double score)
+		{
+			Assert.Equal(room, Game(h).ThePlayer.CurrentRoom.Name);
+			Assert.Equal(room, h.Get<Label>("lblCurrentRoom").Text);
+			Assert.Equal(lamp, Game(h).GetObjectByName(TestGames.Lamp.ToString()).locationtype);
+			Assert.Equal(score, Game(h).GetVariableByName("score").dNumType);
+		}
+
+		[Fact]
+		public void FileOpenReadsTheGameDatabaseAndTheEncryptedGame()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string encrypted = Path.Combine(FormHarness.Home, "encrypted.rag");
+				string junk = Path.Combine(FormHarness.Home, "junk.rag");
+				File.WriteAllText(junk, "not a game");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						OpenFileDialog open = h.Get<OpenFileDialog>("openFileDialog_0");
+						h.AnswerFile(open, game.FileName);
+						Click(h, "_menuItem2");
+						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
+						Assert.Contains("You wake up in a hall.", h.Story);
+						// The other format, made as the program makes it: a loaded Game serialized and encrypted with the form's key.
+						string plain = Path.GetTempFileName();
+						using (FileStream stream = File.Create(plain)) new BinaryFormatter().Serialize(stream, Game(h));
+						EncDec.Encrypt(plain, encrypted, h.Get<string>("string_0"));
+						File.Delete(plain);
+						Change(h);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(open, encrypted);
+						Click(h, "_menuItem2");
+						Assert.Contains(SaveCurrent, h.Dialogs);
+						Assert.Contains("encrypted.rag", h.Form.Text);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+
+						h.Answer(DialogResult.No);
+						h.AnswerFile(open, junk);
+						Click(h, "_menuItem2");
+						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASavedGameLoadsBackRoomInventoryAndVariables()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string save = Path.Combine(FormHarness.Home, "round.rsv");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						SaveFileDialog saveDialog = h.Get<SaveFileDialog>("saveFileDialog_0");
+						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
+						// The dialog's own question about replacing the file is left out.
+						saveDialog.OverwritePrompt = false;
+						for (int i = 0; i < 2; i++)
+						{
+							h.AnswerFile(saveDialog, save);
+							Click(h, "menuItem_3");
+						}
+						Assert.True(File.Exists(save + ".bak"));
+						Change(h);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						Click(h, "_menuItem7");
+						Assert.Contains(SaveCurrent, h.Dialogs);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal("lamp", h.Get<ListBox>("lbRoomObjects").Items[0].ToString());
+
+						// Unchanged since it was loaded: no question before the next load.
+						h.Dialogs.Clear();
+						h.AnswerFile(load, save);
+						Click(h, "_menuItem7");
+						Assert.DoesNotContain(SaveCurrent, h.Dialogs);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void QuickSaveAndQuickLoadUseTheApplicationDataFolder()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						Click(h, "menuItemQuickSave");
+						Click(h, "menuItemQuickSave");
+						Assert.True(File.Exists(QuickSave + ".bak"));
+						Change(h);
+						Click(h, "menuItemQuickLoad");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Contains("Quickloaded...", h.Story);
+					}
+				});
+			}
+		}
+	}
+}
