@@ -137,6 +137,11 @@ namespace Rags
             MemoryStream memoryStream2 = new MemoryStream();
             CryptoStream cryptoStream = null;
             EncDec.Decrypt(this.openFileDialog_1.FileName, ref memoryStream2, ref cryptoStream, this.string_0);
+            if (cryptoStream == null)
+            {
+                MessageBox.Show("Sorry, this saved game is unreadable.");
+                return;
+            }
             memoryStream2.Seek(0L, SeekOrigin.Begin);
             StreamReader streamReader2 = new StreamReader(memoryStream2);
             this.string_7 = streamReader2.ReadToEnd();
@@ -179,6 +184,8 @@ namespace Rags
                                 Game.DBName = saveData.originalfilename;
                                 Game.GetDBConnection();
                                 game_0 = new Game(this.string_2);
+                                GameObject.TheGame = game_0;
+                                Character.TheGame = game_0;
                                 while (!Game.bDoneWithWaitDlg)
                                 {
                                     Application.DoEvents();
@@ -205,6 +212,11 @@ namespace Rags
                                 MemoryStream memoryStream3 = new MemoryStream();
                                 CryptoStream cryptoStream3 = null;
                                 EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.string_0);
+                                if (cryptoStream3 == null)
+                                {
+                                    MessageBox.Show("Sorry, this RAGS game file is unreadable.");
+                                    return;
+                                }
                                 memoryStream3.Seek(0L, SeekOrigin.Begin);
                                 frmMain.game_0 = null;
                                 if (frmMain.game_0 == null)
@@ -214,6 +226,17 @@ namespace Rags
                                     frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
                                     GameObject.TheGame = frmMain.game_0;
                                     Character.TheGame = frmMain.game_0;
+                                    this.saveData_1 = new SaveData();
+                                    this.saveData_1.versionnumber = Game.ObjectVersionNumber;
+                                    this.saveData_1.originalfilename = this.string_2;
+                                    this.saveData_1.CharacterList = frmMain.game_0.CharacterList;
+                                    this.saveData_1.ObjectList = frmMain.game_0.ObjectList;
+                                    this.saveData_1.RoomList = frmMain.game_0.RoomList;
+                                    this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
+                                    this.saveData_1.VariableList = frmMain.game_0.VariableList;
+                                    this.saveData_1.TimerList = frmMain.game_0.TimerList;
+                                    this.memoryStream_1.SetLength(0L);
+                                    new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
                                 }
                                 memoryStream3.Close();
                                 memoryStream3.Dispose();
@@ -389,6 +412,17 @@ namespace Rags
                                     cryptoStream3.Close();
                                     cryptoStream3.Dispose();
                                 }
+                                this.saveData_1 = new SaveData();
+                                this.saveData_1.versionnumber = Game.ObjectVersionNumber;
+                                this.saveData_1.originalfilename = this.string_2;
+                                this.saveData_1.CharacterList = frmMain.game_0.CharacterList;
+                                this.saveData_1.ObjectList = frmMain.game_0.ObjectList;
+                                this.saveData_1.RoomList = frmMain.game_0.RoomList;
+                                this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
+                                this.saveData_1.VariableList = frmMain.game_0.VariableList;
+                                this.saveData_1.TimerList = frmMain.game_0.TimerList;
+                                this.memoryStream_1.SetLength(0L);
+                                new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
                                 break;
                             }
                     }

@@ -70,7 +70,14 @@ namespace Rags.Tests
 		public void AnswerFile(FileDialog dialog, string fileName)
 		{
 			dialog.FileName = fileName;
-			Answer(f => { f.AcceptButton.PerformClick(); return f.DialogResult; });
+			Answer(f =>
+			{
+				// The program may name another file before showing the dialog: type the name into the dialog's box.
+				FieldInfo box = typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (box != null) ((Control)box.GetValue(dialog)).Text = fileName;
+				f.AcceptButton.PerformClick();
+				return f.DialogResult;
+			});
 		}
 
 		private void AnswerDialogs()

@@ -30,7 +30,7 @@ namespace Rags.Tests
 		private static void AssertState(FormHarness h, string room, GameObject.LocationType lamp, double score)
 		{
 			Assert.Equal(room, Game(h).ThePlayer.CurrentRoom.Name);
-			Assert.Equal(room, h.Get<Label>("lblCurrentRoom").Text);
+			Assert.Equal(Game(h).ThePlayer.CurrentRoom.GetName(), h.Get<Label>("lblCurrentRoom").Text);
 			Assert.Equal(lamp, Game(h).GetObjectByName(TestGames.Lamp.ToString()).locationtype);
 			Assert.Equal(score, Game(h).GetVariableByName("score").dNumType);
 		}
@@ -47,6 +47,7 @@ namespace Rags.Tests
 				{
 					using (FormHarness h = new FormHarness())
 					{
+						h.Set("game_0", null); // as at the program's start, whatever an earlier test left
 						OpenFileDialog open = h.Get<OpenFileDialog>("openFileDialog_0");
 						h.AnswerFile(open, game.FileName);
 						Click(h, "_menuItem2");
@@ -130,6 +131,127 @@ namespace Rags.Tests
 						Click(h, "menuItemQuickLoad");
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
 						Assert.Contains("Quickloaded...", h.Story);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void RestartGoesBackToTheStartOfTheGameLoadedLast()
+		{
+			using (TestGames first = TestGames.Example())
+			using (TestGames game = TestGames.Example())
+			{
+				long action = game.Add("Actions", "OwnerType", "Player", "OwnerName", "", "name", "Start over", "actionparent", "None", "bActive", 1, "InputType", "None");
+				game.Add("Commands", "ActionID", action, "Branch", "Pass", "Position", 1, "cmdtype", "CT_RestartGame");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(first.FileName);
+						Change(h);
+						Click(h, "menuItemQuickSave");
+						h.OpenFromCommandLine(game.FileName);
+						Change(h);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(game.FileName, h.Get<string>("string_2"));
+
+						Change(h);
+						h.Call("picPlayer_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 1, 1, 0));
+						h.Get<ContextMenuStrip>("cmDynamic").Items[0].PerformClick();
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+
+						// A quick save of the first game, loaded into its own game file: Restart starts that game.
+						h.Answer(DialogResult.No);
+						Click(h, "menuItemQuickLoad");
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(first.FileName, h.Get<string>("string_2"));
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASaveOfAnotherGameIsAppliedToItOrLoadsItsOwnMovedGame()
+		{
+			using (TestGames first = TestGames.Example())
+			using (TestGames other = TestGames.Example())
+			{
+				string save = Path.Combine(FormHarness.Home, "other.rsv");
+				string moved = Path.Combine(FormHarness.Home, "moved.rag");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(first.FileName);
+						Change(h);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						h.OpenFromCommandLine(other.FileName);
+						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						h.Answer(DialogResult.Yes);
+						Click(h, "_menuItem7");
+						Assert.Contains("This save is associated with the game file " + first.FileName + ".  Would you like to load the save with the currently loaded game?", h.Dialogs);
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+
+						File.Move(first.FileName, moved);
+						h.OpenFromCommandLine(other.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						h.Answer(DialogResult.No);
+						h.Answer(DialogResult.OK);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_0"), moved);
+						Click(h, "_menuItem7");
+						Assert.Contains("Can not find the RAGS game " + first.FileName + ".  Please update the game file's location.", h.Dialogs);
+						Assert.Equal(moved, h.Get<string>("string_2"));
+						Assert.Same(Game(h), GameObject.TheGame);
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASaveThatDoesNotDecryptEndsInAMessage()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string junk = Path.Combine(FormHarness.Home, "junk.rsv");
+				File.WriteAllText(junk, "not a saved game");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), junk);
+						Click(h, "_menuItem7");
+						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+
+						// A save whose own game file is no game: the load ends at the unreadable game's message.
+						string save = Path.Combine(FormHarness.Home, "lost.rsv"), lost = Path.Combine(FormHarness.Home, "lost.rag");
+						File.Copy(game.FileName, lost, true);
+						h.OpenFromCommandLine(lost);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						File.WriteAllText(lost, "no longer a game");
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem7");
+						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+
+						Directory.CreateDirectory(Path.GetDirectoryName(QuickSave));
+						File.Copy(junk, QuickSave, true);
+						Click(h, "menuItemQuickLoad");
+						Assert.StartsWith("Error trying to quickload:", h.Dialogs[h.Dialogs.Count - 1]);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
 					}
 				});
 			}
