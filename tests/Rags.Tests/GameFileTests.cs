@@ -256,5 +256,35 @@ namespace Rags.Tests
 				});
 			}
 		}
+
+		[Fact]
+		public void ExitAsksToSaveThenStopsLiveTimersAndRemovesExtractedMedia()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Add("Timers", "Name", "clock", "TType", "Continuous", "Active", 1, "LiveTimer", 1, "TimerSeconds", 60);
+				string media = Path.Combine(Path.GetTempPath(), "gamemedia_hall.png");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						Thread clock = h.Get<System.Collections.Generic.List<RagsThread>>("list_0")[0].TheThread;
+						Assert.True(clock.IsAlive);
+						File.WriteAllBytes(media, TestGames.Png(1, 1));
+						h.Answer(DialogResult.Cancel);
+						Click(h, "_menuItem3");
+						Assert.Equal("Would you like to save your game before exiting?", h.Dialogs[h.Dialogs.Count - 1]);
+						Assert.True(h.Form.Visible);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem3");
+						h.Pump(500, () => !clock.IsAlive);
+						Assert.False(h.Form.Visible);
+						Assert.False(clock.IsAlive);
+						Assert.False(File.Exists(media));
+					}
+				});
+			}
+		}
 	}
 }
