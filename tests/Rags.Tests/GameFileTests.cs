@@ -286,5 +286,30 @@ namespace Rags.Tests
 				});
 			}
 		}
+
+		[Fact]
+		public void AGameThatAsksForGenderAndNameRefusesAnEmptyName()
+		{
+			using (TestGames game = new TestGames())
+			{
+				game.Add("GameData", "Title", "Asking");
+				game.Add("Rooms", "UniqueID", TestGames.Hall.ToString(), "Name", "Hall");
+				game.Add("Player", "Name", "", "StartingRoom", TestGames.Hall.ToString(), "bPromptForGender", 1, "bPromptForName", 1);
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.Answer(f => { ((GetGenderFrm)f).radioButton2.Checked = true; return DialogResult.OK; });
+						h.Answer(DialogResult.OK);
+						h.Answer(DialogResult.OK);
+						h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "Zed"; return DialogResult.OK; });
+						h.OpenFromCommandLine(game.FileName);
+						Assert.Contains("Sorry, you can not enter an empty player name.", h.Dialogs);
+						Assert.Equal(Player.Gender.Female, Game(h).ThePlayer.PlayerGender);
+						Assert.Equal("Zed", Game(h).ThePlayer.Name);
+					}
+				});
+			}
+		}
 	}
 }
