@@ -65,6 +65,20 @@ namespace Rags.Tests
 						Assert.Contains(SaveCurrent, h.Dialogs);
 						Assert.Contains("encrypted.rag", h.Form.Text);
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						// Its save, loaded while the database game is open, opens it again: Restart starts it.
+						string save = Path.Combine(FormHarness.Home, "encrypted.rsv");
+						Change(h);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem7");
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(encrypted, h.Get<string>("string_2"));
 
 						h.Answer(DialogResult.No);
 						h.AnswerFile(open, junk);
