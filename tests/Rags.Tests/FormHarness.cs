@@ -69,6 +69,20 @@ namespace Rags.Tests
 
 		public void Answer(DialogResult result) { Answer(f => result); }
 
+		/// <summary>The next dialog, a file dialog, is answered with fileName through its own Open/Save button.</summary>
+		public void AnswerFile(FileDialog dialog, string fileName)
+		{
+			dialog.FileName = fileName;
+			Answer(f =>
+			{
+				// The program may name another file before showing the dialog: type the name into the dialog's box.
+				FieldInfo box = typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (box != null) ((Control)box.GetValue(dialog)).Text = fileName;
+				f.AcceptButton.PerformClick();
+				return f.DialogResult;
+			});
+		}
+
 		private void AnswerDialogs()
 		{
 			foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? Cast(Application.OpenForms) : new List<Form>()))

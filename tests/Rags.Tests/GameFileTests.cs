@@ -1,0 +1,329 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Windows.Forms;
+using RagsLib;
+using RagsLib.Objects;
+using Xunit;
+
+namespace Rags.Tests
+{
+	/// <summary>Opening games, saves, quick saves, restart and exit, run from the File menu.</summary>
+	public class GameFileTests
+	{
+		private const string SaveCurrent = "Would you like to save your current game?";
+		private static readonly string QuickSave = Path.Combine(FormHarness.Home, ".config", "Rags", "QuickSave.rsv");
+
+		private static Game Game(FormHarness h) { return h.Get<Game>("game_0"); }
+
+		private static void Click(FormHarness h, string menuItem) { h.Get<MenuItem>(menuItem).PerformClick(); }
+
+		/// <summary>Plays on: north to the garden, the lamp taken, the score 7.</summary>
+		private static void Change(FormHarness h)
+		{
+			h.Call("pbN_Click", null, null);
+			Game(h).GetObjectByName(TestGames.Lamp.ToString()).locationtype = GameObject.LocationType.InPlayer;
+			Game(h).GetVariableByName("score").dNumType = 7;
+		}
+
+		private static void AssertState(FormHarness h, string room, GameObject.LocationType lamp, double score)
+		{
+			Assert.Equal(room, Game(h).ThePlayer.CurrentRoom.Name);
+			Assert.Equal(Game(h).ThePlayer.CurrentRoom.GetName(), h.Get<Label>("lblCurrentRoom").Text);
+			Assert.Equal(lamp, Game(h).GetObjectByName(TestGames.Lamp.ToString()).locationtype);
+			Assert.Equal(score, Game(h).GetVariableByName("score").dNumType);
+		}
+
+		[Fact]
+		public void FileOpenReadsTheGameDatabaseAndTheEncryptedGame()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string encrypted = Path.Combine(FormHarness.Home, "encrypted.rag");
+				string junk = Path.Combine(FormHarness.Home, "junk.rag");
+				File.WriteAllText(junk, "not a game");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.Set("game_0", null); // as at the program's start, whatever an earlier test left
+						OpenFileDialog open = h.Get<OpenFileDialog>("openFileDialog_0");
+						h.AnswerFile(open, game.FileName);
+						Click(h, "_menuItem2");
+						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
+						Assert.Contains("You wake up in a hall.", h.Story);
+						// The other format, made as the program makes it: a loaded Game serialized and encrypted with the form's key.
+						string plain = Path.GetTempFileName();
+						using (FileStream stream = File.Create(plain)) new BinaryFormatter().Serialize(stream, Game(h));
+						EncDec.Encrypt(plain, encrypted, h.Get<string>("string_0"));
+						File.Delete(plain);
+						Change(h);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(open, encrypted);
+						Click(h, "_menuItem2");
+						Assert.Contains(SaveCurrent, h.Dialogs);
+						Assert.Contains("encrypted.rag", h.Form.Text);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						// Its save, loaded while the database game is open, opens it again: Restart starts it.
+						string save = Path.Combine(FormHarness.Home, "encrypted.rsv");
+						Change(h);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem7");
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(encrypted, h.Get<string>("string_2"));
+
+						h.Answer(DialogResult.No);
+						h.AnswerFile(open, junk);
+						Click(h, "_menuItem2");
+						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASavedGameLoadsBackRoomInventoryAndVariables()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string save = Path.Combine(FormHarness.Home, "round.rsv");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						SaveFileDialog saveDialog = h.Get<SaveFileDialog>("saveFileDialog_0");
+						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
+						// The dialog's own question about replacing the file is left out.
+						saveDialog.OverwritePrompt = false;
+						for (int i = 0; i < 2; i++)
+						{
+							h.AnswerFile(saveDialog, save);
+							Click(h, "menuItem_3");
+						}
+						Assert.True(File.Exists(save + ".bak"));
+						Change(h);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						Click(h, "_menuItem7");
+						Assert.Contains(SaveCurrent, h.Dialogs);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal("lamp", h.Get<ListBox>("lbRoomObjects").Items[0].ToString());
+
+						// Unchanged since it was loaded: no question before the next load.
+						h.Dialogs.Clear();
+						h.AnswerFile(load, save);
+						Click(h, "_menuItem7");
+						Assert.DoesNotContain(SaveCurrent, h.Dialogs);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void QuickSaveAndQuickLoadUseTheApplicationDataFolder()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						Click(h, "menuItemQuickSave");
+						Click(h, "menuItemQuickSave");
+						Assert.True(File.Exists(QuickSave + ".bak"));
+						Change(h);
+						Click(h, "menuItemQuickLoad");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Contains("Quickloaded...", h.Story);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void RestartGoesBackToTheStartOfTheGameLoadedLast()
+		{
+			using (TestGames first = TestGames.Example())
+			using (TestGames game = TestGames.Example())
+			{
+				long action = game.Add("Actions", "OwnerType", "Player", "OwnerName", "", "name", "Start over", "actionparent", "None", "bActive", 1, "InputType", "None");
+				game.Add("Commands", "ActionID", action, "Branch", "Pass", "Position", 1, "cmdtype", "CT_RestartGame");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(first.FileName);
+						Change(h);
+						Click(h, "menuItemQuickSave");
+						h.OpenFromCommandLine(game.FileName);
+						Change(h);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(game.FileName, h.Get<string>("string_2"));
+
+						Change(h);
+						h.Call("picPlayer_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 1, 1, 0));
+						h.Get<ContextMenuStrip>("cmDynamic").Items[0].PerformClick();
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+
+						// A quick save of the first game, loaded into its own game file: Restart starts that game.
+						h.Answer(DialogResult.No);
+						Click(h, "menuItemQuickLoad");
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+						Click(h, "menuItemRestart");
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+						Assert.Equal(first.FileName, h.Get<string>("string_2"));
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASaveOfAnotherGameIsAppliedToItOrLoadsItsOwnMovedGame()
+		{
+			using (TestGames first = TestGames.Example())
+			using (TestGames other = TestGames.Example())
+			{
+				string save = Path.Combine(FormHarness.Home, "other.rsv");
+				string moved = Path.Combine(FormHarness.Home, "moved.rag");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(first.FileName);
+						Change(h);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						h.OpenFromCommandLine(other.FileName);
+						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						h.Answer(DialogResult.Yes);
+						Click(h, "_menuItem7");
+						Assert.Contains("This save is associated with the game file " + first.FileName + ".  Would you like to load the save with the currently loaded game?", h.Dialogs);
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+
+						File.Move(first.FileName, moved);
+						h.OpenFromCommandLine(other.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(load, save);
+						h.Answer(DialogResult.No);
+						h.Answer(DialogResult.OK);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_0"), moved);
+						Click(h, "_menuItem7");
+						Assert.Contains("Can not find the RAGS game " + first.FileName + ".  Please update the game file's location.", h.Dialogs);
+						Assert.Equal(moved, h.Get<string>("string_2"));
+						Assert.Same(Game(h), GameObject.TheGame);
+						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ASaveThatDoesNotDecryptEndsInAMessage()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				string junk = Path.Combine(FormHarness.Home, "junk.rsv");
+				File.WriteAllText(junk, "not a saved game");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), junk);
+						Click(h, "_menuItem7");
+						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+
+						// A save whose own game file is no game: the load ends at the unreadable game's message.
+						string save = Path.Combine(FormHarness.Home, "lost.rsv"), lost = Path.Combine(FormHarness.Home, "lost.rag");
+						File.Copy(game.FileName, lost, true);
+						h.OpenFromCommandLine(lost);
+						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						Click(h, "menuItem_3");
+						File.WriteAllText(lost, "no longer a game");
+						h.OpenFromCommandLine(game.FileName);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem7");
+						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+
+						Directory.CreateDirectory(Path.GetDirectoryName(QuickSave));
+						File.Copy(junk, QuickSave, true);
+						Click(h, "menuItemQuickLoad");
+						Assert.StartsWith("Error trying to quickload:", h.Dialogs[h.Dialogs.Count - 1]);
+						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void ExitAsksToSaveThenStopsLiveTimersAndRemovesExtractedMedia()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Add("Timers", "Name", "clock", "TType", "Continuous", "Active", 1, "LiveTimer", 1, "TimerSeconds", 60);
+				string media = Path.Combine(Path.GetTempPath(), "gamemedia_hall.png");
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.OpenFromCommandLine(game.FileName);
+						Thread clock = h.Get<System.Collections.Generic.List<RagsThread>>("list_0")[0].TheThread;
+						Assert.True(clock.IsAlive);
+						File.WriteAllBytes(media, TestGames.Png(1, 1));
+						h.Answer(DialogResult.Cancel);
+						Click(h, "_menuItem3");
+						Assert.Equal("Would you like to save your game before exiting?", h.Dialogs[h.Dialogs.Count - 1]);
+						Assert.True(h.Form.Visible);
+						h.Answer(DialogResult.No);
+						Click(h, "_menuItem3");
+						h.Pump(500, () => !clock.IsAlive);
+						Assert.False(h.Form.Visible);
+						Assert.False(clock.IsAlive);
+						Assert.False(File.Exists(media));
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void AGameThatAsksForGenderAndNameRefusesAnEmptyName()
+		{
+			using (TestGames game = new TestGames())
+			{
+				game.Add("GameData", "Title", "Asking");
+				game.Add("Rooms", "UniqueID", TestGames.Hall.ToString(), "Name", "Hall");
+				game.Add("Player", "Name", "", "StartingRoom", TestGames.Hall.ToString(), "bPromptForGender", 1, "bPromptForName", 1);
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.Answer(f => { ((GetGenderFrm)f).radioButton2.Checked = true; return DialogResult.OK; });
+						h.Answer(DialogResult.OK);
+						h.Answer(DialogResult.OK);
+						h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "Zed"; return DialogResult.OK; });
+						h.OpenFromCommandLine(game.FileName);
+						Assert.Contains("Sorry, you can not enter an empty player name.", h.Dialogs);
+						Assert.Equal(Player.Gender.Female, Game(h).ThePlayer.PlayerGender);
+						Assert.Equal("Zed", Game(h).ThePlayer.Name);
+					}
+				});
+			}
+		}
+	}
+}
