@@ -70,15 +70,15 @@ namespace Rags.Tests
 		public void Answer(DialogResult result) { Answer(f => result); }
 
 		/// <summary>The next dialog, a file dialog, is answered with fileName through its own Open/Save button.</summary>
-		public void AnswerFile(FileDialog dialog, string fileName)
+		public void AnswerFile(string fileName)
 		{
-			dialog.FileName = fileName;
 			Answer(f =>
 			{
-				// The program may name another file before showing the dialog: type the name into the dialog's box.
-				FieldInfo box = typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance);
-				if (box != null) ((Control)box.GetValue(dialog)).Text = fileName;
-				f.AcceptButton.PerformClick();
+				// A file dialog's form answered as a user does: the name typed into its box, Open/Save clicked.
+				object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+				Func<string, Control> field = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+				field("fileNameComboBox").Text = fileName;
+				((Button)field("openSaveButton")).PerformClick();
 				return f.DialogResult;
 			});
 		}

@@ -48,8 +48,7 @@ namespace Rags.Tests
 					using (FormHarness h = new FormHarness())
 					{
 						h.Set("game_0", null); // as at the program's start, whatever an earlier test left
-						OpenFileDialog open = h.Get<OpenFileDialog>("openFileDialog_0");
-						h.AnswerFile(open, game.FileName);
+						h.AnswerFile(game.FileName);
 						Click(h, "_menuItem2");
 						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
 						Assert.Contains("You wake up in a hall.", h.Story);
@@ -60,7 +59,7 @@ namespace Rags.Tests
 						File.Delete(plain);
 						Change(h);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(open, encrypted);
+						h.AnswerFile(encrypted);
 						Click(h, "_menuItem2");
 						Assert.Contains(SaveCurrent, h.Dialogs);
 						Assert.Contains("encrypted.rag", h.Form.Text);
@@ -68,11 +67,11 @@ namespace Rags.Tests
 						// Its save, loaded while the database game is open, opens it again: Restart starts it.
 						string save = Path.Combine(FormHarness.Home, "encrypted.rsv");
 						Change(h);
-						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						h.AnswerFile(save);
 						Click(h, "menuItem_3");
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.AnswerFile(save);
 						h.Answer(DialogResult.No);
 						Click(h, "_menuItem7");
 						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
@@ -81,7 +80,7 @@ namespace Rags.Tests
 						Assert.Equal(encrypted, h.Get<string>("string_2"));
 
 						h.Answer(DialogResult.No);
-						h.AnswerFile(open, junk);
+						h.AnswerFile(junk);
 						Click(h, "_menuItem2");
 						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
 					}
@@ -101,18 +100,17 @@ namespace Rags.Tests
 					{
 						h.OpenFromCommandLine(game.FileName);
 						SaveFileDialog saveDialog = h.Get<SaveFileDialog>("saveFileDialog_0");
-						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
 						// The dialog's own question about replacing the file is left out.
 						saveDialog.OverwritePrompt = false;
 						for (int i = 0; i < 2; i++)
 						{
-							h.AnswerFile(saveDialog, save);
+							h.AnswerFile(save);
 							Click(h, "menuItem_3");
 						}
 						Assert.True(File.Exists(save + ".bak"));
 						Change(h);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(load, save);
+						h.AnswerFile(save);
 						Click(h, "_menuItem7");
 						Assert.Contains(SaveCurrent, h.Dialogs);
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
@@ -120,7 +118,7 @@ namespace Rags.Tests
 
 						// Unchanged since it was loaded: no question before the next load.
 						h.Dialogs.Clear();
-						h.AnswerFile(load, save);
+						h.AnswerFile(save);
 						Click(h, "_menuItem7");
 						Assert.DoesNotContain(SaveCurrent, h.Dialogs);
 					}
@@ -202,12 +200,11 @@ namespace Rags.Tests
 					{
 						h.OpenFromCommandLine(first.FileName);
 						Change(h);
-						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						h.AnswerFile(save);
 						Click(h, "menuItem_3");
 						h.OpenFromCommandLine(other.FileName);
-						OpenFileDialog load = h.Get<OpenFileDialog>("openFileDialog_1");
 						h.Answer(DialogResult.No);
-						h.AnswerFile(load, save);
+						h.AnswerFile(save);
 						h.Answer(DialogResult.Yes);
 						Click(h, "_menuItem7");
 						Assert.Contains("This save is associated with the game file " + first.FileName + ".  Would you like to load the save with the currently loaded game?", h.Dialogs);
@@ -216,10 +213,10 @@ namespace Rags.Tests
 						File.Move(first.FileName, moved);
 						h.OpenFromCommandLine(other.FileName);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(load, save);
+						h.AnswerFile(save);
 						h.Answer(DialogResult.No);
 						h.Answer(DialogResult.OK);
-						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_0"), moved);
+						h.AnswerFile(moved);
 						Click(h, "_menuItem7");
 						Assert.Contains("Can not find the RAGS game " + first.FileName + ".  Please update the game file's location.", h.Dialogs);
 						Assert.Equal(moved, h.Get<string>("string_2"));
@@ -243,7 +240,7 @@ namespace Rags.Tests
 					{
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), junk);
+						h.AnswerFile(junk);
 						Click(h, "_menuItem7");
 						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
 
@@ -251,12 +248,12 @@ namespace Rags.Tests
 						string save = Path.Combine(FormHarness.Home, "lost.rsv"), lost = Path.Combine(FormHarness.Home, "lost.rag");
 						File.Copy(game.FileName, lost, true);
 						h.OpenFromCommandLine(lost);
-						h.AnswerFile(h.Get<SaveFileDialog>("saveFileDialog_0"), save);
+						h.AnswerFile(save);
 						Click(h, "menuItem_3");
 						File.WriteAllText(lost, "no longer a game");
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
-						h.AnswerFile(h.Get<OpenFileDialog>("openFileDialog_1"), save);
+						h.AnswerFile(save);
 						h.Answer(DialogResult.No);
 						Click(h, "_menuItem7");
 						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);

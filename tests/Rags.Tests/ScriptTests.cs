@@ -71,14 +71,6 @@ namespace Rags.Tests
 
 		private static string Out(FormHarness h) { return h.Story.Replace("\r\n", "|").Replace("\n", "|"); }
 
-		// Answers a file dialog by pressing its Save or Open button on the file name it was given.
-		private static DialogResult Press(Form f)
-		{
-			foreach (Control c in f.Controls)
-				if (c is Button && (c.Text == "Save" || c.Text == "Open")) ((Button)c).PerformClick();
-			return f.DialogResult;
-		}
-
 		private static GameVariable Var(FormHarness h, string name) { return Game(h).GetVariableByName(name); }
 
 		[Fact]
@@ -176,10 +168,8 @@ namespace Rags.Tests
 			g.Add("Commands", "ActionID", load, "Branch", "Pass", "Position", 1, "cmdtype", "CT_LoadDataFrom");
 			Play(h =>
 			{
-				h.Get<SaveFileDialog>("saveFileDialog_1").FileName = file;
-				h.Get<OpenFileDialog>("openFileDialog_1").FileName = file;
-				h.Answer(Press);
-				h.Answer(Press);
+				h.AnswerFile(file);
+				h.AnswerFile(file);
 				Run(h);
 				GameVariable score = Var(h, "score");
 				Assert.Equal(5, score.dNumType);
@@ -189,7 +179,7 @@ namespace Rags.Tests
 				using (var stream = System.IO.File.Create(file))
 					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new Version(1, 2));
 				h.Dialogs.Clear();
-				h.Answer(Press);
+				h.AnswerFile(file);
 				Run(h, "Load");
 				Assert.Equal(5, Var(h, "score").dNumType);
 				Assert.Contains("Unable to load your game data.", h.Dialogs);

@@ -204,11 +204,11 @@ namespace Rags.Tests
 					share.Show(h.Form);
 					h.Pump(300);
 					Find<TextBox>(share, c => c.UseSystemPasswordChar).Text = "secret";
-					h.Answer(f => Pick(f, game));
+					h.AnswerFile(game);
 					Find<Button>(share, c => c.Text == "Upload game file...").PerformClick();
 					Assert.Equal("upload", Assert.IsType<ShareData>(Assert.Single(new CheckUpdates().GetShareDataSummary())).sharename);
 
-					h.Answer(f => Pick(f, copy));
+					h.AnswerFile(copy);
 					Find<Button>(share, c => c.Text == "Download...").PerformClick();
 					Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(copy));
 					Assert.Equal("1", Find<DataGridView>(share, c => true).Rows[0].Cells[4].Value.ToString());
@@ -220,16 +220,6 @@ namespace Rags.Tests
 					Assert.Single(new CheckUpdates().GetShareDataSummary());
 				}
 			});
-		}
-
-		// A file dialog's form (Mono's CommonDialog.DialogForm) answered as a user does: file name typed, Open/Save clicked.
-		private static DialogResult Pick(Form f, string path)
-		{
-			object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-			Func<string, Control> field = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-			field("fileNameComboBox").Text = path;
-			((Button)field("openSaveButton")).PerformClick();
-			return f.DialogResult;
 		}
 
 		private static T Find<T>(Control parent, Func<T, bool> match) where T : Control
