@@ -12,7 +12,7 @@ namespace Rags.Tests
 	{
 		// The example game with a player action "Go" whose lists the test fills with rows.
 		private readonly TestGames g = TestGames.Example();
-		private readonly long go;
+		private long go;
 		private int position;
 
 		public ScriptTests()
@@ -109,11 +109,16 @@ namespace Rags.Tests
 			Cmd(each, "Pass", "CT_WriteText", "", text: "<[loop]>");
 			long loop = If("while", "LoopWhile", "And", "score", "Less Than", "8");
 			Cmd(loop, "Pass", "CT_SetIntVar", "score", "Add", "1");
+			// The other loops visit rooms, a room's exits, characters and the objects in one place.
+			foreach (string[] l in new[] { new[] { "ForeachRoomDo", "" }, new[] { "ForeachCharDo", "" },
+				new[] { "ForeachObjectInRoomDo", TestGames.Hall.ToString() }, new[] { "ForeachObjectInPlayerDo", "" } })
+				Cmd(If("", l[0], "And", l[1], "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Cmd(If("", "ForeachRoomInRoomExitsDo", "And", "Hall", "", ""), "Pass", "CT_SetIntVar", "score", "Add", "1");
 			Play(h =>
 			{
 				Run(h);
-				Assert.Equal("+each|<candle>|+each|<lamp>|+while|+while|+while|", Out(h));
-				Assert.Equal(8, Var(h, "score").dNumType);
+				Assert.Equal("+each|<candle>|+each|<lamp>|+while|+while|+while|+|<Hall>|+|<Garden>|+|<Bob>|+|<candle>|+|<lamp>|" + string.Concat(System.Linq.Enumerable.Repeat("+|", 12)), Out(h));
+				Assert.Equal(20, Var(h, "score").dNumType);
 			});
 		}
 
@@ -290,6 +295,49 @@ namespace Rags.Tests
 				Assert.Equal(2, h.Dialogs.Count);
 				Assert.Contains("Could not locate a room called Cellar", h.Dialogs[0]);
 				Assert.Contains("error in this command:CT_SetCharRoom", h.Dialogs[1]);
+			});
+		}
+
+		[Fact]
+		public void ConditionsTestPlacesGendersItemStatesTheExitTakenAndTheTypedCommand()
+		{
+			string box = Guid.NewGuid().ToString(), here = Room.CurrentRoomGuid.ToString();
+			g.Add("Items", "UniqueIdentifier", box, "Name", "box", "locationtype", "InLocation", "locationname", TestGames.Garden.ToString(),
+				"bVisible", 1, "bContainer", 1, "bOpen", 1);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InObject", "locationname", box);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "hat", "locationtype", "InCharacter", "locationname", "Bob", "bWorn", 1);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "key", "locationtype", "InPlayer");
+			g.Execute("update Characters set CharnameOverride = 'Old Bob'");
+			If("held", "IsInCurPos", "And", "key", "", "");
+			If("lying", "IsInCurPos", "And", "lamp", "", "");
+			If("gender", "PlayerGenderIs", "And", "Female", "", "", "CharGenderIs", "And", "Bob", "Male", "");
+			If("bob", "CharCurPos", "And", "Bob", TestGames.Garden.ToString(), "", "CharCurPosGroup", "And", "Bob", "Outside", "");
+			If("bobhere", "CharCurPos", "And", "Bob", here, "");
+			If("items", "ItemInContainer", "And", box, "coin", "", "ItemHeldByChar", "And", "hat", "Bob", "", "ItemNotHeldByChar", "And",
+				"lamp", "Bob", "", "ItemNotHeldByPlayer", "And", "lamp", "", "", "ItemInRoom", "And", "lamp", here, "",
+				"ItemInRoomGroup", "And", box, "Outside", "");
+			If("place", "PlayerIsInGroup", "And", "Outside", "", "", "PlayerIsInCharPos", "Or", "Bob", "", "");
+			If("state", "ItemStateIs", "And", "box", "Open", "", "ItemStateIs", "And", "box", "Unlocked", "", "ItemStateIs", "And", "hat", "Worn", "",
+				"ItemStateIs", "And", "key", "Unread", "", "ItemStateIs", "And", "lamp", "Visible", "");
+			go = g.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Hall.ToString(), "name", "<<On Player Leave>>", "actionparent", "None",
+				"bActive", 1, "InputType", "None");
+			If("north", "PlayerExitIs", "And", "North", "", "");
+			go = g.Add("Actions", "OwnerType", "Player", "name", "Ask", "actionparent", "None", "bActive", 1, "InputType", "Text");
+			If("item", "CommandIs", "And", TestGames.Lamp.ToString(), "", "");
+			If("char", "CommandIs", "And", "Bob", "", "");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("+held|-lying|+gender|+bob|-bobhere|+items|-place|+state|", Out(h));
+				h.Call("pbN_Click", null, EventArgs.Empty);
+				Assert.Contains("North|+north|", Out(h));
+				foreach (string typed in new[] { "LAMP", "old bob" })
+				{
+					h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = typed; return DialogResult.OK; });
+					Run(h, "Ask");
+				}
+				Assert.Equal("old bob|-item|+char|", Out(h));
+				Assert.Equal(new[] { "AdditionalInputFrm:Input", "AdditionalInputFrm:Input" }, h.Dialogs);
 			});
 		}
 	}
