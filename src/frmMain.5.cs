@@ -736,7 +736,7 @@ namespace Rags
 																// The first blocker starts the message and later
 																// blockers are added with " and ". The message is
 																// put together before " first." is added below.
-																if(errors.IndexOf(tmpO.GetDisplayStringNameOnly()) == -1)
+																if(errors.IndexOf(tmpObj1.GetDisplayStringNameOnly()) == -1)
 																{
 																	if(errors != string.Empty)
 																	{
@@ -766,7 +766,7 @@ namespace Rags
 														if(tmpO.UniqueIdentifier != tmpObj1.UniqueIdentifier && strsplit2[0] == strsplit[0] && Convert.ToInt32(strsplit2[1]) >= Convert.ToInt32(strsplit[1]))
 														{
 															bCanTake = false;
-															if(errors.IndexOf(tmpO.GetDisplayStringNameOnly()) == -1)
+															if(errors.IndexOf(tmpObj1.GetDisplayStringNameOnly()) == -1)
 															{
 																if(errors != string.Empty)
 																{
@@ -848,7 +848,7 @@ namespace Rags
 															if(strsplit2[0] == strsplit[0] && Convert.ToInt32(strsplit2[1]) >= Convert.ToInt32(strsplit[1]))
 															{
 																bCanWear = false;
-																if(errors.IndexOf(tmpO.GetDisplayStringNameOnly()) == -1)
+																if(errors.IndexOf(tmpObj1.GetDisplayStringNameOnly()) == -1)
 																{
 																	if(errors != string.Empty)
 																	{
@@ -878,7 +878,7 @@ namespace Rags
 														if(strsplit2[0] == strsplit[0] && Convert.ToInt32(strsplit2[1]) >= Convert.ToInt32(strsplit[1]))
 														{
 															bCanWear = false;
-															if(errors.IndexOf(tmpO.GetDisplayStringNameOnly()) == -1)
+															if(errors.IndexOf(tmpObj1.GetDisplayStringNameOnly()) == -1)
 															{
 																if(errors != string.Empty)
 																{
@@ -3196,15 +3196,14 @@ namespace Rags
 								}
 								if(grabO != null)
 								{
-									// Despite the name of the command, this sets the worn flag.
-									// "Worn" marks the object worn and any other value unmarks it.
-									if(strX2 == "Worn")
+									// "Visible" shows the object and any other value hides it.
+									if(strX2 == "Visible")
 									{
-										grabO.bWorn = true;
+										grabO.bVisible = true;
 									}
 									else
 									{
-										grabO.bWorn = false;
+										grabO.bVisible = false;
 									}
 								}
 								break;

@@ -340,5 +340,50 @@ namespace Rags.Tests
 				Assert.Equal(new[] { "AdditionalInputFrm:Input", "AdditionalInputFrm:Input" }, h.Dialogs);
 			});
 		}
+	
+		[Fact]
+		public void ItemCommandsWearByZoneLevelsSetFlagsAndDescriptionsAndTeleportThePlayer()
+		{
+			foreach (string[] w in new[] { new[] { "shirt", "Torso:1" }, new[] { "cape", "Torso:3\nArms:1" }, new[] { "coat", "Torso:2" } })
+				g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", w[0], "locationtype", "InPlayer", "bVisible", 1, "bWorn", 1,
+					"LayeredZoneLevels", w[1]);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "hoe", "locationtype", "InCharacter", "locationname", "Bob", "bVisible", 1);
+			Do("CT_RemoveItemWorn", "shirt");
+			Do("CT_RemoveItemWorn", "cape");
+			Do("CT_SetItemWorn", "cape");
+			Do("CT_SetItemWorn", "shirt");
+			Do("CT_SetCharEquipped", "cape", "Bob");
+			Do("CT_DisplayCharacterInfo", "Bob");
+			Do("CT_RemoveItemWorn", "cape");
+			Do("CT_SetItemDesc", "lamp", text: "Bright.");
+			Do("CT_SetItemSDesc", "lamp", "", "lantern");
+			Do("CT_DisplayObject", "lamp");
+			Do("CT_SetItemOpen", "lamp", "Open");
+			Do("CT_SetItemLocked", "lamp", "Locked");
+			Do("CT_SetItemVis", "lamp", "Invisible");
+			Do("CT_SetRoomDesc", Room.CurrentRoomGuid.ToString(), text: "Dusty.");
+			Do("CT_SetRoomSDesc", "Garden", "", "Yard");
+			Do("CT_SetCharDesc", "Bob", text: "Old.");
+			Do("CT_SetCharGender", "Bob", "Female");
+			Do("CT_Teleport", "Garden");
+			Do("CT_MoveCharToItem", "Bob", TestGames.Lamp.ToString());
+			Do("CT_TeleportToChar", "Bob");
+			Play(h =>
+			{
+				Run(h);
+				Assert.StartsWith("You cannot remove shirt.  You need to remove cape and coat first.|You take off cape.|You put on cape.|"
+					+ "You cannot wear shirt.  You will need to remove cape and coat first.|A gardener.|Bob is wearing:|cape|Bob is carrying:|hoe|"
+					+ "Bob takes off cape.|Bright.|", Out(h));
+				Game game = Game(h);
+				GameObject lamp = game.GetObjectByNameOld("lamp");
+				Assert.Equal(new object[] { "lantern", true, true, false }, new object[] { lamp.sdesc, lamp.bOpen, lamp.bLocked, lamp.bVisible });
+				Room hall = game.ThePlayer.CurrentRoom;
+				Assert.Equal(new object[] { "Hall", "Dusty.", "Yard" }, new object[] { hall.Name, hall.Description, game.RoomList[1].SDesc });
+				Character bob = game.GetCharacterByName("Bob");
+				Assert.Equal(new object[] { TestGames.Hall.ToString(), "Old.", Player.Gender.Female }, new object[] { bob.CurrentRoom, bob.Description, bob.CharGender });
+				Assert.EndsWith("Dusty.|Bob is here.|", Out(h));
+				Assert.Empty(h.Dialogs);
+			});
+		}
 	}
 }
