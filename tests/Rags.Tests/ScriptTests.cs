@@ -385,5 +385,50 @@ namespace Rags.Tests
 				Assert.Empty(h.Dialogs);
 			});
 		}
+	
+		[Fact]
+		public void VariableCommandsTakeOtherVariablesPropertiesAndRandomValuesAndDisplayEachFormat()
+		{
+			g.Add("Variables", "varname", "n", "vartype", "DOUBLE", "dNumType", 2.0);
+			g.Add("Variables", "varname", "d", "vartype", "DATETIME", "dtDateTime", "1/2/2000 10:30:00 AM");
+			g.Add("Variables", "varname", "days", "vartype", "DATETIME_ARRAY");
+			g.Add("VariableArray", "varname", "days", "RowIndex", 0, "Value", "1/2/2000 10:30:00 AM");
+			g.Add("Variables", "varname", "m", "vartype", "DOUBLE_ARRAY");
+			for (int c = 0; c < 2; c++) g.Add("VariableArray", "varname", "m", "RowIndex", 0, "ColIndex", c, "Value", "1");
+			g.Add("Variables", "varname", "r", "vartype", "DOUBLE", "dMin", "3", "dMax", "[v:n]");
+			g.Add("Variables", "varname", "s", "vartype", "STRING");
+			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
+			foreach (string o in new[] { "Room", "Character", "Timer", "Variable" })
+				g.Add("CustomProperties", "OwnerType", o, "OwnerName", o == "Room" ? TestGames.Hall.ToString() : o == "Character" ? "Bob" : o == "Timer" ? "t" : "n",
+					"Name", "p", "Value", "4");
+			Do("CT_SetNumVar", "score", "Multiply", "n");
+			Do("CT_SetNumVar", "d", "Subtract Days", "n");
+			Do("CT_SetNumVar", "d", "Set Hours To", "n");
+			Do("CT_DisplayVar", "d", "Display Date & Time");
+			Do("CT_SetNumVar", "m(0)(1)", "Add", "n");
+			Do("CT_DisplayVar", "m(0)(1)");
+			Do("CT_DisplayVar", "days(0)", "Display Weekday Only");
+			Do("CT_DisplayVar", "days(0)", "Display Time Only");
+			Do("CT_SetVarRndNum", "r");
+			Do("CT_SetVarRndEnum", "s", "Rooms");
+			Do("CT_DisplayVar", "s");
+			Do("CT_SetRoomPropertyJS", "Hall:p", "Add", "2*3");
+			Do("CT_SetCharPropertyJS", "Bob:p", "Multiply", "2+1");
+			Do("CT_SetTimerPropertyJS", "t:p", "Subtract", "1");
+			Do("CT_SetVariablePropertyJS", "n:p", "Equals", "'x' + 1");
+			Do("CT_SetVarFromRoomProperty", "n", "<CurrentRoom>:p");
+			Do("CT_SetVarFromCharacterProperty", "s", "Bob:p");
+			Do("CT_SetVarFromTimerProperty", "m(0)(0)", "t:p");
+			Do("CT_SetVarFromVariableProperty", "r", "n:p");
+			Do("CT_WriteText", "", text: "[v:score] [v:n] [v:s] [v:m(0)(0)] [v:r]");
+			Play(h =>
+			{
+				Run(h);
+				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|hall.png|10 10 12 3 3|", Out(h));
+				// r keeps its random 3: the property "x1" is no number, which only the debug window would report.
+				Assert.Equal("x1", Var(h, "n").CustomProperties[0].Value);
+				Assert.Empty(h.Dialogs);
+			});
+		}
 	}
 }
