@@ -319,6 +319,10 @@ namespace Rags.Tests
 			If("place", "PlayerIsInGroup", "And", "Outside", "", "", "PlayerIsInCharPos", "Or", "Bob", "", "");
 			If("state", "ItemStateIs", "And", "box", "Open", "", "ItemStateIs", "And", "box", "Unlocked", "", "ItemStateIs", "And", "hat", "Worn", "",
 				"ItemStateIs", "And", "key", "Unread", "", "ItemStateIs", "And", "lamp", "Visible", "");
+			foreach (string[] o in new[] { new[] { "Room", TestGames.Hall.ToString() }, new[] { "Character", "Bob" }, new[] { "Player", "" }, new[] { "Variable", "score" } })
+				g.Add("CustomProperties", "OwnerType", o[0], "OwnerName", o[1], "Name", "p", "Value", "2");
+			If("props", "CustomPropOfRoomIs", "And", "<CurrentRoom>:p", "Equals", "2", "CustomPropOfCharIs", "And", "Bob:p", "Greater Than", "1",
+				"CustomPropOfPlayerIs", "And", "p", "Less Than", "3", "CustomPropOfVariableIs", "And", "score:p", "Not Equals", "3");
 			go = g.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Hall.ToString(), "name", "<<On Player Leave>>", "actionparent", "None",
 				"bActive", 1, "InputType", "None");
 			If("north", "PlayerExitIs", "And", "North", "", "");
@@ -328,7 +332,7 @@ namespace Rags.Tests
 			Play(h =>
 			{
 				Run(h);
-				Assert.Equal("+held|-lying|+gender|+bob|-bobhere|+items|-place|+state|", Out(h));
+				Assert.Equal("+held|-lying|+gender|+bob|-bobhere|+items|-place|+state|+props|", Out(h));
 				h.Call("pbN_Click", null, EventArgs.Empty);
 				Assert.Contains("North|+north|", Out(h));
 				foreach (string typed in new[] { "LAMP", "old bob" })
