@@ -137,6 +137,49 @@ namespace Rags.Tests
 			}
 		}
 
+		// Runs the first entry of the menu that handler shows for the control named control.
+		private static void First(FormHarness h, string handler, string control, object args)
+		{
+			h.Call(handler, h.Get<Control>(control), args);
+			h.Get<ContextMenuStrip>("cmDynamic").Items[0].PerformClick();
+		}
+
+		[Fact]
+		public void EveryListAndPictureShowsItsOwnersActions()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "key", "locationtype", "InPlayer", "bVisible", 1);
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InCharacter", "locationname", "Bob", "bVisible", 1);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "', bAllowInventoryInteraction = 1");
+				Action(game, "Item", "key", "Turn");
+				Action(game, "Item", "coin", "Flip");
+				Action(game, "Character", "Bob", "Greet");
+				Action(game, "Room", TestGames.Hall.ToString(), "Look");
+				Action(game, "Player", "", "Jump");
+				game.Execute("update Actions set OwnerName = (select UniqueIdentifier from Items where Name = OwnerName) where OwnerName in ('key', 'coin')");
+				Play(game, h =>
+				{
+					Assert.True(h.Get<PictureBox>("pictureBox1").Visible);
+					MouseEventArgs right = new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0), twice = new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0);
+					AxWMPLib._WMPOCXEvents_MouseDownEvent media = new AxWMPLib._WMPOCXEvents_MouseDownEvent(2, 5, 5);
+					Menu(h, "lbInventory", 0).Items[0].PerformClick();
+					Menu(h, "lbInventory", 0, true).Items[0].PerformClick();
+					Menu(h, "lbCharacters", 0).Items[0].PerformClick();
+					Menu(h, "lbCharacters", 1, true).Items[0].PerformClick();
+					First(h, "pbRoomThumb_MouseDown", "pbRoomThumb", right);
+					First(h, "lblCurrentRoom_MouseDown", "lblCurrentRoom", right);
+					First(h, "pbRoomThumb_MouseDoubleClick", "pbRoomThumb", twice);
+					First(h, "axRoomThumb_MouseDownEvent", "axRoomThumb", media);
+					First(h, "axPlayerPortrait_MouseDownEvent", "axPlayerPortrait", media);
+					First(h, "picPlayer_MouseDoubleClick", "picPlayer", twice);
+					string echoes = string.Join("|", Array.FindAll(h.Story.Replace("\r\n", "\n").Split('\n'), l => l.Contains(" - ")));
+					Assert.Equal("key - Turn|key - Turn|Bob - Greet|coin - Flip|Room: Hall - Look|Room: Hall - Look|Room: Hall - Look|Room: Hall - Look|Player - Jump|Player - Jump", echoes);
+					Assert.Equal(10, G(h).TurnCount);
+				});
+			}
+		}
+
 		[Fact]
 		public void PromptsAskThroughTheInputDialogAndCancelStopsTheAction()
 		{
