@@ -191,16 +191,39 @@ namespace Rags.Tests
 				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoiceTitle = 'Colour?', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
 				long take = Action(game, "Player", "", "Take", "You took [input].");
 				game.Execute("update Actions set InputType = 'VisibleObject' where ID = " + take);
+				// Bob stands in the hall holding a coin: each list type takes its own entries into the grid.
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InCharacter", "locationname", "Bob", "bVisible", 1);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "', bAllowInventoryInteraction = 1");
+				long call = Action(game, "Player", "", "Call", "You called [input].");
+				long use = Action(game, "Player", "", "Use", "You used [input].");
+				game.Execute("update Actions set InputType = case name when 'Call' then 'VisibleCharacter' else 'VisibleObjectInventory' end where ID in (" + call + ", " + use + ")");
 				Play(game, h =>
 				{
-					string title = null;
+					string title = null, rows = "";
+					Func<int, Func<Form, DialogResult>> choose = row => f =>
+					{
+						DataGridView grid = ((AdditionalInputFrm)f).dgvItems;
+						foreach (DataGridViewRow r in grid.Rows) rows += r.Cells[0].Value + ",";
+						rows += "|";
+						grid.Rows[row].Selected = true;
+						return DialogResult.OK;
+					};
+					h.Answer(choose(0));
+					PlayerMenu(h).Items[3].PerformClick();
+					h.Answer(choose(2));
+					PlayerMenu(h).Items[4].PerformClick();
+					Assert.Equal("Bob,|lamp,Bob,coin,|", rows);
+					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
+					Assert.Contains("Player - Use\ncoin\nYou used coin.", h.Story.Replace("\r\n", "\n"));
 					Assert.True(h.Get<PictureBox>("pictureBox2").Visible);
 					h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "hello"; return DialogResult.OK; });
 					PlayerMenu(h).Items[0].PerformClick();
 					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; title = a.lblTitle.Text; a.dgvItems.Rows[1].Selected = true; return DialogResult.OK; });
 					PlayerMenu(h).Items[1].PerformClick();
-					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; a.dgvItems.Rows[0].Selected = true; return DialogResult.OK; });
+					rows = "";
+					h.Answer(choose(0));
 					PlayerMenu(h).Items[2].PerformClick();
+					Assert.Equal("lamp,coin,|", rows);
 					h.Answer(DialogResult.Cancel);
 					PlayerMenu(h).Items[1].PerformClick();
 					string story = h.Story.Replace("\r\n", "\n");
