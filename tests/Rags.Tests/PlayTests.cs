@@ -249,27 +249,36 @@ namespace Rags.Tests
 			{
 				long pick = Action(game, "Player", "", "Pick", "You picked [input].");
 				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
-				game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", pick.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
+				// A list type draws the entries of its lists: Bob stands in the hall.
+				long call = Action(game, "Player", "", "Call", "You called [input].");
+				game.Execute("update Actions set InputType = 'VisibleCharacter' where ID = " + call);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "'");
+				foreach (long action in new[] { pick, call })
+					game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", action.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
 				Play(game, h =>
 				{
 					PictureBox main = h.Get<PictureBox>("pbMainPic");
-					int choices = 0;
-					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is "red".
-					System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
-					clicker.Tick += delegate
+					string choices = "";
+					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is taken.
+					for (int item = 0; item < 2; item++)
 					{
-						clicker.Stop();
-						choices = ((GamePicture)main.Tag).Choices.Count;
-						for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+						System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
+						clicker.Tick += delegate
 						{
-							Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
-							h.Call("pbMainPic_Click", main, EventArgs.Empty);
-						}
-					};
-					clicker.Start();
-					PlayerMenu(h).Items[0].PerformClick();
-					Assert.Equal(4, choices);
+							clicker.Stop();
+							choices += string.Join(",", ((GamePicture)main.Tag).Choices) + "|";
+							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+							{
+								Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
+								h.Call("pbMainPic_Click", main, EventArgs.Empty);
+							}
+						};
+						clicker.Start();
+						PlayerMenu(h).Items[item].PerformClick();
+					}
+					Assert.Equal("Please make a selection:,red,green,Cancel|Please make a selection:,Bob,Cancel|", choices);
 					Assert.Contains("You picked red.", h.Story);
+					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
 				});
 			}
 		}
