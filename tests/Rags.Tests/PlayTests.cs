@@ -312,6 +312,21 @@ namespace Rags.Tests
 					Assert.Contains("You died.", h.Story);
 					Assert.DoesNotContain("Not shown.", h.Story);
 					Assert.Null(G(h));
+					// Close the game: unloaded, nothing else is shown.
+					h.OpenFromCommandLine(game.FileName);
+					h.Answer(DialogResult.No);
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Pump(300);
+					Assert.Null(G(h));
+					Assert.False(h.Get<Panel>("panel4").Enabled);
+					Assert.Equal(3, h.Dialogs.Count);
+					// Quit: the window closes without asking to save.
+					h.OpenFromCommandLine(game.FileName);
+					h.Answer(DialogResult.Yes);
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Pump(300);
+					Assert.True(h.Form.IsDisposed);
+					Assert.Equal(4, h.Dialogs.Count);
 				});
 			}
 		}
