@@ -117,10 +117,27 @@ namespace Rags.Tests
 				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Polish", "actionparent", "Examine", "bActive", 1, "InputType", "None");
 				Action(game, "Item", TestGames.Lamp.ToString(), "<<On Player Enter>>");
 				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Light", "overridename", "Light ([v: score])", "actionparent", "None", "bActive", 1, "InputType", "None");
+				// Smell checks every condition: one that passes is enough, each runs its own branch.
+				long smell = Action(game, "Item", TestGames.Lamp.ToString(), "Smell", "Smelled.");
+				game.Execute("update Actions set bConditionFailOnFirst = 0 where ID = " + smell);
+				game.Add("Commands", "ActionID", smell, "Branch", "Fail", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "No smell.");
+				for (int i = 1; i <= 2; i++)
+				{
+					long c = game.Add("Conditions", "ActionID", smell, "Branch", "Conditions", "Position", i, "conditionname", "c" + i);
+					game.Add("Checks", "ConditionID", c, "CondType", "ExpressionIs", "CkType", "And", "ConditionStep2", "score", "ConditionStep3", "Equals", "ConditionStep4", i == 1 ? "5" : "9");
+					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Pass", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Is " + i + ".");
+					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Fail", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Not " + i + ".");
+				}
 				Play(game, h =>
 				{
+					Menu(h, "lbRoomObjects", 0).Items[2].PerformClick();
+					Assert.EndsWith("Smell\nIs 1.\nNot 2.\nSmelled.\n", h.Story.Replace("\r\n", "\n"));
+					G(h).GetVariableByName("score").dNumType = 3;
+					Menu(h, "lbRoomObjects", 0).Items[2].PerformClick();
+					Assert.EndsWith("Smell\nNot 1.\nNot 2.\nNo smell.\n", h.Story.Replace("\r\n", "\n"));
+					G(h).GetVariableByName("score").dNumType = 5;
 					ContextMenuStrip menu = Menu(h, "lbRoomObjects", 0);
-					Assert.Equal(2, menu.Items.Count);
+					Assert.Equal(3, menu.Items.Count);
 					ToolStripMenuItem examine = (ToolStripMenuItem)menu.Items[0];
 					Assert.Equal("Examine", examine.Text);
 					Assert.Equal("Polish", examine.DropDownItems[0].Text);
@@ -128,7 +145,7 @@ namespace Rags.Tests
 					examine.PerformClick();
 					string story = h.Story.Replace("\r\n", "\n");
 					Assert.Contains("lamp - Examine\nThe lamp glows.\nIt lights the hall.\nYou look at the lamp.", story);
-					Assert.Equal(1, G(h).TurnCount);
+					Assert.Equal(3, G(h).TurnCount);
 					// The score is 3 now: the condition fails, its fail command runs and then the action's fail list (empty).
 					h.Get<Game>("game_0").GetVariableByName("score").dNumType = 3;
 					Menu(h, "lbRoomObjects", 0, true).Items[0].PerformClick();
