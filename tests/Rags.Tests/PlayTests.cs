@@ -277,7 +277,8 @@ namespace Rags.Tests
 					PictureBox main = h.Get<PictureBox>("pbMainPic");
 					string choices = "";
 					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is taken.
-					for (int item = 0; item < 2; item++)
+					// The third time, up from the bottom: Cancel ends the action.
+					for (int item = 0; item < 3; item++)
 					{
 						System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
 						clicker.Tick += delegate
@@ -286,14 +287,15 @@ namespace Rags.Tests
 							choices += string.Join(",", ((GamePicture)main.Tag).Choices) + "|";
 							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
 							{
-								Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
+								Cursor.Position = main.PointToScreen(new Point(main.Width / 2, item == 2 ? main.Height - y : y));
 								h.Call("pbMainPic_Click", main, EventArgs.Empty);
 							}
 						};
 						clicker.Start();
-						PlayerMenu(h).Items[item].PerformClick();
+						PlayerMenu(h).Items[item % 2].PerformClick();
 					}
-					Assert.Equal("Please make a selection:,red,green,Cancel|Please make a selection:,Bob,Cancel|", choices);
+					Assert.Equal("Please make a selection:,red,green,Cancel|Please make a selection:,Bob,Cancel|Please make a selection:,red,green,Cancel|", choices);
+					Assert.EndsWith("Player - Pick\n", h.Story.Replace("\r\n", "\n"));
 					Assert.Contains("You picked red.", h.Story);
 					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
 				});
