@@ -128,8 +128,17 @@ namespace Rags.Tests
 					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Pass", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Is " + i + ".");
 					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Fail", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Not " + i + ".");
 				}
+				// Count stops on the first failure; its loop runs its pass commands itself, once per pass.
+				long count = Action(game, "Item", TestGames.Lamp.ToString(), "Count");
+				game.Execute("update Actions set bConditionFailOnFirst = 1 where ID = " + count);
+				long loop = game.Add("Conditions", "ActionID", count, "Branch", "Conditions", "Position", 1, "conditionname", "loop");
+				game.Add("Checks", "ConditionID", loop, "CondType", "LoopWhile", "CkType", "And", "ConditionStep2", "score", "ConditionStep3", "Less Than", "ConditionStep4", "8");
+				game.Add("Commands", "ActionID", count, "ParentID", loop, "Branch", "Pass", "Position", 1, "cmdtype", "CT_SetIntVar", "CommandPart2", "score", "CommandPart3", "Add", "CommandPart4", "1");
 				Play(game, h =>
 				{
+					Menu(h, "lbRoomObjects", 0).Items[3].PerformClick();
+					Assert.Equal(8, G(h).GetVariableByName("score").dNumType);
+					G(h).GetVariableByName("score").dNumType = 5;
 					Menu(h, "lbRoomObjects", 0).Items[2].PerformClick();
 					Assert.EndsWith("Smell\nIs 1.\nNot 2.\nSmelled.\n", h.Story.Replace("\r\n", "\n"));
 					G(h).GetVariableByName("score").dNumType = 3;
@@ -137,7 +146,7 @@ namespace Rags.Tests
 					Assert.EndsWith("Smell\nNot 1.\nNot 2.\nNo smell.\n", h.Story.Replace("\r\n", "\n"));
 					G(h).GetVariableByName("score").dNumType = 5;
 					ContextMenuStrip menu = Menu(h, "lbRoomObjects", 0);
-					Assert.Equal(3, menu.Items.Count);
+					Assert.Equal(4, menu.Items.Count);
 					ToolStripMenuItem examine = (ToolStripMenuItem)menu.Items[0];
 					Assert.Equal("Examine", examine.Text);
 					Assert.Equal("Polish", examine.DropDownItems[0].Text);
@@ -145,7 +154,7 @@ namespace Rags.Tests
 					examine.PerformClick();
 					string story = h.Story.Replace("\r\n", "\n");
 					Assert.Contains("lamp - Examine\nThe lamp glows.\nIt lights the hall.\nYou look at the lamp.", story);
-					Assert.Equal(3, G(h).TurnCount);
+					Assert.Equal(4, G(h).TurnCount);
 					// The score is 3 now: the condition fails, its fail command runs and then the action's fail list (empty).
 					h.Get<Game>("game_0").GetVariableByName("score").dNumType = 3;
 					Menu(h, "lbRoomObjects", 0, true).Items[0].PerformClick();
