@@ -117,10 +117,36 @@ namespace Rags.Tests
 				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Polish", "actionparent", "Examine", "bActive", 1, "InputType", "None");
 				Action(game, "Item", TestGames.Lamp.ToString(), "<<On Player Enter>>");
 				game.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Light", "overridename", "Light ([v: score])", "actionparent", "None", "bActive", 1, "InputType", "None");
+				// Smell checks every condition: one that passes is enough, each runs its own branch.
+				long smell = Action(game, "Item", TestGames.Lamp.ToString(), "Smell", "Smelled.");
+				game.Execute("update Actions set bConditionFailOnFirst = 0 where ID = " + smell);
+				game.Add("Commands", "ActionID", smell, "Branch", "Fail", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "No smell.");
+				for (int i = 1; i <= 2; i++)
+				{
+					long c = game.Add("Conditions", "ActionID", smell, "Branch", "Conditions", "Position", i, "conditionname", "c" + i);
+					game.Add("Checks", "ConditionID", c, "CondType", "ExpressionIs", "CkType", "And", "ConditionStep2", "score", "ConditionStep3", "Equals", "ConditionStep4", i == 1 ? "5" : "9");
+					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Pass", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Is " + i + ".");
+					game.Add("Commands", "ActionID", smell, "ParentID", c, "Branch", "Fail", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "Not " + i + ".");
+				}
+				// Count stops on the first failure; its loop runs its pass commands itself, once per pass.
+				long count = Action(game, "Item", TestGames.Lamp.ToString(), "Count");
+				game.Execute("update Actions set bConditionFailOnFirst = 1 where ID = " + count);
+				long loop = game.Add("Conditions", "ActionID", count, "Branch", "Conditions", "Position", 1, "conditionname", "loop");
+				game.Add("Checks", "ConditionID", loop, "CondType", "LoopWhile", "CkType", "And", "ConditionStep2", "score", "ConditionStep3", "Less Than", "ConditionStep4", "8");
+				game.Add("Commands", "ActionID", count, "ParentID", loop, "Branch", "Pass", "Position", 1, "cmdtype", "CT_SetIntVar", "CommandPart2", "score", "CommandPart3", "Add", "CommandPart4", "1");
 				Play(game, h =>
 				{
+					Menu(h, "lbRoomObjects", 0).Items[3].PerformClick();
+					Assert.Equal(8, G(h).GetVariableByName("score").dNumType);
+					G(h).GetVariableByName("score").dNumType = 5;
+					Menu(h, "lbRoomObjects", 0).Items[2].PerformClick();
+					Assert.EndsWith("Smell\nIs 1.\nNot 2.\nSmelled.\n", h.Story.Replace("\r\n", "\n"));
+					G(h).GetVariableByName("score").dNumType = 3;
+					Menu(h, "lbRoomObjects", 0).Items[2].PerformClick();
+					Assert.EndsWith("Smell\nNot 1.\nNot 2.\nNo smell.\n", h.Story.Replace("\r\n", "\n"));
+					G(h).GetVariableByName("score").dNumType = 5;
 					ContextMenuStrip menu = Menu(h, "lbRoomObjects", 0);
-					Assert.Equal(2, menu.Items.Count);
+					Assert.Equal(4, menu.Items.Count);
 					ToolStripMenuItem examine = (ToolStripMenuItem)menu.Items[0];
 					Assert.Equal("Examine", examine.Text);
 					Assert.Equal("Polish", examine.DropDownItems[0].Text);
@@ -128,11 +154,54 @@ namespace Rags.Tests
 					examine.PerformClick();
 					string story = h.Story.Replace("\r\n", "\n");
 					Assert.Contains("lamp - Examine\nThe lamp glows.\nIt lights the hall.\nYou look at the lamp.", story);
-					Assert.Equal(1, G(h).TurnCount);
+					Assert.Equal(4, G(h).TurnCount);
 					// The score is 3 now: the condition fails, its fail command runs and then the action's fail list (empty).
 					h.Get<Game>("game_0").GetVariableByName("score").dNumType = 3;
 					Menu(h, "lbRoomObjects", 0, true).Items[0].PerformClick();
 					Assert.EndsWith("lamp - Examine\nThe lamp is dark.\n", h.Story.Replace("\r\n", "\n"));
+				});
+			}
+		}
+
+		// Runs the first entry of the menu that handler shows for the control named control.
+		private static void First(FormHarness h, string handler, string control, object args)
+		{
+			h.Call(handler, h.Get<Control>(control), args);
+			h.Get<ContextMenuStrip>("cmDynamic").Items[0].PerformClick();
+		}
+
+		[Fact]
+		public void EveryListAndPictureShowsItsOwnersActions()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "key", "locationtype", "InPlayer", "bVisible", 1);
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InCharacter", "locationname", "Bob", "bVisible", 1);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "', bAllowInventoryInteraction = 1");
+				Action(game, "Item", "key", "Turn");
+				Action(game, "Item", "coin", "Flip");
+				Action(game, "Character", "Bob", "Greet");
+				Action(game, "Room", TestGames.Hall.ToString(), "Look");
+				Action(game, "Player", "", "Jump");
+				game.Execute("update Actions set OwnerName = (select UniqueIdentifier from Items where Name = OwnerName) where OwnerName in ('key', 'coin')");
+				Play(game, h =>
+				{
+					Assert.True(h.Get<PictureBox>("pictureBox1").Visible);
+					MouseEventArgs right = new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0), twice = new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0);
+					AxWMPLib._WMPOCXEvents_MouseDownEvent media = new AxWMPLib._WMPOCXEvents_MouseDownEvent(2, 5, 5);
+					Menu(h, "lbInventory", 0).Items[0].PerformClick();
+					Menu(h, "lbInventory", 0, true).Items[0].PerformClick();
+					Menu(h, "lbCharacters", 0).Items[0].PerformClick();
+					Menu(h, "lbCharacters", 1, true).Items[0].PerformClick();
+					First(h, "pbRoomThumb_MouseDown", "pbRoomThumb", right);
+					First(h, "lblCurrentRoom_MouseDown", "lblCurrentRoom", right);
+					First(h, "pbRoomThumb_MouseDoubleClick", "pbRoomThumb", twice);
+					First(h, "axRoomThumb_MouseDownEvent", "axRoomThumb", media);
+					First(h, "axPlayerPortrait_MouseDownEvent", "axPlayerPortrait", media);
+					First(h, "picPlayer_MouseDoubleClick", "picPlayer", twice);
+					string echoes = string.Join("|", Array.FindAll(h.Story.Replace("\r\n", "\n").Split('\n'), l => l.Contains(" - ")));
+					Assert.Equal("key - Turn|key - Turn|Bob - Greet|coin - Flip|Room: Hall - Look|Room: Hall - Look|Room: Hall - Look|Room: Hall - Look|Player - Jump|Player - Jump", echoes);
+					Assert.Equal(10, G(h).TurnCount);
 				});
 			}
 		}
@@ -148,16 +217,39 @@ namespace Rags.Tests
 				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoiceTitle = 'Colour?', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
 				long take = Action(game, "Player", "", "Take", "You took [input].");
 				game.Execute("update Actions set InputType = 'VisibleObject' where ID = " + take);
+				// Bob stands in the hall holding a coin: each list type takes its own entries into the grid.
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InCharacter", "locationname", "Bob", "bVisible", 1);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "', bAllowInventoryInteraction = 1");
+				long call = Action(game, "Player", "", "Call", "You called [input].");
+				long use = Action(game, "Player", "", "Use", "You used [input].");
+				game.Execute("update Actions set InputType = case name when 'Call' then 'VisibleCharacter' else 'VisibleObjectInventory' end where ID in (" + call + ", " + use + ")");
 				Play(game, h =>
 				{
-					string title = null;
+					string title = null, rows = "";
+					Func<int, Func<Form, DialogResult>> choose = row => f =>
+					{
+						DataGridView grid = ((AdditionalInputFrm)f).dgvItems;
+						foreach (DataGridViewRow r in grid.Rows) rows += r.Cells[0].Value + ",";
+						rows += "|";
+						grid.Rows[row].Selected = true;
+						return DialogResult.OK;
+					};
+					h.Answer(choose(0));
+					PlayerMenu(h).Items[3].PerformClick();
+					h.Answer(choose(2));
+					PlayerMenu(h).Items[4].PerformClick();
+					Assert.Equal("Bob,|lamp,Bob,coin,|", rows);
+					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
+					Assert.Contains("Player - Use\ncoin\nYou used coin.", h.Story.Replace("\r\n", "\n"));
 					Assert.True(h.Get<PictureBox>("pictureBox2").Visible);
 					h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "hello"; return DialogResult.OK; });
 					PlayerMenu(h).Items[0].PerformClick();
 					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; title = a.lblTitle.Text; a.dgvItems.Rows[1].Selected = true; return DialogResult.OK; });
 					PlayerMenu(h).Items[1].PerformClick();
-					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; a.dgvItems.Rows[0].Selected = true; return DialogResult.OK; });
+					rows = "";
+					h.Answer(choose(0));
 					PlayerMenu(h).Items[2].PerformClick();
+					Assert.Equal("lamp,coin,|", rows);
 					h.Answer(DialogResult.Cancel);
 					PlayerMenu(h).Items[1].PerformClick();
 					string story = h.Story.Replace("\r\n", "\n");
@@ -183,27 +275,38 @@ namespace Rags.Tests
 			{
 				long pick = Action(game, "Player", "", "Pick", "You picked [input].");
 				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
-				game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", pick.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
+				// A list type draws the entries of its lists: Bob stands in the hall.
+				long call = Action(game, "Player", "", "Call", "You called [input].");
+				game.Execute("update Actions set InputType = 'VisibleCharacter' where ID = " + call);
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "'");
+				foreach (long action in new[] { pick, call })
+					game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", action.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
 				Play(game, h =>
 				{
 					PictureBox main = h.Get<PictureBox>("pbMainPic");
-					int choices = 0;
-					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is "red".
-					System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
-					clicker.Tick += delegate
+					string choices = "";
+					// While the action waits, click down the picture from the top: the title picks nothing, the next entry is taken.
+					// The third time, up from the bottom: Cancel ends the action.
+					for (int item = 0; item < 3; item++)
 					{
-						clicker.Stop();
-						choices = ((GamePicture)main.Tag).Choices.Count;
-						for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+						System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
+						clicker.Tick += delegate
 						{
-							Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
-							h.Call("pbMainPic_Click", main, EventArgs.Empty);
-						}
-					};
-					clicker.Start();
-					PlayerMenu(h).Items[0].PerformClick();
-					Assert.Equal(4, choices);
+							clicker.Stop();
+							choices += string.Join(",", ((GamePicture)main.Tag).Choices) + "|";
+							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+							{
+								Cursor.Position = main.PointToScreen(new Point(main.Width / 2, item == 2 ? main.Height - y : y));
+								h.Call("pbMainPic_Click", main, EventArgs.Empty);
+							}
+						};
+						clicker.Start();
+						PlayerMenu(h).Items[item % 2].PerformClick();
+					}
+					Assert.Equal("Please make a selection:,red,green,Cancel|Please make a selection:,Bob,Cancel|Please make a selection:,red,green,Cancel|", choices);
+					Assert.EndsWith("Player - Pick\n", h.Story.Replace("\r\n", "\n"));
 					Assert.Contains("You picked red.", h.Story);
+					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
 				});
 			}
 		}
@@ -237,6 +340,21 @@ namespace Rags.Tests
 					Assert.Contains("You died.", h.Story);
 					Assert.DoesNotContain("Not shown.", h.Story);
 					Assert.Null(G(h));
+					// Close the game: unloaded, nothing else is shown.
+					h.OpenFromCommandLine(game.FileName);
+					h.Answer(DialogResult.No);
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Pump(300);
+					Assert.Null(G(h));
+					Assert.False(h.Get<Panel>("panel4").Enabled);
+					Assert.Equal(3, h.Dialogs.Count);
+					// Quit: the window closes without asking to save.
+					h.OpenFromCommandLine(game.FileName);
+					h.Answer(DialogResult.Yes);
+					PlayerMenu(h).Items[2].PerformClick();
+					h.Pump(300);
+					Assert.True(h.Form.IsDisposed);
+					Assert.Equal(4, h.Dialogs.Count);
 				});
 			}
 		}
