@@ -434,5 +434,66 @@ namespace Rags.Tests
 				Assert.Empty(h.Dialogs);
 			});
 		}
-	}
+	
+		[Fact]
+		public void SelfCommandsActOnTheItemTheActionRunsOnAndLocationCommandsMoveItemsThePlayerAndExits()
+		{
+			const string self = "00000000-0000-0000-0000-000000000004";
+			string box = Guid.NewGuid().ToString(), chest = Guid.NewGuid().ToString();
+			g.Add("Items", "UniqueIdentifier", box, "Name", "box", "locationtype", "InLocation", "locationname", TestGames.Garden.ToString(), "bContainer", 1, "bOpen", 1);
+			g.Add("Items", "UniqueIdentifier", chest, "Name", "chest", "locationtype", "InLocation", "locationname", TestGames.Garden.ToString(), "bContainer", 1);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InObject", "locationname", box);
+			g.Add("Exits", "RoomID", TestGames.Garden.ToString(), "Direction", "East", "bActive", 0, "DestinationRoom", "", "PortalObjectName", "<None>");
+			g.Add("Variables", "varname", "s", "vartype", "STRING");
+			g.Execute("update Characters set CharPortrait = 'hall.png'");
+			foreach (string[] a in new[] { new[] { "Room", TestGames.Hall.ToString(), "Look-up" }, new[] { "Player", "", "Sing" }, new[] { "Character", "Bob", "Talk" } })
+				g.Add("Actions", "OwnerType", a[0], "OwnerName", a[1], "name", a[2], "actionparent", "None", "bActive", 1, "InputType", "None");
+			go = g.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Use", "actionparent", "None", "bActive", 1, "InputType", "None");
+			If("mine", "CustomPropOfItemIs", "And", "<Self>:fuel", "Equals", "full");
+			Do("CT_SetVarFromItemProperty", "s", "<Self>:fuel");
+			Do("CT_SetItemInWorld", self, "box");
+			Do("CT_ChangePlayerInToItem", "box", "chest");
+			Cmd(If("in", "ForeachObjectInContainerDo", "And", chest, "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetItemCarry", self);
+			Do("CT_SetAllItemsInRoom", "Bob");
+			Cmd(If("bob", "ForeachObjectInCharDo", "And", "Bob", "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetAllItemsInCharacter", "Bob");
+			Do("CT_SetAllItemsInVoid", TestGames.Garden.ToString());
+			Do("CT_TeleportToItemInRoom", TestGames.Lamp.ToString());
+			Do("CT_SetAllItemsInCurrentRoom", Room.CurrentRoomGuid.ToString());
+			Do("CT_SetItemInPlayer", self, "Invisible");
+			Cmd(If("all", "ForeachObjectDo", "And", "", "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetShowRoom", "Hall");
+			Do("CT_SetExitDestination", "Garden", "South", "<None>");
+			Do("CT_SetExitDestination", "Garden", "East", TestGames.Hall.ToString());
+			Do("CT_SetPlayerCharacter", "Bob");
+			Do("CT_SetCharNameOverride", "Bob", "", "Old Bob");
+			Do("CT_SetRoomActionActive", "Hall", "Look-up-Inactive");
+			Do("CT_SetPlayerActionActive", "", "Sing-Inactive");
+			Do("CT_SetCharActionActive", "Bob", "Talk-Inactive");
+			Play(h =>
+			{
+				Game game = Game(h);
+				GameObject lamp = game.GetObjectByNameOld("lamp");
+				h.Get<RichTextBox>("rtMain").Clear();
+				object[] args = { lamp.GetActionByName("Use"), lamp };
+				h.Call("method_36", args);
+				h.Pump(50);
+				Assert.Equal("+mine|+in|<coin>|+in|<lamp>|+bob|<lamp>|||You can see a lamp|Bob is here.|+all|<box>|+all|<chest>|+all|<coin>|+all|<lamp>|A long hall.|", Out(h));
+				GameObject coin = game.GetObjectByNameOld("coin");
+				Assert.Equal(new object[] { "full", GameObject.LocationType.IN_PLAYER, false, GameObject.LocationType.IN_OBJECT, chest, TestGames.Garden },
+					new object[] { Var(h, "s").sString, lamp.locationtype, lamp.bVisible, coin.locationtype, coin.locationname, game.ThePlayer.CurrentRoom.UniqueID });
+				Func<string, Exit> exit = d => System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<Exit>(game.ThePlayer.CurrentRoom.Exits), e => e.Direction.ToString() == d);
+				Exit south = exit("South"), east = exit("East");
+				Assert.Equal(new object[] { "", false, TestGames.Hall.ToString(), true }, new object[] { south.DestinationRoom, south.bActive, east.DestinationRoom, east.bActive });
+				Assert.Equal(new[] { false, true }, new[] { h.Get<PictureBox>("pbS").Visible, h.Get<PictureBox>("pbE").Visible });
+				Assert.Equal("Hall", h.Get<ToolTip>("toolTip_0").GetToolTip(h.Get<PictureBox>("pbE")));
+				Assert.Equal("hall.png", ((GamePicture)h.Get<PictureBox>("pbMainPic").Tag).TheName);
+				Assert.Contains("Old Bob", h.Get<ListBox>("lbCharacters").Items[0].ToString());
+				Assert.Equal(new[] { false, false, false }, new[] { game.RoomList[0].GetActionByName("Look-up").bActive,
+					game.ThePlayer.GetActionByName("Sing").bActive, game.GetCharacterByName("Bob").GetActionByName("Talk").bActive });
+				Assert.Empty(h.Dialogs);
+			});
+		}
+}
 }
