@@ -319,10 +319,12 @@ namespace Rags.Tests
 			If("place", "PlayerIsInGroup", "And", "Outside", "", "", "PlayerIsInCharPos", "Or", "Bob", "", "");
 			If("state", "ItemStateIs", "And", "box", "Open", "", "ItemStateIs", "And", "box", "Unlocked", "", "ItemStateIs", "And", "hat", "Worn", "",
 				"ItemStateIs", "And", "key", "Unread", "", "ItemStateIs", "And", "lamp", "Visible", "");
-			foreach (string[] o in new[] { new[] { "Room", TestGames.Hall.ToString() }, new[] { "Character", "Bob" }, new[] { "Player", "" }, new[] { "Variable", "score" } })
+			foreach (string[] o in new[] { new[] { "Room", TestGames.Hall.ToString() }, new[] { "Character", "Bob" }, new[] { "Player", "" }, new[] { "Variable", "score" }, new[] { "Timer", "t" } })
 				g.Add("CustomProperties", "OwnerType", o[0], "OwnerName", o[1], "Name", "p", "Value", "2");
 			If("props", "CustomPropOfRoomIs", "And", "<CurrentRoom>:p", "Equals", "2", "CustomPropOfCharIs", "And", "Bob:p", "Greater Than", "1",
-				"CustomPropOfPlayerIs", "And", "p", "Less Than", "3", "CustomPropOfVariableIs", "And", "score:p", "Not Equals", "3");
+				"CustomPropOfPlayerIs", "And", "p", "Less Than", "3", "CustomPropOfVariableIs", "And", "score:p", "Not Equals", "3",
+				"CustomPropOfTimerIs", "And", "t:p", "Equals", "2");
+			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
 			go = g.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Hall.ToString(), "name", "<<On Player Leave>>", "actionparent", "None",
 				"bActive", 1, "InputType", "None");
 			If("north", "PlayerExitIs", "And", "North", "", "");
@@ -402,8 +404,8 @@ namespace Rags.Tests
 			g.Add("Variables", "varname", "r", "vartype", "DOUBLE", "dMin", "3", "dMax", "[v:n]");
 			g.Add("Variables", "varname", "s", "vartype", "STRING");
 			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
-			foreach (string o in new[] { "Room", "Character", "Timer", "Variable" })
-				g.Add("CustomProperties", "OwnerType", o, "OwnerName", o == "Room" ? TestGames.Hall.ToString() : o == "Character" ? "Bob" : o == "Timer" ? "t" : "n",
+			foreach (string o in new[] { "Room", "Character", "Timer", "Variable", "Player" })
+				g.Add("CustomProperties", "OwnerType", o, "OwnerName", o == "Room" ? TestGames.Hall.ToString() : o == "Character" ? "Bob" : o == "Timer" ? "t" : o == "Variable" ? "n" : "",
 					"Name", "p", "Value", "4");
 			Do("CT_SetNumVar", "score", "Multiply", "n");
 			Do("CT_SetNumVar", "d", "Subtract Days", "n");
@@ -413,6 +415,8 @@ namespace Rags.Tests
 			Do("CT_DisplayVar", "m(0)(1)");
 			Do("CT_DisplayVar", "days(0)", "Display Weekday Only");
 			Do("CT_DisplayVar", "days(0)", "Display Time Only");
+			Do("CT_DisplayVar", "days(0)", "Display Date Only");
+			Do("CT_SetNumVar", "d", "Equals", "n");
 			Do("CT_SetVarRndNum", "r");
 			Do("CT_SetVarRndEnum", "s", "Rooms");
 			Do("CT_DisplayVar", "s");
@@ -421,6 +425,8 @@ namespace Rags.Tests
 			Do("CT_SetTimerPropertyJS", "t:p", "Subtract", "1");
 			Do("CT_SetVariablePropertyJS", "n:p", "Equals", "'x' + 1");
 			Do("CT_SetVarFromRoomProperty", "n", "<CurrentRoom>:p");
+			Do("CT_SetNumVar", "score", "Divide", "n");
+			Do("CT_SetVarFromPlayerProperty", "r", "p");
 			Do("CT_SetVarFromCharacterProperty", "s", "Bob:p");
 			Do("CT_SetVarFromTimerProperty", "m(0)(0)", "t:p");
 			Do("CT_SetVarFromVariableProperty", "r", "n:p");
@@ -428,10 +434,12 @@ namespace Rags.Tests
 			Play(h =>
 			{
 				Run(h);
-				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|hall.png|10 10 12 3 3|", Out(h));
-				// r keeps its random 3: the property "x1" is no number, which only the debug window would report.
+				
+				// r keeps the player's 4: the property "x1" is no number, which only the debug window would report.
+				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|Sunday, January, 02 2000|hall.png|1 10 12 3 4|", Out(h));
 				Assert.Equal("x1", Var(h, "n").CustomProperties[0].Value);
-				Assert.Empty(h.Dialogs);
+				// A date set "Equals" another variable's number is no cast .NET makes: the command is reported.
+				Assert.Contains("error in this command:CT_SetNumVar", Assert.Single(h.Dialogs));
 			});
 		}
 	
