@@ -503,5 +503,34 @@ namespace Rags.Tests
 				Assert.Empty(h.Dialogs);
 			});
 		}
+
+		[Fact]
+		public void InputCommandsAskForANumberUntilOneIsGivenAndChoiceCommandsTakeTheChosenRowOrText()
+		{
+			foreach (string v in new[] { "a", "b", "c" }) g.Add("Variables", "varname", v, "vartype", "STRING");
+			Do("CT_GetUserInput", "Text", "score", "How many?");
+			foreach (string[] c in new[] { new[] { "CT_GetUserInput", "Custom", "score", "3\n4" }, new[] { "CT_GetUserChoice", "Custom", "a", "red\nblue" } })
+				g.Add("Commands", "ActionID", go, "Branch", "Pass", "Position", ++position, "cmdtype", c[0], "CommandPart2", c[1], "CommandPart3", c[2], "CustomChoices", c[3]);
+			Do("CT_GetUserChoice", "Objects", "b", "Which?");
+			Do("CT_GetUserChoice", "Text", "c");
+			Do("CT_GetUserInput", "Text", "score");
+			Do("CT_WriteText", "", text: "not reached");
+			Play(h =>
+			{
+				Func<string, int, Func<Form, DialogResult>> answer = (text, row) => f =>
+				{
+					var d = (AdditionalInputFrm)f;
+					if (text == null) d.dgvItems.Rows[row].Selected = true; else d.txtInput.Text = text;
+					return DialogResult.OK;
+				};
+				foreach (var a in new[] { answer("x", 0), f => DialogResult.OK, answer("7", 0), answer(null, 1), answer(null, 1), answer(null, 0), answer("hi", 0) })
+					h.Answer(a);
+				Run(h);
+				Assert.Equal(new object[] { 4.0, "blue", "lamp", "hi" }, new object[] { Var(h, "score").dNumType, Var(h, "a").sString, Var(h, "b").sString, Var(h, "c").sString });
+				// A word is refused until a number is given; the last dialog, cancelled, drops the rest of the list.
+				Assert.Equal(new[] { 8, 1 }, new[] { h.Dialogs.Count, h.Dialogs.IndexOf("Sorry, you must enter a valid number.") });
+				Assert.Equal("", Out(h));
+			});
+		}
 }
 }
