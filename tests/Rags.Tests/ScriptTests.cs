@@ -278,6 +278,14 @@ namespace Rags.Tests
 			Do("CT_SetPlayerPropertyJS", "hp", "Add", "2*2");
 			Do("CT_ActionActive", "lamp", "Examine-Inactive");
 			Do("CT_WriteToDebug", "", text: "debug only");
+			Do("CT_SetPlayerName", "", "", "Zoe [v:score]");
+			Do("CT_SetPlayerGender", "male");
+			Do("CT_SetPlayerDesc", "", text: "Tall.");
+			Do("CT_ShowPlayerDesc", "");
+			foreach (string[] c in new[] { new[] { "CT_AddChoice2", "red" }, new[] { "CT_AddChoice2", "red" }, new[] { "CT_AddChoice2", "blue" }, new[] { "CT_RemoveChoice2", "red" } })
+				Do(c[0], "Obj:lamp:Examine", text: c[1]);
+			Do("CT_AddChoice2", "Player:Go", text: "z");
+			Do("CT_AddChoice", "Player:Go");
 			Play(h =>
 			{
 				Run(h);
@@ -290,7 +298,9 @@ namespace Rags.Tests
 				Assert.Equal("half Ann", lamp.CustomProperties[0].Value);
 				Assert.Equal("7", game.ThePlayer.CustomProperties[0].Value);
 				Assert.False(lamp.GetActionByName("Examine").bActive);
-				Assert.DoesNotContain("debug only", h.Story);
+				Assert.Equal("Tall.|", Out(h));
+				Assert.Equal(new object[] { "Zoe 5", Player.Gender.Male, "blue", 0 }, new object[] { game.ThePlayer.Name, game.ThePlayer.PlayerGender,
+					string.Join(",", lamp.GetActionByName("Examine").CustomChoices), game.ThePlayer.GetActionByName("Go").CustomChoices.Count });
 				// An unknown room and an unknown character are reported.
 				Assert.Equal(2, h.Dialogs.Count);
 				Assert.Contains("Could not locate a room called Cellar", h.Dialogs[0]);
