@@ -278,6 +278,14 @@ namespace Rags.Tests
 			Do("CT_SetPlayerPropertyJS", "hp", "Add", "2*2");
 			Do("CT_ActionActive", "lamp", "Examine-Inactive");
 			Do("CT_WriteToDebug", "", text: "debug only");
+			Do("CT_SetPlayerName", "", "", "Zoe [v:score]");
+			Do("CT_SetPlayerGender", "male");
+			Do("CT_SetPlayerDesc", "", text: "Tall.");
+			Do("CT_ShowPlayerDesc", "");
+			foreach (string[] c in new[] { new[] { "CT_AddChoice2", "red" }, new[] { "CT_AddChoice2", "red" }, new[] { "CT_AddChoice2", "blue" }, new[] { "CT_RemoveChoice2", "red" } })
+				Do(c[0], "Obj:lamp:Examine", text: c[1]);
+			Do("CT_AddChoice2", "Player:Go", text: "z");
+			Do("CT_AddChoice", "Player:Go");
 			Play(h =>
 			{
 				Run(h);
@@ -290,7 +298,9 @@ namespace Rags.Tests
 				Assert.Equal("half Ann", lamp.CustomProperties[0].Value);
 				Assert.Equal("7", game.ThePlayer.CustomProperties[0].Value);
 				Assert.False(lamp.GetActionByName("Examine").bActive);
-				Assert.DoesNotContain("debug only", h.Story);
+				Assert.Equal("Tall.|", Out(h));
+				Assert.Equal(new object[] { "Zoe 5", Player.Gender.Male, "blue", 0 }, new object[] { game.ThePlayer.Name, game.ThePlayer.PlayerGender,
+					string.Join(",", lamp.GetActionByName("Examine").CustomChoices), game.ThePlayer.GetActionByName("Go").CustomChoices.Count });
 				// An unknown room and an unknown character are reported.
 				Assert.Equal(2, h.Dialogs.Count);
 				Assert.Contains("Could not locate a room called Cellar", h.Dialogs[0]);
@@ -319,10 +329,12 @@ namespace Rags.Tests
 			If("place", "PlayerIsInGroup", "And", "Outside", "", "", "PlayerIsInCharPos", "Or", "Bob", "", "");
 			If("state", "ItemStateIs", "And", "box", "Open", "", "ItemStateIs", "And", "box", "Unlocked", "", "ItemStateIs", "And", "hat", "Worn", "",
 				"ItemStateIs", "And", "key", "Unread", "", "ItemStateIs", "And", "lamp", "Visible", "");
-			foreach (string[] o in new[] { new[] { "Room", TestGames.Hall.ToString() }, new[] { "Character", "Bob" }, new[] { "Player", "" }, new[] { "Variable", "score" } })
+			foreach (string[] o in new[] { new[] { "Room", TestGames.Hall.ToString() }, new[] { "Character", "Bob" }, new[] { "Player", "" }, new[] { "Variable", "score" }, new[] { "Timer", "t" } })
 				g.Add("CustomProperties", "OwnerType", o[0], "OwnerName", o[1], "Name", "p", "Value", "2");
 			If("props", "CustomPropOfRoomIs", "And", "<CurrentRoom>:p", "Equals", "2", "CustomPropOfCharIs", "And", "Bob:p", "Greater Than", "1",
-				"CustomPropOfPlayerIs", "And", "p", "Less Than", "3", "CustomPropOfVariableIs", "And", "score:p", "Not Equals", "3");
+				"CustomPropOfPlayerIs", "And", "p", "Less Than", "3", "CustomPropOfVariableIs", "And", "score:p", "Not Equals", "3",
+				"CustomPropOfTimerIs", "And", "t:p", "Equals", "2");
+			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
 			go = g.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Hall.ToString(), "name", "<<On Player Leave>>", "actionparent", "None",
 				"bActive", 1, "InputType", "None");
 			If("north", "PlayerExitIs", "And", "North", "", "");
@@ -402,8 +414,8 @@ namespace Rags.Tests
 			g.Add("Variables", "varname", "r", "vartype", "DOUBLE", "dMin", "3", "dMax", "[v:n]");
 			g.Add("Variables", "varname", "s", "vartype", "STRING");
 			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
-			foreach (string o in new[] { "Room", "Character", "Timer", "Variable" })
-				g.Add("CustomProperties", "OwnerType", o, "OwnerName", o == "Room" ? TestGames.Hall.ToString() : o == "Character" ? "Bob" : o == "Timer" ? "t" : "n",
+			foreach (string o in new[] { "Room", "Character", "Timer", "Variable", "Player" })
+				g.Add("CustomProperties", "OwnerType", o, "OwnerName", o == "Room" ? TestGames.Hall.ToString() : o == "Character" ? "Bob" : o == "Timer" ? "t" : o == "Variable" ? "n" : "",
 					"Name", "p", "Value", "4");
 			Do("CT_SetNumVar", "score", "Multiply", "n");
 			Do("CT_SetNumVar", "d", "Subtract Days", "n");
@@ -413,6 +425,8 @@ namespace Rags.Tests
 			Do("CT_DisplayVar", "m(0)(1)");
 			Do("CT_DisplayVar", "days(0)", "Display Weekday Only");
 			Do("CT_DisplayVar", "days(0)", "Display Time Only");
+			Do("CT_DisplayVar", "days(0)", "Display Date Only");
+			Do("CT_SetNumVar", "d", "Equals", "n");
 			Do("CT_SetVarRndNum", "r");
 			Do("CT_SetVarRndEnum", "s", "Rooms");
 			Do("CT_DisplayVar", "s");
@@ -421,6 +435,8 @@ namespace Rags.Tests
 			Do("CT_SetTimerPropertyJS", "t:p", "Subtract", "1");
 			Do("CT_SetVariablePropertyJS", "n:p", "Equals", "'x' + 1");
 			Do("CT_SetVarFromRoomProperty", "n", "<CurrentRoom>:p");
+			Do("CT_SetNumVar", "score", "Divide", "n");
+			Do("CT_SetVarFromPlayerProperty", "r", "p");
 			Do("CT_SetVarFromCharacterProperty", "s", "Bob:p");
 			Do("CT_SetVarFromTimerProperty", "m(0)(0)", "t:p");
 			Do("CT_SetVarFromVariableProperty", "r", "n:p");
@@ -428,11 +444,103 @@ namespace Rags.Tests
 			Play(h =>
 			{
 				Run(h);
-				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|hall.png|10 10 12 3 3|", Out(h));
-				// r keeps its random 3: the property "x1" is no number, which only the debug window would report.
+				
+				// r keeps the player's 4: the property "x1" is no number, which only the debug window would report.
+				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|Sunday, January, 02 2000|hall.png|1 10 12 3 4|", Out(h));
 				Assert.Equal("x1", Var(h, "n").CustomProperties[0].Value);
+				// A date set "Equals" another variable's number is no cast .NET makes: the command is reported.
+				Assert.Contains("error in this command:CT_SetNumVar", Assert.Single(h.Dialogs));
+			});
+		}
+	
+		[Fact]
+		public void SelfCommandsActOnTheItemTheActionRunsOnAndLocationCommandsMoveItemsThePlayerAndExits()
+		{
+			const string self = "00000000-0000-0000-0000-000000000004";
+			string box = Guid.NewGuid().ToString(), chest = Guid.NewGuid().ToString();
+			g.Add("Items", "UniqueIdentifier", box, "Name", "box", "locationtype", "InLocation", "locationname", TestGames.Garden.ToString(), "bContainer", 1, "bOpen", 1);
+			g.Add("Items", "UniqueIdentifier", chest, "Name", "chest", "locationtype", "InLocation", "locationname", TestGames.Garden.ToString(), "bContainer", 1);
+			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "coin", "locationtype", "InObject", "locationname", box);
+			g.Add("Exits", "RoomID", TestGames.Garden.ToString(), "Direction", "East", "bActive", 0, "DestinationRoom", "", "PortalObjectName", "<None>");
+			g.Add("Variables", "varname", "s", "vartype", "STRING");
+			g.Execute("update Characters set CharPortrait = 'hall.png'");
+			foreach (string[] a in new[] { new[] { "Room", TestGames.Hall.ToString(), "Look-up" }, new[] { "Player", "", "Sing" }, new[] { "Character", "Bob", "Talk" } })
+				g.Add("Actions", "OwnerType", a[0], "OwnerName", a[1], "name", a[2], "actionparent", "None", "bActive", 1, "InputType", "None");
+			go = g.Add("Actions", "OwnerType", "Item", "OwnerName", TestGames.Lamp.ToString(), "name", "Use", "actionparent", "None", "bActive", 1, "InputType", "None");
+			If("mine", "CustomPropOfItemIs", "And", "<Self>:fuel", "Equals", "full");
+			Do("CT_SetVarFromItemProperty", "s", "<Self>:fuel");
+			Do("CT_SetItemInWorld", self, "box");
+			Do("CT_ChangePlayerInToItem", "box", "chest");
+			Cmd(If("in", "ForeachObjectInContainerDo", "And", chest, "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetItemCarry", self);
+			Do("CT_SetAllItemsInRoom", "Bob");
+			Cmd(If("bob", "ForeachObjectInCharDo", "And", "Bob", "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetAllItemsInCharacter", "Bob");
+			Do("CT_SetAllItemsInVoid", TestGames.Garden.ToString());
+			Do("CT_TeleportToItemInRoom", TestGames.Lamp.ToString());
+			Do("CT_SetAllItemsInCurrentRoom", Room.CurrentRoomGuid.ToString());
+			Do("CT_SetItemInPlayer", self, "Invisible");
+			Cmd(If("all", "ForeachObjectDo", "And", "", "", ""), "Pass", "CT_WriteText", "", text: "<[loop]>");
+			Do("CT_SetShowRoom", "Hall");
+			Do("CT_SetExitDestination", "Garden", "South", "<None>");
+			Do("CT_SetExitDestination", "Garden", "East", TestGames.Hall.ToString());
+			Do("CT_SetPlayerCharacter", "Bob");
+			Do("CT_SetCharNameOverride", "Bob", "", "Old Bob");
+			Do("CT_SetRoomActionActive", "Hall", "Look-up-Inactive");
+			Do("CT_SetPlayerActionActive", "", "Sing-Inactive");
+			Do("CT_SetCharActionActive", "Bob", "Talk-Inactive");
+			Play(h =>
+			{
+				Game game = Game(h);
+				GameObject lamp = game.GetObjectByNameOld("lamp");
+				h.Get<RichTextBox>("rtMain").Clear();
+				object[] args = { lamp.GetActionByName("Use"), lamp };
+				h.Call("method_36", args);
+				h.Pump(50);
+				Assert.Equal("+mine|+in|<coin>|+in|<lamp>|+bob|<lamp>|||You can see a lamp|Bob is here.|+all|<box>|+all|<chest>|+all|<coin>|+all|<lamp>|A long hall.|", Out(h));
+				GameObject coin = game.GetObjectByNameOld("coin");
+				Assert.Equal(new object[] { "full", GameObject.LocationType.IN_PLAYER, false, GameObject.LocationType.IN_OBJECT, chest, TestGames.Garden },
+					new object[] { Var(h, "s").sString, lamp.locationtype, lamp.bVisible, coin.locationtype, coin.locationname, game.ThePlayer.CurrentRoom.UniqueID });
+				Func<string, Exit> exit = d => System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<Exit>(game.ThePlayer.CurrentRoom.Exits), e => e.Direction.ToString() == d);
+				Exit south = exit("South"), east = exit("East");
+				Assert.Equal(new object[] { "", false, TestGames.Hall.ToString(), true }, new object[] { south.DestinationRoom, south.bActive, east.DestinationRoom, east.bActive });
+				Assert.Equal(new[] { false, true }, new[] { h.Get<PictureBox>("pbS").Visible, h.Get<PictureBox>("pbE").Visible });
+				Assert.Equal("Hall", h.Get<ToolTip>("toolTip_0").GetToolTip(h.Get<PictureBox>("pbE")));
+				Assert.Equal("hall.png", ((GamePicture)h.Get<PictureBox>("pbMainPic").Tag).TheName);
+				Assert.Contains("Old Bob", h.Get<ListBox>("lbCharacters").Items[0].ToString());
+				Assert.Equal(new[] { false, false, false }, new[] { game.RoomList[0].GetActionByName("Look-up").bActive,
+					game.ThePlayer.GetActionByName("Sing").bActive, game.GetCharacterByName("Bob").GetActionByName("Talk").bActive });
 				Assert.Empty(h.Dialogs);
 			});
 		}
-	}
+
+		[Fact]
+		public void InputCommandsAskForANumberUntilOneIsGivenAndChoiceCommandsTakeTheChosenRowOrText()
+		{
+			foreach (string v in new[] { "a", "b", "c" }) g.Add("Variables", "varname", v, "vartype", "STRING");
+			Do("CT_GetUserInput", "Text", "score", "How many?");
+			foreach (string[] c in new[] { new[] { "CT_GetUserInput", "Custom", "score", "3\n4" }, new[] { "CT_GetUserChoice", "Custom", "a", "red\nblue" } })
+				g.Add("Commands", "ActionID", go, "Branch", "Pass", "Position", ++position, "cmdtype", c[0], "CommandPart2", c[1], "CommandPart3", c[2], "CustomChoices", c[3]);
+			Do("CT_GetUserChoice", "Objects", "b", "Which?");
+			Do("CT_GetUserChoice", "Text", "c");
+			Do("CT_GetUserInput", "Text", "score");
+			Do("CT_WriteText", "", text: "not reached");
+			Play(h =>
+			{
+				Func<string, int, Func<Form, DialogResult>> answer = (text, row) => f =>
+				{
+					var d = (AdditionalInputFrm)f;
+					if (text == null) d.dgvItems.Rows[row].Selected = true; else d.txtInput.Text = text;
+					return DialogResult.OK;
+				};
+				foreach (var a in new[] { answer("x", 0), f => DialogResult.OK, answer("7", 0), answer(null, 1), answer(null, 1), answer(null, 0), answer("hi", 0) })
+					h.Answer(a);
+				Run(h);
+				Assert.Equal(new object[] { 4.0, "blue", "lamp", "hi" }, new object[] { Var(h, "score").dNumType, Var(h, "a").sString, Var(h, "b").sString, Var(h, "c").sString });
+				// A word is refused until a number is given; the last dialog, cancelled, drops the rest of the list.
+				Assert.Equal(new[] { 8, 1 }, new[] { h.Dialogs.Count, h.Dialogs.IndexOf("Sorry, you must enter a valid number.") });
+				Assert.Equal("", Out(h));
+			});
+		}
+}
 }
