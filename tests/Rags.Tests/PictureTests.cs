@@ -276,6 +276,110 @@ namespace Rags.Tests
 			}
 		}
 
+		[Fact]
+		public void RoomPictureAndPortraitCommandsChangeWhatIsShownNowAndAfterAMove()
+		{
+			using (TestGames game = Game())
+			{
+				AddAction(game, "bob", "CT_SetCharPortrait", "Bob", "hat.png", "", "CT_SetPlayerCharacter", "Bob", "", "");
+				AddAction(game, "room", "CT_SetRoomPic", Room.CurrentRoomGuid.ToString(), "bob.png", "", "CT_SetRoomPic", "Garden", "hall.png", "");
+				AddAction(game, "layer", "CT_SetLayeredRoomPic", TestGames.Hall.ToString(), "hat.png", "");
+				AddAction(game, "none", "CT_SetLayeredRoomPic", Room.CurrentRoomGuid.ToString(), "<None>", "", "CT_SetRoomPic", "Nowhere", "hat.png", "");
+				Play(game, h =>
+				{
+					Run(h, "bob");
+					Assert.Equal("hat.png", game_0().GetCharacterByName("Bob").CharPortrait);
+					Assert.Equal("hat.png", TagName(h, "pbMainPic"));
+					Assert.Equal(Color.Red.ToArgb(), Centre(h));
+					// The current room's picture goes to the main picture (over its layer), the thumbnail keeps the old one
+					// until the next room refresh; another room's picture (by name) shows when the player goes there.
+					Run(h, "room");
+					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
+					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
+					Assert.Same(game_0().GetPictureByName("layer.png"), Box(h, "pbMainPic").Image);
+					Assert.Equal("hall.png", TagName(h, "pbRoomThumb"));
+					h.Call("pbN_Click", null, EventArgs.Empty);
+					Assert.True(Box(h, "pbMainPic").Visible);
+					Assert.False(Player(h, "axWindowsMediaPlayer1").Visible);
+					Assert.Equal("hall.png", TagName(h, "pbMainPic"));
+					Assert.Equal("hall.png", TagName(h, "pbRoomThumb"));
+					h.Call("pbS_Click", null, EventArgs.Empty);
+					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
+					Assert.Equal("bob.png", TagName(h, "pbRoomThumb"));
+					Run(h, "layer");
+					Assert.Same(game_0().GetPictureByName("hat.png"), Box(h, "pbMainPic").Image);
+					Assert.Same(game_0().GetPictureByName("hat.png"), Box(h, "pbRoomThumb").Image);
+					Assert.Equal(Color.Red.ToArgb(), Centre(h));
+					Run(h, "none");
+					Assert.Equal("", game_0().GetRoomByID(TestGames.Hall).LayeredRoomPic);
+					Assert.Null(Box(h, "pbMainPic").Image);
+					Assert.Null(Box(h, "pbRoomThumb").Image);
+					Assert.Equal(Color.Yellow.ToArgb(), Centre(h));
+					h.Call("pbN_Click", null, EventArgs.Empty);
+					h.Call("pbS_Click", null, EventArgs.Empty);
+					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
+					Assert.Null(Box(h, "pbMainPic").Image);
+				});
+			}
+		}
+
+		// Runs the action and, while it waits, clicks down the main picture until the entry named choice is taken.
+		// Returns the entries drawn and the picture's name at that time.
+		private static string Choose(FormHarness h, string action, string choice)
+		{
+			PictureBox main = Box(h, "pbMainPic");
+			string seen = null;
+			System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
+			clicker.Tick += delegate
+			{
+				clicker.Stop();
+				seen = string.Join(",", ((GamePicture)main.Tag).Choices) + "|" + TagName(h, "pbMainPic");
+				for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+				{
+					Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
+					h.Call("pbMainPic_Click", main, EventArgs.Empty);
+					if (h.Get<object>("object_0") != null && h.Get<object>("object_0").ToString() != choice) h.Set("object_0", null);
+				}
+			};
+			clicker.Start();
+			Run(h, action);
+			return seen;
+		}
+
+		[Fact]
+		public void InputAndChoiceCommandsAreDrawnOverThePictureAndPickedByAClick()
+		{
+			using (TestGames game = Game())
+			{
+				game.Add("Variables", "varname", "colour", "vartype", "STRING", "sString", "");
+				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "'");
+				AddAction(game, "colour", "CT_GetUserChoice", "Custom", "colour", "Which colour?", "CT_WriteText", "", "", "");
+				AddAction(game, "who", "CT_GetUserChoice", "Characters", "colour", "", "CT_WriteText", "", "", "");
+				AddAction(game, "score", "CT_GetUserInput", "Custom", "score", "", "CT_WriteText", "", "", "");
+				game.Execute("update Commands set CommandText = 'Got [v:colour] [v:score].' where cmdtype = 'CT_WriteText';"
+					+ "update Commands set CustomChoices = 'red' || char(10) || 'green' where cmdtype = 'CT_GetUserChoice';"
+					+ "update Commands set CustomChoices = '3' || char(10) || '4' where cmdtype = 'CT_GetUserInput';"
+					+ "insert into EnhInputData (OwnerType, OwnerName, bUseEnhancedGraphics, bAllowCancel, NewImage) select 'Command', ID, 1,"
+					+ " cmdtype = 'CT_GetUserInput', case when CommandPart2 = 'Custom' then 'bob.png' else 'No Change' end from Commands where cmdtype like 'CT_GetUser%'");
+				Play(game, h =>
+				{
+					// A new image takes over the main picture while the choices are drawn; no Cancel when it is not allowed.
+					Assert.Equal("Which colour?,red,green|bob.png", Choose(h, "colour", "green"));
+					Assert.EndsWith("Got green 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.Empty(((GamePicture)Box(h, "pbMainPic").Tag).Choices);
+					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
+					Assert.Equal("Please make a selection,Bob|bob.png", Choose(h, "who", "Bob"));
+					Assert.EndsWith("Got Bob 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.Equal("Please make a selection:,3,4,Cancel|bob.png", Choose(h, "score", "4"));
+					Assert.EndsWith("Got Bob 4.\n", h.Story.Replace("\r\n", "\n"));
+					// Cancel drops the rest of the action.
+					Choose(h, "score", "Cancel");
+					Assert.EndsWith("Player - score\n", h.Story.Replace("\r\n", "\n"));
+					Assert.Equal(4, game_0().GetVariableByName("score").dNumType);
+				});
+			}
+		}
+
 		private static Game game_0() { return (Game)typeof(frmMain).GetField("game_0", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
 	}
 }
