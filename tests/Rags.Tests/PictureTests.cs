@@ -323,8 +323,10 @@ namespace Rags.Tests
 			}
 		}
 
+		private static int drawn;
+
 		// Runs the action and, while it waits, clicks down the main picture until the entry named choice is taken.
-		// Returns the entries drawn and the picture's name at that time.
+		// Returns the entries drawn and the picture's name at that time; drawn is the colour behind the bottom entry.
 		private static string Choose(FormHarness h, string action, string choice)
 		{
 			PictureBox main = Box(h, "pbMainPic");
@@ -334,6 +336,11 @@ namespace Rags.Tests
 			{
 				clicker.Stop();
 				seen = string.Join(",", ((GamePicture)main.Tag).Choices) + "|" + TagName(h, "pbMainPic");
+				using (Bitmap bitmap = new Bitmap(main.Width, main.Height))
+				{
+					main.DrawToBitmap(bitmap, new Rectangle(0, 0, main.Width, main.Height));
+					drawn = bitmap.GetPixel(main.Width - 14, main.Height - 9).ToArgb();
+				}
 				for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
 				{
 					Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
@@ -354,13 +361,15 @@ namespace Rags.Tests
 				game.Add("Variables", "varname", "colour", "vartype", "STRING", "sString", "");
 				game.Execute("update Characters set CurrentRoom = '" + TestGames.Hall + "'");
 				AddAction(game, "colour", "CT_GetUserChoice", "Custom", "colour", "Which colour?", "CT_WriteText", "", "", "");
-				AddAction(game, "who", "CT_GetUserChoice", "Characters", "colour", "", "CT_WriteText", "", "", "");
+				AddAction(game, "who", "CT_GetUserChoice", "Characters And Objects", "colour", "", "CT_WriteText", "", "", "");
 				AddAction(game, "score", "CT_GetUserInput", "Custom", "score", "", "CT_WriteText", "", "", "");
 				game.Execute("update Commands set CommandText = 'Got [v:colour] [v:score].' where cmdtype = 'CT_WriteText';"
 					+ "update Commands set CustomChoices = 'red' || char(10) || 'green' where cmdtype = 'CT_GetUserChoice';"
+					+ "update Rooms set RoomPic = '' where Name = 'Garden';"
 					+ "update Commands set CustomChoices = '3' || char(10) || '4' where cmdtype = 'CT_GetUserInput';"
 					+ "insert into EnhInputData (OwnerType, OwnerName, bUseEnhancedGraphics, bAllowCancel, NewImage) select 'Command', ID, 1,"
-					+ " cmdtype = 'CT_GetUserInput', case when CommandPart2 = 'Custom' then 'bob.png' else 'No Change' end from Commands where cmdtype like 'CT_GetUser%'");
+					+ " cmdtype = 'CT_GetUserInput', case when cmdtype || CommandPart2 = 'CT_GetUserChoiceCustom' then 'bob.png' else 'No Change' end from Commands where cmdtype like 'CT_GetUser%';"
+					+ "update EnhInputData set BackgroundColor = " + Color.Blue.ToArgb() + " where bAllowCancel = 1");
 				Play(game, h =>
 				{
 					// A new image takes over the main picture while the choices are drawn; no Cancel when it is not allowed.
@@ -368,14 +377,21 @@ namespace Rags.Tests
 					Assert.EndsWith("Got green 5.\n", h.Story.Replace("\r\n", "\n"));
 					Assert.Empty(((GamePicture)Box(h, "pbMainPic").Tag).Choices);
 					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
-					Assert.Equal("Please make a selection,Bob|bob.png", Choose(h, "who", "Bob"));
+					Assert.Equal("Please make a selection,lamp,Bob|bob.png", Choose(h, "who", "lamp"));
+					Assert.EndsWith("Got lamp 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.Equal("Please make a selection,lamp,Bob|bob.png", Choose(h, "who", "Bob"));
 					Assert.EndsWith("Got Bob 5.\n", h.Story.Replace("\r\n", "\n"));
 					Assert.Equal("Please make a selection:,3,4,Cancel|bob.png", Choose(h, "score", "4"));
+					Assert.Equal(Color.Blue.ToArgb(), drawn);
 					Assert.EndsWith("Got Bob 4.\n", h.Story.Replace("\r\n", "\n"));
 					// Cancel drops the rest of the action.
 					Choose(h, "score", "Cancel");
 					Assert.EndsWith("Player - score\n", h.Story.Replace("\r\n", "\n"));
 					Assert.Equal(4, game_0().GetVariableByName("score").dNumType);
+					// A room without a picture: the choices are drawn on an empty picture made for them.
+					h.Call("pbN_Click", null, EventArgs.Empty);
+					Assert.Equal("Please make a selection:,3,4,Cancel|", Choose(h, "score", "3"));
+					Assert.EndsWith("Got Bob 3.\n", h.Story.Replace("\r\n", "\n"));
 				});
 			}
 		}
