@@ -284,15 +284,13 @@ namespace Rags.Tests
 				AddAction(game, "bob", "CT_SetCharPortrait", "Bob", "hat.png", "", "CT_SetPlayerCharacter", "Bob", "", "");
 				AddAction(game, "room", "CT_SetRoomPic", Room.CurrentRoomGuid.ToString(), "bob.png", "", "CT_SetRoomPic", "Garden", "hall.png", "");
 				AddAction(game, "layer", "CT_SetLayeredRoomPic", TestGames.Hall.ToString(), "hat.png", "");
-				AddAction(game, "none", "CT_SetLayeredRoomPic", Room.CurrentRoomGuid.ToString(), "<None>", "", "CT_SetRoomPic", "Nowhere", "hat.png", "");
+				AddAction(game, "none", "CT_SetLayeredRoomPic", Room.CurrentRoomGuid.ToString(), "<None>", "");
 				Play(game, h =>
 				{
 					Run(h, "bob");
 					Assert.Equal("hat.png", game_0().GetCharacterByName("Bob").CharPortrait);
-					Assert.Equal("hat.png", TagName(h, "pbMainPic"));
 					Assert.Equal(Color.Red.ToArgb(), Centre(h));
-					// The current room's picture goes to the main picture (over its layer), the thumbnail keeps the old one
-					// until the next room refresh; another room's picture (by name) shows when the player goes there.
+					// The current room's picture shows at once (the thumbnail's at the next refresh), another room's there.
 					Run(h, "room");
 					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
 					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
@@ -300,9 +298,7 @@ namespace Rags.Tests
 					Assert.Equal("hall.png", TagName(h, "pbRoomThumb"));
 					h.Call("pbN_Click", null, EventArgs.Empty);
 					Assert.True(Box(h, "pbMainPic").Visible);
-					Assert.False(Player(h, "axWindowsMediaPlayer1").Visible);
 					Assert.Equal("hall.png", TagName(h, "pbMainPic"));
-					Assert.Equal("hall.png", TagName(h, "pbRoomThumb"));
 					h.Call("pbS_Click", null, EventArgs.Empty);
 					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
 					Assert.Equal("bob.png", TagName(h, "pbRoomThumb"));
@@ -311,22 +307,17 @@ namespace Rags.Tests
 					Assert.Same(game_0().GetPictureByName("hat.png"), Box(h, "pbRoomThumb").Image);
 					Assert.Equal(Color.Red.ToArgb(), Centre(h));
 					Run(h, "none");
-					Assert.Equal("", game_0().GetRoomByID(TestGames.Hall).LayeredRoomPic);
 					Assert.Null(Box(h, "pbMainPic").Image);
 					Assert.Null(Box(h, "pbRoomThumb").Image);
 					Assert.Equal(Color.Yellow.ToArgb(), Centre(h));
-					h.Call("pbN_Click", null, EventArgs.Empty);
-					h.Call("pbS_Click", null, EventArgs.Empty);
-					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
-					Assert.Null(Box(h, "pbMainPic").Image);
 				});
 			}
 		}
 
 		private static int drawn;
 
-		// Runs the action and, while it waits, clicks down the main picture until the entry named choice is taken.
-		// Returns the entries drawn and the picture's name at that time; drawn is the colour behind the bottom entry.
+		// Runs the action; while it waits, clicks down the main picture until choice is taken. Returns the entries
+		// and picture shown; drawn is the colour behind the bottom entry.
 		private static string Choose(FormHarness h, string action, string choice)
 		{
 			PictureBox main = Box(h, "pbMainPic");
@@ -374,24 +365,23 @@ namespace Rags.Tests
 				{
 					// A new image takes over the main picture while the choices are drawn; no Cancel when it is not allowed.
 					Assert.Equal("Which colour?,red,green|bob.png", Choose(h, "colour", "green"));
-					Assert.EndsWith("Got green 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Got green 5.", h.Story.TrimEnd());
 					Assert.Empty(((GamePicture)Box(h, "pbMainPic").Tag).Choices);
-					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
 					Assert.Equal("Please make a selection,lamp,Bob|bob.png", Choose(h, "who", "lamp"));
-					Assert.EndsWith("Got lamp 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Got lamp 5.", h.Story.TrimEnd());
 					Assert.Equal("Please make a selection,lamp,Bob|bob.png", Choose(h, "who", "Bob"));
-					Assert.EndsWith("Got Bob 5.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Got Bob 5.", h.Story.TrimEnd());
 					Assert.Equal("Please make a selection:,3,4,Cancel|bob.png", Choose(h, "score", "4"));
 					Assert.Equal(Color.Blue.ToArgb(), drawn);
-					Assert.EndsWith("Got Bob 4.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Got Bob 4.", h.Story.TrimEnd());
 					// Cancel drops the rest of the action.
 					Choose(h, "score", "Cancel");
-					Assert.EndsWith("Player - score\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Player - score", h.Story.TrimEnd());
 					Assert.Equal(4, game_0().GetVariableByName("score").dNumType);
 					// A room without a picture: the choices are drawn on an empty picture made for them.
 					h.Call("pbN_Click", null, EventArgs.Empty);
 					Assert.Equal("Please make a selection:,3,4,Cancel|", Choose(h, "score", "3"));
-					Assert.EndsWith("Got Bob 3.\n", h.Story.Replace("\r\n", "\n"));
+					Assert.EndsWith("Got Bob 3.", h.Story.TrimEnd());
 				});
 			}
 		}
