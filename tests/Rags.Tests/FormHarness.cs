@@ -50,6 +50,7 @@ namespace Rags.Tests
 
 		public readonly frmMain Form;
 		public readonly List<string> Dialogs = new List<string>();
+		public readonly List<string> StartDialogs;
 		private readonly Queue<Func<Form, DialogResult>> answers = new Queue<Func<Form, DialogResult>>();
 		private readonly System.Windows.Forms.Timer watcher = new System.Windows.Forms.Timer { Interval = 30 };
 
@@ -60,7 +61,8 @@ namespace Rags.Tests
 			Form = new frmMain();
 			Form.Show();
 			Pump(300);
-			// The test host's own arguments stand where a game file would; that message is not a test's.
+			// The test host's own arguments stand where a game file would: the start's message is kept apart.
+			StartDialogs = new List<string>(Dialogs);
 			Dialogs.Clear();
 		}
 

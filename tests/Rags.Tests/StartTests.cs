@@ -17,6 +17,8 @@ namespace Rags.Tests
 				{
 					using (FormHarness h = new FormHarness())
 					{
+						// The test host's first argument is no game file: the start says so.
+						Assert.Equal("Sorry, unable to locate the game " + Environment.GetCommandLineArgs()[1] + ".  Please ensure the file exists and try again.", Assert.Single(h.StartDialogs));
 						h.OpenFromCommandLine(game.FileName);
 						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
 						Assert.Contains("The Example", h.Story);
