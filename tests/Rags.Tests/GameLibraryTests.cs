@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using RagsLib;
 using RagsLib.Objects;
 using Xunit;
@@ -108,33 +109,18 @@ namespace Rags.Tests
 				games.Load();
 				SqlCeConnection connection = Game.GetDBConnection();
 				Assert.Same(connection, Game.GetDBConnection());
-				List<string> names = new List<string>();
-				GroupMembers(names, "Lights");
-				Assert.Equal(new[] { "lamp", "oil lamp", "candle" }, names);
+				object[] args = { new List<string>(), "Lights", Enum.Parse(typeof(frmMain).GetNestedType("Enum0", BindingFlags.NonPublic), "Item") };
+				FormHarness.Run(() =>
+				{
+					using (FormHarness h = new FormHarness())
+					{
+						h.Call("method_33", args);
+					}
+				});
+				Assert.Equal(new[] { "lamp", "oil lamp", "candle" }, (List<string>)args[0]);
 
 				other.Load();
 				Assert.NotSame(connection, Game.GetDBConnection());
-			}
-		}
-
-		private static void GroupMembers(List<string> names, string groupName)
-		{
-			SqlCeCommand cmd = new SqlCeCommand("select Name from Items where\r\n                GroupName=@name", Game.GetDBConnection());
-			cmd.Parameters.AddWithValue("@name", groupName);
-			SqlCeDataReader reader = cmd.ExecuteReader();
-			while (reader.Read())
-			{
-				names.Add(reader["Name"].ToString());
-			}
-			reader.Close();
-			reader.Dispose();
-			cmd.Dispose();
-			cmd = new SqlCeCommand("Select Name from ItemGroups where\r\n                        parent=@parent", Game.GetDBConnection());
-			cmd.Parameters.AddWithValue("@parent", groupName);
-			reader = cmd.ExecuteReader();
-			while (reader.Read())
-			{
-				GroupMembers(names, reader["Name"].ToString());
 			}
 		}
 
