@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -13,6 +14,12 @@ namespace Rags.Tests
 		{
 			using (TestGames game = TestGames.Example())
 			{
+				// The example sorts its objects (descending order: by name); the hall greets the start.
+				game.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "anvil", "preposition", "an",
+					"locationtype", "InLocation", "locationname", TestGames.Hall.ToString(), "bVisible", 1);
+				long start = game.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Hall.ToString(), "name", "<<On Game Start>>",
+					"actionparent", "None", "bActive", 1, "InputType", "None");
+				game.Add("Commands", "ActionID", start, "Branch", "Pass", "Position", 1, "cmdtype", "CT_WriteText", "CommandText", "The game begins.");
 				FormHarness.Run(() =>
 				{
 					using (FormHarness h = new FormHarness())
@@ -27,7 +34,8 @@ namespace Rags.Tests
 						Assert.Equal("Hall", h.Get<Label>("lblCurrentRoom").Text);
 						Assert.True(h.Get<PictureBox>("pbN").Visible);
 						Assert.False(h.Get<PictureBox>("pbS").Visible);
-						Assert.Equal("lamp", h.Get<ListBox>("lbRoomObjects").Items[0].ToString());
+						Assert.Contains("The game begins.", h.Story);
+						Assert.Equal(new[] { "anvil", "lamp" }, h.Get<ListBox>("lbRoomObjects").Items.Cast<object>().Select(o => o.ToString()));
 						Assert.Empty(h.Dialogs);
 					}
 				});
