@@ -325,6 +325,8 @@ namespace Rags.Tests
 			System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
 			clicker.Tick += delegate
 			{
+				// Only once the command waits for the click (the controls below are disabled then).
+				if (h.Get<SplitContainer>("scStatusBar").Enabled) return;
 				clicker.Stop();
 				seen = string.Join(",", ((GamePicture)main.Tag).Choices) + "|" + TagName(h, "pbMainPic");
 				using (Bitmap bitmap = new Bitmap(main.Width, main.Height))

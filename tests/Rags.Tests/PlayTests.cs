@@ -292,6 +292,8 @@ namespace Rags.Tests
 						System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
 						clicker.Tick += delegate
 						{
+							// Only once the action waits for the click (the controls below are disabled then).
+							if (h.Get<SplitContainer>("scStatusBar").Enabled) return;
 							clicker.Stop();
 							choices += string.Join(",", ((GamePicture)main.Tag).Choices) + "|";
 							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
@@ -324,7 +326,13 @@ namespace Rags.Tests
 				{
 					System.Windows.Forms.Timer enter = new System.Windows.Forms.Timer { Interval = 300 };
 					bool waited = false;
-					enter.Tick += delegate { enter.Stop(); waited = !h.Story.Contains("After."); h.Call("frmMain_KeyDown", h.Form, new KeyEventArgs(Keys.Enter)); };
+					enter.Tick += delegate
+					{
+						if (!h.Get<Button>("btnPause").Enabled) return; // not yet paused
+						enter.Stop();
+						waited = !h.Story.Contains("After.");
+						h.Call("frmMain_KeyDown", h.Form, new KeyEventArgs(Keys.Enter));
+					};
 					enter.Start();
 					PlayerMenu(h).Items[0].PerformClick();
 					Assert.True(waited);
