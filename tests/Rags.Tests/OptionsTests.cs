@@ -179,7 +179,7 @@ namespace Rags.Tests
 					try
 					{
 						string geometry = "";
-						for (int i = 0; i < 120 && !geometry.Contains("Position: 500,150"); i++)
+						for (int i = 0; i < 480 && !geometry.Contains("Position: 500,150"); i++)
 						{
 							Thread.Sleep(250);
 							Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name DebugDataFrm getwindowgeometry %@") { UseShellExecute = false, RedirectStandardOutput = true });

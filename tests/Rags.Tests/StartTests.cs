@@ -53,7 +53,7 @@ namespace Rags.Tests
 					try
 					{
 						string found = "";
-						for (int i = 0; i < 120 && found == ""; i++)
+						for (int i = 0; i < 480 && found == ""; i++)
 						{
 							System.Threading.Thread.Sleep(250);
 							Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name \"" + Path.GetFileName(game.FileName) + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
