@@ -51,6 +51,7 @@ namespace Rags.Tests
 		public readonly frmMain Form;
 		public readonly List<string> Dialogs = new List<string>();
 		public readonly List<string> StartDialogs;
+		private readonly Dictionary<Form, DateTime> opened = new Dictionary<Form, DateTime>();
 		private readonly Queue<Func<Form, DialogResult>> answers = new Queue<Func<Form, DialogResult>>();
 		private readonly System.Windows.Forms.Timer watcher = new System.Windows.Forms.Timer { Interval = 30 };
 
@@ -90,6 +91,14 @@ namespace Rags.Tests
 			foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? Cast(Application.OpenForms) : new List<Form>()))
 			{
 				if (f == Form || !f.Modal || !f.Visible) continue;
+				// Mono's file dialogs fill their folder view on a thread of their own; closed at once,
+				// they can deadlock with it. Answer them after a moment, as a person would.
+				FieldInfo owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (owner != null && owner.GetValue(f) is FileDialog)
+				{
+					if (!opened.ContainsKey(f)) opened[f] = DateTime.Now;
+					if (DateTime.Now - opened[f] < TimeSpan.FromSeconds(1)) continue;
+				}
 				FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				Dialogs.Add(text != null ? (string)text.GetValue(f) : f.GetType().Name + ":" + f.Text);
 				f.DialogResult = answers.Count > 0 ? answers.Dequeue()(f) : DialogResult.Cancel;
