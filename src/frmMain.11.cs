@@ -1,6 +1,7 @@
 using RagsLib;
 using System;
 using System.Collections;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Timer = RagsLib.Timer;
 using RagsLib.Objects;
@@ -56,6 +57,24 @@ namespace Rags
 					return 0;
 				}
 			}
+		}
+
+		/// <summary>
+		/// Keeps the loaded game's start state for Restart, as LoadGame does after loading.
+		/// </summary>
+		private void TakeRestartSnapshot()
+		{
+			this.saveData_1 = new SaveData();
+			this.saveData_1.versionnumber = Game.ObjectVersionNumber;
+			this.saveData_1.originalfilename = this.string_2;
+			this.saveData_1.CharacterList = game_0.CharacterList;
+			this.saveData_1.ObjectList = game_0.ObjectList;
+			this.saveData_1.RoomList = game_0.RoomList;
+			this.saveData_1.ThePlayer = game_0.ThePlayer;
+			this.saveData_1.VariableList = game_0.VariableList;
+			this.saveData_1.TimerList = game_0.TimerList;
+			this.memoryStream_1.SetLength(0L);
+			new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
 		}
 
 		private static bool bool_0 = false;

@@ -226,17 +226,7 @@ namespace Rags
                                     frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
                                     GameObject.TheGame = frmMain.game_0;
                                     Character.TheGame = frmMain.game_0;
-                                    this.saveData_1 = new SaveData();
-                                    this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-                                    this.saveData_1.originalfilename = this.string_2;
-                                    this.saveData_1.CharacterList = frmMain.game_0.CharacterList;
-                                    this.saveData_1.ObjectList = frmMain.game_0.ObjectList;
-                                    this.saveData_1.RoomList = frmMain.game_0.RoomList;
-                                    this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
-                                    this.saveData_1.VariableList = frmMain.game_0.VariableList;
-                                    this.saveData_1.TimerList = frmMain.game_0.TimerList;
-                                    this.memoryStream_1.SetLength(0L);
-                                    new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
+                                    this.TakeRestartSnapshot();
                                 }
                                 memoryStream3.Close();
                                 memoryStream3.Dispose();
@@ -412,17 +402,7 @@ namespace Rags
                                     cryptoStream3.Close();
                                     cryptoStream3.Dispose();
                                 }
-                                this.saveData_1 = new SaveData();
-                                this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-                                this.saveData_1.originalfilename = this.string_2;
-                                this.saveData_1.CharacterList = frmMain.game_0.CharacterList;
-                                this.saveData_1.ObjectList = frmMain.game_0.ObjectList;
-                                this.saveData_1.RoomList = frmMain.game_0.RoomList;
-                                this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
-                                this.saveData_1.VariableList = frmMain.game_0.VariableList;
-                                this.saveData_1.TimerList = frmMain.game_0.TimerList;
-                                this.memoryStream_1.SetLength(0L);
-                                new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
+                                this.TakeRestartSnapshot();
                                 break;
                             }
                     }
