@@ -125,10 +125,10 @@ namespace Rags
             this.menuItem_3.Click += new System.EventHandler(this.menuItem_3_Click);
             this.menuItemQuickSave.Text = "&Quick save";
             this.menuItemQuickSave.Click += (s, e) => this.method_41();
-            this.menuItemQuickLoad.Text = "Quick l&oad";
+            this.menuItemQuickLoad.Text = "Quick lo&ad";
             this.menuItemQuickLoad.Click += (s, e) => this.method_42();
             this.menuItemRestart.Text = "&Restart";
-            this.menuItemRestart.Click += (s, e) => this.RestartGame();
+            this.menuItemRestart.Click += (s, e) => { if (game_0 != null) this.RestartGame(); };
             this.menuItem13.Text = "Save &transcript...";
             this.menuItem13.Click += new System.EventHandler(this.menuItem_10_Click);
             this._menuItem3.Text = "E&xit";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
@@ -160,6 +161,16 @@ namespace Rags.Tests
 				{
 					using (FormHarness h = new FormHarness())
 					{
+						// As the program starts, with no game: Restart does nothing. Each File entry has a letter of its own.
+						h.Set("game_0", null);
+						Click(h, "menuItemRestart");
+						Assert.Null(Game(h));
+						Assert.False(h.Form.IsDisposed);
+						List<char> letters = new List<char>();
+						foreach (MenuItem entry in h.Get<MenuItem>("_menuItem1").MenuItems)
+							if (entry.Text.Contains("&")) letters.Add(char.ToLower(entry.Text[entry.Text.IndexOf('&') + 1]));
+						Assert.Equal(letters.Count, new HashSet<char>(letters).Count);
+
 						h.OpenFromCommandLine(first.FileName);
 						Change(h);
 						Click(h, "menuItemQuickSave");
