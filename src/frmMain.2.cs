@@ -512,6 +512,10 @@ namespace Rags
                 }
             }
             this.UpdateActionIcons();
+            // The story box takes the focus, so the arrow keys reach frmMain_KeyDown at once, and
+            // keeps it when the window is activated again.
+            this.rtMain.Focus();
+            this.ActiveControl = this.rtMain;
         }
 
         private void IncrementTurnCount()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -165,6 +166,12 @@ namespace Rags.Tests
 		}
 
 		public string Story { get { return Get<RichTextBox>("rtMain").Text; } }
+
+		/// <summary>Runs xdotool, the user's mouse and keyboard on the test's display; its output is redirected.</summary>
+		public static Process Xdotool(string args)
+		{
+			return Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true });
+		}
 
 		public void Dispose()
 		{

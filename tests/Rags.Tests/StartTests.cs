@@ -42,25 +42,42 @@ namespace Rags.Tests
 			}
 		}
 
+		// The first window whose name matches, found within the given seconds, or "".
+		private static string Window(string name, int seconds)
+		{
+			string found = "";
+			for (int i = 0; i < seconds * 4 && found == ""; i++)
+			{
+				System.Threading.Thread.Sleep(250);
+				using (Process search = FormHarness.Xdotool("search --name \"" + name + "\""))
+				{
+					found = search.StandardOutput.ReadToEnd().Trim().Split('\n')[0];
+					search.WaitForExit();
+				}
+			}
+			return found;
+		}
+
 		[Fact]
-		public void TheStartCommandOpensTheMainWindowWithTheGame()
+		public void TheStartCommandOpensTheMainWindowWithTheGameAndTheArrowKeysMoveAtOnce()
 		{
 			using (TestGames game = TestGames.Example())
 			{
+				// Entering the garden ends the game: its window shows that the player moved.
+				long enter = game.Add("Actions", "OwnerType", "Room", "OwnerName", TestGames.Garden.ToString(), "name", "<<On Player Enter>>",
+					"actionparent", "None", "bActive", 1, "InputType", "None");
+				game.Add("Commands", "ActionID", enter, "Branch", "Pass", "Position", 1, "cmdtype", "CT_EndGame", "CommandText", "");
 				string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rags.exe");
 				using (Process rags = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" \"" + game.FileName + "\"") { UseShellExecute = false }))
 				{
 					try
 					{
-						string found = "";
-						for (int i = 0; i < 480 && found == ""; i++)
-						{
-							System.Threading.Thread.Sleep(250);
-							Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name \"" + Path.GetFileName(game.FileName) + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-							found = search.StandardOutput.ReadToEnd().Trim();
-							search.WaitForExit();
-						}
+						string found = Window(Path.GetFileName(game.FileName), 120);
 						Assert.NotEqual("", found);
+						// Up, with nothing clicked first: the hall's north exit leads to the garden.
+						System.Threading.Thread.Sleep(1000);
+						FormHarness.Xdotool("mousemove --window " + found + " 200 100 key Up").WaitForExit();
+						Assert.NotEqual("", Window("Game over", 20));
 					}
 					finally
 					{
