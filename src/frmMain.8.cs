@@ -289,6 +289,11 @@ namespace Rags
 		{
 			this.menuItem_3.Enabled = false;
 			this.iActionDepth++;
+			// An action started by a click runs inside it, while the clicked menu, list or button
+			// still holds the mouse: taken and let go, the first click on a choice drawn over the
+			// picture reaches the picture.
+			this.pbMainPic.Capture = true;
+			this.pbMainPic.Capture = false;
 			try
 			{
 				if (game_0 == null)

@@ -314,6 +314,55 @@ namespace Rags.Tests
 		}
 
 		[Fact]
+		public void OneRealClickPicksAPictureChoiceOfAnActionStartedFromItsMenu()
+		{
+			using (TestGames game = TestGames.Example())
+			{
+				long pick = Action(game, "Player", "", "Pick", "You picked [input].");
+				game.Execute("update Actions set InputType = 'CustomChoice', CustomChoices = 'red' || char(10) || 'green' where ID = " + pick);
+				game.Add("EnhInputData", "OwnerType", "Action", "OwnerName", pick.ToString(), "bUseEnhancedGraphics", 1, "bAllowCancel", 1, "NewImage", "No Change");
+				Play(game, h =>
+				{
+					// The display's own mouse, as a user clicks: the player's menu, its entry, then once on the first choice.
+					PictureBox main = h.Get<PictureBox>("pbMainPic");
+					ContextMenuStrip menu = h.Get<ContextMenuStrip>("cmDynamic");
+					PictureBox picPlayer = h.Get<PictureBox>("picPlayer");
+					Point player = picPlayer.PointToScreen(new Point(picPlayer.Width / 2, picPlayer.Height / 2));
+					FormHarness.Xdotool("mousemove " + player.X + " " + player.Y + " click 3").WaitForExit();
+					h.Pump(5000, () => menu.Visible);
+					DateTime clicked = DateTime.MaxValue;
+					System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer { Interval = 200 };
+					clicker.Tick += delegate
+					{
+						if (h.Get<SplitContainer>("scStatusBar").Enabled) return; // not yet waiting
+						if (clicked == DateTime.MaxValue)
+						{
+							// Where the first choice is drawn, found by the picture's own click handler.
+							Point at = Point.Empty;
+							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+							{
+								Cursor.Position = at = main.PointToScreen(new Point(main.Width / 2, y));
+								h.Call("pbMainPic_Click", main, EventArgs.Empty);
+							}
+							h.Set("object_0", null);
+							FormHarness.Xdotool("mousemove " + at.X + " " + at.Y + " click 1");
+							clicked = DateTime.Now;
+						}
+						else if (DateTime.Now - clicked > TimeSpan.FromSeconds(5))
+							h.Set("object_0", "Cancel"); // the click was lost: end the wait
+					};
+					clicker.Start();
+					Rectangle item = menu.Items[0].Bounds;
+					Point entry = menu.PointToScreen(new Point(item.X + item.Width / 2, item.Y + item.Height / 2));
+					FormHarness.Xdotool("mousemove " + entry.X + " " + entry.Y + " click 1");
+					h.Pump(30000, () => clicked != DateTime.MaxValue);
+					clicker.Stop();
+					Assert.Contains("You picked red.", h.Story);
+				});
+			}
+		}
+
+		[Fact]
 		public void PauseWaitsForContinueAndTheEndOfTheGameIsAnswered()
 		{
 			using (TestGames game = TestGames.Example())
