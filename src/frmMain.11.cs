@@ -60,7 +60,7 @@ namespace Rags
 		}
 
 		/// <summary>
-		/// Keeps the loaded game's start state for Restart: after LoadGame and a save's load.
+		/// Keeps the loaded game's start state for Restart, as LoadGame does after loading.
 		/// </summary>
 		private void TakeRestartSnapshot()
 		{

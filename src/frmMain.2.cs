@@ -311,7 +311,18 @@ namespace Rags
                 {
                     Application.DoEvents();
                 }
-                this.TakeRestartSnapshot();
+                BinaryFormatter formatter3 = new BinaryFormatter();
+                this.saveData_1 = new SaveData();
+                this.saveData_1.versionnumber = Game.ObjectVersionNumber;
+                this.saveData_1.originalfilename = this.string_2;
+                this.saveData_1.CharacterList = game_0.CharacterList;
+                this.saveData_1.ObjectList = game_0.ObjectList;
+                this.saveData_1.RoomList = game_0.RoomList;
+                this.saveData_1.ThePlayer = game_0.ThePlayer;
+                this.saveData_1.VariableList = game_0.VariableList;
+                this.saveData_1.TimerList = game_0.TimerList;
+                this.memoryStream_1.SetLength(0L);
+                formatter3.Serialize(this.memoryStream_1, this.saveData_1);
             }
             catch
             {
@@ -329,7 +340,17 @@ namespace Rags
                     BinaryFormatter formatter2 = new BinaryFormatter();
                     serializationStream.Seek(0L, SeekOrigin.Begin);
                     game_0 = (Game)formatter2.Deserialize(serializationStream);
-                    this.TakeRestartSnapshot();
+                    this.saveData_1 = new SaveData();
+                    this.saveData_1.versionnumber = Game.ObjectVersionNumber;
+                    this.saveData_1.originalfilename = this.string_2;
+                    this.saveData_1.CharacterList = game_0.CharacterList;
+                    this.saveData_1.ObjectList = game_0.ObjectList;
+                    this.saveData_1.RoomList = game_0.RoomList;
+                    this.saveData_1.ThePlayer = game_0.ThePlayer;
+                    this.saveData_1.VariableList = game_0.VariableList;
+                    this.saveData_1.TimerList = game_0.TimerList;
+                    this.memoryStream_1.SetLength(0L);
+                    formatter2.Serialize(this.memoryStream_1, this.saveData_1);
                 }
                 catch
                 {
