@@ -484,7 +484,6 @@ namespace Rags
 					{
 						customprop.Value = Convert.ToString(customVal - customExpr);
 					}
-					Convert.ToDouble(CustomExpr);
 					break;
 				case "Multiply":
 					if (!isNum)

@@ -130,8 +130,8 @@ namespace Rags
 					}
 					break;
 				}
-				// Only the scalar branch converts to a number. Array slots of number variables get
-				// the raw string here.
+				// The scalar and array slots get the value as a number. Nested list slots get the
+				// raw string, as the game file gives them.
 				case GameVariable.VarType.DOUBLE:
 				case GameVariable.VarType.DOUBLE_ARRAY:
 				{
@@ -143,7 +143,7 @@ namespace Rags
 						}
 						else if(varInnerIndex == -1)
 						{
-							tmpVar.VarArray[varIndex] = strValue;
+							tmpVar.VarArray[varIndex] = Convert.ToDouble(strValue);
 						}
 						else
 						{
@@ -3358,12 +3358,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddHours(Convert.ToInt32(fromTmpInt));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddHours(Convert.ToInt32(fromTmpInt));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddHours(System.Convert.ToInt32(fromTmpInt)).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddHours(System.Convert.ToInt32(fromTmpInt)).ToString();
 													}
 													break;
 												}
@@ -3375,12 +3375,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddMinutes(Convert.ToInt32(fromTmpInt));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddMinutes(Convert.ToInt32(fromTmpInt));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddMinutes(System.Convert.ToInt32(fromTmpInt)).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddMinutes(System.Convert.ToInt32(fromTmpInt)).ToString();
 													}
 													break;
 												}
@@ -3392,12 +3392,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddSeconds(Convert.ToInt32(fromTmpInt));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddSeconds(Convert.ToInt32(fromTmpInt));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddSeconds(System.Convert.ToInt32(fromTmpInt)).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddSeconds(System.Convert.ToInt32(fromTmpInt)).ToString();
 													}
 													break;
 												}
@@ -3411,12 +3411,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddDays(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddDays(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddDays(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddDays(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
 													}
 													break;
 												}
@@ -3428,12 +3428,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddHours(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddHours(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddHours(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddHours(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
 													}
 													break;
 												}
@@ -3445,12 +3445,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddMinutes(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddMinutes(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddMinutes(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddMinutes(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
 													}
 													break;
 												}
@@ -3462,12 +3462,12 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddSeconds(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
+														tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddSeconds(Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1"));
 													}
 													else
 													{
 														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-															tmpVar.dtDateTime.AddSeconds(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
+															System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddSeconds(System.Convert.ToInt32(fromTmpInt) * Convert.ToInt32("-1")).ToString();
 													}
 													break;
 												}
@@ -3484,13 +3484,15 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, System.Convert.ToInt32(fromTmpInt),
-															tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second);
+														DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+														tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, System.Convert.ToInt32(fromTmpInt),
+															dtSlot.Hour, dtSlot.Minute, dtSlot.Second);
 													}
 													else
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, System.Convert.ToInt32(fromTmpInt),
-															tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second).ToString();
+														DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, System.Convert.ToInt32(fromTmpInt),
+															dtSlot.Hour, dtSlot.Minute, dtSlot.Second).ToString();
 													}
 													break;
 												}
@@ -3503,13 +3505,15 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															System.Convert.ToInt32(fromTmpInt), tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second);
+														DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+														tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															System.Convert.ToInt32(fromTmpInt), dtSlot.Minute, dtSlot.Second);
 													}
 													else
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															System.Convert.ToInt32(fromTmpInt), tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second).ToString();
+														DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															System.Convert.ToInt32(fromTmpInt), dtSlot.Minute, dtSlot.Second).ToString();
 													}
 													break;
 												}
@@ -3522,13 +3526,15 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															tmpVar.dtDateTime.Hour, System.Convert.ToInt32(fromTmpInt), tmpVar.dtDateTime.Second);
+														DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+														tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															dtSlot.Hour, System.Convert.ToInt32(fromTmpInt), dtSlot.Second);
 													}
 													else
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															tmpVar.dtDateTime.Hour, System.Convert.ToInt32(fromTmpInt), tmpVar.dtDateTime.Second).ToString();
+														DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															dtSlot.Hour, System.Convert.ToInt32(fromTmpInt), dtSlot.Second).ToString();
 													}
 													break;
 												}
@@ -3541,13 +3547,15 @@ namespace Rags
 													}
 													else if(toVarInnerIndex == -1)
 													{
-														tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, System.Convert.ToInt32(fromTmpInt));
+														DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+														tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															dtSlot.Hour, dtSlot.Minute, System.Convert.ToInt32(fromTmpInt));
 													}
 													else
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-															tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, System.Convert.ToInt32(fromTmpInt)).ToString();
+														DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+															dtSlot.Hour, dtSlot.Minute, System.Convert.ToInt32(fromTmpInt)).ToString();
 													}
 													break;
 												}
@@ -3571,7 +3579,7 @@ namespace Rags
 													}
 													else
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = fromTmpInt.ToString();
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = fromTmpDbl.ToString();
 													}
 													break;
 												}
@@ -3779,12 +3787,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddHours(Convert.ToInt32(strX5));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddHours(Convert.ToInt32(strX5));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddHours(System.Convert.ToInt32(strX5)).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddHours(System.Convert.ToInt32(strX5)).ToString();
 												}
 												break;
 											}
@@ -3796,12 +3804,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddMinutes(Convert.ToInt32(strX5));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddMinutes(Convert.ToInt32(strX5));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddMinutes(System.Convert.ToInt32(strX5)).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddMinutes(System.Convert.ToInt32(strX5)).ToString();
 												}
 												break;
 											}
@@ -3813,12 +3821,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddSeconds(Convert.ToInt32(strX5));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddSeconds(Convert.ToInt32(strX5));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddSeconds(System.Convert.ToInt32(strX5)).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddSeconds(System.Convert.ToInt32(strX5)).ToString();
 												}
 												break;
 											}
@@ -3830,12 +3838,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddDays(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddDays(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddDays(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddDays(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
 												}
 												break;
 											}
@@ -3847,12 +3855,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddHours(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddHours(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddHours(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddHours(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
 												}
 												break;
 											}
@@ -3864,12 +3872,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddMinutes(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddMinutes(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddMinutes(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddMinutes(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
 												}
 												break;
 											}
@@ -3881,12 +3889,12 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = tmpVar.dtDateTime.AddSeconds(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
+													tmpVar.VarArray[toVarIndex] = ((DateTime)tmpVar.VarArray[toVarIndex]).AddSeconds(Convert.ToInt32(strX5) * Convert.ToInt32("-1"));
 												}
 												else
 												{
 													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = 
-														tmpVar.dtDateTime.AddSeconds(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
+														System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]).AddSeconds(System.Convert.ToInt32(strX5) * Convert.ToInt32("-1")).ToString();
 												}
 												break;
 											}
@@ -3899,13 +3907,15 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, System.Convert.ToInt32(strX5),
-														tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second);
+													DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+													tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, System.Convert.ToInt32(strX5),
+														dtSlot.Hour, dtSlot.Minute, dtSlot.Second);
 												}
 												else
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, System.Convert.ToInt32(strX5),
-														tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second).ToString();
+													DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, System.Convert.ToInt32(strX5),
+														dtSlot.Hour, dtSlot.Minute, dtSlot.Second).ToString();
 												}
 												break;
 											}
@@ -3918,13 +3928,15 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														System.Convert.ToInt32(strX5), tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second);
+													DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+													tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														System.Convert.ToInt32(strX5), dtSlot.Minute, dtSlot.Second);
 												}
 												else
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														System.Convert.ToInt32(strX5), tmpVar.dtDateTime.Minute, tmpVar.dtDateTime.Second).ToString();
+													DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														System.Convert.ToInt32(strX5), dtSlot.Minute, dtSlot.Second).ToString();
 												}
 												break;
 											}
@@ -3937,13 +3949,15 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														tmpVar.dtDateTime.Hour, System.Convert.ToInt32(strX5), tmpVar.dtDateTime.Second);
+													DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+													tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														dtSlot.Hour, System.Convert.ToInt32(strX5), dtSlot.Second);
 												}
 												else
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														tmpVar.dtDateTime.Hour, System.Convert.ToInt32(strX5), tmpVar.dtDateTime.Second).ToString();
+													DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														dtSlot.Hour, System.Convert.ToInt32(strX5), dtSlot.Second).ToString();
 												}
 												break;
 											}
@@ -3956,13 +3970,15 @@ namespace Rags
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													tmpVar.VarArray[toVarIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, System.Convert.ToInt32(strX5));
+													DateTime dtSlot = (DateTime)tmpVar.VarArray[toVarIndex];
+													tmpVar.VarArray[toVarIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														dtSlot.Hour, dtSlot.Minute, System.Convert.ToInt32(strX5));
 												}
 												else
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(tmpVar.dtDateTime.Year, tmpVar.dtDateTime.Month, tmpVar.dtDateTime.Day,
-														tmpVar.dtDateTime.Hour, tmpVar.dtDateTime.Minute, System.Convert.ToInt32(strX5)).ToString();
+													DateTime dtSlot = System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]);
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = new DateTime(dtSlot.Year, dtSlot.Month, dtSlot.Day,
+														dtSlot.Hour, dtSlot.Minute, System.Convert.ToInt32(strX5)).ToString();
 												}
 												break;
 											}

@@ -412,6 +412,9 @@ namespace Rags.Tests
 			g.Add("Variables", "varname", "m", "vartype", "DOUBLE_ARRAY");
 			for (int c = 0; c < 2; c++) g.Add("VariableArray", "varname", "m", "RowIndex", 0, "ColIndex", c, "Value", "1");
 			g.Add("Variables", "varname", "r", "vartype", "DOUBLE", "dMin", "3", "dMax", "[v:n]");
+			g.Add("Variables", "varname", "f", "vartype", "DOUBLE", "dNumType", 2.5);
+			g.Add("Variables", "varname", "v", "vartype", "DOUBLE_ARRAY");
+			g.Add("VariableArray", "varname", "v", "RowIndex", 0, "Value", "1");
 			g.Add("Variables", "varname", "s", "vartype", "STRING");
 			g.Add("Timers", "Name", "t", "TType", "Countdown", "Length", 1);
 			foreach (string o in new[] { "Room", "Character", "Timer", "Variable", "Player" })
@@ -423,6 +426,11 @@ namespace Rags.Tests
 			Do("CT_DisplayVar", "d", "Display Date & Time");
 			Do("CT_SetNumVar", "m(0)(1)", "Add", "n");
 			Do("CT_DisplayVar", "m(0)(1)");
+			Do("CT_SetNumVar", "m(0)(1)", "Equals", "f");
+			Do("CT_DisplayVar", "m(0)(1)");
+			// A date array's element changes from its own date, not from the variable's single date.
+			Do("CT_SetNumVar", "days(0)", "Add Hours", "n");
+			Do("CT_SetIntVar", "days(0)", "Set Minutes To", "5");
 			Do("CT_DisplayVar", "days(0)", "Display Weekday Only");
 			Do("CT_DisplayVar", "days(0)", "Display Time Only");
 			Do("CT_DisplayVar", "days(0)", "Display Date Only");
@@ -434,19 +442,22 @@ namespace Rags.Tests
 			Do("CT_SetCharPropertyJS", "Bob:p", "Multiply", "2+1");
 			Do("CT_SetTimerPropertyJS", "t:p", "Subtract", "1");
 			Do("CT_SetVariablePropertyJS", "n:p", "Equals", "'x' + 1");
+			Do("CT_SetVariablePropertyJS", "n:p", "Subtract", "'y'");
 			Do("CT_SetVarFromRoomProperty", "n", "<CurrentRoom>:p");
 			Do("CT_SetNumVar", "score", "Divide", "n");
 			Do("CT_SetVarFromPlayerProperty", "r", "p");
 			Do("CT_SetVarFromCharacterProperty", "s", "Bob:p");
+			Do("CT_SetVarFromCharacterProperty", "v(0)", "Bob:p");
+			Do("CT_SetNumVar", "v(0)", "Add", "n");
 			Do("CT_SetVarFromTimerProperty", "m(0)(0)", "t:p");
 			Do("CT_SetVarFromVariableProperty", "r", "n:p");
-			Do("CT_WriteText", "", text: "[v:score] [v:n] [v:s] [v:m(0)(0)] [v:r]");
+			Do("CT_WriteText", "", text: "[v:score] [v:n] [v:s] [v:m(0)(0)] [v:r] [v:v(0)]");
 			Play(h =>
 			{
 				Run(h);
 				
 				// r keeps the player's 4: the property "x1" is no number, which only the debug window would report.
-				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|Sunday|10:30:00 AM|Sunday, January, 02 2000|hall.png|1 10 12 3 4|", Out(h));
+				Assert.Equal("Friday, December, 31 1999 02:30:00 AM|3|2.5|Sunday|12:05:00 PM|Sunday, January, 02 2000|hall.png|1 10 12 3 4 22|", Out(h));
 				Assert.Equal("x1", Var(h, "n").CustomProperties[0].Value);
 				// A date set "Equals" another variable's number is no cast .NET makes: the command is reported.
 				Assert.Contains("error in this command:CT_SetNumVar", Assert.Single(h.Dialogs));
