@@ -716,18 +716,18 @@ namespace Rags
                                     case GameVariable.VarType.NumberArray:
                                     case GameVariable.VarType.NumberCollectionArray:
                                         {
+                                            double number = variable.dNumType;
                                             if (index != -1)
                                             {
                                                 if (subIndex != -1)
                                                 {
-                                                    variable.dNumType = Convert.ToDouble(((ArrayList)variable.VarArray[index])[subIndex]);
+                                                    number = Convert.ToDouble(((ArrayList)variable.VarArray[index])[subIndex]);
                                                 }
                                                 else
                                                 {
-                                                    variable.dNumType = Convert.ToDouble(variable.VarArray[index]);
+                                                    number = Convert.ToDouble(variable.VarArray[index]);
                                                 }
                                             }
-                                            double number = 0.0;
                                             double compareNumber = 0.0;
                                             try
                                             {
@@ -740,7 +740,6 @@ namespace Rags
                                             {
                                                 compareNumber = 0.0;
                                             }
-                                            number = variable.dNumType;
                                             // Unknown operator text leaves the result unchanged.
                                             if (step3 == "Equals")
                                             {

@@ -120,15 +120,16 @@ namespace Rags
 				{
 					case GameVariable.VarType.Date:
 					case GameVariable.VarType.Array_Date:
+						DateTime dateTime = gameVariable.dtDateTime;
 						if (num2 != -1)
 						{
 							if (num != -1)
 							{
-								gameVariable.dtDateTime = (DateTime)((ArrayList)gameVariable.VarArray[num2])[num];
+								dateTime = System.Convert.ToDateTime(((ArrayList)gameVariable.VarArray[num2])[num]);
 							}
 							else
 							{
-								gameVariable.dtDateTime = (DateTime)gameVariable.VarArray[num2];
+								dateTime = (DateTime)gameVariable.VarArray[num2];
 							}
 						}
 						string text2 = comparison;
@@ -136,81 +137,82 @@ namespace Rags
 						{
 							if (text2 == "Equals")
 							{
-								flag = System.Convert.ToDateTime(text, Game.myDTFI) == gameVariable.dtDateTime;
+								flag = System.Convert.ToDateTime(text, Game.myDTFI) == dateTime;
 							}
 							else if (text2 == "Not Equals")
 							{
-								flag = System.Convert.ToDateTime(text, Game.myDTFI) != gameVariable.dtDateTime;
+								flag = System.Convert.ToDateTime(text, Game.myDTFI) != dateTime;
 							}
 							else if (text2 == "Greater Than")
 							{
-								flag = gameVariable.dtDateTime > System.Convert.ToDateTime(text, Game.myDTFI);
+								flag = dateTime > System.Convert.ToDateTime(text, Game.myDTFI);
 							}
 							else if (text2 == "Greater Than or Equals")
 							{
-								flag = gameVariable.dtDateTime >= System.Convert.ToDateTime(text, Game.myDTFI);
+								flag = dateTime >= System.Convert.ToDateTime(text, Game.myDTFI);
 							}
 							else if (text2 == "Less Than")
 							{
-								flag = gameVariable.dtDateTime < System.Convert.ToDateTime(text, Game.myDTFI);
+								flag = dateTime < System.Convert.ToDateTime(text, Game.myDTFI);
 							}
 							else if (text2 == "Less Than or Equals")
 							{
-								flag = gameVariable.dtDateTime <= System.Convert.ToDateTime(text, Game.myDTFI);
+								flag = dateTime <= System.Convert.ToDateTime(text, Game.myDTFI);
 							}
 							else if (text2 == "DayOfWeek Is")
 							{
-								flag = String.Compare(text, gameVariable.dtDateTime.ToString("dddd", Game.myDTFI), true) == 0;
+								flag = String.Compare(text, dateTime.ToString("dddd", Game.myDTFI), true) == 0;
 							}
 							else if (text2 == "Hour Equals")
 							{
-								flag = gameVariable.dtDateTime.Hour == System.Convert.ToInt32(text);
+								flag = dateTime.Hour == System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Hour Is Greater Than")
 							{
-								flag = gameVariable.dtDateTime.Hour > System.Convert.ToInt32(text);
+								flag = dateTime.Hour > System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Hour Is Less Than")
 							{
-								flag = gameVariable.dtDateTime.Hour < System.Convert.ToInt32(text);
+								flag = dateTime.Hour < System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Minute Equals")
 							{
-								flag = gameVariable.dtDateTime.Minute == System.Convert.ToInt32(text);
+								flag = dateTime.Minute == System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Minute Is Greater Than")
 							{
-								flag = gameVariable.dtDateTime.Minute > System.Convert.ToInt32(text);
+								flag = dateTime.Minute > System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Minute Is Less Than")
 							{
-								flag = gameVariable.dtDateTime.Minute < System.Convert.ToInt32(text);
+								flag = dateTime.Minute < System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Seconds Equals")
 							{
-								flag = gameVariable.dtDateTime.Second == System.Convert.ToInt32(text);
+								flag = dateTime.Second == System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Seconds Is Greater Than")
 							{
-								flag = gameVariable.dtDateTime.Second > System.Convert.ToInt32(text);
+								flag = dateTime.Second > System.Convert.ToInt32(text);
 							}
 							else if (text2 == "Seconds Is Less Than")
 							{
-								flag = gameVariable.dtDateTime.Second < System.Convert.ToInt32(text);
+								flag = dateTime.Second < System.Convert.ToInt32(text);
 							}
 						}
 						break;
 					case GameVariable.VarType.Int:
 					case GameVariable.VarType.Array_Int:
+						double number = gameVariable.dNumType;
 						if (num2 != -1)
 						{
 							if (num != -1)
 							{
-								gameVariable.dNumType = System.Convert.ToDouble(((ArrayList)gameVariable.VarArray[num2])[num]);
+								number = System.Convert.ToDouble(((ArrayList)gameVariable.VarArray[num2])[num]);
 							}
 							else
 							{
-								gameVariable.dNumType = (double)gameVariable.VarArray[num2];
+								number = (double)gameVariable.VarArray[num2];
 							}
 						}
 						string text3 = comparison;
@@ -218,41 +220,42 @@ namespace Rags
 						{
 							if (text3 == "Equals")
 							{
-								flag = System.Convert.ToDouble(text) == gameVariable.dNumType;
+								flag = System.Convert.ToDouble(text) == number;
 							}
 							else if (text3 == "Not Equals")
 							{
-								flag = System.Convert.ToDouble(text) != gameVariable.dNumType;
+								flag = System.Convert.ToDouble(text) != number;
 							}
 							else if (text3 == "Greater Than")
 							{
-								flag = gameVariable.dNumType > System.Convert.ToDouble(text);
+								flag = number > System.Convert.ToDouble(text);
 							}
 							else if (text3 == "Greater Than or Equals")
 							{
-								flag = gameVariable.dNumType >= System.Convert.ToDouble(text);
+								flag = number >= System.Convert.ToDouble(text);
 							}
 							else if (text3 == "Less Than")
 							{
-								flag = gameVariable.dNumType < System.Convert.ToDouble(text);
+								flag = number < System.Convert.ToDouble(text);
 							}
 							else if (text3 == "Less Than or Equals")
 							{
-								flag = gameVariable.dNumType <= System.Convert.ToDouble(text);
+								flag = number <= System.Convert.ToDouble(text);
 							}
 						}
 						break;
 					case GameVariable.VarType.String:
 					case GameVariable.VarType.Array_String:
+						string value = gameVariable.sString;
 						if (num2 != -1)
 						{
 							if (num != -1)
 							{
-								gameVariable.sString = ((ArrayList)gameVariable.VarArray[num2])[num].ToString();
+								value = ((ArrayList)gameVariable.VarArray[num2])[num].ToString();
 							}
 							else
 							{
-								gameVariable.sString = gameVariable.VarArray[num2].ToString();
+								value = gameVariable.VarArray[num2].ToString();
 							}
 						}
 						string text4 = comparison;
@@ -260,23 +263,23 @@ namespace Rags
 						{
 							if (text4 == "Equals")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) == 0;
+								flag = String.Compare(text, TextHandlers.TextOnly(value), true) == 0;
 							}
 							else if (text4 == "Not Equals")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) != 0;
+								flag = String.Compare(text, TextHandlers.TextOnly(value), true) != 0;
 							}
 							else if (text4 == "Contains")
 							{
-								flag = TextHandlers.TextOnly(gameVariable.sString).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+								flag = TextHandlers.TextOnly(value).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
 							}
 							else if (text4 == "Greater Than")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) < 0;
+								flag = String.Compare(text, TextHandlers.TextOnly(value), true) < 0;
 							}
 							else if (text4 == "Less Than")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(gameVariable.sString), true) > 0;
+								flag = String.Compare(text, TextHandlers.TextOnly(value), true) > 0;
 							}
 						}
 						break;

@@ -82,6 +82,10 @@ namespace Rags.Tests
 			g.Add("Items", "UniqueIdentifier", Guid.NewGuid().ToString(), "Name", "torch", "GroupName", "Lamps", "locationtype", "InLocation",
 				"locationname", TestGames.Garden.ToString(), "bVisible", 1);
 			g.Add("MediaGroups", "Name", "Rooms", "parent", "");
+			g.Add("Variables", "varname", "nums", "vartype", "DOUBLE_ARRAY", "dNumType", 9.0);
+			g.Add("VariableArray", "varname", "nums", "RowIndex", 0, "Value", "5");
+			g.Add("Variables", "varname", "days", "vartype", "DATETIME_ARRAY");
+			g.Add("VariableArray", "varname", "days", "RowIndex", 0, "ColIndex", 0, "Value", "1/2/2000 10:30:00 AM");
 			If("or", "ExpressionIs", "And", "score", "Equals", "4", "PlayerIsInRoom", "Or", TestGames.Hall.ToString(), "", "");
 			If("and", "ExpressionIs", "And", "score", "Equals", "5", "PlayerIsInRoom", "And", TestGames.Garden.ToString(), "", "");
 			If("subgroup", "ItemInGroup", "And", "torch", "Lights", "");
@@ -91,10 +95,14 @@ namespace Rags.Tests
 			If("prop", "CustomPropOfItemIs", "And", "lamp:fuel", "Greater Than", "empty", "CustomPropOfItemIs", "And", "lamp:fuel", "Equals", "FULL");
 			If("varvar", "VariableIs", "And", "score", "Equals", "score");
 			If("exit", "PlayerExitIs", "And", "Nowhere", "", "");
+			If("slot", "VariableIs", "And", "nums(0)", "Equals", "score", "ExpressionIs", "And", "nums(0)", "Less Than", "6",
+				"ExpressionIs", "And", "days(0)(0)", "Hour Equals", "10");
 			Play(h =>
 			{
 				Run(h);
-				Assert.Equal("+or|-and|+subgroup|+media|+text|+date|+prop|+varvar|+exit|", Out(h));
+				Assert.Equal("+or|-and|+subgroup|+media|+text|+date|+prop|+varvar|+exit|+slot|", Out(h));
+				// Testing an array element leaves the variable's own number as it was.
+				Assert.Equal(9, Var(h, "nums").dNumType);
 				// An exit name that is no direction is reported, and the condition keeps its result.
 				Assert.Contains("conditon:exit check:PlayerExitIs - Nowhere", Assert.Single(h.Dialogs));
 			});
