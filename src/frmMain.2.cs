@@ -338,6 +338,7 @@ namespace Rags
                 {
                     game_0 = null;
                     BinaryFormatter formatter2 = new BinaryFormatter();
+                    formatter2.Binder = new GameDataBinder();
                     serializationStream.Seek(0L, SeekOrigin.Begin);
                     game_0 = (Game)formatter2.Deserialize(serializationStream);
                     this.saveData_1 = new SaveData();

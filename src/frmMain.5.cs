@@ -24,7 +24,8 @@ namespace Rags
 		/// <summary>
 		/// Binder used when reading exported game data back in. It resolves each serialized type
 		/// name and rejects any type that IsAllowedType does not accept, so a file can only rebuild
-		/// the game's own types and a short list of plain types and collections.
+		/// the game's own types and a short list of plain types and collections. Saves and game
+		/// files of the encrypted format are read through it too.
 		/// </summary>
 		private sealed class GameDataBinder : SerializationBinder
 		{
@@ -50,9 +51,9 @@ namespace Rags
 
 			/// <summary>
 			/// Recursive whitelist. Arrays are judged by their element type. Generic types are
-			/// limited to List, Dictionary and KeyValuePair, and every type argument must itself
-			/// pass. For example, List&lt;GameVariable&gt; passes, but a List of some outside type
-			/// fails at its argument.
+			/// limited to List, Dictionary and KeyValuePair (and a Dictionary's default comparer),
+			/// and every type argument must itself pass. For example, List&lt;GameVariable&gt;
+			/// passes, but a List of some outside type fails at its argument.
 			/// </summary>
 			private static bool IsAllowedType(Type t)
 			{
@@ -63,7 +64,8 @@ namespace Rags
 				if(t.IsGenericType)
 				{
 					Type def = t.GetGenericTypeDefinition();
-					if(def != typeof(System.Collections.Generic.List<>) && def != typeof(System.Collections.Generic.Dictionary<,>) && def != typeof(System.Collections.Generic.KeyValuePair<,>))
+					if(def != typeof(System.Collections.Generic.List<>) && def != typeof(System.Collections.Generic.Dictionary<,>) && def != typeof(System.Collections.Generic.KeyValuePair<,>)
+						&& def != System.Collections.Generic.EqualityComparer<string>.Default.GetType().GetGenericTypeDefinition())
 					{
 						return false;
 					}
@@ -78,9 +80,11 @@ namespace Rags
 				}
 				// Besides types from the game library, only primitives, enums and a few plain
 				// framework types are allowed. object, ArrayList and Hashtable are on the list
-				// because game variables hold their values in untyped collections.
+				// because game variables hold their values in untyped collections, Font and Color
+				// because games and saves hold them.
 				return t.Assembly == typeof(GameVariable).Assembly || t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime)
-					|| t == typeof(Guid) || t == typeof(decimal) || t == typeof(object) || t == typeof(ArrayList) || t == typeof(Hashtable);
+					|| t == typeof(Guid) || t == typeof(decimal) || t == typeof(object) || t == typeof(ArrayList) || t == typeof(Hashtable)
+					|| t == typeof(Font) || t == typeof(Color);
 			}
 		}
 

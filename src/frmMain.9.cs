@@ -140,6 +140,7 @@ namespace Rags
             if (cryptoStream == null)
             {
                 MessageBox.Show("Sorry, this saved game is unreadable.");
+                this.bool_5 = false;
                 return;
             }
             memoryStream2.Seek(0L, SeekOrigin.Begin);
@@ -147,7 +148,19 @@ namespace Rags
             this.string_7 = streamReader2.ReadToEnd();
             streamReader2.BaseStream.Seek(0L, SeekOrigin.Begin);
             BinaryFormatter binaryFormatter2 = new BinaryFormatter();
-            SaveData saveData = (SaveData)binaryFormatter2.Deserialize(streamReader2.BaseStream);
+            binaryFormatter2.Binder = new GameDataBinder();
+            SaveData saveData;
+            try
+            {
+                saveData = (SaveData)binaryFormatter2.Deserialize(streamReader2.BaseStream);
+            }
+            catch
+            {
+                cryptoStream.Close();
+                MessageBox.Show("Sorry, this saved game is unreadable.");
+                this.bool_5 = false;
+                return;
+            }
             streamReader2.Close();
             streamReader2.Dispose();
             cryptoStream.Close();
@@ -223,7 +236,17 @@ namespace Rags
                                 {
                                     memoryStream3.Seek(0L, SeekOrigin.Begin);
                                     BinaryFormatter binaryFormatter3 = new BinaryFormatter();
-                                    frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                    binaryFormatter3.Binder = new GameDataBinder();
+                                    try
+                                    {
+                                        frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                    }
+                                    catch
+                                    {
+                                        cryptoStream3.Close();
+                                        MessageBox.Show("Sorry, this RAGS game file is unreadable.");
+                                        return;
+                                    }
                                     GameObject.TheGame = frmMain.game_0;
                                     Character.TheGame = frmMain.game_0;
                                     this.TakeRestartSnapshot();
@@ -334,6 +357,7 @@ namespace Rags
                 this.string_7 = streamReader.ReadToEnd();
                 streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new GameDataBinder();
                 SaveData saveData = (SaveData)binaryFormatter.Deserialize(streamReader.BaseStream);
                 streamReader.Close();
                 streamReader.Dispose();
@@ -393,6 +417,7 @@ namespace Rags
                                     {
                                         memoryStream3.Seek(0L, SeekOrigin.Begin);
                                         BinaryFormatter binaryFormatter3 = new BinaryFormatter();
+                                        binaryFormatter3.Binder = new GameDataBinder();
                                         frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
                                         GameObject.TheGame = game_0;
                                         Character.TheGame = game_0;

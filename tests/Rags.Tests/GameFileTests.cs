@@ -36,6 +36,15 @@ namespace Rags.Tests
 			Assert.Equal(score, Game(h).GetVariableByName("score").dNumType);
 		}
 
+		/// <summary>The other game format, made as the program makes it: the loaded Game serialized and encrypted with the form's key.</summary>
+		private static void WriteEncrypted(FormHarness h, string path)
+		{
+			string plain = Path.GetTempFileName();
+			using (FileStream stream = File.Create(plain)) new BinaryFormatter().Serialize(stream, Game(h));
+			EncDec.Encrypt(plain, path, h.Get<string>("string_0"));
+			File.Delete(plain);
+		}
+
 		[Fact]
 		public void FileOpenReadsTheGameDatabaseAndTheEncryptedGame()
 		{
@@ -53,11 +62,7 @@ namespace Rags.Tests
 						Click(h, "_menuItem2");
 						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
 						Assert.Contains("You wake up in a hall.", h.Story);
-						// The other format, made as the program makes it: a loaded Game serialized and encrypted with the form's key.
-						string plain = Path.GetTempFileName();
-						using (FileStream stream = File.Create(plain)) new BinaryFormatter().Serialize(stream, Game(h));
-						EncDec.Encrypt(plain, encrypted, h.Get<string>("string_0"));
-						File.Delete(plain);
+						WriteEncrypted(h, encrypted);
 						Change(h);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(encrypted);
@@ -254,6 +259,15 @@ namespace Rags.Tests
 						h.AnswerFile(junk);
 						Click(h, "_menuItem7");
 						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+						Assert.False(h.Get<bool>("bool_5"));
+						// A game file of the other format picked as a save: it decrypts but is no save.
+						string rag = Path.Combine(FormHarness.Home, "picked.rag");
+						WriteEncrypted(h, rag);
+						h.Answer(DialogResult.No);
+						h.AnswerFile(rag);
+						Click(h, "_menuItem7");
+						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
+						Assert.False(h.Get<bool>("bool_5"));
 
 						// A save whose own game file is no game: the load ends at the unreadable game's message.
 						string save = Path.Combine(FormHarness.Home, "lost.rsv"), lost = Path.Combine(FormHarness.Home, "lost.rag");
