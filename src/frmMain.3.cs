@@ -153,6 +153,11 @@ namespace Rags
 					}
 					this.lblCurrentRoom.Text = frmMain.game_0.ThePlayer.CurrentRoom.GetName();
 				}
+				else
+				{
+					// With no current room there is no room to describe or list.
+					return;
+				}
 				// This ID is taken before the enter events run. If an enter action moves the
 				// player to another room, the check further down skips the rest of this refresh
 				// for the room that was left.

@@ -278,9 +278,11 @@ namespace Rags
             Action action = null;
             if (ownerType.Equals("Chr"))
             {
-                // Unlike the other owner types, this has no null check before calling
-                // GetActionByName on the character found by name.
-                action = game_0.GetCharacterByName(ownerName).GetActionByName(actionName);
+                Character character = game_0.GetCharacterByName(ownerName);
+                if (character != null)
+                {
+                    action = character.GetActionByName(actionName);
+                }
             }
             else if (ownerType.Equals("Obj"))
             {
@@ -415,15 +417,11 @@ namespace Rags
                         }
                         else
                         {
+                            // A row list is added for every inner array, an empty one too, so
+                            // the index i keeps lining up with VarArray.
+                            variable.VarArray.Add(new ArrayList());
                             for (int j = 0; j < System.Convert.ToInt32(arrayObject2.length); j++)
                             {
-                                // A row list is only added when the inner array has at least one
-                                // element, so an empty inner array adds no row and the index i no
-                                // longer lines up with VarArray from then on.
-                                if (j == 0)
-                                {
-                                    variable.VarArray.Add(new ArrayList());
-                                }
                                 // Each inner element is stored as a string whatever the variable's
                                 // type, so a 2D row of numbers becomes a row of their text forms.
                                 object value = arrayObject2[j];

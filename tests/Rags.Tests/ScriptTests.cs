@@ -140,6 +140,7 @@ namespace Rags.Tests
 			Do("CT_SetIntVarJS", "Array:list", "Equals", "[1, 2, 'x']");
 			Do("CT_SetIntVar", "list(1)", "Add", "5");
 			Do("CT_SetIntVarJS", "Array:grid", "Equals", "", "[['a', 'b'], ['c', 'd']]");
+			Do("CT_SetIntVarJS", "Array:grid", "Equals", "", "[[], ['c', 'd']]");
 			Do("CT_DisplayVar", "grid(1)(0)");
 			Do("CT_EvaluateExpression", "", text: "[['key', 'v' + 1]]");
 			Do("CT_WriteText", "", text: "[key]!");
@@ -286,6 +287,7 @@ namespace Rags.Tests
 				Do(c[0], "Obj:lamp:Examine", text: c[1]);
 			Do("CT_AddChoice2", "Player:Go", text: "z");
 			Do("CT_AddChoice", "Player:Go");
+			Do("CT_AddChoice2", "Chr:Nobody:Talk", text: "x");
 			Play(h =>
 			{
 				Run(h);
@@ -399,6 +401,10 @@ namespace Rags.Tests
 				Assert.Equal(new object[] { TestGames.Hall.ToString(), "Old.", Player.Gender.Female }, new object[] { bob.CurrentRoom, bob.Description, bob.CharGender });
 				Assert.EndsWith("Dusty.|Bob is here.|", Out(h));
 				Assert.Empty(h.Dialogs);
+				// Where a teleport to no room leaves the player, a refresh writes no room.
+				game.ThePlayer.CurrentRoom = null;
+				h.Call("RefreshRoom", true, true);
+				Assert.EndsWith("Bob is here.||", Out(h));
 			});
 		}
 	
