@@ -742,14 +742,21 @@ namespace Rags
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
-                for (int i = this.lbInventory.Items.Count - 1; i >= 0; i--)
+                // Important items go to the top in their order, each after those moved before
+                // it; moving drops the selection, so it is restored after.
+                int moved = 0;
+                for (int i = 0; i < this.lbInventory.Items.Count; i++)
                 {
                     GameObject item = this.lbInventory.Items[i] as GameObject;
                     if ((item != null) && item.bImportant)
                     {
                         this.lbInventory.Items.Remove(item);
-                        this.lbInventory.Items.Insert(0, item);
+                        this.lbInventory.Items.Insert(moved++, item);
                     }
+                }
+                if ((selectedItem != null) && this.lbInventory.Items.Contains(selectedItem))
+                {
+                    this.lbInventory.SelectedItem = selectedItem;
                 }
             }
         }
@@ -791,14 +798,21 @@ namespace Rags
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
-                for (int i = this.lbRoomObjects.Items.Count - 1; i >= 0; i--)
+                // Important items go to the top in their order, each after those moved before
+                // it; moving drops the selection, so it is restored after.
+                int moved = 0;
+                for (int i = 0; i < this.lbRoomObjects.Items.Count; i++)
                 {
                     GameObject item = this.lbRoomObjects.Items[i] as GameObject;
                     if ((item != null) && item.bImportant)
                     {
                         this.lbRoomObjects.Items.Remove(item);
-                        this.lbRoomObjects.Items.Insert(0, item);
+                        this.lbRoomObjects.Items.Insert(moved++, item);
                     }
+                }
+                if ((selectedItem != null) && this.lbRoomObjects.Items.Contains(selectedItem))
+                {
+                    this.lbRoomObjects.SelectedItem = selectedItem;
                 }
                 if (game_0.ThePlayer.CurrentRoom != null)
                 {
@@ -876,7 +890,7 @@ namespace Rags
                     {
                         listBox.SelectedItem = item;
                     }
-                    if (item.bOpenable && item.bOpen)
+                    if (item.bContainer && (!item.bOpenable || item.bOpen))
                     {
                         this.AddContainedObjects(item, ref listBox, selectedObject);
                     }

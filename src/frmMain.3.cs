@@ -243,15 +243,16 @@ namespace Rags
 					}
 				}
 			}
-			// Objects flagged bImportant are moved to the top of the list. The loop walks backward
-			// so that removing and reinserting does not shift items it has not reached yet.
-			for (int i = this.lbCharacters.Items.Count - 1; i >= 0; i--)
+			// Objects flagged bImportant are moved to the top of the list, in their order. Each is
+			// put after those moved before it, so the items it has not reached yet do not shift.
+			int moved = 0;
+			for (int i = 0; i < this.lbCharacters.Items.Count; i++)
 			{
 				GameObject gameObject2 = this.lbCharacters.Items[i] as GameObject;
 				if (gameObject2 != null && gameObject2.bImportant)
 				{
 					this.lbCharacters.Items.Remove(gameObject2);
-					this.lbCharacters.Items.Insert(0, gameObject2);
+					this.lbCharacters.Items.Insert(moved++, gameObject2);
 				}
 			}
 			for (int j = 0; j < this.lbCharacters.Items.Count; j++)

@@ -113,9 +113,10 @@ namespace Rags
                     }
                 }
 
-                // This pass walks from the end and moves each important item to index 0. It
-                // repeats the earlier ordering over the whole list.
-                for (int i = this.lbCharacters.Items.Count - 1; i >= 0; i--)
+                // This pass moves each important item to the top, after those moved before it,
+                // keeping their order. Moving drops the selection, so it is restored after.
+                int moved = 0;
+                for (int i = 0; i < this.lbCharacters.Items.Count; i++)
                 {
                     if (this.lbCharacters.Items[i] as GameObject != null)
                     {
@@ -123,10 +124,12 @@ namespace Rags
                         {
                             GameObject o = this.lbCharacters.Items[i] as GameObject;
                             this.lbCharacters.Items.Remove(o);
-                            this.lbCharacters.Items.Insert(0, o);
+                            this.lbCharacters.Items.Insert(moved++, o);
                         }
                     }
                 }
+                if (selected != null && this.lbCharacters.Items.Contains(selected))
+                    this.lbCharacters.SelectedItem = selected;
             }
         }
 
