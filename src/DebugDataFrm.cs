@@ -223,8 +223,8 @@ namespace Rags
 			GameVariable gv = null;
 			// The variable is matched by the exact text of the Name cell. Array rows are labelled
 			// "name(i)" or "name(i)(j)", so they match no variable and the edit is dropped by the
-			// null check.
-			string vname = dgvVariables[0, e.RowIndex].Value.ToString();
+			// null check, as does the blank new row, whose Name cell holds no value.
+			string vname = Convert.ToString(dgvVariables[0, e.RowIndex].Value);
 
 			for (int i = 0; i < myGame.VariableList.Count; i++)
 			{
@@ -244,9 +244,13 @@ namespace Rags
 			switch (gv.vartype)
 			{
 				case GameVariable.VarType.DateTimeTime:
-					// Convert parses with the current culture, and text it cannot parse throws
-					// here.
-					gv.dtDateTime = Convert.ToDateTime(dgvVariables[e.ColumnIndex, e.RowIndex].Value.ToString());
+					// Parsed with the current culture. Text it cannot parse is refused and the
+					// stored date is shown again.
+					DateTime dt;
+					if (DateTime.TryParse(Convert.ToString(dgvVariables[e.ColumnIndex, e.RowIndex].Value), out dt))
+						gv.dtDateTime = dt;
+					else
+						dgvVariables[e.ColumnIndex, e.RowIndex].Value = gv.dtDateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI);
 					break;
 
 				case GameVariable.VarType.String:
@@ -254,7 +258,12 @@ namespace Rags
 					break;
 
 				case GameVariable.VarType.Number:
-					gv.dNumType = Convert.ToDouble(dgvVariables[e.ColumnIndex, e.RowIndex].Value.ToString());
+					// Text that is no number is refused and the stored number is shown again.
+					double d;
+					if (double.TryParse(Convert.ToString(dgvVariables[e.ColumnIndex, e.RowIndex].Value), out d))
+						gv.dNumType = d;
+					else
+						dgvVariables[e.ColumnIndex, e.RowIndex].Value = gv.dNumType.ToString();
 					break;
 			}
 		}
@@ -321,8 +330,9 @@ namespace Rags
 		{
 			// Name cells are "KIND:owner:property", or "PLAYER:property" with no owner. The
 			// property name is at parts[1] for PLAYER and at parts[2] for the other kinds. A name
-			// that itself contains ':' shifts these positions.
-			string[] parts = dgvCustProp[0, e.RowIndex].Value.ToString().Split(':');
+			// that itself contains ':' shifts these positions. The blank new row has no name and
+			// is left by the length check.
+			string[] parts = Convert.ToString(dgvCustProp[0, e.RowIndex].Value).Split(':');
 			if (parts.Length < 2)
 				return;
 

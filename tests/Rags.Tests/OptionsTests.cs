@@ -17,6 +17,14 @@ namespace Rags.Tests
 
 		private static void Click(FormHarness h, string handler) { h.Call(handler, null, EventArgs.Empty); }
 
+		private static void Edit(DataGridView grid, int row, string text)
+		{
+			grid.CurrentCell = grid[1, row];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = text;
+			grid.EndEdit();
+		}
+
 		private static string Texts(Control c)
 		{
 			return c.Text + "|" + string.Join("|", c.Controls.Cast<Control>().Select(Texts));
@@ -120,6 +128,10 @@ namespace Rags.Tests
 						variables.EditingControl.Text = "7";
 						variables.EndEdit();
 						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
+						// A word for a number is refused and the stored number shown again.
+						Edit(variables, 0, "seven");
+						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
+						Assert.Equal("7", variables[1, 0].Value);
 
 						DataGridView properties = (DataGridView)debug.Controls.Find("dgvCustProp", true)[0];
 						Assert.Equal("ITEM:lamp:fuel", properties[0, 0].Value);
@@ -128,6 +140,10 @@ namespace Rags.Tests
 						properties.EditingControl.Text = "empty";
 						properties.EndEdit();
 						Assert.Equal("empty", h.Get<RagsLib.Game>("game_0").GetObjectByName(TestGames.Lamp.ToString()).CustomProperties[0].Value);
+						// A value typed into the blank new row of either grid names nothing and changes nothing.
+						Edit(variables, variables.NewRowIndex, "8");
+						Edit(properties, properties.NewRowIndex, "full");
+						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
 
 						// Running an action writes it to the execution log.
 						ListBox objects = h.Get<ListBox>("lbRoomObjects");
