@@ -157,13 +157,13 @@ namespace Rags
 							break;
 					}
 				}
-				// This runs inside the same try block, so an exception while listing variables
-				// also leaves the custom properties grid empty.
-				PopulateCustomPropertiesList();
 			}
-			catch
+			catch (Exception ex)
 			{
+				// A variable that cannot be listed ends the list and is reported in the log.
+				AddErrorData("ERROR: Listing the variables stopped: " + ex.Message);
 			}
+			PopulateCustomPropertiesList();
 
 		}
 
