@@ -413,9 +413,10 @@ namespace Rags
 								{
 									if(saveFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 									{
+										StreamWriter objw = null;
 										try
 										{
-											StreamWriter objw = new StreamWriter(saveFileDialog_1.FileName);
+											objw = new StreamWriter(saveFileDialog_1.FileName);
 											BinaryFormatter bf = new BinaryFormatter();
 											// The whole variable object, with its values and
 											// custom properties, is written with BinaryFormatter.
@@ -425,6 +426,8 @@ namespace Rags
 										}
 										catch
 										{
+											if(objw != null)
+												objw.Close();
 											MessageBox.Show("Unable to save your game data.");
 										}
 									}
@@ -439,9 +442,10 @@ namespace Rags
 								openFileDialog_1.Filter = "Rags Export|*.rxp|All Files|*.*";
 								if(openFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 								{
+									StreamReader objr = null;
 									try
 									{
-										StreamReader objr = new StreamReader(openFileDialog_1.FileName);
+										objr = new StreamReader(openFileDialog_1.FileName);
 										objr.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
 										BinaryFormatter bf = new BinaryFormatter();
 										// The binder restricts which types the file may create. A
@@ -461,6 +465,8 @@ namespace Rags
 									}
 									catch
 									{
+										if(objr != null)
+											objr.Close();
 										MessageBox.Show("Unable to load your game data.");
 									}
 								}
