@@ -956,9 +956,15 @@ namespace Rags
                 bool found;
                 if (found = this.method_32(itemName, reader["Name"].ToString(), kind))
                 {
+                    reader.Close();
+                    reader.Dispose();
+                    cmd.Dispose();
                     return found;
                 }
             }
+            reader.Close();
+            reader.Dispose();
+            cmd.Dispose();
             return false;
         }
 
@@ -995,6 +1001,9 @@ namespace Rags
                 // parent.
                 this.method_33(ref names, reader["Name"].ToString(), kind);
             }
+            reader.Close();
+            reader.Dispose();
+            cmd.Dispose();
         }
     }
 }
