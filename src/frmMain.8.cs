@@ -294,6 +294,7 @@ namespace Rags
 			// picture reaches the picture.
 			this.pbMainPic.Capture = true;
 			this.pbMainPic.Capture = false;
+			AdditionalInputFrm additionalInputFrm = null;
 			try
 			{
 				if (game_0 == null)
@@ -306,7 +307,6 @@ namespace Rags
 				}
 				string string0 = "";
 				game_0.AdditionalData = "";
-				AdditionalInputFrm additionalInputFrm = null;
 				bool flag = false;
 				if (this.pbMainPic.Tag == null)
 				{
@@ -576,6 +576,9 @@ namespace Rags
 			finally
 			{
 				this.iActionDepth--;
+				// The input dialog, shown modally, is disposed once its answer has been read.
+				if (additionalInputFrm != null)
+					additionalInputFrm.Dispose();
 				try
 				{
 					this.menuItem_3.Enabled = true;
