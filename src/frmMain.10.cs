@@ -507,9 +507,8 @@ namespace Rags
 				{
 					this.method_37(game_0.ThePlayer.CurrentRoom.Actions, "None", null);
 					this.enum1_0 = Enum1.Room;
-					// Adds the thumbnail's Top to the Y offset to place the menu relative to the
-					// control.
-					cmDynamic.Show(this.axRoomThumb, e.fX, this.axRoomThumb.Top + e.fY);
+					// The mouse position is already relative to the thumbnail.
+					cmDynamic.Show(this.axRoomThumb, e.fX, e.fY);
 				}
 			}
 		}
@@ -634,18 +633,25 @@ namespace Rags
 					if (gp.enhinputdata.BackgroundColor.ToArgb() == 0)//default value
 						gp.enhinputdata.BackgroundColor = System.Drawing.Color.FromArgb(-1929379841);
 
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(gp.enhinputdata.BackgroundColor), newRect);
+					using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(gp.enhinputdata.BackgroundColor))
+						e.Graphics.FillRectangle(brush, newRect);
 					if(newRect.Contains(mousePosition))
                     {
                         if (i - 1 == 0)
-                            e.Graphics.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.FromArgb(140, System.Drawing.Color.Red), 3), newRect);
+                            using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(140, System.Drawing.Color.Red), 3))
+                                e.Graphics.DrawRectangle(pen, newRect);
                         else
-							e.Graphics.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.FromArgb(140, System.Drawing.Color.Green), 3), newRect);
+							using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(140, System.Drawing.Color.Green), 3))
+								e.Graphics.DrawRectangle(pen, newRect);
                     }
                     if (gp.enhinputdata.TextColor.ToArgb() == 0)//default value
                         gp.enhinputdata.TextColor = System.Drawing.Color.FromArgb(-16777216);
 
-					e.Graphics.DrawString(text, theFont, new System.Drawing.SolidBrush(gp.enhinputdata.TextColor), newRect);
+					using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(gp.enhinputdata.TextColor))
+						e.Graphics.DrawString(text, theFont, brush, newRect);
+					// The enlarged font of the title entry was made for this paint only.
+					if (i-1 == 0)
+						theFont.Dispose();
 					ypos += newRect.Height + 5;
 				}				
 			}
@@ -733,15 +739,16 @@ namespace Rags
 
 		private void pbMainPic_Click(object sender, System.EventArgs e)
 		{
-			// This Graphics object is only used for MeasureString, so the widths match the ones
-			// used in painting.
-			Graphics graphics = this.pbMainPic.CreateGraphics();
 			GamePicture gp = pbMainPic.Tag as GamePicture;
 			if (gp == null)
 				return;
 
 			if (gp.Choices.Count <= 0)
 				return;
+
+			// This Graphics object is only used for MeasureString, so the widths match the ones
+			// used in painting. It is disposed before each return below.
+			Graphics graphics = this.pbMainPic.CreateGraphics();
 
 			//Find the clicked choice
 			int i = gp.Choices.Count;
@@ -782,6 +789,8 @@ namespace Rags
 
 				SizeF newSize = new SizeF(colwidth - 20, height);
 				SizeF sz = graphics.MeasureString(text,theFont,newSize);
+				if (i-1 == 0)
+					theFont.Dispose();
 				Rectangle newRect = new Rectangle(10, Convert.ToInt32(colheight - ypos - sz.Height - 5), Convert.ToInt32(colwidth - 20), Convert.ToInt32(sz.Height));
 				Point mousePosition = pbMainPic.PointToClient(Cursor.Position);
 				if(newRect.Contains(mousePosition))
@@ -790,10 +799,12 @@ namespace Rags
 					// object_0.
 					if (i - 1 != 0)
 						this.object_0 = var;
+					graphics.Dispose();
 					return;
 				}
 				ypos += newRect.Height + 5;
 			}				
+			graphics.Dispose();
 		}
 
 		private void lbCharacters_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
