@@ -297,6 +297,7 @@ namespace Rags
 			// picture reaches the picture.
 			this.pbMainPic.Capture = true;
 			this.pbMainPic.Capture = false;
+			AdditionalInputFrm additionalInputFrm = null;
 			try
 			{
 				if (game_0 == null)
@@ -309,7 +310,6 @@ namespace Rags
 				}
 				string string0 = "";
 				game_0.AdditionalData = "";
-				AdditionalInputFrm additionalInputFrm = null;
 				bool flag = false;
 				if (this.pbMainPic.Tag == null)
 				{
@@ -579,6 +579,9 @@ namespace Rags
 			finally
 			{
 				this.iActionDepth--;
+				// The input dialog, shown modally, is disposed once its answer has been read.
+				if (additionalInputFrm != null)
+					additionalInputFrm.Dispose();
 				try
 				{
 					this.menuItem_3.Enabled = true;
