@@ -5,7 +5,7 @@ namespace Rags
 {
 	/// <summary>
 	/// One background thread of a live timer: the thread, the timer it fires and the flag that
-	/// tells its loop (frmMain.RunTestThread) to end.
+	/// tells its loop (frmMain.RunTimerThread) to end.
 	/// </summary>
 	public class RagsThread
 	{

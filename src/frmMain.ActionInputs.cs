@@ -65,10 +65,10 @@ namespace Rags
 
         }
 
-        void method_30()
+        void RefreshCharacterListSilently()
         {
             // With no game loaded, the list keeps its current contents.
-            if (game_0 != null)
+            if (loadedGame != null)
             {
                 // Clearing the list drops the selection, so it is saved first and restored by
                 // reference when the same object is added again.
@@ -77,11 +77,11 @@ namespace Rags
                     selected = this.lbCharacters.SelectedItem;
                 this.lbCharacters.Items.Clear();
 
-                foreach (Character c in game_0.CharacterList)
+                foreach (Character c in loadedGame.CharacterList)
                 {
                     // Rooms are matched by comparing the string form of the player's room
                     // UniqueID.
-                    if (c.CurrentRoom == game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+                    if (c.CurrentRoom == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
                     {
                         this.lbCharacters.Items.Add(c);
                         if (selected == c)
@@ -93,7 +93,7 @@ namespace Rags
                         // inventory interaction.
                         if (c.bAllowInventoryInteraction)
                         {
-                            foreach (GameObject g in game_0.ObjectList)
+                            foreach (GameObject g in loadedGame.ObjectList)
                             {
 
                                 if ((g.locationtype == GameObject.LocationType.OwnedByHasBeen) && (g.locationname == c.Charname) && (g.bVisible))

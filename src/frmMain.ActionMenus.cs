@@ -24,78 +24,78 @@ namespace Rags
         {
             this.IncrementTurnCount();
 
-            // The leave scripts below can set bool_6 to stop the move, so it is cleared before
+            // The leave scripts below can set bCancelMove to stop the move, so it is cleared before
             // they run.
-            this.bool_6 = false;
-            this.directions_0 = Exit.Directions.Down;
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, "Down\r\n", Color.Black, FontStyle.Bold);
+            this.bCancelMove = false;
+            this.moveDirection = Exit.Directions.Down;
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, "Down\r\n", Color.Black, FontStyle.Bold);
             // The first time the player leaves a room, the flag is set and the first-time leave
             // script runs before the general leave script.
-            if (game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+            if (loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
             {
                 this.RunRoomEventActions("<<On Player Leave>>");
-                if (this.bool_6)
+                if (this.bCancelMove)
                 {
                     // The direction is reset when the move is cancelled so a later step does not
                     // see a stale direction.
-                    this.directions_0 = Exit.Directions.Unknown;
+                    this.moveDirection = Exit.Directions.Unknown;
                     return;
                 }
             }
             else
             {
-                game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+                loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
                 this.RunRoomEventActions("<<On Player Leave First Time>>");
                 this.RunRoomEventActions("<<On Player Leave>>");
-                if (this.bool_6)
+                if (this.bCancelMove)
                 {
-                    this.directions_0 = Exit.Directions.Unknown;
+                    this.moveDirection = Exit.Directions.Unknown;
                     return;
                 }
             }
-            if (game_0 != null)
+            if (loadedGame != null)
             {
-                game_0.MovePlayer(Exit.Directions.Down);
+                loadedGame.MovePlayer(Exit.Directions.Down);
                 this.RefreshRoom(true, true);
-                this.directions_0 = Exit.Directions.Unknown;
+                this.moveDirection = Exit.Directions.Unknown;
             }
         }
         
-        private void method_19(object sender, System.EventArgs e)
+        private void ObjectActionMenuItem_Click(object sender, System.EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
             GameObject gameObject = null;
             string text = string.Empty;
-            switch (this.enum1_0)
+            switch (this.menuTarget)
             {
-                case Rags.frmMain.Enum1.const_4:
+                case MenuTarget.Inventory:
                 {
                     gameObject = (this.lbInventory.SelectedItem as GameObject);
                     // Inventory and room-object captions may carry a bracketed suffix, which is
                     // stripped for the echo; character captions are echoed whole.
-                    text = this.method_20(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n";
+                    text = this.StripCaptionSuffix(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n";
                     break;
                 }
-                case Rags.frmMain.Enum1.const_3:
+                case MenuTarget.Character:
                 {
                     gameObject = (this.lbCharacters.SelectedItem as GameObject);
                     text = this.lbCharacters.SelectedItem.ToString() + " - " + toolStripMenuItem.Text + "\r\n";
                     break;
                 }
-                case Rags.frmMain.Enum1.const_2:
+                case MenuTarget.RoomObject:
                 {
                     gameObject = (this.lbRoomObjects.SelectedItem as GameObject);
-                    text = this.method_20(this.lbRoomObjects.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n";
+                    text = this.StripCaptionSuffix(this.lbRoomObjects.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n";
                     break;
                 }
-                case Rags.frmMain.Enum1.const_1:
+                case MenuTarget.Player:
                 {
                     text = "Player - " + toolStripMenuItem.Text + "\r\n";
                     break;
                 }
-                case Rags.frmMain.Enum1.const_0:
+                case MenuTarget.Room:
                 {
-                    text = "Room: " + game_0.ThePlayer.CurrentRoom.GetName() + " - " + toolStripMenuItem.Text + "\r\n";
+                    text = "Room: " + loadedGame.ThePlayer.CurrentRoom.GetName() + " - " + toolStripMenuItem.Text + "\r\n";
                     break;
                 }
             }
@@ -108,17 +108,17 @@ namespace Rags
             else
             {
                 this.IncrementTurnCount();
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, text, Color.Black, FontStyle.Bold);
-                // When method_36 returns false the refresh steps and menu hide are skipped.
-                if (!this.method_36(ref action, gameObject))
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, text, Color.Black, FontStyle.Bold);
+                // When RunAction returns false the refresh steps and menu hide are skipped.
+                if (!this.RunAction(ref action, gameObject))
                 {
                     return;
                 }
-                // When bool_4 is set, this run skips RunTimers and RefreshStatusBar once and the flag is
+                // When bSkipTurnTimers is set, this run skips RunTimers and RefreshStatusBar once and the flag is
                 // cleared so the next action refreshes normally.
-                if (Rags.frmMain.bool_4)
+                if (Rags.frmMain.bSkipTurnTimers)
                 {
-                    Rags.frmMain.bool_4 = false;
+                    Rags.frmMain.bSkipTurnTimers = false;
                 }
                 else
                 {
@@ -128,12 +128,12 @@ namespace Rags
                 this.UpdateActionIcons();
                 this.RefreshInventory();
                 this.RefreshRoomObjects();
-                this.method_30();
+                this.RefreshCharacterListSilently();
                 this.cmDynamic.Hide();
             }
         }
 
-        private void method_21(object sender, System.EventArgs e)
+        private void PlayerActionMenuItem_Click(object sender, System.EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
             Action action = toolStripMenuItem.Tag as Action;
@@ -142,14 +142,14 @@ namespace Rags
                 return;
             }
             this.IncrementTurnCount();
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, "Player - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
-            if (!this.method_36(ref action, null))
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, "Player - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+            if (!this.RunAction(ref action, null))
             {
                 return;
             }
-            if (Rags.frmMain.bool_4)
+            if (Rags.frmMain.bSkipTurnTimers)
             {
-                Rags.frmMain.bool_4 = false;
+                Rags.frmMain.bSkipTurnTimers = false;
             }
             else
             {
@@ -159,10 +159,10 @@ namespace Rags
             this.UpdateActionIcons();
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_30();
+            this.RefreshCharacterListSilently();
         }
 
-        private void method_22(object sender, System.EventArgs e)
+        private void InventoryActionMenuItem_Click(object sender, System.EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
             // The selected item must be a GameObject; otherwise nothing is echoed or run.
@@ -181,14 +181,14 @@ namespace Rags
                 return;
             }
             this.IncrementTurnCount();
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.game_0, this.method_20(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
-            if (!this.method_36(ref action, gameObject))
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, this.StripCaptionSuffix(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+            if (!this.RunAction(ref action, gameObject))
             {
                 return;
             }
-            if (Rags.frmMain.bool_4)
+            if (Rags.frmMain.bSkipTurnTimers)
             {
-                Rags.frmMain.bool_4 = false;
+                Rags.frmMain.bSkipTurnTimers = false;
             }
             else
             {
@@ -198,7 +198,7 @@ namespace Rags
             this.UpdateActionIcons();
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_30();
+            this.RefreshCharacterListSilently();
         }
         #endregion
 
@@ -206,7 +206,7 @@ namespace Rags
         /// Returns the caption text before the first "(", trimmed, so "Lamp (3)" gives "Lamp"; with
         /// no bracket the whole caption is trimmed.
         /// </summary>
-        private string method_20(string caption)
+        private string StripCaptionSuffix(string caption)
         {
             string result = caption;
             int start = caption.IndexOf("(");
@@ -221,7 +221,7 @@ namespace Rags
         /// Reads the number in the first pair of brackets, so "Lamp (3)" gives 3; a missing bracket
         /// or non-numeric text gives -1.
         /// </summary>
-        private int method_23(string caption)
+        private int GetArrayVarIndexFromName(string caption)
         {
             int result = -1;
             int start = caption.IndexOf("(");
@@ -244,7 +244,7 @@ namespace Rags
             return result;
         }
 
-        private int method_24(string caption)
+        private int GetArrayVarInnerIndexFromName(string caption)
         {
             int result = -1;
             int start = caption.IndexOf("(");
@@ -273,12 +273,12 @@ namespace Rags
             return result;
         }
 
-        private Action method_25(string ownerType, string ownerName, string actionName)
+        private Action GetActionByFullName(string ownerType, string ownerName, string actionName)
         {
             Action action = null;
             if (ownerType.Equals("Chr"))
             {
-                Character character = game_0.GetCharacterByName(ownerName);
+                Character character = loadedGame.GetCharacterByName(ownerName);
                 if (character != null)
                 {
                     action = character.GetActionByName(actionName);
@@ -286,11 +286,11 @@ namespace Rags
             }
             else if (ownerType.Equals("Obj"))
             {
-                GameObject gameObject = game_0.GetObjectByName(ownerName);
+                GameObject gameObject = loadedGame.GetObjectByName(ownerName);
                 if (gameObject == null)
                 {
                     // The older name lookup is used only when the current lookup finds nothing.
-                    gameObject = game_0.GetObjectByNameOld(ownerName);
+                    gameObject = loadedGame.GetObjectByNameOld(ownerName);
                 }
                 if (gameObject != null)
                 {
@@ -299,18 +299,18 @@ namespace Rags
             }
             else if (ownerType.Equals("Player"))
             {
-                action = game_0.ThePlayer.GetActionByName(actionName);
+                action = loadedGame.ThePlayer.GetActionByName(actionName);
             }
             else if (ownerType.Equals("Room"))
             {
                 Room room = null;
                 try
                 {
-                    room = game_0.GetRoomByID(new Guid(ownerName));
+                    room = loadedGame.GetRoomByID(new Guid(ownerName));
                 }
                 catch
                 {
-                    room = game_0.GetRoomByName(ref ownerName);
+                    room = loadedGame.GetRoomByName(ref ownerName);
                 }
                 if (room != null)
                 {
@@ -319,7 +319,7 @@ namespace Rags
             }
             else if (ownerType.Equals("Timer"))
             {
-                Timer timerByName = game_0.GetTimerByName(ownerName);
+                Timer timerByName = loadedGame.GetTimerByName(ownerName);
                 if (timerByName != null)
                 {
                     action = timerByName.GetActionByName(actionName);
@@ -329,7 +329,7 @@ namespace Rags
             return action;
         }
 
-        private void method_26(ref object replacements)
+        private void ProcessEvaluationResult(ref object replacements)
         {
             ArrayObject arrayObject = replacements as ArrayObject;
             if (arrayObject != null)
@@ -348,20 +348,20 @@ namespace Rags
                         {
                             text2 = " ";
                         }
-                        game_0.PerformTextReplacements(text, null, text2);
+                        loadedGame.PerformTextReplacements(text, null, text2);
                     }
                 }
             }
             // The portrait and display are refreshed even when no array was passed, so this call
             // always redraws.
-            this.method_45(game_0.ThePlayer.PlayerPortrait, false);
+            this.SetPlayerPicture(loadedGame.ThePlayer.PlayerPortrait, false);
             this.RefreshExitButtons();
         }
         
         /// <summary>
         /// Handles the creation of 1D, 2D arrays etc.
         /// </summary>
-        private void method_27(GameVariable variable, ref object values)
+        private void SetArrayFromResult(GameVariable variable, ref object values)
         {
             try
             {

@@ -13,10 +13,10 @@ namespace Rags
 {
 	public partial class frmMain: System.Windows.Forms.Form
 	{
-		private bool method_34(string leftValue, string comparison, string rightExpression)
+		private bool CompareValues(string leftValue, string comparison, string rightExpression)
 		{
 			bool flag = true;
-			string text = game_0.PerformTextReplacements(rightExpression, null, "");
+			string text = loadedGame.PerformTextReplacements(rightExpression, null, "");
 			bool flag1 = false;
 			double num = 0;
 			double num1 = 0;
@@ -107,15 +107,15 @@ namespace Rags
 			return flag;
 		}
 
-		private bool method_35(string variableName, string comparison, string rightExpression)
+		private bool CompareVariable(string variableName, string comparison, string rightExpression)
 		{
 			bool flag = true;
-			GameVariable gameVariable = game_0.GetVariableByName(variableName);
+			GameVariable gameVariable = loadedGame.GetVariableByName(variableName);
 			if (gameVariable != null)
 			{
-				int num2 = method_23(variableName);
-				int num = method_24(variableName);
-				string text = game_0.PerformTextReplacements(rightExpression, null, "");
+				int num2 = GetArrayVarIndexFromName(variableName);
+				int num = GetArrayVarInnerIndexFromName(variableName);
+				string text = loadedGame.PerformTextReplacements(rightExpression, null, "");
 				switch (gameVariable.vartype)
 				{
 					case GameVariable.VarType.Date:
@@ -288,9 +288,9 @@ namespace Rags
 			return flag;
 		}
 
-		private bool method_36(ref Action action, GameObject targetObject)
+		private bool RunAction(ref Action action, GameObject targetObject)
 		{
-			this.menuItem_3.Enabled = false;
+			this.menuItemSave.Enabled = false;
 			this.iActionDepth++;
 			// An action started by a click runs inside it, while the clicked menu, list or button
 			// still holds the mouse: taken and let go, the first click on a choice drawn over the
@@ -300,16 +300,16 @@ namespace Rags
 			AdditionalInputFrm additionalInputFrm = null;
 			try
 			{
-				if (game_0 == null)
+				if (loadedGame == null)
 				{
 					return false;
 				}
-				if (this.debugDataFrm_0 != null)
+				if (this.debugDataForm != null)
 				{
-					this.debugDataFrm_0.AddExecutionData("ACTION: " + action.name, true);
+					this.debugDataForm.AddExecutionData("ACTION: " + action.name, true);
 				}
-				string string0 = "";
-				game_0.AdditionalData = "";
+				string inputText = "";
+				loadedGame.AdditionalData = "";
 				bool flag = false;
 				if (this.pbMainPic.Tag == null)
 				{
@@ -325,13 +325,13 @@ namespace Rags
 				{
 					if (action.InputType == Action.ActionInputType.CustomChoice)
 					{
-						if (this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && action.EnhInputData.bUseEnhancedGraphics)
+						if (this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && action.EnhInputData.bUseEnhancedGraphics)
 						{
 							flag = true;
 							GamePicture gamePicture2 = this.pbMainPic.Tag as GamePicture;
 							if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
 							{
-								GamePicture gamePictureByName2 = game_0.GetGamePictureByName(action.EnhInputData.NewImage);
+								GamePicture gamePictureByName2 = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
 								if (gamePictureByName2 != null)
 								{
 									this.pbMainPic.BackgroundImage = gamePictureByName2.GetTheImage();
@@ -341,9 +341,9 @@ namespace Rags
 								}
 							}
 							gamePicture2.Choices.Clear();
-							if (game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "") != string.Empty)
+							if (loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "") != string.Empty)
 							{
-								gamePicture2.Choices.Add(game_0.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+								gamePicture2.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
 							}
 							else
 							{
@@ -351,7 +351,7 @@ namespace Rags
 							}
 							foreach (string customChoice3 in action.CustomChoices)
 							{
-								gamePicture2.Choices.Add(game_0.PerformTextReplacements(customChoice3, null, ""));
+								gamePicture2.Choices.Add(loadedGame.PerformTextReplacements(customChoice3, null, ""));
 							}
 							if (gamePicture2.enhinputdata.bAllowCancel || gamePicture2.Choices.Count <= 1)
 							{
@@ -363,19 +363,19 @@ namespace Rags
 							ListBox listBox2 = new ListBox();
 							foreach (string customChoice2 in action.CustomChoices)
 							{
-								listBox2.Items.Add(game_0.PerformTextReplacements(customChoice2, null, ""));
+								listBox2.Items.Add(loadedGame.PerformTextReplacements(customChoice2, null, ""));
 							}
 							additionalInputFrm = new AdditionalInputFrm(action.InputType, ref listBox2, ref this.lbRoomObjects, ref this.lbCharacters);
-							additionalInputFrm.lblTitle.Text = game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "");
+							additionalInputFrm.lblTitle.Text = loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "");
 						}
 					}
-					else if (action.EnhInputData.bUseEnhancedGraphics && !game_0.bHideMainPicDisplay && action.InputType != Action.ActionInputType.TextInput)
+					else if (action.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && action.InputType != Action.ActionInputType.TextInput)
 					{
 						flag = true;
 						GamePicture gamePicture1 = this.pbMainPic.Tag as GamePicture;
 						if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
 						{
-							GamePicture gamePictureByName = game_0.GetGamePictureByName(action.EnhInputData.NewImage);
+							GamePicture gamePictureByName = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
 							if (gamePictureByName != null)
 							{
 								this.pbMainPic.BackgroundImage = gamePictureByName.GetTheImage();
@@ -387,7 +387,7 @@ namespace Rags
 						gamePicture1.Choices.Clear();
 						if (action.CustomChoiceTitle != string.Empty)
 						{
-							gamePicture1.Choices.Add(game_0.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+							gamePicture1.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
 						}
 						else
 						{
@@ -404,10 +404,10 @@ namespace Rags
 						additionalInputFrm = new AdditionalInputFrm(action.InputType, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters);
 						if (action.CustomChoiceTitle != string.Empty)
 						{
-							additionalInputFrm.lblTitle.Text = game_0.PerformTextReplacements(action.CustomChoiceTitle, null, "");
+							additionalInputFrm.lblTitle.Text = loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "");
 						}
 					}
-					if (!game_0.bHideMainPicDisplay)
+					if (!loadedGame.bHideMainPicDisplay)
 					{
 						if (!flag)
 						{
@@ -421,13 +421,13 @@ namespace Rags
 						}
 						else
 						{
-							this.object_0 = null;
+							this.selectedEnhancedChoice = null;
 							this.scStatusBar.Enabled = false;
 							this.pbMainPic.Enabled = true;
 							this.pbRoomThumb.Enabled = false;
 							this.picPlayer.Enabled = false;
 							this.pbMainPic.Invalidate();
-							while (this.object_0 == null && !this.bool_5)
+							while (this.selectedEnhancedChoice == null && !this.bBreakHere)
 							{
 								Application.DoEvents();
 								Thread.Sleep(100);
@@ -438,11 +438,11 @@ namespace Rags
 							this.pbMainPic.Enabled = true;
 							this.pbRoomThumb.Enabled = true;
 							this.picPlayer.Enabled = true;
-							if (this.object_0 == null)
+							if (this.selectedEnhancedChoice == null)
 							{
 								return false;
 							}
-							if (this.object_0.ToString().ToUpper() == "CANCEL")
+							if (this.selectedEnhancedChoice.ToString().ToUpper() == "CANCEL")
 							{
 								return false;
 							}
@@ -456,7 +456,7 @@ namespace Rags
 							return false;
 						}
 					}
-					string0 = string.Empty;
+					inputText = string.Empty;
 					switch (action.InputType)
 					{
 					case Action.ActionInputType.Inventory:
@@ -466,19 +466,19 @@ namespace Rags
 					case Action.ActionInputType.Characters:
 						if (flag)
 						{
-							GameObject gameObject3 = this.object_0 as GameObject;
-							Character character = this.object_0 as Character;
+							GameObject gameObject3 = this.selectedEnhancedChoice as GameObject;
+							Character character = this.selectedEnhancedChoice as Character;
 							if (gameObject3 != null)
 							{
-								string0 = gameObject3.name;
+								inputText = gameObject3.name;
 							}
 							else if (character != null)
 							{
-								string0 = character.Charname;
+								inputText = character.Charname;
 							}
 							else
 							{
-								string0 = this.object_0.ToString();
+								inputText = this.selectedEnhancedChoice.ToString();
 							}
 						}
 						else
@@ -489,25 +489,25 @@ namespace Rags
 								Character character2 = additionalInputFrm.dgvItems.SelectedRows[0].Tag as Character;
 								if (gameObject4 != null)
 								{
-									string0 = gameObject4.name;
+									inputText = gameObject4.name;
 								}
 								else if (character2 != null)
 								{
-									string0 = character2.Charname;
+									inputText = character2.Charname;
 								}
 								else
 								{
-									string0 = additionalInputFrm.dgvItems.SelectedRows[0].Cells[0].Value.ToString();
+									inputText = additionalInputFrm.dgvItems.SelectedRows[0].Cells[0].Value.ToString();
 								}
 							}
 						}
 						break;
 					case Action.ActionInputType.TextInput:
-						string0 = additionalInputFrm.txtInput.Text;
+						inputText = additionalInputFrm.txtInput.Text;
 						break;
 					}
-					game_0.AdditionalData = string0;
-					GameObject objectByName = game_0.GetObjectByName(string0);
+					loadedGame.AdditionalData = inputText;
+					GameObject objectByName = loadedGame.GetObjectByName(inputText);
 					string text2 = string.Empty;
 					if (objectByName != null)
 					{
@@ -515,9 +515,9 @@ namespace Rags
 					}
 					else
 					{
-						text2 = string0;
+						text2 = inputText;
 					}
-					TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, text2 + "\r\n", Color.Black, FontStyle.Bold);
+					TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, text2 + "\r\n", Color.Black, FontStyle.Bold);
 				}
 				bool flag2 = true;
 				if (action.bConditionFailOnFirst)
@@ -525,10 +525,10 @@ namespace Rags
 					for (int num = 0; num < action.Conditions.Count; num++)
 					{
 						Condition condition = (Condition)action.Conditions[num];
-						if (!this.method_31(condition, string0, action.InputType, targetObject, ref action, null))
+						if (!this.RunCondition(condition, inputText, action.InputType, targetObject, ref action, null))
 						{
 							flag2 = false;
-							this.RunCommand(ref condition.FailCommands, targetObject, string0, ref action, null);
+							this.RunCommand(ref condition.FailCommands, targetObject, inputText, ref action, null);
 							break;
 						}
 						if (condition.Checks.Count == 1)
@@ -539,7 +539,7 @@ namespace Rags
 								continue;
 							}
 						}
-						this.RunCommand(ref condition.PassCommands, targetObject, string0, ref action, null);
+						this.RunCommand(ref condition.PassCommands, targetObject, inputText, ref action, null);
 					}
 				}
 				else
@@ -550,15 +550,15 @@ namespace Rags
 						for (int num2 = 0; num2 < action.Conditions.Count; num2++)
 						{
 							Condition condition2 = (Condition)action.Conditions[num2];
-							bool flag3 = this.method_31(condition2, string0, action.InputType, targetObject, ref action, null);
+							bool flag3 = this.RunCondition(condition2, inputText, action.InputType, targetObject, ref action, null);
 							if (flag3)
 							{
 								flag2 = flag3;
-								this.RunCommand(ref condition2.PassCommands, targetObject, string0, ref action, null);
+								this.RunCommand(ref condition2.PassCommands, targetObject, inputText, ref action, null);
 							}
 							else
 							{
-								this.RunCommand(ref condition2.FailCommands, targetObject, string0, ref action, null);
+								this.RunCommand(ref condition2.FailCommands, targetObject, inputText, ref action, null);
 							}
 						}
 					}
@@ -569,11 +569,11 @@ namespace Rags
 				}
 				if (flag2)
 				{
-					this.RunCommand(ref action.PassCommands, targetObject, string0, ref action, null);
+					this.RunCommand(ref action.PassCommands, targetObject, inputText, ref action, null);
 				}
 				else
 				{
-					this.RunCommand(ref action.FailCommands, targetObject, string0, ref action, null);
+					this.RunCommand(ref action.FailCommands, targetObject, inputText, ref action, null);
 				}
 			}
 			finally
@@ -584,7 +584,7 @@ namespace Rags
 					additionalInputFrm.Dispose();
 				try
 				{
-					this.menuItem_3.Enabled = true;
+					this.menuItemSave.Enabled = true;
 				}
 				catch
 				{
@@ -592,7 +592,7 @@ namespace Rags
 			}
 			// CT_RestartGame only raises the flag; the restart runs once the outermost action
 			// has finished its commands.
-			if (this.bRestartGame && this.iActionDepth == 0 && game_0 != null)
+			if (this.bRestartGame && this.iActionDepth == 0 && loadedGame != null)
 			{
 				this.bRestartGame = false;
 				this.RestartGame();
@@ -610,14 +610,14 @@ namespace Rags
 					this.lbRoomObjects.SelectedIndex = num;
 					this.cmDynamic.Items.Clear();
 					GameObject gameObject = this.lbRoomObjects.Items[num] as GameObject;
-					this.method_37(gameObject.Actions, "None", null);
-					this.enum1_0 = Enum1.const_2;
+					this.AddDynamicActionsToPopup(gameObject.Actions, "None", null);
+					this.menuTarget = MenuTarget.RoomObject;
 					this.cmDynamic.Show(this.lbRoomObjects, e.X, e.Y);
 				}
 			}
 		}
 
-		private void method_37(ArrayList actions, string parentName, ToolStripMenuItem parentItem)
+		private void AddDynamicActionsToPopup(ArrayList actions, string parentName, ToolStripMenuItem parentItem)
 		{
 			for (int num = 0; num < actions.Count; num++)
 			{
@@ -631,11 +631,11 @@ namespace Rags
 							string text = action.name;
 							if (action.overridename != string.Empty)
 							{
-								text = game_0.PerformTextReplacements(action.overridename, null, "");
+								text = loadedGame.PerformTextReplacements(action.overridename, null, "");
 							}
 							ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(text);
 							toolStripMenuItem.Tag = action;
-							toolStripMenuItem.Click += new EventHandler(method_19);
+							toolStripMenuItem.Click += new EventHandler(ObjectActionMenuItem_Click);
 							if (parentItem != null)
 							{
 								parentItem.DropDownItems.Add(toolStripMenuItem);
@@ -644,7 +644,7 @@ namespace Rags
 							{
 								this.cmDynamic.Items.Add(toolStripMenuItem);
 							}
-							this.method_37(actions, action.name, toolStripMenuItem);
+							this.AddDynamicActionsToPopup(actions, action.name, toolStripMenuItem);
 						}
 					}
 				}
@@ -661,8 +661,8 @@ namespace Rags
 					this.lbInventory.SelectedIndex = num;
 					this.cmDynamic.Items.Clear();
 					GameObject gameObject = this.lbInventory.Items[num] as GameObject;
-					this.method_37(gameObject.Actions, "None", null);
-					this.enum1_0 = Enum1.const_4;
+					this.AddDynamicActionsToPopup(gameObject.Actions, "None", null);
+					this.menuTarget = MenuTarget.Inventory;
 					this.cmDynamic.Show(this.lbInventory, e.X, e.Y);
 				}
 			}
@@ -690,15 +690,15 @@ namespace Rags
 					}
 					if (arrayList != null)
 					{
-						this.method_37(arrayList, "None", null);
-						this.enum1_0 = Enum1.const_3;
+						this.AddDynamicActionsToPopup(arrayList, "None", null);
+						this.menuTarget = MenuTarget.Character;
 						this.cmDynamic.Show(this.lbCharacters, e.X, e.Y);
 					}
 				}
 			}
 		}
 
-		private void method_38(object sender, EventArgs e)
+		private void CharacterActionMenuItem_Click(object sender, EventArgs e)
 		{
 			ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
 			Character character = this.lbCharacters.SelectedItem as Character;
@@ -715,16 +715,16 @@ namespace Rags
 			if (action != null)
 			{
 				this.IncrementTurnCount();
-				TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, this.lbCharacters.SelectedItem.ToString() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
-				if (this.method_36(ref action, null))
+				TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, this.lbCharacters.SelectedItem.ToString() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+				if (this.RunAction(ref action, null))
 				{
-					if (bool_4)
+					if (bSkipTurnTimers)
 					{
-						bool_4 = false;
+						bSkipTurnTimers = false;
 						this.UpdateActionIcons();
 						this.RefreshInventory();
 						this.RefreshRoomObjects();
-						this.method_30();
+						this.RefreshCharacterListSilently();
 					}
 					else
 					{
@@ -733,13 +733,13 @@ namespace Rags
 						this.UpdateActionIcons();
 						this.RefreshInventory();
 						this.RefreshRoomObjects();
-						this.method_30();
+						this.RefreshCharacterListSilently();
 					}
 				}
 			}
 		}
 
-		private bool method_39(Point point, Rectangle rectangle)
+		private bool IsPointInRectangle(Point point, Rectangle rectangle)
 		{
 			bool result = false;
 			if (point.X > rectangle.Left && point.X < rectangle.Right && point.Y > rectangle.Top && point.Y < rectangle.Bottom)
@@ -749,9 +749,9 @@ namespace Rags
 			return result;
 		}
 
-		private void method_40()
+		private void ResolveRoomNamesToIds()
 		{
-			foreach (GameObject gameObject2 in game_0.ObjectList)
+			foreach (GameObject gameObject2 in loadedGame.ObjectList)
 			{
 				if (gameObject2.locationtype == GameObject.LocationType.IsInRoom)
 				{
@@ -761,14 +761,14 @@ namespace Rags
 					}
 					catch
 					{
-						if (game_0.GetRoomByName(ref gameObject2.locationname) != null)
+						if (loadedGame.GetRoomByName(ref gameObject2.locationname) != null)
 						{
-							gameObject2.locationname = game_0.GetRoomByName(ref gameObject2.locationname).UniqueID.ToString();
+							gameObject2.locationname = loadedGame.GetRoomByName(ref gameObject2.locationname).UniqueID.ToString();
 						}
 					}
 				}
 			}
-			foreach (Character character in game_0.CharacterList)
+			foreach (Character character in loadedGame.CharacterList)
 			{
 				if (character.CurrentRoom == "<None>")
 				{
@@ -784,9 +784,9 @@ namespace Rags
 					{
 						if (character.CurrentRoom != string.Empty)
 						{
-							if (game_0.GetRoomByName(ref character.CurrentRoom) != null)
+							if (loadedGame.GetRoomByName(ref character.CurrentRoom) != null)
 							{
-								character.CurrentRoom = game_0.GetRoomByName(ref character.CurrentRoom).UniqueID.ToString();
+								character.CurrentRoom = loadedGame.GetRoomByName(ref character.CurrentRoom).UniqueID.ToString();
 							}
 						}
 						else
@@ -798,21 +798,21 @@ namespace Rags
 			}
 		}
 
-		private void menuItem_3_Click(object sender, EventArgs e)
+		private void menuItemSave_Click(object sender, EventArgs e)
 		{
-			if (this.saveFileDialog_0.ShowDialog() != DialogResult.Cancel)
+			if (this.saveGameDialog.ShowDialog() != DialogResult.Cancel)
 			{
 				SaveData saveData = new SaveData();
 				saveData.versionnumber = Game.ObjectVersionNumber;
-				saveData.originalfilename = this.string_2;
-				saveData.CharacterList = game_0.CharacterList;
-				saveData.ObjectList = game_0.ObjectList;
-				saveData.RoomList = game_0.RoomList;
-				saveData.ThePlayer = game_0.ThePlayer;
-				saveData.VariableList = game_0.VariableList;
-				saveData.TimerList = game_0.TimerList;
-				saveData.StatusBarList = game_0.StatusBarItems;
-				string fileName = this.saveFileDialog_0.FileName;
+				saveData.originalfilename = this.strGameFilePath;
+				saveData.CharacterList = loadedGame.CharacterList;
+				saveData.ObjectList = loadedGame.ObjectList;
+				saveData.RoomList = loadedGame.RoomList;
+				saveData.ThePlayer = loadedGame.ThePlayer;
+				saveData.VariableList = loadedGame.VariableList;
+				saveData.TimerList = loadedGame.TimerList;
+				saveData.StatusBarList = loadedGame.StatusBarItems;
+				string fileName = this.saveGameDialog.FileName;
 				if (File.Exists(fileName))
 				{
 					File.Copy(fileName, fileName + ".bak", true);
@@ -823,8 +823,8 @@ namespace Rags
 				BinaryFormatter binaryFormatter = new BinaryFormatter();
 				binaryFormatter.Serialize(streamWriter.BaseStream, saveData);
 				streamWriter.Close();
-				this.string_7 = File.ReadAllText(tempFileName);
-				EncDec.Encrypt(tempFileName, fileName, this.string_0);
+				this.strLastSavedState = File.ReadAllText(tempFileName);
+				EncDec.Encrypt(tempFileName, fileName, this.strEncryptionKey);
 				File.Delete(tempFileName);
 			}
 		}

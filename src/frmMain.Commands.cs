@@ -112,8 +112,8 @@ namespace Rags
 		/// </summary>
 		private void AssignVariableFromProperty(GameVariable tmpVar, string strVarName, string strValue, string strSource)
 		{
-			int varIndex = method_23(strVarName);
-			int varInnerIndex = method_24(strVarName);
+			int varIndex = GetArrayVarIndexFromName(strVarName);
+			int varInnerIndex = GetArrayVarInnerIndexFromName(strVarName);
 			switch(tmpVar.vartype)
 			{
 				case GameVariable.VarType.STRING:
@@ -156,9 +156,9 @@ namespace Rags
 					}
 					catch
 					{
-						if(debugDataFrm_0 != null)
+						if(debugDataForm != null)
 						{
-							debugDataFrm_0.AddErrorData("ERROR: Set Variable with " + strSource + " Property Value " + strValue + " is not a valid number.");
+							debugDataForm.AddErrorData("ERROR: Set Variable with " + strSource + " Property Value " + strValue + " is not a valid number.");
 						}
 					}
 					break;
@@ -197,7 +197,7 @@ namespace Rags
 		/// </summary>
 		private void tsbGameRegardless_Click(object sender, EventArgs e)
 		{
-			BeginInvoke(new EventHandler(frmMain_Click), new object[] { sender, e });
+			BeginInvoke(new EventHandler(menuItemOpen_Click), new object[] { sender, e });
 		}
 
 		/// <summary>
@@ -219,7 +219,7 @@ namespace Rags
 				{
 					// A failed condition runs its fail list in place. Its result replaces bReturn,
 					// so a later entry can override an earlier win flag.
-					if(!method_31(tmpCondition, strX, ActionToRun.InputType, grabObj, ref ActionToRun, UserInput))
+					if(!RunCondition(tmpCondition, strX, ActionToRun.InputType, grabObj, ref ActionToRun, UserInput))
 					{
 						bReturn = RunCommand(ref tmpCondition.FailCommands, grabObj, strX, ref ActionToRun, UserInput);
 					}
@@ -257,20 +257,20 @@ namespace Rags
 				{
 					// The game can be torn down partway through a list, for example by CT_EndGame
 					// in a nested list. The rest of the list is then dropped.
-					if(game_0 == null)
+					if(loadedGame == null)
 					{
 						return false;
 					}
 					// All four command fields get text replacements before the switch runs, so
 					// every case below sees the expanded values. Some cases expand a field a
 					// second time.
-					string strX1 = game_0.PerformTextReplacements(tmpCommand.CommandPart2, UserInput, "");
-					string strX2 = game_0.PerformTextReplacements(tmpCommand.CommandPart3, UserInput, "");
-					string strX3 = game_0.PerformTextReplacements(tmpCommand.CommandPart4, UserInput, "");
-					string strX4 = game_0.PerformTextReplacements(tmpCommand.CommandText, UserInput, "");
-					if(debugDataFrm_0 != null)
+					string strX1 = loadedGame.PerformTextReplacements(tmpCommand.CommandPart2, UserInput, "");
+					string strX2 = loadedGame.PerformTextReplacements(tmpCommand.CommandPart3, UserInput, "");
+					string strX3 = loadedGame.PerformTextReplacements(tmpCommand.CommandPart4, UserInput, "");
+					string strX4 = loadedGame.PerformTextReplacements(tmpCommand.CommandText, UserInput, "");
+					if(debugDataForm != null)
 					{
-						debugDataFrm_0.AddExecutionData("COMMAND: " + tmpCommand.cmdtype.ToString() + ":" + strX1 + ":" + strX2 + ":" + strX3 + " Executing", false);
+						debugDataForm.AddExecutionData("COMMAND: " + tmpCommand.cmdtype.ToString() + ":" + strX1 + ":" + strX2 + ":" + strX3 + " Executing", false);
 					}
 					try
 					{
@@ -278,37 +278,37 @@ namespace Rags
 						{
 							// Yes quits the program. Ignore unloads the game and then calls the
 							// handler of the "game regardless" toolbar button. Any other result
-							// just unloads the game. After either unload, game_0 is null, so
+							// just unloads the game. After either unload, loadedGame is null, so
 							// the next command in the list returns false.
 							case Command.CommandType.CT_EndGame:
 							{
-								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
+								TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, strX4 + "\r\n");
 								EndGameDialog dlgEnd = new EndGameDialog();
 								System.Windows.Forms.DialogResult dlgResult = dlgEnd.ShowDialog();
 								if(dlgResult == System.Windows.Forms.DialogResult.Yes)
 								{
 									bQuitting = true;
-									menuItem_2_Click(null, null);
+									menuItemExit_Click(null, null);
 									return false;
 								}
 								else if(dlgResult == System.Windows.Forms.DialogResult.Ignore)
 								{
-									game_0 = null;
-									string_2 = "";
+									loadedGame = null;
+									strGameFilePath = "";
 									panel4.Enabled = false;
 									tsbGameRegardless_Click(null, null);
 								}
 								else
 								{
-									game_0 = null;
-									string_2 = "";
+									loadedGame = null;
+									strGameFilePath = "";
 									panel4.Enabled = false;
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetVarRndClass:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								System.Collections.Generic.List<string> classnames;
 								if(tmpVar != null)
 								{
@@ -316,7 +316,7 @@ namespace Rags
 									// variable is set to an empty string rather than keeping its
 									// old value.
 									classnames = new System.Collections.Generic.List<string>();
-									method_33(ref classnames, strX2, Enum0.Item);
+									FillGroupMembers(ref classnames, strX2, GroupKind.Item);
 									if(classnames.Count > 0)
 									{
 										tmpVar.sString = classnames[randomGenerator.Next(0, classnames.Count)];
@@ -330,12 +330,12 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarRndEnum:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								System.Collections.Generic.List<string> enumnames;
 								if(tmpVar != null)
 								{
 									enumnames = new System.Collections.Generic.List<string>();
-									method_33(ref enumnames, strX2, Enum0.Media);
+									FillGroupMembers(ref enumnames, strX2, GroupKind.Media);
 									if(enumnames.Count > 0)
 									{
 										tmpVar.sString = enumnames[randomGenerator.Next(0, enumnames.Count)];
@@ -349,7 +349,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ToggleStatusBarItem:
 							{
-								foreach(StatusBarItem sb in game_0.StatusBarItems)
+								foreach(StatusBarItem sb in loadedGame.StatusBarItems)
 								{
 									// Names are compared without regard to case, and only the
 									// first matching item changes. Any second value other than
@@ -380,21 +380,21 @@ namespace Rags
 								{
 									if(grabObj != null)
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabObj.Display(ref game_0.ObjectList));
+										TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, grabObj.Display(ref loadedGame.ObjectList));
 										break;
 									}
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
 								{
-									TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabO.Display(ref game_0.ObjectList));
+									TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, grabO.Display(ref loadedGame.ObjectList));
 								}
 								break;
 							}
@@ -410,17 +410,17 @@ namespace Rags
 							{
 								// The export dialog is shared with another use. Its filter is set
 								// back to rich text once this case is done.
-								saveFileDialog_1.Title = "Export Game Data";
-								saveFileDialog_1.Filter = "Rags Export|*.rxp|All Files|*.*";
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								saveTranscriptDialog.Title = "Export Game Data";
+								saveTranscriptDialog.Filter = "Rags Export|*.rxp|All Files|*.*";
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
-									if(saveFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+									if(saveTranscriptDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 									{
 										StreamWriter objw = null;
 										try
 										{
-											objw = new StreamWriter(saveFileDialog_1.FileName);
+											objw = new StreamWriter(saveTranscriptDialog.FileName);
 											BinaryFormatter bf = new BinaryFormatter();
 											// The whole variable object, with its values and
 											// custom properties, is written with BinaryFormatter.
@@ -436,20 +436,20 @@ namespace Rags
 										}
 									}
 								}
-								saveFileDialog_1.Filter = "Rich Text File|*.rtf|All Files|*.*";
+								saveTranscriptDialog.Filter = "Rich Text File|*.rtf|All Files|*.*";
 								break;
 							}
 							case Command.CommandType.CT_LoadDataFrom:
 							{
-								openFileDialog_1.Title = "Import Game Data";
-								string oldFilter = openFileDialog_1.Filter;
-								openFileDialog_1.Filter = "Rags Export|*.rxp|All Files|*.*";
-								if(openFileDialog_1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+								openSavedGameDialog.Title = "Import Game Data";
+								string oldFilter = openSavedGameDialog.Filter;
+								openSavedGameDialog.Filter = "Rags Export|*.rxp|All Files|*.*";
+								if(openSavedGameDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 								{
 									StreamReader objr = null;
 									try
 									{
-										objr = new StreamReader(openFileDialog_1.FileName);
+										objr = new StreamReader(openSavedGameDialog.FileName);
 										objr.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
 										BinaryFormatter bf = new BinaryFormatter();
 										// The binder restricts which types the file may create. A
@@ -460,12 +460,12 @@ namespace Rags
 										// An imported variable replaces any existing variable of
 										// the same name, so the list never holds two with that
 										// name. Its position in the list changes to the end.
-										GameVariable delVar = game_0.GetVariableByName(tmpVar.varname);
+										GameVariable delVar = loadedGame.GetVariableByName(tmpVar.varname);
 										if(delVar != null)
 										{
-											game_0.VariableList.Remove(delVar);
+											loadedGame.VariableList.Remove(delVar);
 										}
-										game_0.VariableList.Add(tmpVar);
+										loadedGame.VariableList.Add(tmpVar);
 									}
 									catch
 									{
@@ -476,21 +476,21 @@ namespace Rags
 								}
 								// The previous filter is put back, so other uses of the shared
 								// dialog keep their own filter.
-								openFileDialog_1.Filter = oldFilter;
+								openSavedGameDialog.Filter = oldFilter;
 								break;
 							}
 								//Set Variable with Random Value
 							case Command.CommandType.CT_SetVarRndNum:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									// Random.Next excludes its upper bound, which is why every
 									// call below adds 1 to make dMax reachable. Min "1" and max
 									// "6" give Next(1, 7), so 1 to 6. The limits are text and go
 									// through replacements, then double, then int.
-									int iIndex = method_23(strX1);
-									int iIndex2 = method_24(strX1);
+									int iIndex = GetArrayVarIndexFromName(strX1);
+									int iIndex2 = GetArrayVarInnerIndexFromName(strX1);
 									if(iIndex != -1)
 									{
 										// Slots of a nested list hold text, so the number is
@@ -499,21 +499,21 @@ namespace Rags
 										if(iIndex2 != -1)
 										{
 											((ArrayList)tmpVar.VarArray[iIndex])[iIndex2] = 
-												randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
-												System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1).ToString();
+												randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
+												System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1).ToString();
 										}
 										else
 										{
 											tmpVar.VarArray[iIndex] = 
-												System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
-												System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
+												System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
+												System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
 										}
 										
 									}
 									else
 									{
-										tmpVar.dNumType = System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""))),
-											System.Convert.ToInt32(System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
+										tmpVar.dNumType = System.Convert.ToDouble(randomGenerator.Next(System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""))),
+											System.Convert.ToInt32(System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""))) + 1));
 									}
 								}
 								break;
@@ -534,11 +534,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = method_25(arrInput[0], "", arrInput[1]);
+									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -554,11 +554,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = method_25(arrInput[0], "", arrInput[1]);
+									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -586,11 +586,11 @@ namespace Rags
 								Action thisAct = null;
 								if(arrInput.Length > 2)
 								{
-									thisAct = method_25(arrInput[0], arrInput[1], arrInput[2]);
+									thisAct = GetActionByFullName(arrInput[0], arrInput[1], arrInput[2]);
 								}
 								else if(arrInput.Length == 2)
 								{
-									thisAct = method_25(arrInput[0], "", arrInput[1]);
+									thisAct = GetActionByFullName(arrInput[0], "", arrInput[1]);
 								}
 								if(thisAct != null)
 								{
@@ -604,18 +604,18 @@ namespace Rags
 							{
 								// Parsing ignores case. A name that isn't a gender throws and ends
 								// up in the catch below.
-								game_0.ThePlayer.PlayerGender = (Player.Gender)Enum.Parse(typeof(Player.Gender), strX1, true);
+								loadedGame.ThePlayer.PlayerGender = (Player.Gender)Enum.Parse(typeof(Player.Gender), strX1, true);
 								break;
 							}
 							case Command.CommandType.CT_BreakHere:
 							{
 								// The flag is cleared before the display refresh. If the refresh
 								// sets it again, the rest of the list is dropped.
-								bool_5 = false;
-								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "--------------------------------\r\n",
+								bBreakHere = false;
+								TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, "--------------------------------\r\n",
 									Color.Black, System.Drawing.FontStyle.Bold);
-								method_44();
-								if(bool_5)
+								WaitForContinue();
+								if(bBreakHere)
 								{
 									return false;
 								}
@@ -623,7 +623,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_AddLayeredPicToPic:
 							{
-								GamePicture tmpPic1 = game_0.GetGamePictureByName(strX1);
+								GamePicture tmpPic1 = loadedGame.GetGamePictureByName(strX1);
 								if(tmpPic1 != null)
 								{
 									// Duplicates are allowed, so the same layer can be stacked
@@ -635,7 +635,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_RemoveLayeredPicToPic:
 							{
-								GamePicture tmpPic4 = game_0.GetGamePictureByName(strX1);
+								GamePicture tmpPic4 = loadedGame.GetGamePictureByName(strX1);
 								if(tmpPic4 != null)
 								{
 									foreach(string s1 in tmpPic4.LayeredImages)
@@ -656,8 +656,8 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ReplaceLayeredPicToPic:
 							{
-								GamePicture tmpPic5 = game_0.GetGamePictureByName(strX1);
-								GamePicture tmpPic7 = game_0.GetGamePictureByName(strX3);
+								GamePicture tmpPic5 = loadedGame.GetGamePictureByName(strX1);
+								GamePicture tmpPic7 = loadedGame.GetGamePictureByName(strX3);
 								if(tmpPic5 != null && tmpPic7 != null)
 								{
 									// i ends as the position of the removed layer, so the new one
@@ -686,7 +686,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ClearLayeredPictures:
 							{
-								GamePicture tmpPic6 = game_0.GetGamePictureByName(strX1);
+								GamePicture tmpPic6 = loadedGame.GetGamePictureByName(strX1);
 								if(tmpPic6 != null)
 								{
 									tmpPic6.LayeredImages.Clear();
@@ -696,21 +696,21 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetPlayerName:
 							{
-								game_0.ThePlayer.Name = game_0.PerformTextReplacements(strX3, null, "");
+								loadedGame.ThePlayer.Name = loadedGame.PerformTextReplacements(strX3, null, "");
 								break;
 							}
 							case Command.CommandType.CT_ShowPlayerDesc:
 							{
-								string strX5 = game_0.PerformTextReplacements(game_0.ThePlayer.Description, null, "");
-								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX5 + "\r\n");
+								string strX5 = loadedGame.PerformTextReplacements(loadedGame.ThePlayer.Description, null, "");
+								TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, strX5 + "\r\n");
 								break;
 							}
 							case Command.CommandType.CT_RemoveItemWorn:
 							{
-								GameObject tmpO = game_0.GetObjectByName(strX1);
+								GameObject tmpO = loadedGame.GetObjectByName(strX1);
 								if(tmpO == null)
 								{
-									tmpO = game_0.GetObjectByNameOld(strX1);
+									tmpO = loadedGame.GetObjectByNameOld(strX1);
 								}
 								if(tmpO != null)
 								{
@@ -726,7 +726,7 @@ namespace Rags
 									foreach(string strZone in tmpO.LayeredZoneLevels)
 									{
 										string[] strsplit = strZone.Split(new string[]{":"}, StringSplitOptions.None);
-										foreach(GameObject tmpObj1 in game_0.ObjectList)
+										foreach(GameObject tmpObj1 in loadedGame.ObjectList)
 										{
 											// Items worn by a character must also belong to that
 											// character by name. For other location types, sharing
@@ -807,28 +807,28 @@ namespace Rags
 									{
 										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpLocName + " takes off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpLocName + " takes off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										else
 										{												
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "You take off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, "You take off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										tmpO.bWorn = false;
 									}
 									else
 									{
 										errors += " first.";
-										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, errors + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, errors + "\r\n");
 									}
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetItemWorn:
 							{
-								GameObject tmpO = game_0.GetObjectByName(strX1);
+								GameObject tmpO = loadedGame.GetObjectByName(strX1);
 								if(tmpO == null)
 								{
-									tmpO = game_0.GetObjectByNameOld(strX1);
+									tmpO = loadedGame.GetObjectByNameOld(strX1);
 								}
 								if(tmpO != null)
 								{
@@ -844,7 +844,7 @@ namespace Rags
 									{
 										string[] strsplit = strZone.Split(new string[]{":"}, StringSplitOptions.None);
 
-										foreach(GameObject tmpObj1 in game_0.ObjectList)
+										foreach(GameObject tmpObj1 in loadedGame.ObjectList)
 										{
 											if((tmpObj1.bWorn) && (tmpObj1.locationtype == tmpLoc))
 											{
@@ -917,18 +917,18 @@ namespace Rags
 									{
 										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpLocName + " puts on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpLocName + " puts on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										else
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "You put on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, "You put on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
 										tmpO.bWorn = true;
 									}
 									else
 									{
 										errors += " first.";
-										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, errors + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, errors + "\r\n");
 									}
 								}
 								break;
@@ -942,7 +942,7 @@ namespace Rags
 								{
 									if(args[2] == "DEBUG")
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, strX4 + "\r\n");
 										break;
 									}
 								}
@@ -951,7 +951,7 @@ namespace Rags
 
 							case Command.CommandType.CT_WriteText:
 							{
-								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, strX4 + "\r\n");
+								TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, strX4 + "\r\n");
 								break;
 							}
 							case Command.CommandType.CT_SetItemCarry:
@@ -966,10 +966,10 @@ namespace Rags
 								}
 								else
 								{
-									tmpO = game_0.GetObjectByName(strX1);
+									tmpO = loadedGame.GetObjectByName(strX1);
 									if(tmpO == null)
 									{
-										tmpO = game_0.GetObjectByNameOld(strX1);
+										tmpO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(tmpO != null)
@@ -978,18 +978,18 @@ namespace Rags
 									// item and compares the total with the limit. A limit of 10
 									// with 8 held refuses an item of weight 3. Refusing also
 									// returns false, which drops the rest of the list.
-									if(game_0.ThePlayer.bEnforceWeight)
+									if(loadedGame.ThePlayer.bEnforceWeight)
 									{
 										double tmpWeight = 0.0;
-										foreach(GameObject tmpGameObj in game_0.ObjectList)
+										foreach(GameObject tmpGameObj in loadedGame.ObjectList)
 										{
 											if(tmpGameObj.locationtype == GameObject.LocationType.IN_PLAYER)
 											{
-												tmpWeight += game_0.GetItemWeight(tmpGameObj.UniqueIdentifier);
+												tmpWeight += loadedGame.GetItemWeight(tmpGameObj.UniqueIdentifier);
 											}
 										}
-										tmpWeight += game_0.GetItemWeight(tmpO.UniqueIdentifier);
-										if(tmpWeight > game_0.ThePlayer.dWeightLimit)
+										tmpWeight += loadedGame.GetItemWeight(tmpO.UniqueIdentifier);
+										if(tmpWeight > loadedGame.ThePlayer.dWeightLimit)
 										{
 											MessageBox.Show("The " + tmpO.name + " is too heavy to lift at the moment.  unload some stuff first.");
 											bReturn = false;
@@ -1014,10 +1014,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								GameObject grabO2 = null;
@@ -1030,10 +1030,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO2 = game_0.GetObjectByName(strX2);
+									grabO2 = loadedGame.GetObjectByName(strX2);
 									if(grabO2 == null)
 									{
-										grabO2 = game_0.GetObjectByNameOld(strX2);
+										grabO2 = loadedGame.GetObjectByNameOld(strX2);
 									}
 								}
 								if(grabO != null && grabO2 != null)
@@ -1041,7 +1041,7 @@ namespace Rags
 									// Moves every object inside the first container into the
 									// second by rewriting the container id on each one. Objects
 									// nested deeper stay where they are.
-									foreach(GameObject tmpO in game_0.ObjectList)
+									foreach(GameObject tmpO in loadedGame.ObjectList)
 									{
 										if(tmpO.locationtype == GameObject.LocationType.IN_OBJECT)
 										{
@@ -1066,10 +1066,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1089,7 +1089,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetAllItemsInRoom:
 							{
-								foreach(GameObject tmpO in game_0.ObjectList)
+								foreach(GameObject tmpO in loadedGame.ObjectList)
 								{
 									// Everything the player holds is handed to the character whose
 									// name is given. No check is made that such a character
@@ -1104,7 +1104,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetAllItemsInVoid:
 							{
-								foreach(GameObject tmpO in game_0.ObjectList)
+								foreach(GameObject tmpO in loadedGame.ObjectList)
 								{
 									if(tmpO.locationtype == GameObject.LocationType.IN_PLAYER)
 									{
@@ -1114,7 +1114,7 @@ namespace Rags
 										if(strX1 == Room.CurrentRoomGuid.ToString())
 										{
 											tmpO.locationtype = GameObject.LocationType.IN_ROOM;
-											tmpO.locationname = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+											tmpO.locationname = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
 										}
 										else if(strX1 == Room.VoidRoomGuid.ToString())
 										{
@@ -1132,10 +1132,10 @@ namespace Rags
 							case Command.CommandType.CT_SetAllItemsInCharacter:
 							{
 								Character grabChar = null;
-								grabChar = game_0.GetCharacterByName(strX1);
+								grabChar = loadedGame.GetCharacterByName(strX1);
 								if(grabChar != null)
 								{
-									foreach(GameObject tmpO in game_0.ObjectList)
+									foreach(GameObject tmpO in loadedGame.ObjectList)
 									{
 										// Only carryable, visible items the character holds are
 										// taken. Anything else stays with the character.
@@ -1152,17 +1152,17 @@ namespace Rags
 								Room grabRoom = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabRoom = game_0.ThePlayer.CurrentRoom;
+									grabRoom = loadedGame.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									// A value that isn't a valid GUID throws here. This command
 									// has no lookup by name.
-									grabRoom = game_0.GetRoomByID(new System.Guid(strX1));
+									grabRoom = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								if(grabRoom != null)
 								{
-									foreach(GameObject tmpO in game_0.ObjectList)
+									foreach(GameObject tmpO in loadedGame.ObjectList)
 									{
 										if(tmpO.locationtype == GameObject.LocationType.IN_ROOM && tmpO.locationname == grabRoom.UniqueID.ToString() && tmpO.bCarryable && tmpO.bVisible)
 										{
@@ -1182,43 +1182,43 @@ namespace Rags
 									// try-then-name pattern repeats in many cases below.
 									try
 									{
-										tmpRm = game_0.GetRoomByID(new System.Guid(strX1));
+										tmpRm = loadedGame.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										tmpRm = game_0.GetRoomByName(ref strX1);
+										tmpRm = loadedGame.GetRoomByName(ref strX1);
 									}
 									if(tmpRm != null)
 									{
-										TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpRm.Description + "\r\n");
+										TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpRm.Description + "\r\n");
 									}
 								}
 								else
 								{
-									TextHandlers.AddTextToRTF(ref rtMain, ref game_0, game_0.ThePlayer.CurrentRoom.Description + "\r\n");
+									TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, loadedGame.ThePlayer.CurrentRoom.Description + "\r\n");
 								}
 								break;
 							}
 							case Command.CommandType.CT_SetPlayerCharacter:
 							{
 								Character grabC = null;
-								grabC = game_0.GetCharacterByName(strX1);
+								grabC = loadedGame.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									// With the main picture panel hidden, the portrait can only
 									// appear pasted inline into the story text, and nothing else
 									// is done.
-									if(game_0.bHideMainPicDisplay)
+									if(loadedGame.bHideMainPicDisplay)
 									{
 										//ask for inline image
-										if(game_0.bUseInlineImages)
+										if(loadedGame.bUseInlineImages)
 										{
 											// The text box is made editable only for the paste,
 											// because Paste does nothing on a read-only
 											// RichTextBox. Pasting through the clipboard replaces
 											// what the user had copied.
 											this.rtMain.ReadOnly = false;
-											Clipboard.SetDataObject(game_0.GetPictureByName(grabC.CharPortrait));
+											Clipboard.SetDataObject(loadedGame.GetPictureByName(grabC.CharPortrait));
 											this.rtMain.Paste();
 											this.rtMain.AppendText("\r\n");
 											this.rtMain.ReadOnly = true;
@@ -1229,18 +1229,18 @@ namespace Rags
 									// foreground image, so it replaces any room layer that was
 									// showing.
 									this.pbMainPic.Image = null;
-									Image answer = game_0.GetPictureByName(grabC.CharPortrait) as Image;
+									Image answer = loadedGame.GetPictureByName(grabC.CharPortrait) as Image;
 									if(answer != null)
 									{
-										this.axWindowsMediaPlayer1.Visible = false;
+										this.axMainPicture.Visible = false;
 										this.pbMainPic.Visible = true;
-										this.pbMainPic.Tag = game_0.GetGamePictureByName(grabC.CharPortrait);
+										this.pbMainPic.Tag = loadedGame.GetGamePictureByName(grabC.CharPortrait);
 										this.pbMainPic.BackgroundImage = answer;
 									}
-									Image answer2 = game_0.GetPictureByName(grabC.CharPortrait) as Image;
+									Image answer2 = loadedGame.GetPictureByName(grabC.CharPortrait) as Image;
 									if(answer2 != null)
 									{
-										this.axWindowsMediaPlayer1.Visible = false;
+										this.axMainPicture.Visible = false;
 										this.pbMainPic.Visible = true;
 										this.pbMainPic.Image = answer2;
 									}
@@ -1254,48 +1254,48 @@ namespace Rags
 								{
 									try
 									{
-										grabTmp = game_0.GetRoomByID(new System.Guid(strX1));
+										grabTmp = loadedGame.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabTmp = game_0.GetRoomByName(ref strX1);
+										grabTmp = loadedGame.GetRoomByName(ref strX1);
 									}
 									if(grabTmp != null)
 									{
-										if(!game_0.bHideMainPicDisplay)
+										if(!loadedGame.bHideMainPicDisplay)
 										{
 											this.pbMainPic.Image = null;
-											object obj1 = game_0.GetPictureByName(grabTmp.RoomPic);
+											object obj1 = loadedGame.GetPictureByName(grabTmp.RoomPic);
 											// GetPictureByName returns an Image for pictures and a
 											// string for media. A string is played in the media
 											// player in place of the picture box.
 											Image answer1 = obj1 as Image;
 											if(answer1 != null)
 											{
-												this.axWindowsMediaPlayer1.Visible = false;
+												this.axMainPicture.Visible = false;
 												this.pbMainPic.Visible = true;
-												this.pbMainPic.Tag = game_0.GetGamePictureByName(grabTmp.RoomPic);
+												this.pbMainPic.Tag = loadedGame.GetGamePictureByName(grabTmp.RoomPic);
 												this.pbMainPic.BackgroundImage = answer1;
 											}
 											else
 											{
 												if(obj1 != null)
 												{
-													this.axWindowsMediaPlayer1.Visible = true;
+													this.axMainPicture.Visible = true;
 													this.pbMainPic.Visible = false;
-													this.axWindowsMediaPlayer1.URL = (string)obj1;
+													this.axMainPicture.URL = (string)obj1;
 												}
 											}
 
 											// The layered room picture is drawn as the foreground
 											// over the room background.
-											obj1 = game_0.GetPictureByName(grabTmp.LayeredRoomPic);
+											obj1 = loadedGame.GetPictureByName(grabTmp.LayeredRoomPic);
 											answer1 = obj1 as Image;
 											if(answer1 != null)
 											{
 												if(answer1 != null)
 												{
-													this.axWindowsMediaPlayer1.Visible = false;
+													this.axMainPicture.Visible = false;
 													this.pbMainPic.Visible = true;
 													this.pbMainPic.Image = answer1;
 												}
@@ -1304,19 +1304,19 @@ namespace Rags
 											{
 												if(obj1 != null)
 												{
-													this.axWindowsMediaPlayer1.Visible = true;
+													this.axMainPicture.Visible = true;
 													this.pbMainPic.Visible = false;
-													this.axWindowsMediaPlayer1.URL = (string)obj1;
+													this.axMainPicture.URL = (string)obj1;
 												}
 											}
 										}
 										else
 										{
 											//ask for inline image
-											if(game_0.bUseInlineImages)
+											if(loadedGame.bUseInlineImages)
 											{
 												this.rtMain.ReadOnly = false;
-												Clipboard.SetDataObject(game_0.GetPictureByName(grabTmp.RoomPic));
+												Clipboard.SetDataObject(loadedGame.GetPictureByName(grabTmp.RoomPic));
 												this.rtMain.Paste();
 												this.rtMain.AppendText("\r\n");
 												this.rtMain.ReadOnly = true;
@@ -1326,37 +1326,37 @@ namespace Rags
 								}
 								else
 								{
-									if(!game_0.bHideMainPicDisplay)
+									if(!loadedGame.bHideMainPicDisplay)
 									{
 										this.pbMainPic.Image = null;
-										object obj1 = game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
+										object obj1 = loadedGame.GetPictureByName(loadedGame.ThePlayer.CurrentRoom.RoomPic);
 										Image answer1 = obj1 as Image;
 										if(answer1 != null)
 										{
-											this.axWindowsMediaPlayer1.Visible = false;
+											this.axMainPicture.Visible = false;
 											this.pbMainPic.Visible = true;
-											this.pbMainPic.Tag = game_0.GetGamePictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
+											this.pbMainPic.Tag = loadedGame.GetGamePictureByName(loadedGame.ThePlayer.CurrentRoom.RoomPic);
 											this.pbMainPic.BackgroundImage = answer1;
 										}
 										else
 										{
 											if(obj1 != null)
 											{
-												this.axWindowsMediaPlayer1.Visible = true;
+												this.axMainPicture.Visible = true;
 												this.pbMainPic.Visible = false;
-												this.axWindowsMediaPlayer1.URL = (string)obj1;
+												this.axMainPicture.URL = (string)obj1;
 											}
 										}
 
-										obj1 = game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.LayeredRoomPic);
+										obj1 = loadedGame.GetPictureByName(loadedGame.ThePlayer.CurrentRoom.LayeredRoomPic);
 										answer1 = obj1 as Image;
 										if(answer1 != null)
 										{
 											if(answer1 != null)
 											{
-												this.axWindowsMediaPlayer1.Visible = false;
+												this.axMainPicture.Visible = false;
 												this.pbMainPic.Visible = true;
-												this.pbMainPic.Tag = game_0.GetGamePictureByName(game_0.ThePlayer.CurrentRoom.RoomPic);
+												this.pbMainPic.Tag = loadedGame.GetGamePictureByName(loadedGame.ThePlayer.CurrentRoom.RoomPic);
 												this.pbMainPic.Image = answer1;
 											}
 										}
@@ -1364,19 +1364,19 @@ namespace Rags
 										{
 											if(obj1 != null)
 											{
-												this.axWindowsMediaPlayer1.Visible = true;
+												this.axMainPicture.Visible = true;
 												this.pbMainPic.Visible = false;
-												this.axWindowsMediaPlayer1.URL = (string)obj1;
+												this.axMainPicture.URL = (string)obj1;
 											}
 										}
 									}
 									else
 									{
 										//ask for inline image
-										if(game_0.bUseInlineImages)
+										if(loadedGame.bUseInlineImages)
 										{
 											this.rtMain.ReadOnly = false;
-											Clipboard.SetDataObject(game_0.GetPictureByName(game_0.ThePlayer.CurrentRoom.RoomPic));
+											Clipboard.SetDataObject(loadedGame.GetPictureByName(loadedGame.ThePlayer.CurrentRoom.RoomPic));
 											this.rtMain.Paste();
 											this.rtMain.AppendText("\r\n");
 											this.rtMain.ReadOnly = true;
@@ -1397,10 +1397,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1423,10 +1423,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1437,7 +1437,7 @@ namespace Rags
 									// other value is read as a GUID or a room name.
 									if(strX2 == Room.CurrentRoomGuid.ToString())
 									{
-										grabO.locationname = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+										grabO.locationname = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
 									}
 									else if(strX2 == Room.VoidRoomGuid.ToString())
 									{
@@ -1453,7 +1453,7 @@ namespace Rags
 										}
 										catch
 										{
-											Room tmpR = game_0.GetRoomByName(ref strX2);
+											Room tmpR = loadedGame.GetRoomByName(ref strX2);
 											if(tmpR != null)
 											{
 												strRoomNameOrID = tmpR.UniqueID.ToString();
@@ -1482,10 +1482,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO2 = game_0.GetObjectByName(strX1);
+									grabO2 = loadedGame.GetObjectByName(strX1);
 									if(grabO2 == null)
 									{
-										grabO2 = game_0.GetObjectByNameOld(strX1);
+										grabO2 = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO2 != null)
@@ -1498,7 +1498,7 @@ namespace Rags
 									}
 									catch
 									{
-										GameObject grabO = game_0.GetObjectByNameOld(strX2);
+										GameObject grabO = loadedGame.GetObjectByNameOld(strX2);
 										if(grabO != null)
 										{
 											strContainerID = grabO.UniqueIdentifier.ToString();
@@ -1517,11 +1517,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = game_0.GetRoomByID(new System.Guid(strX1));
+									grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = game_0.GetRoomByName(ref strX1);
+									grabR = loadedGame.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -1567,11 +1567,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = game_0.GetRoomByID(new System.Guid(strX1));
+									grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = game_0.GetRoomByName(ref strX1);
+									grabR = loadedGame.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -1599,11 +1599,11 @@ namespace Rags
 											Room destRoom = null;
 											try
 											{
-												destRoom = game_0.GetRoomByID(new System.Guid(strX3));
+												destRoom = loadedGame.GetRoomByID(new System.Guid(strX3));
 											}
 											catch
 											{
-												destRoom = game_0.GetRoomByName(ref strX3);
+												destRoom = loadedGame.GetRoomByName(ref strX3);
 											}
 											if(destRoom != null)
 											{
@@ -1621,50 +1621,50 @@ namespace Rags
 								// The outer timer state is saved and put back afterwards, so
 								// running a timer from inside another timer's action doesn't leave
 								// the outer one marked as current.
-								bool bOldRunningTimer = bool_2;
-								string strOldTimer = string_1;
-								bool_2 = true;
-								bool_3 = false;
-								string_1 = string.Empty;
-								var tmpTimer = game_0.GetTimerByName(strX1);
+								bool bOldRunningTimer = bRunningTimer;
+								string strOldTimer = strCurrentTimer;
+								bRunningTimer = true;
+								bResetTimer = false;
+								strCurrentTimer = string.Empty;
+								var tmpTimer = loadedGame.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
-									string_1 = tmpTimer.Name;
+									strCurrentTimer = tmpTimer.Name;
 									Action a = tmpTimer.GetActionByName("<<On Each Turn>>");
 									if(a != null)
 									{
-										method_36(ref a, null);
+										RunAction(ref a, null);
 										// A CT_ResetTimer on this same timer inside the action
-										// sets bool_3, and the turn action then runs again
+										// sets bResetTimer, and the turn action then runs again
 										// from the start. This loops for as long as every run ends
 										// in such a reset.
-										while(bool_3)
+										while(bResetTimer)
 										{
-											bool_3 = false;
-											method_36(ref a, null);
+											bResetTimer = false;
+											RunAction(ref a, null);
 										}
 									}
 								}
-								bool_2 = bOldRunningTimer;
-								string_1 = strOldTimer;
+								bRunningTimer = bOldRunningTimer;
+								strCurrentTimer = strOldTimer;
 								break;
 							}
 							case Command.CommandType.CT_ResetTimer:
 							{
-								var tmpTimer = game_0.GetTimerByName(strX1);
+								var tmpTimer = loadedGame.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
 									// Resetting sets the turn count to zero and always stops the
 									// rest of this list. The rerun happens only when this timer is
 									// the one running now.
 									tmpTimer.TurnNumber = 0;
-									if(bool_2 && string_1 == tmpTimer.Name)
+									if(bRunningTimer && strCurrentTimer == tmpTimer.Name)
 									{
-										bool_3 = true;
+										bResetTimer = true;
 									}
 									else
 									{
-										bool_3 = false;
+										bResetTimer = false;
 									}
 									return false;
 								}
@@ -1672,7 +1672,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetTimerActive:
 							{
-								var tmpTimer = game_0.GetTimerByName(strX1);
+								var tmpTimer = loadedGame.GetTimerByName(strX1);
 								if(tmpTimer != null)
 								{
 									// Any value other than "Active", in any casing, deactivates
@@ -1700,10 +1700,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -1714,12 +1714,12 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetPlayerDesc:
 							{
-								game_0.ThePlayer.Description = strX4;
+								loadedGame.ThePlayer.Description = strX4;
 								break;
 							}
 							case Command.CommandType.CT_SetVarFromRoomProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									// The second value is "owner:property". Any other number of
@@ -1737,11 +1737,11 @@ namespace Rags
 										// other text is a room name.
 										if(strRoomName == "<CurrentRoom>")
 										{
-											tmpRoom = game_0.ThePlayer.CurrentRoom;
+											tmpRoom = loadedGame.ThePlayer.CurrentRoom;
 										}
 										else
 										{
-											tmpRoom = game_0.GetRoomByName(ref strRoomName);
+											tmpRoom = loadedGame.GetRoomByName(ref strRoomName);
 										}
 										if(tmpRoom != null)
 										{
@@ -1754,14 +1754,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromTimerProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										var tmpTimer = game_0.GetTimerByName(arrProp[0]);
+										var tmpTimer = loadedGame.GetTimerByName(arrProp[0]);
 										if(tmpTimer != null)
 										{
 											strValue = GetCustomPropertyValue(tmpTimer.CustomProperties, arrProp[1]);
@@ -1773,14 +1773,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromVariableProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										GameVariable srcVar = game_0.GetVariableByName(arrProp[0]);
+										GameVariable srcVar = loadedGame.GetVariableByName(arrProp[0]);
 										if(srcVar != null)
 										{
 											strValue = GetCustomPropertyValue(srcVar.CustomProperties, arrProp[1]);
@@ -1792,14 +1792,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromCharacterProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
 									string strValue = string.Empty;
 									if(arrProp.Length == 2)
 									{
-										Character srcChar = game_0.GetCharacterByName(arrProp[0]);
+										Character srcChar = loadedGame.GetCharacterByName(arrProp[0]);
 										if(srcChar != null)
 										{
 											strValue = GetCustomPropertyValue(srcChar.CustomProperties, arrProp[1]);
@@ -1811,7 +1811,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromItemProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
 									string[] arrProp = strX2.Split(new string[]{":"}, StringSplitOptions.None);
@@ -1830,7 +1830,7 @@ namespace Rags
 										}
 										else
 										{
-											srcObj = game_0.GetObjectByNameOld(arrProp[0]);
+											srcObj = loadedGame.GetObjectByNameOld(arrProp[0]);
 										}
 										if(srcObj != null)
 										{
@@ -1843,10 +1843,10 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetVarFromPlayerProperty:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar != null)
 								{
-									string strValue = GetCustomPropertyValue(game_0.ThePlayer.CustomProperties, strX2);
+									string strValue = GetCustomPropertyValue(loadedGame.ThePlayer.CustomProperties, strX2);
 									AssignVariableFromProperty(tmpVar, strX1, strValue, "Player");
 								}
 								break;
@@ -1862,7 +1862,7 @@ namespace Rags
 								}
 								else
 								{
-									Image compassImage = game_0.GetPictureByName(strX1) as Image;
+									Image compassImage = loadedGame.GetPictureByName(strX1) as Image;
 									if(compassImage != null)
 									{
 										panel1.BackgroundImage = compassImage;
@@ -1878,7 +1878,7 @@ namespace Rags
 								}
 								else
 								{
-									Image upDownImage = game_0.GetPictureByName(strX1) as Image;
+									Image upDownImage = loadedGame.GetPictureByName(strX1) as Image;
 									if(upDownImage != null)
 									{
 										panel2.BackgroundImage = upDownImage;
@@ -1892,7 +1892,7 @@ namespace Rags
 								// The new value gets replacements a second time, and the target is
 								// "owner:property". The JS form of each command evaluates the
 								// value as an expression before it is stored.
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
@@ -1900,11 +1900,11 @@ namespace Rags
 									Room tmpRoom = null;
 									if(strRoomName == "<CurrentRoom>")
 									{
-										tmpRoom = game_0.ThePlayer.CurrentRoom;
+										tmpRoom = loadedGame.ThePlayer.CurrentRoom;
 									}
 									else
 									{
-										tmpRoom = game_0.GetRoomByName(ref strRoomName);
+										tmpRoom = loadedGame.GetRoomByName(ref strRoomName);
 									}
 									if(tmpRoom != null)
 									{
@@ -1916,11 +1916,11 @@ namespace Rags
 							case Command.CommandType.CT_SetTimerProperty:
 							case Command.CommandType.CT_SetTimerPropertyJS:
 							{
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									var tmpTimer = game_0.GetTimerByName(arrProp[0]);
+									var tmpTimer = loadedGame.GetTimerByName(arrProp[0]);
 									if(tmpTimer != null)
 									{
 										ChangeObjectCustomProperty(tmpTimer.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetTimerPropertyJS);
@@ -1931,11 +1931,11 @@ namespace Rags
 							case Command.CommandType.CT_SetVariableProperty:
 							case Command.CommandType.CT_SetVariablePropertyJS:
 							{
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									GameVariable tmpPropVar = game_0.GetVariableByName(arrProp[0]);
+									GameVariable tmpPropVar = loadedGame.GetVariableByName(arrProp[0]);
 									if(tmpPropVar != null)
 									{
 										ChangeObjectCustomProperty(tmpPropVar.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetVariablePropertyJS);
@@ -1946,7 +1946,7 @@ namespace Rags
 							case Command.CommandType.CT_SetItemProperty:
 							case Command.CommandType.CT_SetItemPropertyJS:
 							{
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
@@ -1960,7 +1960,7 @@ namespace Rags
 									}
 									else
 									{
-										tmpPropObj = game_0.GetObjectByNameOld(arrProp[0]);
+										tmpPropObj = loadedGame.GetObjectByNameOld(arrProp[0]);
 									}
 									if(tmpPropObj != null)
 									{
@@ -1972,11 +1972,11 @@ namespace Rags
 							case Command.CommandType.CT_SetCharProperty:
 							case Command.CommandType.CT_SetCharPropertyJS:
 							{
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
 								string[] arrProp = strX1.Split(new string[]{":"}, StringSplitOptions.None);
 								if(arrProp.Length == 2)
 								{
-									Character tmpPropChar = game_0.GetCharacterByName(arrProp[0]);
+									Character tmpPropChar = loadedGame.GetCharacterByName(arrProp[0]);
 									if(tmpPropChar != null)
 									{
 										ChangeObjectCustomProperty(tmpPropChar.CustomProperties, arrProp[1], strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetCharPropertyJS);
@@ -1987,22 +1987,22 @@ namespace Rags
 							case Command.CommandType.CT_SetPlayerProperty:
 							case Command.CommandType.CT_SetPlayerPropertyJS:
 							{
-								string strValue = game_0.PerformTextReplacements(strX3, null, "");
-								ChangeObjectCustomProperty(game_0.ThePlayer.CustomProperties, strX1, strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetPlayerPropertyJS);
+								string strValue = loadedGame.PerformTextReplacements(strX3, null, "");
+								ChangeObjectCustomProperty(loadedGame.ThePlayer.CustomProperties, strX1, strX2, strValue, tmpCommand.cmdtype == Command.CommandType.CT_SetPlayerPropertyJS);
 								break;
 							}
 							case Command.CommandType.CT_SetCharRoom:
 							{
-								Character tmpChar = game_0.GetCharacterByName(strX1);
+								Character tmpChar = loadedGame.GetCharacterByName(strX1);
 								// The character's leave action runs only when the character starts
 								// out in the player's room. tmpChar is not checked for null, so an
 								// unknown name throws here and is reported by the catch.
-								if(tmpChar.CurrentRoom == game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+								if(tmpChar.CurrentRoom == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 								{
 									Action a = tmpChar.GetActionByName("<<On Character Leave>>");
 									if(!(a == null))
 									{
-										method_36(ref a, null);
+										RunAction(ref a, null);
 									}
 								}
 								string strRoomNameOrID = string.Empty;
@@ -2013,7 +2013,7 @@ namespace Rags
 								}
 								catch
 								{
-									Room tmpR = game_0.GetRoomByName(ref strX2);
+									Room tmpR = loadedGame.GetRoomByName(ref strX2);
 									if(tmpR != null)
 									{
 										strRoomNameOrID = tmpR.UniqueID.ToString();
@@ -2027,22 +2027,22 @@ namespace Rags
 								// matches the player's room.
 								if(strX2 == Room.CurrentRoomGuid.ToString())
 								{
-									game_0.GetCharacterByName(strX1).CurrentRoom = game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+									loadedGame.GetCharacterByName(strX1).CurrentRoom = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
 									Action a = tmpChar.GetActionByName("<<On Character Enter>>");
 									if(!(a == null))
 									{
-										method_36(ref a, null);
+										RunAction(ref a, null);
 									}
 								}
 								else if(strX2 == Room.VoidRoomGuid.ToString())
 								{
-									game_0.GetCharacterByName(strX1).CurrentRoom = Room.VoidRoomGuid.ToString();
+									loadedGame.GetCharacterByName(strX1).CurrentRoom = Room.VoidRoomGuid.ToString();
 								}
 								else
 								{
 									if(strRoomNameOrID != string.Empty)
 									{
-										game_0.GetCharacterByName(strX1).CurrentRoom = strRoomNameOrID;
+										loadedGame.GetCharacterByName(strX1).CurrentRoom = strRoomNameOrID;
 									}
 									else
 									{
@@ -2052,15 +2052,15 @@ namespace Rags
 										break;
 									}
 								}										
-								if(strX2 == game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+								if(strX2 == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 								{
 									Action a = tmpChar.GetActionByName("<<On Character Enter>>");
 									if(!(a == null))
 									{
-										method_36(ref a, null);
+										RunAction(ref a, null);
 									}
 								}
-								method_30();
+								RefreshCharacterListSilently();
 								break;
 							}
 							case Command.CommandType.CT_Teleport:
@@ -2069,13 +2069,13 @@ namespace Rags
 								{
 									// A lookup that finds nothing sets the player's room to null,
 									// and the display is then not refreshed.
-									game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(strX1));
+									loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									game_0.ThePlayer.CurrentRoom = game_0.GetRoomByName(ref strX1);
+									loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByName(ref strX1);
 								}
-								if(game_0.ThePlayer.CurrentRoom != null)
+								if(loadedGame.ThePlayer.CurrentRoom != null)
 								{
 									RefreshRoom(false, true);
 								}
@@ -2086,16 +2086,16 @@ namespace Rags
 								try
 								{
 									Character tmpC = null;
-									tmpC = game_0.GetCharacterByName(strX1);
+									tmpC = loadedGame.GetCharacterByName(strX1);
 									if(tmpC != null)
 									{
 										// The special void and current-room ids aren't real rooms,
 										// so following a character there is skipped.
 										if(tmpC.CurrentRoom != Room.VoidRoomGuid.ToString() && tmpC.CurrentRoom != Room.CurrentRoomGuid.ToString())
 										{
-											game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(tmpC.CurrentRoom));
+											loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(new System.Guid(tmpC.CurrentRoom));
 										}
-										if(game_0.ThePlayer.CurrentRoom != null)
+										if(loadedGame.ThePlayer.CurrentRoom != null)
 										{
 											RefreshRoom(false, true);
 										}
@@ -2110,14 +2110,14 @@ namespace Rags
 							{
 								try
 								{
-									GameObject tmpG = game_0.GetObjectByName(strX1);
+									GameObject tmpG = loadedGame.GetObjectByName(strX1);
 									if(tmpG != null)
 									{
 										if(tmpG.locationtype == GameObject.LocationType.IN_ROOM)
 										{
-											game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(new System.Guid(tmpG.locationname));
+											loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(new System.Guid(tmpG.locationname));
 										}
-										if(game_0.ThePlayer.CurrentRoom != null)
+										if(loadedGame.ThePlayer.CurrentRoom != null)
 										{
 											RefreshRoom(false, true);
 										}
@@ -2132,8 +2132,8 @@ namespace Rags
 							{
 								try
 								{
-									Character grabC = game_0.GetCharacterByName(strX1);
-									GameObject grabO = game_0.GetObjectByName(strX2);
+									Character grabC = loadedGame.GetCharacterByName(strX1);
+									GameObject grabO = loadedGame.GetObjectByName(strX2);
 									if(grabO != null && grabC != null)
 									{
 										// The character follows only to an object that lies in a
@@ -2143,7 +2143,7 @@ namespace Rags
 										{
 											grabC.CurrentRoom = grabO.locationname;
 										}
-										if(game_0.ThePlayer.CurrentRoom.UniqueID.ToString() == grabO.locationname)
+										if(loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() == grabO.locationname)
 										{
 											RefreshRoom(false, false);
 										}
@@ -2156,7 +2156,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharDesc:
 							{
-								game_0.GetCharacterByName(strX1).Description = strX4;
+								loadedGame.GetCharacterByName(strX1).Description = strX4;
 								break;
 							}
 							case Command.CommandType.CT_SetRoomDesc:
@@ -2164,17 +2164,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = game_0.ThePlayer.CurrentRoom;
+									grabR = loadedGame.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = game_0.GetRoomByID(new System.Guid(strX1));
+										grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = game_0.GetRoomByName(ref strX1);
+										grabR = loadedGame.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR != null)
@@ -2186,12 +2186,12 @@ namespace Rags
 							case Command.CommandType.CT_EvaluateExpression:
 							{
 								// The expression gets a second round of replacements before it is
-								// evaluated. method_26 decides where the result
+								// evaluated. ProcessEvaluationResult decides where the result
 								// goes.
-								strX4 = game_0.PerformTextReplacements(strX4, null, "");
+								strX4 = loadedGame.PerformTextReplacements(strX4, null, "");
 								object oReturn = null;
 								MathEval.EvaluateString(ref oReturn, strX4);
-								method_26(ref oReturn);
+								ProcessEvaluationResult(ref oReturn);
 								break;
 							}
 							case Command.CommandType.CT_GetUserInput:
@@ -2226,7 +2226,7 @@ namespace Rags
 								bool bEnhanced = false;
 								if(inType == Action.ActionInputType.CUSTOM)
 								{
-									if(this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
+									if(this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
 										bEnhanced = true;
 										GamePicture p = this.pbMainPic.Tag as GamePicture;
@@ -2237,8 +2237,8 @@ namespace Rags
 										{
 											if(p.enhinputdata.NewImage != "No Change")
 											{
-												this.pbMainPic.Image = (Image)game_0.GetPictureByName(p.enhinputdata.NewImage);
-												GamePicture ppTemp2 = game_0.GetGamePictureByName(p.enhinputdata.NewImage);
+												this.pbMainPic.Image = (Image)loadedGame.GetPictureByName(p.enhinputdata.NewImage);
+												GamePicture ppTemp2 = loadedGame.GetGamePictureByName(p.enhinputdata.NewImage);
 												if(ppTemp2 != null)
 												{
 													this.pbMainPic.BackgroundImage = ppTemp2.GetTheImage();
@@ -2252,17 +2252,17 @@ namespace Rags
 										// when the third value is empty. The custom choices follow
 										// it.
 										p.Choices.Clear();
-										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(loadedGame.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											p.Choices.Add("Please make a selection:");
 										}
 										else
 										{
-											p.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
+											p.Choices.Add(loadedGame.PerformTextReplacements(strX3, null, ""));
 										}
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											p.Choices.Add(game_0.PerformTextReplacements(strCustom, null, ""));
+											p.Choices.Add(loadedGame.PerformTextReplacements(strCustom, null, ""));
 										}
 										if(p.enhinputdata.bAllowCancel)
 										{
@@ -2284,7 +2284,7 @@ namespace Rags
 										ListBox lbCustom = new ListBox();
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											lbCustom.Items.Add(game_0.PerformTextReplacements(strCustom, null, ""));
+											lbCustom.Items.Add(loadedGame.PerformTextReplacements(strCustom, null, ""));
 										}
 										dlgAdd = new AdditionalInputFrm(inType, ref lbCustom, ref lbRoomObjects, ref lbCharacters);
 									}
@@ -2295,13 +2295,13 @@ namespace Rags
 								}
 								if(dlgAdd != null)
 								{
-									dlgAdd.lblTitle.Text = game_0.PerformTextReplacements(strX3, null, "");
+									dlgAdd.lblTitle.Text = loadedGame.PerformTextReplacements(strX3, null, "");
 									dlgAdd.btnCancel.Enabled = tmpCommand.EnhInputData.bAllowCancel;
 								}
 								// This branch uses dlgAdd with no null check. The enhanced path
 								// leaves it null, but it is never taken while the main picture is
 								// hidden, because bEnhanced requires the picture to be shown.
-								if(game_0.bHideMainPicDisplay)
+								if(loadedGame.bHideMainPicDisplay)
 								{
 									dlgAdd.StartPosition = FormStartPosition.CenterParent;
 									bool bValid = false;
@@ -2336,17 +2336,17 @@ namespace Rags
 								}
 								else if(bEnhanced)
 								{
-									object_0 = null;
+									selectedEnhancedChoice = null;
 									scStatusBar.Enabled = false;
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = false;
 									this.picPlayer.Enabled = false;
 									this.pbMainPic.Invalidate();
 									// Waits for a click on the picture to set
-									// object_0. DoEvents keeps the window
+									// selectedEnhancedChoice. DoEvents keeps the window
 									// responsive, and the sleep keeps the wait from using a full
 									// CPU core.
-									while(object_0 == null)
+									while(selectedEnhancedChoice == null)
 									{
 										System.Windows.Forms.Application.DoEvents();
 										System.Threading.Thread.Sleep(100);
@@ -2360,7 +2360,7 @@ namespace Rags
 									this.picPlayer.Enabled = true;
 									// A choice whose text is "Cancel", in any casing, returns
 									// false and drops the rest of the list.
-									if(object_0.ToString().ToUpper() == "CANCEL")
+									if(selectedEnhancedChoice.ToString().ToUpper() == "CANCEL")
 									{
 										return false;
 									}
@@ -2410,9 +2410,9 @@ namespace Rags
 										}
 									}
 								}
-								GameVariable tmpVar = game_0.GetVariableByName(strX2);
-								int varIndex = method_23(strX2);
-								int varInnerIndex = method_24(strX2);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX2);
+								int varIndex = GetArrayVarIndexFromName(strX2);
+								int varInnerIndex = GetArrayVarInnerIndexFromName(strX2);
 								if(tmpVar != null)
 								{
 									if(inType == Action.ActionInputType.TEXT)
@@ -2441,17 +2441,17 @@ namespace Rags
 										}
 										else
 										{
-											if(object_0 is GameObject)
+											if(selectedEnhancedChoice is GameObject)
 											{
-												strTemp = ((GameObject)object_0).name;
+												strTemp = ((GameObject)selectedEnhancedChoice).name;
 											}
-											else if(object_0 is Character)
+											else if(selectedEnhancedChoice is Character)
 											{
-												strTemp = ((Character)object_0).Charname;
+												strTemp = ((Character)selectedEnhancedChoice).Charname;
 											}
 											else
 											{
-												strTemp = object_0.ToString();
+												strTemp = selectedEnhancedChoice.ToString();
 											}
 										}
 										// The string part is cleared first. An empty selection
@@ -2527,7 +2527,7 @@ namespace Rags
 								bool bEnhanced = false;
 								if(inType == Action.ActionInputType.CUSTOM)
 								{
-									if(this.pbMainPic.Tag is GamePicture && !game_0.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
+									if(this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
 										bEnhanced = true;
 										GamePicture p = this.pbMainPic.Tag as GamePicture;
@@ -2535,8 +2535,8 @@ namespace Rags
 										{
 											if(p.enhinputdata.NewImage != "No Change")
 											{
-												this.pbMainPic.Image = (Image)game_0.GetPictureByName(p.enhinputdata.NewImage);
-												GamePicture ppTemp2 = game_0.GetGamePictureByName(p.enhinputdata.NewImage);
+												this.pbMainPic.Image = (Image)loadedGame.GetPictureByName(p.enhinputdata.NewImage);
+												GamePicture ppTemp2 = loadedGame.GetGamePictureByName(p.enhinputdata.NewImage);
 												if(ppTemp2 != null)
 												{
 													this.pbMainPic.BackgroundImage = ppTemp2.GetTheImage();
@@ -2547,17 +2547,17 @@ namespace Rags
 											}
 										}
 										p.Choices.Clear();
-										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(loadedGame.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											p.Choices.Add("Please make a selection:");
 										}
 										else
 										{
-											p.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
+											p.Choices.Add(loadedGame.PerformTextReplacements(strX3, null, ""));
 										}
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											p.Choices.Add(game_0.PerformTextReplacements(strCustom, null, ""));
+											p.Choices.Add(loadedGame.PerformTextReplacements(strCustom, null, ""));
 										}
 										if(p.enhinputdata.bAllowCancel)
 										{
@@ -2576,7 +2576,7 @@ namespace Rags
 										ListBox lbCustom = new ListBox();
 										foreach(string strCustom in tmpCommand.CustomChoices)
 										{
-											lbCustom.Items.Add(game_0.PerformTextReplacements(strCustom, null, ""));
+											lbCustom.Items.Add(loadedGame.PerformTextReplacements(strCustom, null, ""));
 										}
 										dlgAdd = new AdditionalInputFrm(inType, ref lbCustom, ref lbRoomObjects, ref lbCharacters);
 									}
@@ -2586,7 +2586,7 @@ namespace Rags
 									// Every choice kind except free text can use the enhanced
 									// picture list, which is filled from inventory, room objects
 									// or characters by GetActionInputs.
-									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !game_0.bHideMainPicDisplay && inType != Action.ActionInputType.TEXT)
+									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && inType != Action.ActionInputType.TEXT)
 									{
 										bEnhanced = true;
 										GamePicture tmpPicL = pbMainPic.Tag as GamePicture;
@@ -2594,8 +2594,8 @@ namespace Rags
 										{
 											if(tmpPicL.enhinputdata.NewImage != "No Change")
 											{
-												pbMainPic.Image = (Image)game_0.GetPictureByName(tmpPicL.enhinputdata.NewImage);
-												GamePicture ppTemp = game_0.GetGamePictureByName(tmpPicL.enhinputdata.NewImage);
+												pbMainPic.Image = (Image)loadedGame.GetPictureByName(tmpPicL.enhinputdata.NewImage);
+												GamePicture ppTemp = loadedGame.GetGamePictureByName(tmpPicL.enhinputdata.NewImage);
 												if(ppTemp != null)
 												{
 													pbMainPic.BackgroundImage = ppTemp.GetTheImage();
@@ -2606,13 +2606,13 @@ namespace Rags
 											}
 										}
 										tmpPicL.Choices.Clear();
-										if(game_0.PerformTextReplacements(strX3, null, "") == string.Empty)
+										if(loadedGame.PerformTextReplacements(strX3, null, "") == string.Empty)
 										{
 											tmpPicL.Choices.Add("Please make a selection");
 										}
 										else
 										{
-											tmpPicL.Choices.Add(game_0.PerformTextReplacements(strX3, null, ""));
+											tmpPicL.Choices.Add(loadedGame.PerformTextReplacements(strX3, null, ""));
 										}
 										GetActionInputs(inType, ref tmpPicL.Choices);
 										if(tmpPicL.enhinputdata.bAllowCancel)
@@ -2634,11 +2634,11 @@ namespace Rags
 								}
 								if(dlgAdd != null)
 								{
-									dlgAdd.lblTitle.Text = game_0.PerformTextReplacements(strX3, null, "");
+									dlgAdd.lblTitle.Text = loadedGame.PerformTextReplacements(strX3, null, "");
 									// Cancel is always disabled in this dialog. Only OK continues.
 									dlgAdd.btnCancel.Enabled = false;
 								}
-								if(game_0.bHideMainPicDisplay)
+								if(loadedGame.bHideMainPicDisplay)
 								{
 									dlgAdd.StartPosition = FormStartPosition.CenterParent;
 									System.Windows.Forms.DialogResult dlgResult = dlgAdd.ShowDialog();
@@ -2653,15 +2653,15 @@ namespace Rags
 								}
 								else if(bEnhanced)
 								{
-									object_0 = null;
+									selectedEnhancedChoice = null;
 									scStatusBar.Enabled = false;
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = false;
 									this.picPlayer.Enabled = false;
 									this.pbMainPic.Invalidate();
-									// Unlike CT_GetUserInput, this wait also ends when bool_5
+									// Unlike CT_GetUserInput, this wait also ends when bBreakHere
 									// is raised, so a break isn't stuck waiting for a click.
-									while(object_0 == null && !bool_5)
+									while(selectedEnhancedChoice == null && !bBreakHere)
 									{
 										System.Windows.Forms.Application.DoEvents();
 										System.Threading.Thread.Sleep(100);
@@ -2673,7 +2673,7 @@ namespace Rags
 									this.pbMainPic.Enabled = true;
 									this.pbRoomThumb.Enabled = true;
 									this.picPlayer.Enabled = true;
-									if(object_0.ToString().ToUpper() == "CANCEL")
+									if(selectedEnhancedChoice.ToString().ToUpper() == "CANCEL")
 									{
 										bReturn = false;
 										return bReturn;
@@ -2689,9 +2689,9 @@ namespace Rags
 										return false;
 									}
 								}
-								GameVariable tmpVar = game_0.GetVariableByName(strX2);
-								int varIndex = method_23(strX2);
-								int varInnerIndex = method_24(strX2);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX2);
+								int varIndex = GetArrayVarIndexFromName(strX2);
+								int varInnerIndex = GetArrayVarInnerIndexFromName(strX2);
 								if(tmpVar != null)
 								{
 									switch(inType)
@@ -2709,17 +2709,17 @@ namespace Rags
 											}
 											else
 											{
-												if(object_0 is GameObject)
+												if(selectedEnhancedChoice is GameObject)
 												{
-													strTemp = ((GameObject)object_0).name;
+													strTemp = ((GameObject)selectedEnhancedChoice).name;
 												}
-												else if(object_0 is Character)
+												else if(selectedEnhancedChoice is Character)
 												{
-													strTemp = ((Character)object_0).Charname;
+													strTemp = ((Character)selectedEnhancedChoice).Charname;
 												}
 												else
 												{
-													strTemp = object_0.ToString();
+													strTemp = selectedEnhancedChoice.ToString();
 												}
 											}
 											// The string part is cleared before the new value is
@@ -2771,7 +2771,7 @@ namespace Rags
 							case Command.CommandType.CT_SetCharPortrait:
 							{
 								Character grabC = null;
-								grabC = game_0.GetCharacterByName(strX1);
+								grabC = loadedGame.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									grabC.CharPortrait = strX2;
@@ -2783,17 +2783,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = game_0.ThePlayer.CurrentRoom;
+									grabR = loadedGame.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = game_0.GetRoomByID(new System.Guid(strX1));
+										grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = game_0.GetRoomByName(ref strX1);
+										grabR = loadedGame.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR == null)
@@ -2803,26 +2803,26 @@ namespace Rags
 								grabR.RoomPic = strX2;
 								// The stored picture always changes. The screen is updated only
 								// when the room is the one the player is in.
-								if(grabR != game_0.ThePlayer.CurrentRoom)
+								if(grabR != loadedGame.ThePlayer.CurrentRoom)
 								{
 									break;
 								}
-								if(game_0.bHideMainPicDisplay)
+								if(loadedGame.bHideMainPicDisplay)
 								{
 									//ask for inline image
-									if(game_0.bUseInlineImages)
+									if(loadedGame.bUseInlineImages)
 									{
 										this.rtMain.ReadOnly = false;
-										Clipboard.SetDataObject(game_0.GetPictureByName(grabR.RoomPic));
+										Clipboard.SetDataObject(loadedGame.GetPictureByName(grabR.RoomPic));
 										this.rtMain.Paste();
 										this.rtMain.AppendText("\r\n");
 										this.rtMain.ReadOnly = true;
 									}
 									break;
 								}
-								this.pbMainPic.Tag = game_0.GetGamePictureByName(grabR.RoomPic);
-								this.pbMainPic.BackgroundImage = game_0.GetPictureByName(grabR.RoomPic) as Image;
-								this.pbMainPic.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbMainPic.Tag = loadedGame.GetGamePictureByName(grabR.RoomPic);
+								this.pbMainPic.BackgroundImage = loadedGame.GetPictureByName(grabR.RoomPic) as Image;
+								this.pbMainPic.Image = loadedGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
 								break;
 							}
 							case Command.CommandType.CT_SetLayeredRoomPic:
@@ -2830,17 +2830,17 @@ namespace Rags
 								Room grabR = null;
 								if(strX1 == Room.CurrentRoomGuid.ToString())
 								{
-									grabR = game_0.ThePlayer.CurrentRoom;
+									grabR = loadedGame.ThePlayer.CurrentRoom;
 								}
 								else
 								{
 									try
 									{
-										grabR = game_0.GetRoomByID(new System.Guid(strX1));
+										grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 									}
 									catch
 									{
-										grabR = game_0.GetRoomByName(ref strX1);
+										grabR = loadedGame.GetRoomByName(ref strX1);
 									}
 								}
 								if(grabR == null)
@@ -2853,20 +2853,20 @@ namespace Rags
 									strX2 = "";
 								}
 								grabR.LayeredRoomPic = strX2;
-								if(grabR != game_0.ThePlayer.CurrentRoom || game_0.bHideMainPicDisplay)
+								if(grabR != loadedGame.ThePlayer.CurrentRoom || loadedGame.bHideMainPicDisplay)
 								{
 									break;
 								}
-								this.pbMainPic.Tag = game_0.GetGamePictureByName(grabR.RoomPic);
-								this.pbMainPic.BackgroundImage = game_0.GetPictureByName(grabR.RoomPic) as Image;
-								this.pbMainPic.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
-								this.pbRoomThumb.Image = game_0.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbMainPic.Tag = loadedGame.GetGamePictureByName(grabR.RoomPic);
+								this.pbMainPic.BackgroundImage = loadedGame.GetPictureByName(grabR.RoomPic) as Image;
+								this.pbMainPic.Image = loadedGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
+								this.pbRoomThumb.Image = loadedGame.GetPictureByName(grabR.LayeredRoomPic) as Image;
 								break;
 							}
 							case Command.CommandType.CT_SetPlayerPic:
 							{
-								game_0.ThePlayer.PlayerPortrait = strX1;
-								this.method_45(strX1, false);
+								loadedGame.ThePlayer.PlayerPortrait = strX1;
+								this.SetPlayerPicture(strX1, false);
 								break;
 							}
 							case Command.CommandType.CT_SetLayeredPlayerPic:
@@ -2875,10 +2875,10 @@ namespace Rags
 								{
 									strX1 = "";
 								}
-								game_0.ThePlayer.PlayerLayeredImage = strX1;
+								loadedGame.ThePlayer.PlayerLayeredImage = strX1;
 								// The old layer is cleared first, so "<None>" (no layer) does not keep it.
 								this.picPlayer.Image = null;
-								method_45(strX1, true);
+								SetPlayerPicture(strX1, true);
 								break;
 							}
 							case Command.CommandType.CT_PictureDisplay:
@@ -2886,32 +2886,32 @@ namespace Rags
 								// An Image goes to the picture box. Anything else is handed to the
 								// media player as a URL, and that includes null for an unknown
 								// name.
-								if(!game_0.bHideMainPicDisplay)
+								if(!loadedGame.bHideMainPicDisplay)
 								{
 									this.pbMainPic.Image = null;
-									object obj = game_0.GetPictureByName(strX1);
+									object obj = loadedGame.GetPictureByName(strX1);
 									Image answer = obj as Image;
 									if(answer != null)
 									{
-										this.axWindowsMediaPlayer1.Visible = false;
+										this.axMainPicture.Visible = false;
 										this.pbMainPic.Visible = true;
-										this.pbMainPic.Tag = game_0.GetGamePictureByName(strX1);
+										this.pbMainPic.Tag = loadedGame.GetGamePictureByName(strX1);
 										this.pbMainPic.BackgroundImage = answer;
 									}
 									else
 									{
-										this.axWindowsMediaPlayer1.Visible = true;
+										this.axMainPicture.Visible = true;
 										this.pbMainPic.Visible = false;
-										this.axWindowsMediaPlayer1.URL = obj as string;
+										this.axMainPicture.URL = obj as string;
 									}
 								}
 								else
 								{
 									//ask for inline image
-									if(game_0.bUseInlineImages)
+									if(loadedGame.bUseInlineImages)
 									{
 										this.rtMain.ReadOnly = false;
-										Clipboard.SetDataObject(game_0.GetPictureByName(strX1));
+										Clipboard.SetDataObject(loadedGame.GetPictureByName(strX1));
 										this.rtMain.Paste();
 										this.rtMain.AppendText("\r\n");
 										this.rtMain.ReadOnly = true;
@@ -2921,7 +2921,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_PlayBackgroundMusic:
 							{
-								object obj = game_0.GetPictureByName(strX1);
+								object obj = loadedGame.GetPictureByName(strX1);
 								// Music and sound must come back as a media path. A name that
 								// resolves to an image is ignored.
 								if(!(obj is Image))
@@ -2939,7 +2939,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_PlaySoundEffect:
 							{
-								object obj = game_0.GetPictureByName(strX1);
+								object obj = loadedGame.GetPictureByName(strX1);
 								if(!(obj is Image))
 								{
 									this.axSoundEffect.URL = obj as string;
@@ -2948,9 +2948,9 @@ namespace Rags
 							}
 							case Command.CommandType.CT_ShowOnlyMainPicture:
 							{
-								if(!game_0.bHideMainPicDisplay)
+								if(!loadedGame.bHideMainPicDisplay)
 								{
-									this.pbMainPic.Image = game_0.GetPictureByName(strX1) as Image;
+									this.pbMainPic.Image = loadedGame.GetPictureByName(strX1) as Image;
 								}
 								break;
 							}
@@ -2966,10 +2966,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = game_0.GetObjectByName(strX1);
+									grabObj2 = loadedGame.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = game_0.GetObjectByNameOld(strX1);
+										grabObj2 = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -2997,7 +2997,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharActionActive:
 							{
-								Character grabChar = game_0.GetCharacterByName(strX1);
+								Character grabChar = loadedGame.GetCharacterByName(strX1);
 								if(grabChar != null)
 								{
 									string actionname = strX2.Substring(0, strX2.LastIndexOf('-'));
@@ -3019,7 +3019,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharGender:
 							{
-								Character grabC = game_0.GetCharacterByName(strX1);
+								Character grabC = loadedGame.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									// Unlike CT_SetPlayerGender, this parse is case-sensitive.
@@ -3029,7 +3029,7 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetCharNameOverride:
 							{
-								Character grabC = game_0.GetCharacterByName(strX1);
+								Character grabC = loadedGame.GetCharacterByName(strX1);
 								if(grabC != null)
 								{
 									grabC.CharnameOverride = strX3;
@@ -3041,11 +3041,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = game_0.GetRoomByID(new System.Guid(strX1));
+									grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = game_0.GetRoomByName(ref strX1);
+									grabR = loadedGame.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -3061,11 +3061,11 @@ namespace Rags
 									// A name that parses as a GUID uses the id lookup. Anything
 									// else uses the old-style lookup by name.
 									System.Guid newGuid = new System.Guid(strX1);
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 								}
 								catch
 								{
-									grabO = game_0.GetObjectByNameOld(strX1);
+									grabO = loadedGame.GetObjectByNameOld(strX1);
 								}
 								if(grabO != null)
 								{
@@ -3075,11 +3075,11 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetPlayerActionActive:
 							{
-								if(game_0.ThePlayer != null)
+								if(loadedGame.ThePlayer != null)
 								{
 									string actionname = strX2.Substring(0, strX2.LastIndexOf('-'));
 									string actionActivation = strX2.Substring(strX2.LastIndexOf('-')+1);
-									Action grabAct = game_0.ThePlayer.GetActionByName(actionname);
+									Action grabAct = loadedGame.ThePlayer.GetActionByName(actionname);
 									if(grabAct != null)
 									{
 										if(actionActivation == "Active")
@@ -3099,11 +3099,11 @@ namespace Rags
 								Room grabR = null;
 								try
 								{
-									grabR = game_0.GetRoomByID(new System.Guid(strX1));
+									grabR = loadedGame.GetRoomByID(new System.Guid(strX1));
 								}
 								catch
 								{
-									grabR = game_0.GetRoomByName(ref strX1);
+									grabR = loadedGame.GetRoomByName(ref strX1);
 								}
 								if(grabR != null)
 								{
@@ -3136,10 +3136,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = game_0.GetObjectByName(strX1);
+									grabObj2 = loadedGame.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = game_0.GetObjectByNameOld(strX1);
+										grabObj2 = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -3167,10 +3167,10 @@ namespace Rags
 								}
 								else
 								{
-									grabObj2 = game_0.GetObjectByName(strX1);
+									grabObj2 = loadedGame.GetObjectByName(strX1);
 									if(grabObj2 == null)
 									{
-										grabObj2 = game_0.GetObjectByNameOld(strX1);
+										grabObj2 = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabObj2 != null)
@@ -3198,10 +3198,10 @@ namespace Rags
 								}
 								else
 								{
-									grabO = game_0.GetObjectByName(strX1);
+									grabO = loadedGame.GetObjectByName(strX1);
 									if(grabO == null)
 									{
-										grabO = game_0.GetObjectByNameOld(strX1);
+										grabO = loadedGame.GetObjectByNameOld(strX1);
 									}
 								}
 								if(grabO != null)
@@ -3221,16 +3221,16 @@ namespace Rags
 							case Command.CommandType.CT_DisplayCharacterInfo:
 							{
 								Character grabChar = null;
-								grabChar = game_0.GetCharacterByName(strX1);
-								TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.Description + "\r\n");
+								grabChar = loadedGame.GetCharacterByName(strX1);
+								TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, grabChar.Description + "\r\n");
 								bool bFirst = false;
 								// With notifications turned off, only the description is shown.
 								// Otherwise worn items are listed first, then carried ones. Each
 								// heading appears only when at least one visible item falls under
 								// it.
-								if(!game_0.bTurnOffNotifications)
+								if(!loadedGame.bTurnOffNotifications)
 								{
-									foreach(GameObject tmpObj in game_0.ObjectList)
+									foreach(GameObject tmpObj in loadedGame.ObjectList)
 									{
 										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
 										{
@@ -3243,9 +3243,9 @@ namespace Rags
 														if(!bFirst)
 														{
 															bFirst = true;
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.ToString() + " is wearing:\r\n");
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, grabChar.ToString() + " is wearing:\r\n");
 														}
-														TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpObj.GetDisplayString() + "\r\n");
+														TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpObj.GetDisplayString() + "\r\n");
 													}
 												}
 											}
@@ -3253,7 +3253,7 @@ namespace Rags
 									}
 
 									bFirst = false;
-									foreach(GameObject tmpObj in game_0.ObjectList)
+									foreach(GameObject tmpObj in loadedGame.ObjectList)
 									{
 										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
 										{
@@ -3266,9 +3266,9 @@ namespace Rags
 														if(!bFirst)
 														{
 															bFirst = true;
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, grabChar.ToString() + " is carrying:\r\n");
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, grabChar.ToString() + " is carrying:\r\n");
 														}
-														TextHandlers.AddTextToRTF(ref rtMain, ref game_0, tmpObj.GetDisplayString() + "\r\n");
+														TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpObj.GetDisplayString() + "\r\n");
 													}
 												}
 											}
@@ -3284,14 +3284,14 @@ namespace Rags
 							}
 							case Command.CommandType.CT_SetNumVar:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								// The value comes from another variable named in the third value.
 								// It is read both as an int, for the date operations, and as a
 								// double, for arithmetic. Int conversion rounds, so 2.5 becomes 2
 								// for a date offset.
-								GameVariable tmpVar2 = game_0.GetVariableByName(strX3);
-								int fromVarIndex = method_23(strX3);
-								int fromVarInnerIndex = method_24(strX3);
+								GameVariable tmpVar2 = loadedGame.GetVariableByName(strX3);
+								int fromVarIndex = GetArrayVarIndexFromName(strX3);
+								int fromVarInnerIndex = GetArrayVarInnerIndexFromName(strX3);
 								int fromTmpInt = 0;
 								double fromTmpDbl = 0;
 								if(fromVarIndex != -1)
@@ -3312,8 +3312,8 @@ namespace Rags
 									fromTmpInt = System.Convert.ToInt32(tmpVar2.dNumType);
 									fromTmpDbl = System.Convert.ToDouble(tmpVar2.dNumType);
 								}
-								int toVarIndex = method_23(strX1);
-								int toVarInnerIndex = method_24(strX1);
+								int toVarIndex = GetArrayVarIndexFromName(strX1);
+								int toVarInnerIndex = GetArrayVarInnerIndexFromName(strX1);
 								if(tmpVar != null)
 								{
 									switch(tmpVar.vartype)
@@ -3672,35 +3672,35 @@ namespace Rags
 											{
 												if(toVarIndex == -1)
 												{
-													if(tmpVar.dNumType < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if(tmpVar.dNumType < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
+														tmpVar.dNumType = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if(tmpVar.dNumType > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if(tmpVar.dNumType > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
+														tmpVar.dNumType = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}				
 												}
 												else if(toVarInnerIndex == -1)
 												{
-													if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
+														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
+														tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}
 												}
 												else
 												{
-													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""));
 													}
-													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+													if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 													{
-														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
+														((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""));
 													}
 												}
 											}
@@ -3724,15 +3724,15 @@ namespace Rags
 									bArrayFill = true;
 									strX1 = strX1.Remove(iArrayPos, 6);
 								}
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
 								if(tmpVar == null)
 								{
 									break;
 								}
-								int toVarIndex = method_23(strX1);
-								int toVarInnerIndex = method_24(strX1);
-								string strX5 = game_0.PerformTextReplacements(strX3, null, "");
-								strX4 = game_0.PerformTextReplacements(strX4, null, "");
+								int toVarIndex = GetArrayVarIndexFromName(strX1);
+								int toVarInnerIndex = GetArrayVarInnerIndexFromName(strX1);
+								string strX5 = loadedGame.PerformTextReplacements(strX3, null, "");
+								strX4 = loadedGame.PerformTextReplacements(strX4, null, "");
 								object oResult = null;
 								// The JS form evaluates the third value. An array fill keeps the
 								// raw result object, and other uses turn it into text.
@@ -3755,7 +3755,7 @@ namespace Rags
 											{
 												if(bArrayFill)
 												{
-													method_27(tmpVar, ref oResult);
+													SetArrayFromResult(tmpVar, ref oResult);
 												}
 												else if(toVarIndex == -1)
 												{
@@ -4004,7 +4004,7 @@ namespace Rags
 											{
 												if(bArrayFill)
 												{
-													method_27(tmpVar, ref oResult);
+													SetArrayFromResult(tmpVar, ref oResult);
 												}
 												else if(toVarIndex == -1)
 												{
@@ -4093,35 +4093,35 @@ namespace Rags
 										{
 											if(toVarIndex == -1)
 											{
-												if(tmpVar.dNumType < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if(tmpVar.dNumType < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
+													tmpVar.dNumType = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""));
 												}
-												if(tmpVar.dNumType > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if(tmpVar.dNumType > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													tmpVar.dNumType = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
+													tmpVar.dNumType = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""));
 												}
 											}
 											else if(toVarInnerIndex == -1)
 											{
-												if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if((double)tmpVar.VarArray[toVarIndex] < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, ""));
+													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, ""));
 												}
-												if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if((double)tmpVar.VarArray[toVarIndex] > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, ""));
+													tmpVar.VarArray[toVarIndex] = System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, ""));
 												}
 											}
 											else
 											{
-												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMin, null, "")))
+												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) < System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMin, null, "")))
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = game_0.PerformTextReplacements(tmpVar.dMin, null, "").ToString();
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = loadedGame.PerformTextReplacements(tmpVar.dMin, null, "").ToString();
 												}
-												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(game_0.PerformTextReplacements(tmpVar.dMax, null, "")))
+												if(Convert.ToDouble(((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex]) > System.Convert.ToDouble(loadedGame.PerformTextReplacements(tmpVar.dMax, null, "")))
 												{
-													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = game_0.PerformTextReplacements(tmpVar.dMax, null, "").ToString();
+													((ArrayList)tmpVar.VarArray[toVarIndex])[toVarInnerIndex] = loadedGame.PerformTextReplacements(tmpVar.dMax, null, "").ToString();
 												}
 											}
 										}
@@ -4144,7 +4144,7 @@ namespace Rags
 										}
 										if(bArrayFill)
 										{
-											method_27(tmpVar, ref oResult);
+											SetArrayFromResult(tmpVar, ref oResult);
 										}
 										else if(toVarIndex == -1)
 										{
@@ -4165,9 +4165,9 @@ namespace Rags
 							}
 							case Command.CommandType.CT_DisplayVar:
 							{
-								GameVariable tmpVar = game_0.GetVariableByName(strX1);
-								int iIndex = method_23(strX1);
-								int iIndex2 = method_24(strX1);
+								GameVariable tmpVar = loadedGame.GetVariableByName(strX1);
+								int iIndex = GetArrayVarIndexFromName(strX1);
+								int iIndex2 = GetArrayVarInnerIndexFromName(strX1);
 								if(tmpVar != null)
 								{
 									switch(tmpVar.vartype)
@@ -4186,12 +4186,12 @@ namespace Rags
 														{
 															// Format "dddd, MMMM, dd yyyy hh:mm:ss tt" shows,
 															// for example, "Monday, March, 04 2024 03:05:00 PM".
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 																((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 														}
 														break;
@@ -4200,12 +4200,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4214,12 +4214,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4228,12 +4228,12 @@ namespace Rags
 													{
 														if(iIndex2 == -1)
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 																((DateTime)tmpVar.VarArray[iIndex]).ToString("dddd", Game.myDTFI) + "\r\n");
 														}
 														else
 														{
-															TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+															TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 																System.Convert.ToDateTime(((ArrayList)tmpVar.VarArray[iIndex])[iIndex2]).ToString("dddd", Game.myDTFI) + "\r\n");
 														}
 														break;
@@ -4248,25 +4248,25 @@ namespace Rags
 											{
 												case "Display Date & Time":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 														tmpVar.dtDateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Date Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 														tmpVar.dtDateTime.ToString("dddd, MMMM, dd yyyy", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Time Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 														tmpVar.dtDateTime.ToString("hh:mm:ss tt", Game.myDTFI) + "\r\n");
 													break;
 												}
 												case "Display Weekday Only":
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0,
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame,
 														tmpVar.dtDateTime.ToString("dddd", Game.myDTFI) + "\r\n");
 													break;
 												}
@@ -4279,12 +4279,12 @@ namespace Rags
 											{
 												if(iIndex2 == -1)
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 														((double)tmpVar.VarArray[iIndex]).ToString() + "\r\n");
 												}
 												else
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 														((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 												}
 												rtMain.Select(rtMain.Text.Length, 0);
@@ -4295,7 +4295,7 @@ namespace Rags
 										}
 										case GameVariable.VarType.DOUBLE:
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 												tmpVar.dNumType.ToString() + "\r\n");
 											rtMain.Select(rtMain.Text.Length, 0);
 											rtMain.Focus();
@@ -4308,12 +4308,12 @@ namespace Rags
 											{
 												if(iIndex2 == -1)
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 														tmpVar.VarArray[iIndex].ToString() + "\r\n");
 												}
 												else
 												{
-													TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+													TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 														((ArrayList)tmpVar.VarArray[iIndex])[iIndex2].ToString() + "\r\n");
 												}
 												rtMain.Select(rtMain.Text.Length, 0);
@@ -4323,7 +4323,7 @@ namespace Rags
 										}
 										case GameVariable.VarType.STRING:
 										{
-											TextHandlers.AddTextToRTF(ref rtMain, ref game_0, 
+											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, 
 												tmpVar.sString + "\r\n");
 											rtMain.Select(rtMain.Text.Length, 0);
 											rtMain.Focus();
@@ -4349,7 +4349,7 @@ namespace Rags
 							System.Windows.Forms.MessageBox.Show("Rags can not process the command correctly.  Please try running one of the RAGS legacy versions.  This game was created using Rags version " + Game.CurrentObjectVersionNumber + ".  Rags Legacy versions are available at http://www.legacy-downloads.example/downloads.aspx");
 							System.Windows.Forms.MessageBox.Show(tmpCommand.cmdtype.ToString() + ":" + tmpCommand.CommandPart2 + ":" + tmpCommand.CommandPart3 + ":" + tmpCommand.CommandPart4 + ":" + tmpCommand.CommandText);
 						}
-						else if(!bool_5)
+						else if(!bBreakHere)
 						{
 							System.Windows.Forms.MessageBox.Show("Rags can not process the command correctly.  If you are the game author, please correct the error in this command:" + tmpCommand.cmdtype.ToString());
 						}

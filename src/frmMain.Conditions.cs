@@ -13,7 +13,7 @@ namespace Rags
     public partial class frmMain : Form
     {
         // Methods
-        private bool method_31(Condition condition, string commandText, Action.ActionInputType inputType, GameObject sourceObject, ref Action action, object loopObject)
+        private bool RunCondition(Condition condition, string commandText, Action.ActionInputType inputType, GameObject sourceObject, ref Action action, object loopObject)
         {
             bool passed = true;
             int checkCount = 0;
@@ -45,16 +45,16 @@ namespace Rags
                     checkCount++;
                     // Without a loaded game nothing can be resolved, so the condition fails at
                     // once and no debug line is written.
-                    if (game_0 == null)
+                    if (loadedGame == null)
                     {
                         return false;
                     }
                     // The three step strings are expanded against the current loop object first,
                     // so a check nested in a Foreach case sees the room, exit, character or item
                     // of that pass.
-                    string step2 = game_0.PerformTextReplacements(check.ConditionStep2, loopObject, "");
-                    string step3 = game_0.PerformTextReplacements(check.ConditionStep3, loopObject, "");
-                    string step4 = game_0.PerformTextReplacements(check.ConditionStep4, loopObject, "");
+                    string step2 = loadedGame.PerformTextReplacements(check.ConditionStep2, loopObject, "");
+                    string step3 = loadedGame.PerformTextReplacements(check.ConditionStep3, loopObject, "");
+                    string step4 = loadedGame.PerformTextReplacements(check.ConditionStep4, loopObject, "");
                     switch (check.CondType)
                     {
                         case Condition.ConditionType.CustomPropOfVariableIs:
@@ -68,7 +68,7 @@ namespace Rags
                                     string variableName = parts[0];
                                     string propertyName = parts[1];
                                     GameVariable variable = null;
-                                    variable = game_0.GetVariableByName(variableName);
+                                    variable = loadedGame.GetVariableByName(variableName);
                                     if (variable != null)
                                     {
                                         // Only the first property with a matching name is
@@ -78,9 +78,9 @@ namespace Rags
                                         {
                                             if (property.Name == propertyName)
                                             {
-                                                // Step 3 and step 4 go to method_34 along with the
+                                                // Step 3 and step 4 go to CompareValues along with the
                                                 // stored property value.
-                                                passed = this.method_34(property.Value, step3, step4);
+                                                passed = this.CompareValues(property.Value, step3, step4);
                                                 break;
                                             }
                                         }
@@ -91,13 +91,13 @@ namespace Rags
                         case Condition.ConditionType.ItemInGroup:
                             {
                                 // Step 2 is the item name and step 3 the group. Subgroups count as
-                                // well; see method_32.
-                                passed = this.method_32(step2, step3, Enum0.Item);
+                                // well; see IsInGroup.
+                                passed = this.IsInGroup(step2, step3, GroupKind.Item);
                                 break;
                             }
                         case Condition.ConditionType.MediaInGroup:
                             {
-                                passed = this.method_32(step2, step3, Enum0.Media);
+                                passed = this.IsInGroup(step2, step3, GroupKind.Media);
                                 break;
                             }
                         case Condition.ConditionType.IsInCurPos:
@@ -105,10 +105,10 @@ namespace Rags
                                 // The name is first looked up through GetObjectByName and then
                                 // through GetObjectByNameOld. The same fallback is used in the
                                 // other item cases here.
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step2);
+                                    item = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (item == null)
                                 {
@@ -135,7 +135,7 @@ namespace Rags
                                 // Step 2 must be the exact name of an Exit.Directions member. Any
                                 // other text throws, and the catch below reports it.
                                 Exit.Directions directions = (Exit.Directions)Enum.Parse(typeof(Exit.Directions), step2);
-                                passed = this.directions_0 == directions;
+                                passed = this.moveDirection == directions;
                                 break;
                             }
                         case Condition.ConditionType.PlayerGenderIs:
@@ -144,21 +144,21 @@ namespace Rags
                                 // "Female", including an empty one, is taken as Neutral.
                                 if (step2.Equals("Male"))
                                 {
-                                    passed = game_0.ThePlayer.PlayerGender == Player.Gender.Male;
+                                    passed = loadedGame.ThePlayer.PlayerGender == Player.Gender.Male;
                                 }
                                 else if (step2.Equals("Female"))
                                 {
-                                    passed = game_0.ThePlayer.PlayerGender == Player.Gender.Female;
+                                    passed = loadedGame.ThePlayer.PlayerGender == Player.Gender.Female;
                                 }
                                 else
                                 {
-                                    passed = game_0.ThePlayer.PlayerGender == Player.Gender.Neutral;
+                                    passed = loadedGame.ThePlayer.PlayerGender == Player.Gender.Neutral;
                                 }
                                 break;
                             }
                         case Condition.ConditionType.CharGenderIs:
                             {
-                                Character character = game_0.GetCharacterByName(step2);
+                                Character character = loadedGame.GetCharacterByName(step2);
                                 // An unknown character leaves the result unchanged.
                                 if (character != null)
                                 {
@@ -179,12 +179,12 @@ namespace Rags
                             }
                         case Condition.ConditionType.CharCurPos:
                             {
-                                Character character = game_0.GetCharacterByName(step2);
+                                Character character = loadedGame.GetCharacterByName(step2);
                                 // Room.CurrentRoomGuid in step 3 stands for the room the player is
                                 // in. Otherwise step 3 is compared as a room id string.
                                 if (step3 == Room.CurrentRoomGuid.ToString())
                                 {
-                                    passed = character.CurrentRoom == game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+                                    passed = character.CurrentRoom == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
                                 }
                                 else
                                 {
@@ -195,10 +195,10 @@ namespace Rags
                         case Condition.ConditionType.CharCurPosGroup:
                             {
                                 passed = false;
-                                Character character = game_0.GetCharacterByName(step2);
+                                Character character = loadedGame.GetCharacterByName(step2);
                                 // The character's CurrentRoom must parse as a Guid, or the catch
                                 // below reports the check.
-                                Room room = game_0.GetRoomByID(new Guid(character.CurrentRoom));
+                                Room room = loadedGame.GetRoomByID(new Guid(character.CurrentRoom));
                                 if ((room != null) && (room.Group == step3))
                                 {
                                     passed = true;
@@ -207,10 +207,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemInContainer:
                             {
-                                GameObject item = game_0.GetObjectByName(step3);
+                                GameObject item = loadedGame.GetObjectByName(step3);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step3);
+                                    item = loadedGame.GetObjectByNameOld(step3);
                                 }
                                 if (item == null)
                                 {
@@ -228,10 +228,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemNotHeldByPlayer:
                             {
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step2);
+                                    item = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (item == null)
                                 {
@@ -245,10 +245,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemHeldByChar:
                             {
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step2);
+                                    item = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (item == null)
                                 {
@@ -262,10 +262,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemNotHeldByChar:
                             {
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step2);
+                                    item = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (item == null)
                                 {
@@ -280,10 +280,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemInRoom:
                             {
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if (item == null)
                                 {
-                                    item = game_0.GetObjectByNameOld(step2);
+                                    item = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (item == null)
                                 {
@@ -293,7 +293,7 @@ namespace Rags
                                 {
                                     // Room.CurrentRoomGuid in step 3 stands for the player's room.
                                     // Only items whose location type is Room can match.
-                                    passed = (item.locationtype == GameObject.LocationType.Room) && (item.locationname == game_0.ThePlayer.CurrentRoom.UniqueID.ToString());
+                                    passed = (item.locationtype == GameObject.LocationType.Room) && (item.locationname == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString());
                                 }
                                 else
                                 {
@@ -306,10 +306,10 @@ namespace Rags
                                 passed = false;
                                 // Here only GetObjectByName is tried, with no fallback to the old
                                 // name lookup.
-                                GameObject item = game_0.GetObjectByName(step2);
+                                GameObject item = loadedGame.GetObjectByName(step2);
                                 if ((item != null) && (item.locationtype == GameObject.LocationType.Room))
                                 {
-                                    Room room = game_0.GetRoomByID(new Guid(item.locationname));
+                                    Room room = loadedGame.GetRoomByID(new Guid(item.locationname));
                                     if ((room != null) && (room.Group == step3))
                                     {
                                         passed = true;
@@ -319,31 +319,31 @@ namespace Rags
                             }
                         case Condition.ConditionType.PlayerIsInRoom:
                             {
-                                passed = game_0.ThePlayer.CurrentRoom.UniqueID.ToString() == step2;
+                                passed = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() == step2;
                                 break;
                             }
                         case Condition.ConditionType.PlayerIsInGroup:
                             {
-                                passed = game_0.ThePlayer.CurrentRoom.Group == step2;
+                                passed = loadedGame.ThePlayer.CurrentRoom.Group == step2;
                                 break;
                             }
                         case Condition.ConditionType.PlayerIsInCharPos:
                             {
                                 // An unknown character throws here, and the error is reported
                                 // through the catch.
-                                passed = game_0.ThePlayer.CurrentRoom.UniqueID.ToString() == game_0.GetCharacterByName(step2).CurrentRoom;
+                                passed = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() == loadedGame.GetCharacterByName(step2).CurrentRoom;
                                 break;
                             }
                         case Condition.ConditionType.LoopWhile:
                             {
                                 // The expression is evaluated again before every pass. The pass
-                                // commands must change its result, return true or set bool_5, or
+                                // commands must change its result, return true or set bBreakHere, or
                                 // the loop never ends.
-                                while (this.method_35(step2, step3, step4))
+                                while (this.CompareVariable(step2, step3, step4))
                                 {
                                     // The pass commands run with the same loop object this
                                     // condition received.
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, loopObject) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, loopObject) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -353,11 +353,11 @@ namespace Rags
                         case Condition.ConditionType.ForeachRoomDo:
                             {
                                 // Each room in turn becomes the loop object for the pass commands.
-                                // A true return from RunCommand, or bool_5, stops the iteration
+                                // A true return from RunCommand, or bBreakHere, stops the iteration
                                 // early.
-                                foreach (Room current in game_0.RoomList)
+                                foreach (Room current in loadedGame.RoomList)
                                 {
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -371,17 +371,17 @@ namespace Rags
                                 // throws, and the room is then looked up by name.
                                 try
                                 {
-                                    room = game_0.GetRoomByID(new Guid(step2));
+                                    room = loadedGame.GetRoomByID(new Guid(step2));
                                 }
                                 catch
                                 {
-                                    room = game_0.GetRoomByName(ref step2);
+                                    room = loadedGame.GetRoomByName(ref step2);
                                 }
                                 if (room != null)
                                 {
                                     foreach (Exit current in room.Exits)
                                     {
-                                        if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                        if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                         {
                                             break;
                                         }
@@ -391,9 +391,9 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachCharDo:
                             {
-                                foreach (Character current in game_0.CharacterList)
+                                foreach (Character current in loadedGame.CharacterList)
                                 {
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -404,13 +404,13 @@ namespace Rags
                             {
                                 // Only objects whose GroupName equals step 2 exactly are visited,
                                 // so nested groups are not included here.
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
                                     if (current.GroupName != step2)
                                     {
                                         continue;
                                     }
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -419,13 +419,13 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachObjectInContainerDo:
                             {
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
                                     if ((current.locationtype != GameObject.LocationType.Container) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -434,13 +434,13 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachObjectInCharDo:
                             {
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
                                     if ((current.locationtype != GameObject.LocationType.Character) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -449,13 +449,13 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachObjectInPlayerDo:
                             {
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
                                     if (current.locationtype != GameObject.LocationType.Player)
                                     {
                                         continue;
                                     }
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -464,13 +464,13 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachObjectInRoomDo:
                             {
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
                                     if ((current.locationtype != GameObject.LocationType.Room) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -479,9 +479,9 @@ namespace Rags
                             }
                         case Condition.ConditionType.ForeachObjectDo:
                             {
-                                foreach (GameObject current in game_0.ObjectList)
+                                foreach (GameObject current in loadedGame.ObjectList)
                                 {
-                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bool_5)
+                                    if (this.RunCommand(ref condition.PassCommands, sourceObject, commandText, ref action, current) || this.bBreakHere)
                                     {
                                         break;
                                     }
@@ -503,7 +503,7 @@ namespace Rags
                                     {
                                         // Named items are found only through GetObjectByNameOld in
                                         // this case.
-                                        gameObject = game_0.GetObjectByNameOld(name);
+                                        gameObject = loadedGame.GetObjectByNameOld(name);
                                     }
                                     else if (sourceObject != null)
                                     {
@@ -515,7 +515,7 @@ namespace Rags
                                         {
                                             if (property.Name == propertyName)
                                             {
-                                                passed = this.method_34(property.Value, step3, step4);
+                                                passed = this.CompareValues(property.Value, step3, step4);
                                                 break;
                                             }
                                         }
@@ -535,11 +535,11 @@ namespace Rags
                                     // looked up by room name.
                                     if (roomName != "<CurrentRoom>")
                                     {
-                                        room = game_0.GetRoomByName(ref roomName);
+                                        room = loadedGame.GetRoomByName(ref roomName);
                                     }
                                     else
                                     {
-                                        room = game_0.ThePlayer.CurrentRoom;
+                                        room = loadedGame.ThePlayer.CurrentRoom;
                                     }
                                     if (room != null)
                                     {
@@ -547,7 +547,7 @@ namespace Rags
                                         {
                                             if (property.Name == propertyName)
                                             {
-                                                passed = this.method_34(property.Value, step3, step4);
+                                                passed = this.CompareValues(property.Value, step3, step4);
                                                 break;
                                             }
                                         }
@@ -563,14 +563,14 @@ namespace Rags
                                     string characterName = parts[0];
                                     string propertyName = parts[1];
                                     Character character = null;
-                                    character = game_0.GetCharacterByName(characterName);
+                                    character = loadedGame.GetCharacterByName(characterName);
                                     if (character != null)
                                     {
                                         foreach (CustomProperty property in character.CustomProperties)
                                         {
                                             if (property.Name == propertyName)
                                             {
-                                                passed = this.method_34(property.Value, step3, step4);
+                                                passed = this.CompareValues(property.Value, step3, step4);
                                                 break;
                                             }
                                         }
@@ -586,14 +586,14 @@ namespace Rags
                                     string timerName = parts[0];
                                     string propertyName = parts[1];
                                     Timer timer = null;
-                                    timer = game_0.GetTimerByName(timerName);
+                                    timer = loadedGame.GetTimerByName(timerName);
                                     if (timer != null)
                                     {
                                         foreach (CustomProperty property in timer.CustomProperties)
                                         {
                                             if (property.Name == propertyName)
                                             {
-                                                passed = this.method_34(property.Value, step3, step4);
+                                                passed = this.CompareValues(property.Value, step3, step4);
                                                 break;
                                             }
                                         }
@@ -605,11 +605,11 @@ namespace Rags
                             {
                                 // Step 2 is the bare property name, with no "owner:" prefix.
                                 string propertyName = step2;
-                                foreach (CustomProperty property in game_0.ThePlayer.CustomProperties)
+                                foreach (CustomProperty property in loadedGame.ThePlayer.CustomProperties)
                                 {
                                     if (property.Name == propertyName)
                                     {
-                                        passed = this.method_34(property.Value, step3, step4);
+                                        passed = this.CompareValues(property.Value, step3, step4);
                                         break;
                                     }
                                 }
@@ -617,20 +617,20 @@ namespace Rags
                             }
                         case Condition.ConditionType.ExpressionIs:
                             {
-                                passed = this.method_35(step2, step3, step4);
+                                passed = this.CompareVariable(step2, step3, step4);
                                 break;
                             }
                         case Condition.ConditionType.VariableIs:
                             {
                                 // Step 2 names the variable to test and step 4 the variable it is
-                                // compared with. method_23 and method_24 give the index and
+                                // compared with. GetArrayVarIndexFromName and GetArrayVarInnerIndexFromName give the index and
                                 // subindex, and -1 means none.
-                                GameVariable variable = game_0.GetVariableByName(step2);
-                                GameVariable compareVariable = game_0.GetVariableByName(step4);
-                                int index = this.method_23(step2);
-                                int subIndex = this.method_24(step2);
-                                int compareIndex = this.method_23(step4);
-                                int compareSubIndex = this.method_24(step4);
+                                GameVariable variable = loadedGame.GetVariableByName(step2);
+                                GameVariable compareVariable = loadedGame.GetVariableByName(step4);
+                                int index = this.GetArrayVarIndexFromName(step2);
+                                int subIndex = this.GetArrayVarInnerIndexFromName(step2);
+                                int compareIndex = this.GetArrayVarIndexFromName(step4);
+                                int compareSubIndex = this.GetArrayVarInnerIndexFromName(step4);
                                 string compareValue = string.Empty;
                                 // Step 4 must name an existing variable, or this throws and the
                                 // catch reports the check. Other variable types leave compareValue
@@ -772,10 +772,10 @@ namespace Rags
                             }
                         case Condition.ConditionType.ItemStateIs:
                             {
-                                GameObject gameObject = game_0.GetObjectByName(step2);
+                                GameObject gameObject = loadedGame.GetObjectByName(step2);
                                 if (gameObject == null)
                                 {
-                                    gameObject = game_0.GetObjectByNameOld(step2);
+                                    gameObject = loadedGame.GetObjectByNameOld(step2);
                                 }
                                 if (gameObject == null)
                                 {
@@ -846,8 +846,8 @@ namespace Rags
                                     passed = true;
                                     break;
                                 }
-                                GameObject gameObject = game_0.GetObjectByNameOld(commandText);
-                                Character character = game_0.GetCharacterByName(step2);
+                                GameObject gameObject = loadedGame.GetObjectByNameOld(commandText);
+                                Character character = loadedGame.GetCharacterByName(step2);
                                 // If the text names an item through the old lookup, step 2 must
                                 // equal that item's unique identifier. The character test below is
                                 // then never reached.
@@ -879,7 +879,7 @@ namespace Rags
                                 }
                                 // As a last resort, the text is resolved by item name and compared
                                 // with step 2.
-                                gameObject = game_0.GetObjectByName(commandText);
+                                gameObject = loadedGame.GetObjectByName(commandText);
                                 if ((gameObject != null) && (string.Compare(step2, gameObject.name, true) == 0))
                                 {
                                     passed = true;
@@ -898,14 +898,14 @@ namespace Rags
                 }
             }
             // The outcome goes to the debug window only when that window is open.
-            if (debugDataFrm_0 != null)
+            if (debugDataForm != null)
             {
                 string result = " Passed";
                 if (!passed)
                 {
                     result = " Failed";
                 }
-                debugDataFrm_0.AddExecutionData("CONDITION: " + condition.conditionname + result, false);
+                debugDataForm.AddExecutionData("CONDITION: " + condition.conditionname + result, false);
             }
             return passed;
         }
@@ -914,13 +914,13 @@ namespace Rags
         /// Returns whether the named item or media entry is in the group or in any group nested
         /// under it, searched depth first through the parent column.
         /// </summary>
-        private bool method_32(string itemName, string groupName, frmMain.Enum0 kind)
+        private bool IsInGroup(string itemName, string groupName, frmMain.GroupKind kind)
         {
             string table = "Media";
             string groupTable = "MediaGroups";
-            // Enum0.Item selects the Items and ItemGroups tables. Any other kind selects the Media
+            // GroupKind.Item selects the Items and ItemGroups tables. Any other kind selects the Media
             // tables.
-            if (kind == frmMain.Enum0.Item)
+            if (kind == frmMain.GroupKind.Item)
             {
                 table = "Items";
                 groupTable = "ItemGroups";
@@ -953,7 +953,7 @@ namespace Rags
             while (reader.Read())
             {
                 bool found;
-                if (found = this.method_32(itemName, reader["Name"].ToString(), kind))
+                if (found = this.IsInGroup(itemName, reader["Name"].ToString(), kind))
                 {
                     reader.Close();
                     reader.Dispose();
@@ -971,11 +971,11 @@ namespace Rags
         /// Appends to names every entry of the group and of all groups nested under it, parents
         /// first. Duplicates are not removed.
         /// </summary>
-        private void method_33(ref List<string> names, string groupName, frmMain.Enum0 kind)
+        private void FillGroupMembers(ref List<string> names, string groupName, frmMain.GroupKind kind)
         {
             string table = "Media";
             string groupTable = "MediaGroups";
-            if (kind == frmMain.Enum0.Item)
+            if (kind == frmMain.GroupKind.Item)
             {
                 table = "Items";
                 groupTable = "ItemGroups";
@@ -998,7 +998,7 @@ namespace Rags
             {
                 // The same list is passed down, so entries from child groups follow those of their
                 // parent.
-                this.method_33(ref names, reader["Name"].ToString(), kind);
+                this.FillGroupMembers(ref names, reader["Name"].ToString(), kind);
             }
             reader.Close();
             reader.Dispose();

@@ -20,39 +20,39 @@ namespace Rags
         {
             this._components = new System.ComponentModel.Container();
             this._mmMain = new System.Windows.Forms.MainMenu(this._components);
-            this._menuItem1 = new System.Windows.Forms.MenuItem();
-            this._menuItem2 = new System.Windows.Forms.MenuItem();
-            this._menuItem7 = new System.Windows.Forms.MenuItem();
-            this.menuItem_3 = new System.Windows.Forms.MenuItem();
+            this.menuItemFile = new System.Windows.Forms.MenuItem();
+            this.menuItemOpen = new System.Windows.Forms.MenuItem();
+            this.menuItemLoadSaved = new System.Windows.Forms.MenuItem();
+            this.menuItemSave = new System.Windows.Forms.MenuItem();
             this.menuItemQuickSave = new System.Windows.Forms.MenuItem();
             this.menuItemQuickLoad = new System.Windows.Forms.MenuItem();
             this.menuItemRestart = new System.Windows.Forms.MenuItem();
-            this.menuItem13 = new System.Windows.Forms.MenuItem();
-            this._menuItem3 = new System.Windows.Forms.MenuItem();
-            this.menuItem10 = new System.Windows.Forms.MenuItem();
-            this.menuItem16 = new System.Windows.Forms.MenuItem();
-            this.menuItem_14 = new System.Windows.Forms.MenuItem();
-            this.menuItem_8 = new System.Windows.Forms.MenuItem();
-            this.menuItem15 = new System.Windows.Forms.MenuItem();
-            this.menuItem12 = new System.Windows.Forms.MenuItem();
-            this.menuItem20 = new System.Windows.Forms.MenuItem();
+            this.menuItemTranscript = new System.Windows.Forms.MenuItem();
+            this.menuItemExit = new System.Windows.Forms.MenuItem();
+            this.menuItemOptions = new System.Windows.Forms.MenuItem();
+            this.menuItemFont = new System.Windows.Forms.MenuItem();
+            this.menuItemOverrideFont = new System.Windows.Forms.MenuItem();
+            this.menuItemCheckUpdates = new System.Windows.Forms.MenuItem();
+            this.menuItemResetPositions = new System.Windows.Forms.MenuItem();
+            this.menuItemGame = new System.Windows.Forms.MenuItem();
+            this.menuItemGameInfo = new System.Windows.Forms.MenuItem();
             this.menuItemShare = new System.Windows.Forms.MenuItem();
             this.menuItemDebug = new System.Windows.Forms.MenuItem();
-            this.menuItem26 = new System.Windows.Forms.MenuItem();
-            this._menuItem27 = new System.Windows.Forms.MenuItem();
-            this._menuItem8 = new System.Windows.Forms.MenuItem();
-            this.menuItem14 = new System.Windows.Forms.MenuItem();
-            this._menuItem9 = new System.Windows.Forms.MenuItem();
+            this.menuItemDebugMain = new System.Windows.Forms.MenuItem();
+            this.menuItemDebugWindows = new System.Windows.Forms.MenuItem();
+            this.menuItemHelp = new System.Windows.Forms.MenuItem();
+            this.menuItemQuickHelp = new System.Windows.Forms.MenuItem();
+            this.menuItemAbout = new System.Windows.Forms.MenuItem();
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.splitContainer2 = new System.Windows.Forms.SplitContainer();
             this.rtMain = new System.Windows.Forms.RichTextBox();
             this.pbMainPic = new System.Windows.Forms.PictureBox();
-            this.axWindowsMediaPlayer1 = new AxWMPLib.AxWindowsMediaPlayer();
+            this.axMainPicture = new AxWMPLib.AxWindowsMediaPlayer();
             this.panel4 = new System.Windows.Forms.Panel();
             this.btnPause = new System.Windows.Forms.Button();
             this.scStatusBar = new System.Windows.Forms.SplitContainer();
             this.splitContainer3 = new System.Windows.Forms.SplitContainer();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
+            this.playerActionsIcon = new System.Windows.Forms.PictureBox();
             this.picPlayer = new System.Windows.Forms.PictureBox();
             this.axPlayerPortrait = new AxWMPLib.AxWindowsMediaPlayer();
             this.splitContainer4 = new System.Windows.Forms.SplitContainer();
@@ -65,7 +65,7 @@ namespace Rags
             this._label3 = new System.Windows.Forms.Label();
             this.panel3 = new System.Windows.Forms.Panel();
             this.lblCurrentRoom = new System.Windows.Forms.Label();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.roomActionsIcon = new System.Windows.Forms.PictureBox();
             this.pbRoomThumb = new System.Windows.Forms.PictureBox();
             this.axRoomThumb = new AxWMPLib.AxWindowsMediaPlayer();
             this.panel1 = new System.Windows.Forms.Panel();
@@ -86,12 +86,12 @@ namespace Rags
             this.axBackgroundMusic = new AxWMPLib.AxWindowsMediaPlayer();
             this.axSoundEffect = new AxWMPLib.AxWindowsMediaPlayer();
             this.cmDynamic = new System.Windows.Forms.ContextMenuStrip(this._components);
-            this.toolTip_0 = new System.Windows.Forms.ToolTip(this._components);
-            this.timer_0 = new System.Windows.Forms.Timer(this._components);
-            this.openFileDialog_0 = new System.Windows.Forms.OpenFileDialog();
-            this.openFileDialog_1 = new System.Windows.Forms.OpenFileDialog();
-            this.saveFileDialog_0 = new System.Windows.Forms.SaveFileDialog();
-            this.saveFileDialog_1 = new System.Windows.Forms.SaveFileDialog();
+            this.exitToolTip = new System.Windows.Forms.ToolTip(this._components);
+            this.updateTimer = new System.Windows.Forms.Timer(this._components);
+            this.openGameDialog = new System.Windows.Forms.OpenFileDialog();
+            this.openSavedGameDialog = new System.Windows.Forms.OpenFileDialog();
+            this.saveGameDialog = new System.Windows.Forms.SaveFileDialog();
+            this.saveTranscriptDialog = new System.Windows.Forms.SaveFileDialog();
             this.fontDialog1 = new System.Windows.Forms.FontDialog();
             // No container lays out before every size below is set, so the splitters keep their distances.
             System.Windows.Forms.Control[] containers = {
@@ -111,60 +111,60 @@ namespace Rags
             // _mmMain
             //
             this._mmMain.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this._menuItem1, this.menuItem10, this.menuItem12, this.menuItemDebug, this._menuItem8 });
-            this._menuItem1.Text = "&File";
-            this._menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this._menuItem2, this._menuItem7, this.menuItem_3, this.menuItemQuickSave, this.menuItemQuickLoad,
-                this.menuItemRestart, new System.Windows.Forms.MenuItem("-"), this.menuItem13,
-                new System.Windows.Forms.MenuItem("-"), this._menuItem3 });
-            this._menuItem2.Text = "&Open game...";
-            this._menuItem2.Click += new System.EventHandler(this.frmMain_Click);
-            this._menuItem7.Text = "&Load saved game...";
-            this._menuItem7.Click += new System.EventHandler(this.menuItem_4_Click);
-            this.menuItem_3.Text = "&Save game...";
-            this.menuItem_3.Click += new System.EventHandler(this.menuItem_3_Click);
+                this.menuItemFile, this.menuItemOptions, this.menuItemGame, this.menuItemDebug, this.menuItemHelp });
+            this.menuItemFile.Text = "&File";
+            this.menuItemFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+                this.menuItemOpen, this.menuItemLoadSaved, this.menuItemSave, this.menuItemQuickSave, this.menuItemQuickLoad,
+                this.menuItemRestart, new System.Windows.Forms.MenuItem("-"), this.menuItemTranscript,
+                new System.Windows.Forms.MenuItem("-"), this.menuItemExit });
+            this.menuItemOpen.Text = "&Open game...";
+            this.menuItemOpen.Click += new System.EventHandler(this.menuItemOpen_Click);
+            this.menuItemLoadSaved.Text = "&Load saved game...";
+            this.menuItemLoadSaved.Click += new System.EventHandler(this.menuItemLoadSaved_Click);
+            this.menuItemSave.Text = "&Save game...";
+            this.menuItemSave.Click += new System.EventHandler(this.menuItemSave_Click);
             this.menuItemQuickSave.Text = "&Quick save";
-            this.menuItemQuickSave.Click += (s, e) => this.method_41();
+            this.menuItemQuickSave.Click += (s, e) => this.QuickSave();
             this.menuItemQuickLoad.Text = "Quick lo&ad";
-            this.menuItemQuickLoad.Click += (s, e) => this.method_42();
+            this.menuItemQuickLoad.Click += (s, e) => this.QuickLoad();
             this.menuItemRestart.Text = "&Restart";
-            this.menuItemRestart.Click += (s, e) => { if (game_0 != null) this.RestartGame(); };
-            this.menuItem13.Text = "Save &transcript...";
-            this.menuItem13.Click += new System.EventHandler(this.menuItem_10_Click);
-            this._menuItem3.Text = "E&xit";
-            this._menuItem3.Click += new System.EventHandler(this.menuItem_2_Click);
-            this.menuItem10.Text = "&Options";
-            this.menuItem10.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this.menuItem16, this.menuItem_14, this.menuItem_8, this.menuItem15 });
-            this.menuItem16.Text = "&Font...";
-            this.menuItem16.Click += new System.EventHandler(this.menuItem_13_Click);
-            this.menuItem_14.Text = "&Override game font";
-            this.menuItem_14.Click += new System.EventHandler(this.menuItem_14_Click);
-            this.menuItem_8.Text = "&Check for updates";
-            this.menuItem_8.Click += new System.EventHandler(this.menuItem_8_Click);
-            this.menuItem15.Text = "&Reset window positions";
-            this.menuItem15.Click += new System.EventHandler(this.menuItem_12_Click);
-            this.menuItem12.Text = "&Game";
-            this.menuItem12.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this.menuItem20, this.menuItemShare });
-            this.menuItem20.Text = "Game &info...";
-            this.menuItem20.Click += new System.EventHandler(this.menuItem_15_Click);
+            this.menuItemRestart.Click += (s, e) => { if (loadedGame != null) this.RestartGame(); };
+            this.menuItemTranscript.Text = "Save &transcript...";
+            this.menuItemTranscript.Click += new System.EventHandler(this.menuItemTranscript_Click);
+            this.menuItemExit.Text = "E&xit";
+            this.menuItemExit.Click += new System.EventHandler(this.menuItemExit_Click);
+            this.menuItemOptions.Text = "&Options";
+            this.menuItemOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+                this.menuItemFont, this.menuItemOverrideFont, this.menuItemCheckUpdates, this.menuItemResetPositions });
+            this.menuItemFont.Text = "&Font...";
+            this.menuItemFont.Click += new System.EventHandler(this.menuItemFont_Click);
+            this.menuItemOverrideFont.Text = "&Override game font";
+            this.menuItemOverrideFont.Click += new System.EventHandler(this.menuItemOverrideFont_Click);
+            this.menuItemCheckUpdates.Text = "&Check for updates";
+            this.menuItemCheckUpdates.Click += new System.EventHandler(this.menuItemCheckUpdates_Click);
+            this.menuItemResetPositions.Text = "&Reset window positions";
+            this.menuItemResetPositions.Click += new System.EventHandler(this.menuItemResetPositions_Click);
+            this.menuItemGame.Text = "&Game";
+            this.menuItemGame.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+                this.menuItemGameInfo, this.menuItemShare });
+            this.menuItemGameInfo.Text = "Game &info...";
+            this.menuItemGameInfo.Click += new System.EventHandler(this.menuItemGameInfo_Click);
             this.menuItemShare.Text = "&Share games...";
-            this.menuItemShare.Click += new System.EventHandler(this.m_playerMnuShareRichness_Click);
+            this.menuItemShare.Click += new System.EventHandler(this.menuItemShare_Click);
             this.menuItemDebug.Text = "&Debug";
             this.menuItemDebug.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this.menuItem26, this._menuItem27 });
-            this.menuItem26.Text = "Debug main\tF8";
-            this.menuItem26.Click += new System.EventHandler(this.menuItem_16_Click);
-            this._menuItem27.Text = "Debug windows\tF9";
-            this._menuItem27.Click += new System.EventHandler(this.menuItem_17_Click);
-            this._menuItem8.Text = "&Help";
-            this._menuItem8.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-                this.menuItem14, this._menuItem9 });
-            this.menuItem14.Text = "&Quick help";
-            this.menuItem14.Click += new System.EventHandler(this.menuItem_11_Click);
-            this._menuItem9.Text = "&About";
-            this._menuItem9.Click += new System.EventHandler(this.menuItem_6_Click);
+                this.menuItemDebugMain, this.menuItemDebugWindows });
+            this.menuItemDebugMain.Text = "Debug main\tF8";
+            this.menuItemDebugMain.Click += new System.EventHandler(this.menuItemDebugMain_Click);
+            this.menuItemDebugWindows.Text = "Debug windows\tF9";
+            this.menuItemDebugWindows.Click += new System.EventHandler(this.menuItemDebugWindows_Click);
+            this.menuItemHelp.Text = "&Help";
+            this.menuItemHelp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+                this.menuItemQuickHelp, this.menuItemAbout });
+            this.menuItemQuickHelp.Text = "&Quick help";
+            this.menuItemQuickHelp.Click += new System.EventHandler(this.menuItemQuickHelp_Click);
+            this.menuItemAbout.Text = "&About";
+            this.menuItemAbout.Click += new System.EventHandler(this.menuItemAbout_Click);
             //
             // splitContainer1: story and main picture above, game controls below
             //
@@ -183,7 +183,7 @@ namespace Rags
             this.splitContainer2.Name = "splitContainer2";
             this.splitContainer2.Panel1.Controls.Add(this.rtMain);
             this.splitContainer2.Panel2.Controls.Add(this.pbMainPic);
-            this.splitContainer2.Panel2.Controls.Add(this.axWindowsMediaPlayer1);
+            this.splitContainer2.Panel2.Controls.Add(this.axMainPicture);
             this.splitContainer2.Size = new System.Drawing.Size(1000, 430);
             this.splitContainer2.SplitterDistance = 560;
             //
@@ -205,11 +205,11 @@ namespace Rags
             this.pbMainPic.Click += new System.EventHandler(this.pbMainPic_Click);
             this.pbMainPic.MouseMove += new System.Windows.Forms.MouseEventHandler(this.pbMainPic_MouseMove);
             //
-            // axWindowsMediaPlayer1
+            // axMainPicture
             //
-            this.axWindowsMediaPlayer1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.axWindowsMediaPlayer1.Name = "axWindowsMediaPlayer1";
-            this.axWindowsMediaPlayer1.Visible = false;
+            this.axMainPicture.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.axMainPicture.Name = "axMainPicture";
+            this.axMainPicture.Visible = false;
             //
             // panel4: the game controls, enabled once a game is loaded
             //
@@ -250,7 +250,7 @@ namespace Rags
             this.splitContainer3.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitContainer3.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
             this.splitContainer3.Name = "splitContainer3";
-            this.splitContainer3.Panel1.Controls.Add(this.pictureBox2);
+            this.splitContainer3.Panel1.Controls.Add(this.playerActionsIcon);
             this.splitContainer3.Panel1.Controls.Add(this.picPlayer);
             this.splitContainer3.Panel1.Controls.Add(this.axPlayerPortrait);
             this.splitContainer3.Panel2.Controls.Add(this.splitContainer4);
@@ -258,15 +258,15 @@ namespace Rags
             this.splitContainer3.Size = new System.Drawing.Size(1000, 210);
             this.splitContainer3.SplitterDistance = 160;
             //
-            // pictureBox2: shown when the player has actions
+            // playerActionsIcon: shown when the player has actions
             //
-            this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox2.Image = global::Rags.Properties.Resources.transparent_gif_circleex2;
-            this.pictureBox2.Location = new System.Drawing.Point(2, 2);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(16, 16);
-            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox2.Visible = false;
+            this.playerActionsIcon.BackColor = System.Drawing.Color.Transparent;
+            this.playerActionsIcon.Image = global::Rags.Properties.Resources.transparent_gif_circleex2;
+            this.playerActionsIcon.Location = new System.Drawing.Point(2, 2);
+            this.playerActionsIcon.Name = "playerActionsIcon";
+            this.playerActionsIcon.Size = new System.Drawing.Size(16, 16);
+            this.playerActionsIcon.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.playerActionsIcon.Visible = false;
             //
             // picPlayer
             //
@@ -345,7 +345,7 @@ namespace Rags
             // panel3: room name and thumbnail, compass, up/down, in/out
             //
             this.panel3.Controls.Add(this.lblCurrentRoom);
-            this.panel3.Controls.Add(this.pictureBox1);
+            this.panel3.Controls.Add(this.roomActionsIcon);
             this.panel3.Controls.Add(this.pbRoomThumb);
             this.panel3.Controls.Add(this.axRoomThumb);
             this.panel3.Controls.Add(this.panel1);
@@ -364,15 +364,15 @@ namespace Rags
             this.lblCurrentRoom.Size = new System.Drawing.Size(382, 18);
             this.lblCurrentRoom.MouseDown += new System.Windows.Forms.MouseEventHandler(this.lblCurrentRoom_MouseDown);
             //
-            // pictureBox1: shown when the room has actions
+            // roomActionsIcon: shown when the room has actions
             //
-            this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox1.Image = global::Rags.Properties.Resources.transparent_gif_circleex2;
-            this.pictureBox1.Location = new System.Drawing.Point(136, 26);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(16, 16);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox1.Visible = false;
+            this.roomActionsIcon.BackColor = System.Drawing.Color.Transparent;
+            this.roomActionsIcon.Image = global::Rags.Properties.Resources.transparent_gif_circleex2;
+            this.roomActionsIcon.Location = new System.Drawing.Point(136, 26);
+            this.roomActionsIcon.Name = "roomActionsIcon";
+            this.roomActionsIcon.Size = new System.Drawing.Size(16, 16);
+            this.roomActionsIcon.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.roomActionsIcon.Visible = false;
             //
             // pbRoomThumb, axRoomThumb
             //
@@ -442,18 +442,18 @@ namespace Rags
             this.axSoundEffect.Name = "axSoundEffect";
             this.axSoundEffect.Visible = false;
             //
-            // cmDynamic, timer_0, dialogs
+            // cmDynamic, updateTimer, dialogs
             //
             this.cmDynamic.Name = "cmDynamic";
-            this.timer_0.Enabled = true;
-            this.timer_0.Interval = 1000;
-            this.timer_0.Tick += new System.EventHandler(this.timer_0_Tick);
-            this.openFileDialog_0.Filter = "RAGS Games|*.rag|All Files|*.*";
-            this.openFileDialog_1.Filter = "Saved Games|*.rsv|All Files|*.*";
-            this.openFileDialog_1.FileOk += new System.ComponentModel.CancelEventHandler(this.openFileDialog_1_FileOk);
-            this.saveFileDialog_0.DefaultExt = "rsv";
-            this.saveFileDialog_0.Filter = "Saved Games|*.rsv|All Files|*.*";
-            this.saveFileDialog_1.Filter = "Rich Text File|*.rtf|All Files|*.*";
+            this.updateTimer.Enabled = true;
+            this.updateTimer.Interval = 1000;
+            this.updateTimer.Tick += new System.EventHandler(this.updateTimer_Tick);
+            this.openGameDialog.Filter = "RAGS Games|*.rag|All Files|*.*";
+            this.openSavedGameDialog.Filter = "Saved Games|*.rsv|All Files|*.*";
+            this.openSavedGameDialog.FileOk += new System.ComponentModel.CancelEventHandler(this.openSavedGameDialog_FileOk);
+            this.saveGameDialog.DefaultExt = "rsv";
+            this.saveGameDialog.Filter = "Saved Games|*.rsv|All Files|*.*";
+            this.saveTranscriptDialog.Filter = "Rich Text File|*.rtf|All Files|*.*";
             //
             // frmMain
             //

@@ -24,12 +24,12 @@ namespace Rags
 
         private void StopThreads()
         {
-            this.bool_5 = true;
+            this.bBreakHere = true;
             bool allStopped = false;
             while (!allStopped)
             {
                 allStopped = true;
-                foreach (RagsThread ragsThread in this.list_0)
+                foreach (RagsThread ragsThread in this.ragsThreads)
                 {
                     ragsThread.bTerminate = true;
                     if (ragsThread.TheThread.IsAlive)
@@ -44,31 +44,31 @@ namespace Rags
                     Thread.Sleep(50);
                 }
             }
-            this.list_0.Clear();
+            this.ragsThreads.Clear();
         }
 
-        private void frmMain_Click(object sender, EventArgs e)
+        private void menuItemOpen_Click(object sender, EventArgs e)
         {
             bool flag = true;
-            if (game_0 != null)
+            if (loadedGame != null)
             {
                 SaveData saveData = new SaveData();
                 saveData.versionnumber = Game.ObjectVersionNumber;
-                saveData.originalfilename = this.string_2;
-                saveData.CharacterList = game_0.CharacterList;
-                saveData.ObjectList = game_0.ObjectList;
-                saveData.RoomList = game_0.RoomList;
-                saveData.ThePlayer = game_0.ThePlayer;
-                saveData.VariableList = game_0.VariableList;
-                saveData.TimerList = game_0.TimerList;
-                saveData.StatusBarList = game_0.StatusBarItems;
+                saveData.originalfilename = this.strGameFilePath;
+                saveData.CharacterList = loadedGame.CharacterList;
+                saveData.ObjectList = loadedGame.ObjectList;
+                saveData.RoomList = loadedGame.RoomList;
+                saveData.ThePlayer = loadedGame.ThePlayer;
+                saveData.VariableList = loadedGame.VariableList;
+                saveData.TimerList = loadedGame.TimerList;
+                saveData.StatusBarList = loadedGame.StatusBarItems;
                 MemoryStream stream = new MemoryStream();
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Serialize(stream, saveData);
                 stream.Seek(0L, SeekOrigin.Begin);
                 StreamReader reader = new StreamReader(stream);
                 string currentState = reader.ReadToEnd();
-                if (string.Compare(this.string_7, currentState) == 0)
+                if (string.Compare(this.strLastSavedState, currentState) == 0)
                 {
                     flag = false;
                 }
@@ -91,16 +91,16 @@ namespace Rags
                 DialogResult result = MessageBox.Show("Would you like to save your current game?", "Save", MessageBoxButtons.YesNoCancel);
                 if (result == DialogResult.Yes)
                 {
-                    this.menuItem_3_Click(null, null);
-                    this.bool_5 = true;
+                    this.menuItemSave_Click(null, null);
+                    this.bBreakHere = true;
                     this.SavePlayerConfiguration();
-                    this.bool_5 = true;
+                    this.bBreakHere = true;
                     this.StopThreads();
                 }
                 else if (result != DialogResult.Cancel)
                 {
                     this.SavePlayerConfiguration();
-                    this.bool_5 = true;
+                    this.bBreakHere = true;
                     this.StopThreads();
                 }
                 else
@@ -108,23 +108,23 @@ namespace Rags
                     return;
                 }
             }
-            if (this.openFileDialog_0.ShowDialog() == DialogResult.OK)
+            if (this.openGameDialog.ShowDialog() == DialogResult.OK)
             {
-                this.bool_5 = true;
+                this.bBreakHere = true;
                 this.StopThreads();
                 this.btnPause_Click(null, null);
                 this.panel4.Enabled = true;
-                this.string_2 = this.openFileDialog_0.FileName;
-                this.LoadGame(this.openFileDialog_0.FileName);
+                this.strGameFilePath = this.openGameDialog.FileName;
+                this.LoadGame(this.openGameDialog.FileName);
             }
         }
 
         private void SetupStatusBarAndTimers()
         {
-            if (game_0 != null)
+            if (loadedGame != null)
             {
                 this.statusStrip1.Items.Clear();
-                IEnumerator enumerator = game_0.StatusBarItems.GetEnumerator();
+                IEnumerator enumerator = loadedGame.StatusBarItems.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -146,14 +146,14 @@ namespace Rags
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
-                for (int i = 0; i < game_0.TimerList.Count; i++)
+                for (int i = 0; i < loadedGame.TimerList.Count; i++)
                 {
-                    Timer timer = game_0.TimerList[i] as Timer;
+                    Timer timer = loadedGame.TimerList[i] as Timer;
                     if (timer.LiveTimer)
                     {
-                        this.thread_0 = new Thread(new ParameterizedThreadStart(this.RunTestThread));
+                        this.liveTimerThread = new Thread(new ParameterizedThreadStart(this.RunTimerThread));
                         bool flag = true;
-                        foreach (RagsThread thread in this.list_0)
+                        foreach (RagsThread thread in this.ragsThreads)
                         {
                             if (thread.CurTimer.Name == timer.Name)
                             {
@@ -164,9 +164,9 @@ namespace Rags
                         }
                         if (flag)
                         {
-                            RagsThread thread2 = new RagsThread(ref this.thread_0, ref timer);
-                            this.list_0.Add(thread2);
-                            this.thread_0.Start(thread2);
+                            RagsThread ragsThread = new RagsThread(ref this.liveTimerThread, ref timer);
+                            this.ragsThreads.Add(ragsThread);
+                            this.liveTimerThread.Start(ragsThread);
                         }
                     }
                 }
@@ -175,10 +175,10 @@ namespace Rags
 
         private void RefreshStatusBar()
         {
-            if (game_0 != null)
+            if (loadedGame != null)
             {
                 this.statusStrip1.Items.Clear();
-                IEnumerator enumerator = game_0.StatusBarItems.GetEnumerator();
+                IEnumerator enumerator = loadedGame.StatusBarItems.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -188,7 +188,7 @@ namespace Rags
                         {
                             continue;
                         }
-                        var label = new ToolStripStatusLabel(game_0.PerformTextReplacements(current.Text, null, "")) { BorderSides = ToolStripStatusLabelBorderSides.Right };
+                        var label = new ToolStripStatusLabel(loadedGame.PerformTextReplacements(current.Text, null, "")) { BorderSides = ToolStripStatusLabelBorderSides.Right };
                         if (current.Width != 0)
                         {
                             label.AutoSize = false;
@@ -209,22 +209,22 @@ namespace Rags
 
         private void RestartGame()
         {
-            if (this.memoryStream_1 != null)
+            if (this.restartStream != null)
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                this.memoryStream_1.Seek(0L, SeekOrigin.Begin);
-                SaveData data = (SaveData)formatter.Deserialize(this.memoryStream_1);
-                this.string_2 = data.originalfilename;
-                game_0.CharacterList = data.CharacterList;
-                game_0.ObjectList = data.ObjectList;
-                game_0.RoomList = data.RoomList;
-                game_0.ThePlayer = data.ThePlayer;
-                game_0.VariableList = data.VariableList;
-                game_0.TimerList = data.TimerList;
+                this.restartStream.Seek(0L, SeekOrigin.Begin);
+                SaveData data = (SaveData)formatter.Deserialize(this.restartStream);
+                this.strGameFilePath = data.originalfilename;
+                loadedGame.CharacterList = data.CharacterList;
+                loadedGame.ObjectList = data.ObjectList;
+                loadedGame.RoomList = data.RoomList;
+                loadedGame.ThePlayer = data.ThePlayer;
+                loadedGame.VariableList = data.VariableList;
+                loadedGame.TimerList = data.TimerList;
             }
             this.SetupStatusBarAndTimers();
             this.RefreshStatusBar();
-            if (game_0.ThePlayer.bPromptForGender)
+            if (loadedGame.ThePlayer.bPromptForGender)
             {
                 GetGenderFrm frm = new GetGenderFrm
                 {
@@ -234,19 +234,19 @@ namespace Rags
                 {
                     if (frm.radioButton1.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Male;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Male;
                     }
                     if (frm.radioButton2.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Female;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Female;
                     }
                     if (frm.radioButton3.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Other;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Other;
                     }
                 }
             }
-            if (game_0.ThePlayer.bPromptForName)
+            if (loadedGame.ThePlayer.bPromptForName)
             {
                 AdditionalInputFrm frm2 = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
                 {
@@ -262,20 +262,20 @@ namespace Rags
                     MessageBox.Show("Sorry, you can not enter an empty player name.");
                     frm2.ShowDialog();
                 }
-                game_0.ThePlayer.Name = frm2.txtInput.Text;
+                loadedGame.ThePlayer.Name = frm2.txtInput.Text;
             }
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, game_0.Title + "\r\n", Color.Black, FontStyle.Bold);
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, game_0.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
-            game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(game_0.ThePlayer.StartingRoom.UniqueID);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.Title + "\r\n", Color.Black, FontStyle.Bold);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
+            loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(loadedGame.ThePlayer.StartingRoom.UniqueID);
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_45(game_0.ThePlayer.PlayerPortrait, false);
-            this.method_45(game_0.ThePlayer.PlayerLayeredImage, true);
+            this.SetPlayerPicture(loadedGame.ThePlayer.PlayerPortrait, false);
+            this.SetPlayerPicture(loadedGame.ThePlayer.PlayerLayeredImage, true);
             this.RefreshRoom(true, true);
             this.RunRoomEventActions("<<On Game Start>>");
-            if (game_0.bgMusic != "")
+            if (loadedGame.bgMusic != "")
             {
-                object pictureByName = game_0.GetPictureByName(game_0.bgMusic);
+                object pictureByName = loadedGame.GetPictureByName(loadedGame.bgMusic);
                 if (pictureByName != null)
                 {
                     string musicUrl = pictureByName as string;
@@ -290,39 +290,39 @@ namespace Rags
 
         private void LoadGame(string fileName)
         {
-            if (game_0 != null)
+            if (loadedGame != null)
             {
-                game_0.CharacterList.Clear();
-                game_0.TimerList.Clear();
-                game_0.ObjectList.Clear();
-                game_0.PictureList.Clear();
-                game_0.RoomList.Clear();
-                game_0.StatusBarItems.Clear();
-                game_0.VariableList.Clear();
-                game_0 = null;
+                loadedGame.CharacterList.Clear();
+                loadedGame.TimerList.Clear();
+                loadedGame.ObjectList.Clear();
+                loadedGame.PictureList.Clear();
+                loadedGame.RoomList.Clear();
+                loadedGame.StatusBarItems.Clear();
+                loadedGame.VariableList.Clear();
+                loadedGame = null;
             }
             bool loadFailed = false;
             try
             {
                 Game.DBName = fileName;
                 Game.GetDBConnection();
-                game_0 = new Game(fileName);
+                loadedGame = new Game(fileName);
                 while (!Game.bDoneWithWaitDlg)
                 {
                     Application.DoEvents();
                 }
                 BinaryFormatter formatter3 = new BinaryFormatter();
-                this.saveData_1 = new SaveData();
-                this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-                this.saveData_1.originalfilename = this.string_2;
-                this.saveData_1.CharacterList = game_0.CharacterList;
-                this.saveData_1.ObjectList = game_0.ObjectList;
-                this.saveData_1.RoomList = game_0.RoomList;
-                this.saveData_1.ThePlayer = game_0.ThePlayer;
-                this.saveData_1.VariableList = game_0.VariableList;
-                this.saveData_1.TimerList = game_0.TimerList;
-                this.memoryStream_1.SetLength(0L);
-                formatter3.Serialize(this.memoryStream_1, this.saveData_1);
+                this.restartData = new SaveData();
+                this.restartData.versionnumber = Game.ObjectVersionNumber;
+                this.restartData.originalfilename = this.strGameFilePath;
+                this.restartData.CharacterList = loadedGame.CharacterList;
+                this.restartData.ObjectList = loadedGame.ObjectList;
+                this.restartData.RoomList = loadedGame.RoomList;
+                this.restartData.ThePlayer = loadedGame.ThePlayer;
+                this.restartData.VariableList = loadedGame.VariableList;
+                this.restartData.TimerList = loadedGame.TimerList;
+                this.restartStream.SetLength(0L);
+                formatter3.Serialize(this.restartStream, this.restartData);
             }
             catch
             {
@@ -331,27 +331,27 @@ namespace Rags
             if (loadFailed)
             {
                 MemoryStream serializationStream = new MemoryStream();
-                CryptoStream stream2 = null;
-                EncDec.Decrypt(fileName, ref serializationStream, ref stream2, this.string_0);
+                CryptoStream cryptoStream = null;
+                EncDec.Decrypt(fileName, ref serializationStream, ref cryptoStream, this.strEncryptionKey);
                 serializationStream.Seek(0L, SeekOrigin.Begin);
                 try
                 {
-                    game_0 = null;
+                    loadedGame = null;
                     BinaryFormatter formatter2 = new BinaryFormatter();
                     formatter2.Binder = new GameDataBinder();
                     serializationStream.Seek(0L, SeekOrigin.Begin);
-                    game_0 = (Game)formatter2.Deserialize(serializationStream);
-                    this.saveData_1 = new SaveData();
-                    this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-                    this.saveData_1.originalfilename = this.string_2;
-                    this.saveData_1.CharacterList = game_0.CharacterList;
-                    this.saveData_1.ObjectList = game_0.ObjectList;
-                    this.saveData_1.RoomList = game_0.RoomList;
-                    this.saveData_1.ThePlayer = game_0.ThePlayer;
-                    this.saveData_1.VariableList = game_0.VariableList;
-                    this.saveData_1.TimerList = game_0.TimerList;
-                    this.memoryStream_1.SetLength(0L);
-                    formatter2.Serialize(this.memoryStream_1, this.saveData_1);
+                    loadedGame = (Game)formatter2.Deserialize(serializationStream);
+                    this.restartData = new SaveData();
+                    this.restartData.versionnumber = Game.ObjectVersionNumber;
+                    this.restartData.originalfilename = this.strGameFilePath;
+                    this.restartData.CharacterList = loadedGame.CharacterList;
+                    this.restartData.ObjectList = loadedGame.ObjectList;
+                    this.restartData.RoomList = loadedGame.RoomList;
+                    this.restartData.ThePlayer = loadedGame.ThePlayer;
+                    this.restartData.VariableList = loadedGame.VariableList;
+                    this.restartData.TimerList = loadedGame.TimerList;
+                    this.restartStream.SetLength(0L);
+                    formatter2.Serialize(this.restartStream, this.restartData);
                 }
                 catch
                 {
@@ -360,10 +360,10 @@ namespace Rags
                 }
                 serializationStream.Close();
                 serializationStream.Dispose();
-                if (stream2 != null)
+                if (cryptoStream != null)
                 {
-                    stream2.Close();
-                    stream2.Dispose();
+                    cryptoStream.Close();
+                    cryptoStream.Dispose();
                 }
             }
             this.Text = "Rapid Game Development System " + Path.GetFileName(fileName) + " " + Game.CurrentObjectVersionNumber;
@@ -371,11 +371,11 @@ namespace Rags
             {
                 if (Environment.GetCommandLineArgs()[2] == "DEBUG")
                 {
-                    this.debugDataFrm_0 = new DebugDataFrm(ref game_0);
-                    this.debugDataFrm_0.Show(this);
+                    this.debugDataForm = new DebugDataFrm(ref loadedGame);
+                    this.debugDataForm.Show(this);
                 }
             }
-            if (this.menuItem_14.Checked)
+            if (this.menuItemOverrideFont.Checked)
             {
                 Font font = null;
                 try
@@ -403,30 +403,30 @@ namespace Rags
             }
             else
             {
-                this.rtMain.Font = game_0.GameFont;
+                this.rtMain.Font = loadedGame.GameFont;
             }
-            GameObject.TheGame = game_0;
-            Character.TheGame = game_0;
-            if (game_0.SortOrderCharacters == Game.SortOrder.Desc)
+            GameObject.TheGame = loadedGame;
+            Character.TheGame = loadedGame;
+            if (loadedGame.SortOrderCharacters == Game.SortOrder.Desc)
             {
                 IComparer comparer = new myCharacterSortClass();
-                game_0.CharacterList.Sort(comparer);
+                loadedGame.CharacterList.Sort(comparer);
             }
-            if (game_0.SortOrderInventory == Game.SortOrder.Desc)
+            if (loadedGame.SortOrderInventory == Game.SortOrder.Desc)
             {
                 IComparer comparer2 = new myObjectSortClass();
-                game_0.ObjectList.Sort(comparer2);
+                loadedGame.ObjectList.Sort(comparer2);
             }
-            if (game_0.SortOrderRoomObjects == Game.SortOrder.Desc)
+            if (loadedGame.SortOrderRoomObjects == Game.SortOrder.Desc)
             {
                 IComparer comparer3 = new myObjectSortClass();
-                game_0.ObjectList.Sort(comparer3);
+                loadedGame.ObjectList.Sort(comparer3);
             }
-            this.method_40();
-            game_0.CorrectCommandAndConditions();
+            this.ResolveRoomNamesToIds();
+            loadedGame.CorrectCommandAndConditions();
             this.SetupStatusBarAndTimers();
             this.RefreshStatusBar();
-            if (game_0.bHideMainPicDisplay)
+            if (loadedGame.bHideMainPicDisplay)
             {
                 this.splitContainer2.Panel2.Hide();
                 this.splitContainer2.Panel2Collapsed = true;
@@ -436,7 +436,7 @@ namespace Rags
                 this.splitContainer2.Panel2.Show();
                 this.splitContainer2.Panel2Collapsed = false;
             }
-            if (game_0.bHidePortrait)
+            if (loadedGame.bHidePortrait)
             {
                 this.splitContainer3.Panel1.Hide();
                 this.splitContainer3.Panel1Collapsed = true;
@@ -446,7 +446,7 @@ namespace Rags
                 this.splitContainer3.Panel1.Show();
                 this.splitContainer3.Panel1Collapsed = false;
             }
-            if (game_0.ThePlayer.bPromptForGender)
+            if (loadedGame.ThePlayer.bPromptForGender)
             {
                 GetGenderFrm frm = new GetGenderFrm
                 {
@@ -456,19 +456,19 @@ namespace Rags
                 {
                     if (frm.radioButton1.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Male;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Male;
                     }
                     if (frm.radioButton2.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Female;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Female;
                     }
                     if (frm.radioButton3.Checked)
                     {
-                        game_0.ThePlayer.PlayerGender = Player.Gender.Other;
+                        loadedGame.ThePlayer.PlayerGender = Player.Gender.Other;
                     }
                 }
             }
-            if (game_0.ThePlayer.bPromptForName)
+            if (loadedGame.ThePlayer.bPromptForName)
             {
                 AdditionalInputFrm frm2 = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
                 {
@@ -484,24 +484,24 @@ namespace Rags
                     MessageBox.Show("Sorry, you can not enter an empty player name.");
                     frm2.ShowDialog();
                 }
-                game_0.ThePlayer.Name = frm2.txtInput.Text;
+                loadedGame.ThePlayer.Name = frm2.txtInput.Text;
             }
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, game_0.Title + "\r\n", Color.Black, FontStyle.Bold);
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref game_0, game_0.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
-            game_0.ThePlayer.CurrentRoom = game_0.GetRoomByID(game_0.ThePlayer.StartingRoom.UniqueID);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.Title + "\r\n", Color.Black, FontStyle.Bold);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
+            loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(loadedGame.ThePlayer.StartingRoom.UniqueID);
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_45(game_0.ThePlayer.PlayerPortrait, false);
-            this.method_45(game_0.ThePlayer.PlayerLayeredImage, true);
-            this.bool_5 = false;
+            this.SetPlayerPicture(loadedGame.ThePlayer.PlayerPortrait, false);
+            this.SetPlayerPicture(loadedGame.ThePlayer.PlayerLayeredImage, true);
+            this.bBreakHere = false;
             this.RefreshRoom(true, true);
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_30();
+            this.RefreshCharacterListSilently();
             this.RunRoomEventActions("<<On Game Start>>");
-            if (game_0.bgMusic != "")
+            if (loadedGame.bgMusic != "")
             {
-                object obj2 = game_0.GetPictureByName(game_0.bgMusic);
+                object obj2 = loadedGame.GetPictureByName(loadedGame.bgMusic);
                 if (obj2 != null)
                 {
                     string musicUrl = obj2 as string;
@@ -523,7 +523,7 @@ namespace Rags
         {
             try
             {
-                game_0.TurnCount++;
+                loadedGame.TurnCount++;
             }
             catch
             {
@@ -533,9 +533,9 @@ namespace Rags
         private void UpdateActionIcons()
         {
             bool flag = false;
-            if (game_0 != null)
+            if (loadedGame != null)
             {
-                IEnumerator enumerator = game_0.ThePlayer.Actions.GetEnumerator();
+                IEnumerator enumerator = loadedGame.ThePlayer.Actions.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -557,14 +557,14 @@ namespace Rags
                 }
                 if (flag)
                 {
-                    this.pictureBox2.Visible = true;
+                    this.playerActionsIcon.Visible = true;
                 }
                 else
                 {
-                    this.pictureBox2.Visible = false;
+                    this.playerActionsIcon.Visible = false;
                 }
                 flag = false;
-                enumerator = game_0.ThePlayer.CurrentRoom.Actions.GetEnumerator();
+                enumerator = loadedGame.ThePlayer.CurrentRoom.Actions.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -586,11 +586,11 @@ namespace Rags
                 }
                 if (flag)
                 {
-                    this.pictureBox1.Visible = true;
+                    this.roomActionsIcon.Visible = true;
                 }
                 else
                 {
-                    this.pictureBox1.Visible = false;
+                    this.roomActionsIcon.Visible = false;
                 }
             }
         }
@@ -599,19 +599,19 @@ namespace Rags
         {
             try
             {
-                bool_2 = true;
-                bool_3 = false;
-                string_1 = string.Empty;
-                if (game_0 == null)
+                bRunningTimer = true;
+                bResetTimer = false;
+                strCurrentTimer = string.Empty;
+                if (loadedGame == null)
                 {
                     return;
                 }
-                for (int i = 0; i < game_0.TimerList.Count; i++)
+                for (int i = 0; i < loadedGame.TimerList.Count; i++)
                 {
-                    Timer timer = game_0.TimerList[i] as Timer;
+                    Timer timer = loadedGame.TimerList[i] as Timer;
                     if (timer != null)
                     {
-                        string_1 = timer.Name;
+                        strCurrentTimer = timer.Name;
                         if (!timer.LiveTimer)
                         {
                             bool flag2 = this.RunTimer(timer);
@@ -621,35 +621,35 @@ namespace Rags
                             }
                         }
                     }
-                    if (game_0 == null)
+                    if (loadedGame == null)
                     {
                         return;
                     }
                 }
-                if (this.debugDataFrm_0 != null)
+                if (this.debugDataForm != null)
                 {
-                    this.debugDataFrm_0.RefreshVars();
+                    this.debugDataForm.RefreshVars();
                 }
                 this.UpdateActionIcons();
                 this.RefreshInventory();
                 this.RefreshRoomObjects();
-                this.method_30();
+                this.RefreshCharacterListSilently();
             }
             finally
             {
-                bool_2 = false;
+                bRunningTimer = false;
             }
         }
 
         private bool RunTimer(Timer timer)
         {
             bool flag = true;
-            bool_3 = false;
+            bResetTimer = false;
             if (timer.Active)
             {
-                if (this.debugDataFrm_0 != null)
+                if (this.debugDataForm != null)
                 {
-                    this.debugDataFrm_0.AddExecutionData("TIMER: " + timer.Name, false);
+                    this.debugDataForm.AddExecutionData("TIMER: " + timer.Name, false);
                 }
                 timer.TurnNumber++;
                 if (timer.TurnNumber > timer.Length)
@@ -669,8 +669,8 @@ namespace Rags
                 Action actionByName = timer.GetActionByName("<<On Each Turn>>");
                 if (actionByName != null)
                 {
-                    this.method_36(ref actionByName, null);
-                    if (bool_3)
+                    this.RunAction(ref actionByName, null);
+                    if (bResetTimer)
                     {
                         return false;
                     }
@@ -678,8 +678,8 @@ namespace Rags
                 actionByName = timer.GetActionByName("<<On Turn " + timer.TurnNumber.ToString() + ">>");
                 if (actionByName != null)
                 {
-                    this.method_36(ref actionByName, null);
-                    if (bool_3)
+                    this.RunAction(ref actionByName, null);
+                    if (bResetTimer)
                     {
                         return false;
                     }
@@ -689,7 +689,7 @@ namespace Rags
                     actionByName = timer.GetActionByName("<<On Last Turn>>");
                     if (actionByName != null)
                     {
-                        this.method_36(ref actionByName, null);
+                        this.RunAction(ref actionByName, null);
                     }
                 }
                 this.RefreshStatusBar();
@@ -705,9 +705,9 @@ namespace Rags
                 selectedItem = this.lbInventory.SelectedItem as GameObject;
             }
             this.lbInventory.Items.Clear();
-            if (game_0 != null)
+            if (loadedGame != null)
             {
-                IEnumerator enumerator = game_0.ObjectList.GetEnumerator();
+                IEnumerator enumerator = loadedGame.ObjectList.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -769,15 +769,15 @@ namespace Rags
                 selectedItem = this.lbRoomObjects.SelectedItem as GameObject;
             }
             this.lbRoomObjects.Items.Clear();
-            if (game_0 != null)
+            if (loadedGame != null)
             {
-                IEnumerator enumerator = game_0.ObjectList.GetEnumerator();
+                IEnumerator enumerator = loadedGame.ObjectList.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
                         GameObject current = (GameObject)enumerator.Current;
-                        if (((game_0.ThePlayer.CurrentRoom != null) && (current.locationtype == GameObject.LocationType.InLocation)) && ((current.locationname == game_0.ThePlayer.CurrentRoom.UniqueID.ToString()) && current.bVisible))
+                        if (((loadedGame.ThePlayer.CurrentRoom != null) && (current.locationtype == GameObject.LocationType.InLocation)) && ((current.locationname == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString()) && current.bVisible))
                         {
                             this.lbRoomObjects.Items.Add(current);
                             if (current == selectedItem)
@@ -814,9 +814,9 @@ namespace Rags
                 {
                     this.lbRoomObjects.SelectedItem = selectedItem;
                 }
-                if (game_0.ThePlayer.CurrentRoom != null)
+                if (loadedGame.ThePlayer.CurrentRoom != null)
                 {
-                    enumerator = game_0.ThePlayer.CurrentRoom.Exits.GetEnumerator();
+                    enumerator = loadedGame.ThePlayer.CurrentRoom.Exits.GetEnumerator();
                     try
                     {
                         while (enumerator.MoveNext())
@@ -846,10 +846,10 @@ namespace Rags
                                 }
                                 if (!flag)
                                 {
-                                    GameObject objectByName = game_0.GetObjectByName(exit.PortalObjectName);
+                                    GameObject objectByName = loadedGame.GetObjectByName(exit.PortalObjectName);
                                     if (objectByName == null)
                                     {
-                                        objectByName = game_0.GetObjectByNameOld(exit.PortalObjectName);
+                                        objectByName = loadedGame.GetObjectByNameOld(exit.PortalObjectName);
                                     }
                                     if ((objectByName != null) && objectByName.bVisible)
                                     {
@@ -880,9 +880,9 @@ namespace Rags
 
         private void AddContainedObjects(GameObject container, ref ListBox listBox, GameObject selectedObject)
         {
-            for (int i = 0; i < game_0.ObjectList.Count; i++)
+            for (int i = 0; i < loadedGame.ObjectList.Count; i++)
             {
-                GameObject item = game_0.ObjectList[i] as GameObject;
+                GameObject item = loadedGame.ObjectList[i] as GameObject;
                 if ((item.locationtype == GameObject.LocationType.InObject) && ((item.locationname == container.UniqueIdentifier.ToString()) && item.bVisible))
                 {
                     listBox.Items.Add(item);

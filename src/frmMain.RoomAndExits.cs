@@ -16,28 +16,28 @@ namespace Rags
 		private void DescribeRoomObjects()
 		{
 			int num = 0;
-			foreach (GameObject gameObject in frmMain.game_0.ObjectList)
+			foreach (GameObject gameObject in frmMain.loadedGame.ObjectList)
 			{
-				if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
+				if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
 				{
 					// The lead-in is printed only before the first match, and commas come only
 					// between matches. With no matches nothing is written, not even the line
 					// break.
 					if (num == 0)
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "You can see ", Color.Black, FontStyle.Regular);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "You can see ", Color.Black, FontStyle.Regular);
 					}
 					if (num > 0)
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, ", ", this.color_0, FontStyle.Bold);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, ", ", this.objectNameColor, FontStyle.Bold);
 					}
 					if (gameObject.preposition.Trim().Length > 0)
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, gameObject.preposition + " " + gameObject.ToString(), this.color_0, FontStyle.Bold);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, gameObject.preposition + " " + gameObject.ToString(), this.objectNameColor, FontStyle.Bold);
 					}
 					else
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, gameObject.ToString(), this.color_0, FontStyle.Bold);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, gameObject.ToString(), this.objectNameColor, FontStyle.Bold);
 					}
 					num++;
 				}
@@ -49,24 +49,24 @@ namespace Rags
 		}
 		private void RefreshRoom(bool bUpdatePanels, bool bRunEnterEvents)
 		{
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
 				// roomIDBefore stays empty when there is no current room. Because a room ID never
 				// matches the empty string, the description is then not printed.
 				string roomIDBefore = string.Empty;
-				if (frmMain.game_0.ThePlayer.CurrentRoom != null)
+				if (frmMain.loadedGame.ThePlayer.CurrentRoom != null)
 				{
-					roomIDBefore = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString();
+					roomIDBefore = frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
 				}
 				// This blank line separates the new room's text from whatever was printed before
 				// it.
 				this.rtMain.AppendText("\r\n");
-				if (frmMain.game_0.ThePlayer.CurrentRoom != null)
+				if (frmMain.loadedGame.ThePlayer.CurrentRoom != null)
 				{
 					// GetPictureByName returns either an Image or a string. The string is used as
 					// a media URL for the Windows Media Player controls, so every branch below is
 					// split on that type.
-					object pictureByName = frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+					object pictureByName = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.RoomPic);
 					// With no room picture, both picture boxes are cleared, including their Tag.
 					// The media player controls are left as they are.
 					if (pictureByName == null)
@@ -84,7 +84,7 @@ namespace Rags
 						{
 							this.axRoomThumb.Visible = false;
 							this.pbRoomThumb.Visible = true;
-							this.pbRoomThumb.Tag = frmMain.game_0.GetGamePictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+							this.pbRoomThumb.Tag = frmMain.loadedGame.GetGamePictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.RoomPic);
 							this.pbRoomThumb.BackgroundImage = (Image)pictureByName;
 						}
 						else
@@ -95,10 +95,10 @@ namespace Rags
 						}
 						// The layered picture is drawn as the Image on top of the BackgroundImage.
 						// If the layered picture is not an Image, the "as" cast sets this to null.
-						this.pbRoomThumb.Image = (frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.LayeredRoomPic) as Image);
-						if (frmMain.game_0.bHideMainPicDisplay)
+						this.pbRoomThumb.Image = (frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.LayeredRoomPic) as Image);
+						if (frmMain.loadedGame.bHideMainPicDisplay)
 						{
-							if (frmMain.game_0.bUseInlineImages)
+							if (frmMain.loadedGame.bUseInlineImages)
 							{
 								this.rtMain.ReadOnly = false;
 								// The picture is pasted into the rich text box through the system
@@ -111,22 +111,22 @@ namespace Rags
 								this.rtMain.ReadOnly = true;
 							}
 						}
-						if (!frmMain.game_0.bHideMainPicDisplay)
+						if (!frmMain.loadedGame.bHideMainPicDisplay)
 						{
 							if (pictureByName is Image)
 							{
-								this.axWindowsMediaPlayer1.Visible = false;
+								this.axMainPicture.Visible = false;
 								this.pbMainPic.Visible = true;
-								this.pbMainPic.Tag = frmMain.game_0.GetGamePictureByName(frmMain.game_0.ThePlayer.CurrentRoom.RoomPic);
+								this.pbMainPic.Tag = frmMain.loadedGame.GetGamePictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.RoomPic);
 								this.pbMainPic.BackgroundImage = (Image)pictureByName;
 							}
 							else
 							{
-								this.axWindowsMediaPlayer1.Visible = true;
+								this.axMainPicture.Visible = true;
 								this.pbMainPic.Visible = false;
-								this.axWindowsMediaPlayer1.URL = (pictureByName as string);
+								this.axMainPicture.URL = (pictureByName as string);
 							}
-							object pictureByName2 = frmMain.game_0.GetPictureByName(frmMain.game_0.ThePlayer.CurrentRoom.LayeredRoomPic);
+							object pictureByName2 = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.LayeredRoomPic);
 							// The overlay from the previous room is cleared first, so a room
 							// without a layered picture does not keep the old one.
 							this.pbMainPic.Image = null;
@@ -138,20 +138,20 @@ namespace Rags
 								// Image.
 								if (image != null)
 								{
-									this.axWindowsMediaPlayer1.Visible = false;
+									this.axMainPicture.Visible = false;
 									this.pbMainPic.Visible = true;
 									this.pbMainPic.Image = image;
 								}
 								else
 								{
-									this.axWindowsMediaPlayer1.Visible = true;
+									this.axMainPicture.Visible = true;
 									this.pbMainPic.Visible = false;
-									this.axWindowsMediaPlayer1.URL = (pictureByName2 as string);
+									this.axMainPicture.URL = (pictureByName2 as string);
 								}
 							}
 						}
 					}
-					this.lblCurrentRoom.Text = frmMain.game_0.ThePlayer.CurrentRoom.GetName();
+					this.lblCurrentRoom.Text = frmMain.loadedGame.ThePlayer.CurrentRoom.GetName();
 				}
 				else
 				{
@@ -161,35 +161,35 @@ namespace Rags
 				// This ID is taken before the enter events run. If an enter action moves the
 				// player to another room, the check further down skips the rest of this refresh
 				// for the room that was left.
-				Guid roomID = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID;
+				Guid roomID = frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID;
 				if (bRunEnterEvents)
 				{
-					if (!frmMain.game_0.ThePlayer.CurrentRoom.bEnterFirstTime)
+					if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bEnterFirstTime)
 					{
-						frmMain.game_0.ThePlayer.CurrentRoom.bEnterFirstTime = true;
+						frmMain.loadedGame.ThePlayer.CurrentRoom.bEnterFirstTime = true;
 						this.RunRoomEventActions("<<On Player Enter First Time>>");
 					}
 					this.RunRoomEventActions("<<On Player Enter>>");
 				}
-				if (frmMain.game_0 != null)
+				if (frmMain.loadedGame != null)
 				{
 					// The description is printed only when the player is still in the room this
 					// refresh started in. If enter actions have moved the player, this room's text
 					// is not written.
-					if (roomIDBefore == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+					if (roomIDBefore == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, frmMain.game_0.ThePlayer.CurrentRoom.Description + "\r\n", Color.Black, FontStyle.Regular);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, frmMain.loadedGame.ThePlayer.CurrentRoom.Description + "\r\n", Color.Black, FontStyle.Regular);
 					}
 					// Object, character, exit and panel updates are only done when the player is
 					// still in the room whose enter events just ran.
-					if (roomID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+					if (roomID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 					{
 						// RefreshRoomObjects is called both before and after the other refresh steps.
 						this.RefreshRoomObjects();
 						// When bTurnOffNotifications is set, the "You can see" text is not
 						// printed. The character list is still rebuilt, and it skips its own text
 						// under the same flag.
-						if (!frmMain.game_0.bTurnOffNotifications)
+						if (!frmMain.loadedGame.bTurnOffNotifications)
 						{
 							this.DescribeRoomObjects();
 						}
@@ -203,7 +203,7 @@ namespace Rags
 						this.UpdateActionIcons();
 						this.RefreshInventory();
 						this.RefreshRoomObjects();
-						this.method_30();
+						this.RefreshCharacterListSilently();
 					}
 				}
 			}
@@ -221,19 +221,19 @@ namespace Rags
 				selectedItem = this.lbCharacters.SelectedItem;
 			}
 			this.lbCharacters.Items.Clear();
-			foreach (Character current in frmMain.game_0.CharacterList)
+			foreach (Character current in frmMain.loadedGame.CharacterList)
 			{
-				if (current.CurrentRoom == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+				if (current.CurrentRoom == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 				{
 					this.lbCharacters.Items.Add(current);
-					if (!frmMain.game_0.bTurnOffNotifications)
+					if (!frmMain.loadedGame.bTurnOffNotifications)
 					{
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, current.ToString(), this.color_0, FontStyle.Bold);
-						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, " is here.\r\n", Color.Black, FontStyle.Regular);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, current.ToString(), this.objectNameColor, FontStyle.Bold);
+						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, " is here.\r\n", Color.Black, FontStyle.Regular);
 					}
 					if (current.bAllowInventoryInteraction)
 					{
-						foreach (GameObject gameObject in frmMain.game_0.ObjectList)
+						foreach (GameObject gameObject in frmMain.loadedGame.ObjectList)
 						{
 							if (gameObject.locationtype == GameObject.LocationType.Character && gameObject.locationname == current.Charname && gameObject.bVisible)
 							{
@@ -278,11 +278,11 @@ namespace Rags
 			int num = 0;
 			while (true)
 			{
-				if (num >= frmMain.game_0.ThePlayer.CurrentRoom.Exits.Count)
+				if (num >= frmMain.loadedGame.ThePlayer.CurrentRoom.Exits.Count)
 				{
 					break;
 				}
-				Exit exit = (Exit)frmMain.game_0.ThePlayer.CurrentRoom.Exits[num];
+				Exit exit = (Exit)frmMain.loadedGame.ThePlayer.CurrentRoom.Exits[num];
 				switch (exit.Direction)
 				{
 				case Exit.Directions.North:
@@ -293,7 +293,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbN.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbN, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbN, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -311,7 +311,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbS.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbS, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbS, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 							// Only the South button also has Enabled switched along with Visible.
 							this.pbS.Enabled = true;
 						}
@@ -333,7 +333,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbE.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbE, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -351,7 +351,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbW.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbW, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -369,7 +369,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbNE.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbNE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbNE, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -387,7 +387,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbNW.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbNW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbNW, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -405,7 +405,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbSE.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbSE, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbSE, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -423,7 +423,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbSW.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbSW, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbSW, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -441,7 +441,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbU.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbU, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbU, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -459,7 +459,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbD.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbD, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbD, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -477,7 +477,7 @@ namespace Rags
 						if (exit.DestinationRoom != string.Empty)
 						{
 							this.pbIn.Visible = true;
-							this.toolTip_0.SetToolTip(this.pbIn, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+							this.exitToolTip.SetToolTip(this.pbIn, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 						}
 						else
 						{
@@ -497,7 +497,7 @@ namespace Rags
 					else if (exit.DestinationRoom != string.Empty)
 					{
 						this.pbOut.Visible = true;
-						this.toolTip_0.SetToolTip(this.pbOut, frmMain.game_0.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
+						this.exitToolTip.SetToolTip(this.pbOut, frmMain.loadedGame.GetRoomByID(new Guid(exit.DestinationRoom)).GetName());
 					}
 					else
 					{
@@ -518,34 +518,34 @@ namespace Rags
 		{
 			try
 			{
-				if (frmMain.game_0 != null)
+				if (frmMain.loadedGame != null)
 				{
 					// This ID is captured before any action runs. Object, container and character
 					// "<<On Player Enter>>" actions only fire while the player is still in this
 					// room. Leave actions are not guarded this way.
-					Guid uniqueID = frmMain.game_0.ThePlayer.CurrentRoom.UniqueID;
-					Action action = frmMain.game_0.ThePlayer.CurrentRoom.GetActionByName(actionName);
+					Guid uniqueID = frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID;
+					Action action = frmMain.loadedGame.ThePlayer.CurrentRoom.GetActionByName(actionName);
 					if (action != null)
 					{
 						// The room's own action runs first, then the player's action, then the
 						// actions of objects and characters in the room.
-						this.method_36(ref action, null);
+						this.RunAction(ref action, null);
 					}
-					// game_0 is checked again after each batch of actions.
-					if (frmMain.game_0 != null)
+					// loadedGame is checked again after each batch of actions.
+					if (frmMain.loadedGame != null)
 					{
-						action = frmMain.game_0.ThePlayer.GetActionByName(actionName);
+						action = frmMain.loadedGame.ThePlayer.GetActionByName(actionName);
 						if (action != null)
 						{
-							this.method_36(ref action, null);
+							this.RunAction(ref action, null);
 						}
 					}
-					if (frmMain.game_0 != null)
+					if (frmMain.loadedGame != null)
 					{
-						for (int i = 0; i < frmMain.game_0.ObjectList.Count; i++)
+						for (int i = 0; i < frmMain.loadedGame.ObjectList.Count; i++)
 						{
-							GameObject gameObject = (GameObject)frmMain.game_0.ObjectList[i];
-							if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+							GameObject gameObject = (GameObject)frmMain.loadedGame.ObjectList[i];
+							if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 							{
 								// Only names containing "Player Enter" or "Player Leave" trigger
 								// the first-time events for objects. Each flag is set before its
@@ -559,7 +559,7 @@ namespace Rags
 										gameObject.bEnterFirstTime = true;
 										if (action != null)
 										{
-											this.method_36(ref action, gameObject);
+											this.RunAction(ref action, gameObject);
 										}
 									}
 								}
@@ -571,7 +571,7 @@ namespace Rags
 										gameObject.bLeaveFirstTime = true;
 										if (action != null)
 										{
-											this.method_36(ref action, gameObject);
+											this.RunAction(ref action, gameObject);
 										}
 									}
 								}
@@ -584,14 +584,14 @@ namespace Rags
 								{
 									if (actionName.Equals("<<On Player Enter>>"))
 									{
-										if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+										if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 										{
-											this.method_36(ref action, gameObject);
+											this.RunAction(ref action, gameObject);
 										}
 									}
 									else if (actionName.Equals("<<On Player Leave>>"))
 									{
-										this.method_36(ref action, gameObject);
+										this.RunAction(ref action, gameObject);
 									}
 								}
 								// Objects inside a container receive the event when the container
@@ -603,9 +603,9 @@ namespace Rags
 									{
 										if (gameObject.bOpen)
 										{
-											for (int j = 0; j < frmMain.game_0.ObjectList.Count; j++)
+											for (int j = 0; j < frmMain.loadedGame.ObjectList.Count; j++)
 											{
-												GameObject gameObject2 = (GameObject)frmMain.game_0.ObjectList[j];
+												GameObject gameObject2 = (GameObject)frmMain.loadedGame.ObjectList[j];
 												if (gameObject2.locationtype == GameObject.LocationType.Container && gameObject2.locationname == gameObject.UniqueIdentifier.ToString())
 												{
 													if (actionName.IndexOf("Player Enter") > -1)
@@ -616,7 +616,7 @@ namespace Rags
 															gameObject2.bEnterFirstTime = true;
 															if (action != null)
 															{
-																this.method_36(ref action, gameObject2);
+																this.RunAction(ref action, gameObject2);
 															}
 														}
 													}
@@ -626,7 +626,7 @@ namespace Rags
 														gameObject2.bLeaveFirstTime = true;
 														if (action != null)
 														{
-															this.method_36(ref action, gameObject2);
+															this.RunAction(ref action, gameObject2);
 														}
 													}
 													action = gameObject2.GetActionByName(actionName);
@@ -634,14 +634,14 @@ namespace Rags
 													{
 														if (actionName.Equals("<<On Player Enter>>"))
 														{
-															if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+															if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 															{
-																this.method_36(ref action, gameObject2);
+																this.RunAction(ref action, gameObject2);
 															}
 														}
 														else if (actionName.Equals("<<On Player Leave>>"))
 														{
-															this.method_36(ref action, gameObject2);
+															this.RunAction(ref action, gameObject2);
 														}
 													}
 												}
@@ -650,9 +650,9 @@ namespace Rags
 									}
 									else
 									{
-										for (int k = 0; k < frmMain.game_0.ObjectList.Count; k++)
+										for (int k = 0; k < frmMain.loadedGame.ObjectList.Count; k++)
 										{
-											GameObject gameObject3 = (GameObject)frmMain.game_0.ObjectList[k];
+											GameObject gameObject3 = (GameObject)frmMain.loadedGame.ObjectList[k];
 											if (gameObject3.locationtype == GameObject.LocationType.Container && gameObject3.locationname == gameObject.UniqueIdentifier.ToString())
 											{
 												if (actionName.IndexOf("Player Enter") > -1)
@@ -663,7 +663,7 @@ namespace Rags
 														gameObject3.bEnterFirstTime = true;
 														if (action != null)
 														{
-															this.method_36(ref action, gameObject3);
+															this.RunAction(ref action, gameObject3);
 														}
 													}
 												}
@@ -673,7 +673,7 @@ namespace Rags
 													gameObject3.bLeaveFirstTime = true;
 													if (action != null)
 													{
-														this.method_36(ref action, gameObject3);
+														this.RunAction(ref action, gameObject3);
 													}
 												}
 												action = gameObject3.GetActionByName(actionName);
@@ -681,14 +681,14 @@ namespace Rags
 												{
 													if (actionName.Equals("<<On Player Enter>>"))
 													{
-														if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+														if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 														{
-															this.method_36(ref action, gameObject3);
+															this.RunAction(ref action, gameObject3);
 														}
 													}
 													else if (actionName.Equals("<<On Player Leave>>"))
 													{
-														this.method_36(ref action, gameObject3);
+														this.RunAction(ref action, gameObject3);
 													}
 												}
 											}
@@ -697,12 +697,12 @@ namespace Rags
 								}
 							}
 						}
-						if (frmMain.game_0 != null)
+						if (frmMain.loadedGame != null)
 						{
-							for (int l = 0; l < frmMain.game_0.CharacterList.Count; l++)
+							for (int l = 0; l < frmMain.loadedGame.CharacterList.Count; l++)
 							{
-								Character character = (Character)frmMain.game_0.CharacterList[l];
-								if (character.CurrentRoom == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID.ToString())
+								Character character = (Character)frmMain.loadedGame.CharacterList[l];
+								if (character.CurrentRoom == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 								{
 									if (actionName.IndexOf("Player Enter") > -1)
 									{
@@ -714,7 +714,7 @@ namespace Rags
 											{
 												// Character actions are passed null rather than the
 												// character.
-												this.method_36(ref action, null);
+												this.RunAction(ref action, null);
 											}
 										}
 									}
@@ -724,7 +724,7 @@ namespace Rags
 										character.bLeaveFirstTime = true;
 										if (action != null)
 										{
-											this.method_36(ref action, null);
+											this.RunAction(ref action, null);
 										}
 									}
 									action = character.GetActionByName(actionName);
@@ -732,14 +732,14 @@ namespace Rags
 									{
 										if (actionName.Equals("<<On Player Enter>>"))
 										{
-											if (uniqueID == frmMain.game_0.ThePlayer.CurrentRoom.UniqueID)
+											if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 											{
-												this.method_36(ref action, null);
+												this.RunAction(ref action, null);
 											}
 										}
 										else if (actionName.Equals("<<On Player Leave>>"))
 										{
-											this.method_36(ref action, null);
+											this.RunAction(ref action, null);
 										}
 									}
 								}
@@ -762,227 +762,227 @@ namespace Rags
 		private void pbN_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			// bool_6 is cleared before the leave actions run and checked right after them. If
+			// bCancelMove is cleared before the leave actions run and checked right after them. If
 			// anything during those actions sets it, the move is abandoned and the player stays in
 			// the current room.
-			this.bool_6 = false;
-			// directions_0 holds the direction being taken only while the leave actions and the
+			this.bCancelMove = false;
+			// moveDirection holds the direction being taken only while the leave actions and the
 			// move are in progress. It is put back to None on both the abandoned path and the
 			// completed path.
-			this.directions_0 = Exit.Directions.North;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "North\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.moveDirection = Exit.Directions.North;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "North\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
 				// The flag is set before the action runs, so a nested refresh or move made by that
 				// action cannot fire the first-time leave event a second time.
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.North);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.North);
 				// Both arguments are true, so the new room's side panels are redrawn and its enter
 				// events run.
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbS_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.South;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "South\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.South;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "South\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.South);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.South);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbW_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.West;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "West\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.West;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "West\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.West);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.West);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbE_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.East;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "East\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.East;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "East\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.East);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.East);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbSW_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.Southwest;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthWest\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.Southwest;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "SouthWest\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.Southwest);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.Southwest);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbSE_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.Southeast;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "SouthEast\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.Southeast;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "SouthEast\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.Southeast);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.Southeast);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbNW_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.Northwest;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthWest\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.Northwest;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "NorthWest\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.Northwest);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.Northwest);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbNE_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.Northeast;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "NorthEast\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.Northeast;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "NorthEast\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.Northeast);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.Northeast);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 		private void pbU_Click(object sender, EventArgs e)
 		{
 			this.IncrementTurnCount();
-			this.bool_6 = false;
-			this.directions_0 = Exit.Directions.Up;
-			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Up\r\n", Color.Black, FontStyle.Bold);
-			if (!frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+			this.bCancelMove = false;
+			this.moveDirection = Exit.Directions.Up;
+			TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Up\r\n", Color.Black, FontStyle.Bold);
+			if (!frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
 			{
-				frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+				frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
 				this.RunRoomEventActions("<<On Player Leave First Time>>");
 			}
 			this.RunRoomEventActions("<<On Player Leave>>");
-			if (this.bool_6)
+			if (this.bCancelMove)
 			{
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 				return;
 			}
-			if (frmMain.game_0 != null)
+			if (frmMain.loadedGame != null)
 			{
-				frmMain.game_0.MovePlayer(Exit.Directions.Up);
+				frmMain.loadedGame.MovePlayer(Exit.Directions.Up);
 				this.RefreshRoom(true, true);
-				this.directions_0 = Exit.Directions.None;
+				this.moveDirection = Exit.Directions.None;
 			}
 		}
 	}

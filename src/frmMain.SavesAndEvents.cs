@@ -23,7 +23,7 @@ namespace Rags
 {
     public partial class frmMain : Form
     {
-        private void method_41()
+        private void QuickSave()
         {
             try
             {
@@ -35,14 +35,14 @@ namespace Rags
                 string path2 = Path.Combine(path, "QuickSave.rsv");
                 SaveData saveData2 = new SaveData();
                 saveData2.versionnumber = Game.ObjectVersionNumber;
-                saveData2.originalfilename = this.string_2;
-                saveData2.CharacterList = game_0.CharacterList;
-                saveData2.ObjectList = game_0.ObjectList;
-                saveData2.RoomList = game_0.RoomList;
-                saveData2.ThePlayer = game_0.ThePlayer;
-                saveData2.VariableList = game_0.VariableList;
-                saveData2.TimerList = game_0.TimerList;
-                saveData2.StatusBarList = game_0.StatusBarItems;
+                saveData2.originalfilename = this.strGameFilePath;
+                saveData2.CharacterList = loadedGame.CharacterList;
+                saveData2.ObjectList = loadedGame.ObjectList;
+                saveData2.RoomList = loadedGame.RoomList;
+                saveData2.ThePlayer = loadedGame.ThePlayer;
+                saveData2.VariableList = loadedGame.VariableList;
+                saveData2.TimerList = loadedGame.TimerList;
+                saveData2.StatusBarList = loadedGame.StatusBarItems;
                 if (System.IO.File.Exists(path2))
                 {
                     System.IO.File.Copy(path2, path2 + ".bak", true);
@@ -53,10 +53,10 @@ namespace Rags
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Serialize(streamWriter.BaseStream, saveData2);
                 streamWriter.Close();
-                this.string_7 = System.IO.File.ReadAllText(tempFileName);
-                EncDec.Encrypt(tempFileName, path2, this.string_0);
+                this.strLastSavedState = System.IO.File.ReadAllText(tempFileName);
+                EncDec.Encrypt(tempFileName, path2, this.strEncryptionKey);
                 System.IO.File.Delete(tempFileName);
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Quicksave...\r\n", Color.Black, FontStyle.Bold);
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Quicksave...\r\n", Color.Black, FontStyle.Bold);
             }
             catch (Exception ex)
             {
@@ -64,10 +64,10 @@ namespace Rags
             }
         }
 
-        private void menuItem_4_Click(object sender, EventArgs e)
+        private void menuItemLoadSaved_Click(object sender, EventArgs e)
         {
             bool flag = true;
-            if (frmMain.game_0 == null)
+            if (frmMain.loadedGame == null)
             {
                 flag = false;
             }
@@ -76,14 +76,14 @@ namespace Rags
                 SaveData serializationObject = new SaveData
                 {
                     versionnumber = Game.ObjectVersionNumber,
-                    originalfilename = this.string_2,
-                    CharacterList = frmMain.game_0.CharacterList,
-                    ObjectList = frmMain.game_0.ObjectList,
-                    RoomList = frmMain.game_0.RoomList,
-                    ThePlayer = frmMain.game_0.ThePlayer,
-                    VariableList = frmMain.game_0.VariableList,
-                    TimerList = frmMain.game_0.TimerList,
-                    StatusBarList = frmMain.game_0.StatusBarItems
+                    originalfilename = this.strGameFilePath,
+                    CharacterList = frmMain.loadedGame.CharacterList,
+                    ObjectList = frmMain.loadedGame.ObjectList,
+                    RoomList = frmMain.loadedGame.RoomList,
+                    ThePlayer = frmMain.loadedGame.ThePlayer,
+                    VariableList = frmMain.loadedGame.VariableList,
+                    TimerList = frmMain.loadedGame.TimerList,
+                    StatusBarList = frmMain.loadedGame.StatusBarItems
                 };
                 MemoryStream memoryStream = new MemoryStream();
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
@@ -91,7 +91,7 @@ namespace Rags
                 memoryStream.Seek(0L, SeekOrigin.Begin);
                 StreamReader streamReader = new StreamReader(memoryStream);
                 string strA = streamReader.ReadToEnd();
-                if (string.Compare(this.string_7, strA) == 0)
+                if (string.Compare(this.strLastSavedState, strA) == 0)
                 {
                     flag = false;
                 }
@@ -115,37 +115,37 @@ namespace Rags
                         return;
                     }
                     this.SavePlayerConfiguration();
-                    this.bool_5 = true;
+                    this.bBreakHere = true;
                     this.StopThreads();
                 }
                 else
                 {
-                    menuItem_3_Click(null, null);
-                    bool_5 = true;
+                    menuItemSave_Click(null, null);
+                    bBreakHere = true;
                     this.SavePlayerConfiguration();
-                    this.bool_5 = true;
+                    this.bBreakHere = true;
                     this.StopThreads();
                 }
             }
-            if (this.openFileDialog_1.ShowDialog() != DialogResult.OK)
+            if (this.openSavedGameDialog.ShowDialog() != DialogResult.OK)
             {
                 return;
             }
-            this.bool_5 = true;
+            this.bBreakHere = true;
             this.btnPause_Click(null, null);
             this.StopThreads();
             MemoryStream memoryStream2 = new MemoryStream();
             CryptoStream cryptoStream = null;
-            EncDec.Decrypt(this.openFileDialog_1.FileName, ref memoryStream2, ref cryptoStream, this.string_0);
+            EncDec.Decrypt(this.openSavedGameDialog.FileName, ref memoryStream2, ref cryptoStream, this.strEncryptionKey);
             if (cryptoStream == null)
             {
                 MessageBox.Show("Sorry, this saved game is unreadable.");
-                this.bool_5 = false;
+                this.bBreakHere = false;
                 return;
             }
             memoryStream2.Seek(0L, SeekOrigin.Begin);
             StreamReader streamReader2 = new StreamReader(memoryStream2);
-            this.string_7 = streamReader2.ReadToEnd();
+            this.strLastSavedState = streamReader2.ReadToEnd();
             streamReader2.BaseStream.Seek(0L, SeekOrigin.Begin);
             BinaryFormatter binaryFormatter2 = new BinaryFormatter();
             binaryFormatter2.Binder = new GameDataBinder();
@@ -158,17 +158,17 @@ namespace Rags
             {
                 cryptoStream.Close();
                 MessageBox.Show("Sorry, this saved game is unreadable.");
-                this.bool_5 = false;
+                this.bBreakHere = false;
                 return;
             }
             streamReader2.Close();
             streamReader2.Dispose();
             cryptoStream.Close();
             cryptoStream.Dispose();
-            if (saveData.originalfilename != this.string_2)
+            if (saveData.originalfilename != this.strGameFilePath)
             {
                 DialogResult dialogResult = DialogResult.No;
-                if (this.string_2 != string.Empty)
+                if (this.strGameFilePath != string.Empty)
                 {
                     dialogResult = MessageBox.Show("This save is associated with the game file " + saveData.originalfilename + ".  Would you like to load the save with the currently loaded game?", "Save file mismatch", MessageBoxButtons.YesNoCancel);
                 }
@@ -183,38 +183,38 @@ namespace Rags
                             if (!File.Exists(saveData.originalfilename))
                             {
                                 MessageBox.Show("Can not find the RAGS game " + saveData.originalfilename + ".  Please update the game file's location.", "Error loading RAGS game");
-                                this.openFileDialog_0.FileName = Path.GetFileName(saveData.originalfilename);
-                                if (this.openFileDialog_0.ShowDialog() != DialogResult.OK)
+                                this.openGameDialog.FileName = Path.GetFileName(saveData.originalfilename);
+                                if (this.openGameDialog.ShowDialog() != DialogResult.OK)
                                 {
                                     return;
                                 }
-                                saveData.originalfilename = this.openFileDialog_0.FileName;
+                                saveData.originalfilename = this.openGameDialog.FileName;
                             }
                             bool flag2 = false;
                             try
                             {
-                                this.string_2 = saveData.originalfilename;
+                                this.strGameFilePath = saveData.originalfilename;
                                 Game.DBName = saveData.originalfilename;
                                 Game.GetDBConnection();
-                                game_0 = new Game(this.string_2);
-                                GameObject.TheGame = game_0;
-                                Character.TheGame = game_0;
+                                loadedGame = new Game(this.strGameFilePath);
+                                GameObject.TheGame = loadedGame;
+                                Character.TheGame = loadedGame;
                                 while (!Game.bDoneWithWaitDlg)
                                 {
                                     Application.DoEvents();
                                 }
                                 BinaryFormatter binaryFormatter4 = new BinaryFormatter();
-                                this.saveData_1 = new SaveData();
-                                this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-                                this.saveData_1.originalfilename = this.string_2;
-                                this.saveData_1.CharacterList = frmMain.game_0.CharacterList;
-                                this.saveData_1.ObjectList = frmMain.game_0.ObjectList;
-                                this.saveData_1.RoomList = frmMain.game_0.RoomList;
-                                this.saveData_1.ThePlayer = frmMain.game_0.ThePlayer;
-                                this.saveData_1.VariableList = frmMain.game_0.VariableList;
-                                this.saveData_1.TimerList = frmMain.game_0.TimerList;
-                                this.memoryStream_1.SetLength(0L);
-                                binaryFormatter4.Serialize(this.memoryStream_1, this.saveData_1);
+                                this.restartData = new SaveData();
+                                this.restartData.versionnumber = Game.ObjectVersionNumber;
+                                this.restartData.originalfilename = this.strGameFilePath;
+                                this.restartData.CharacterList = frmMain.loadedGame.CharacterList;
+                                this.restartData.ObjectList = frmMain.loadedGame.ObjectList;
+                                this.restartData.RoomList = frmMain.loadedGame.RoomList;
+                                this.restartData.ThePlayer = frmMain.loadedGame.ThePlayer;
+                                this.restartData.VariableList = frmMain.loadedGame.VariableList;
+                                this.restartData.TimerList = frmMain.loadedGame.TimerList;
+                                this.restartStream.SetLength(0L);
+                                binaryFormatter4.Serialize(this.restartStream, this.restartData);
                             }
                             catch
                             {
@@ -224,22 +224,22 @@ namespace Rags
                             {
                                 MemoryStream memoryStream3 = new MemoryStream();
                                 CryptoStream cryptoStream3 = null;
-                                EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.string_0);
+                                EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.strEncryptionKey);
                                 if (cryptoStream3 == null)
                                 {
                                     MessageBox.Show("Sorry, this RAGS game file is unreadable.");
                                     return;
                                 }
                                 memoryStream3.Seek(0L, SeekOrigin.Begin);
-                                frmMain.game_0 = null;
-                                if (frmMain.game_0 == null)
+                                frmMain.loadedGame = null;
+                                if (frmMain.loadedGame == null)
                                 {
                                     memoryStream3.Seek(0L, SeekOrigin.Begin);
                                     BinaryFormatter binaryFormatter3 = new BinaryFormatter();
                                     binaryFormatter3.Binder = new GameDataBinder();
                                     try
                                     {
-                                        frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                        frmMain.loadedGame = (Game)binaryFormatter3.Deserialize(memoryStream3);
                                     }
                                     catch
                                     {
@@ -247,8 +247,8 @@ namespace Rags
                                         MessageBox.Show("Sorry, this RAGS game file is unreadable.");
                                         return;
                                     }
-                                    GameObject.TheGame = frmMain.game_0;
-                                    Character.TheGame = frmMain.game_0;
+                                    GameObject.TheGame = frmMain.loadedGame;
+                                    Character.TheGame = frmMain.loadedGame;
                                     this.TakeRestartSnapshot();
                                 }
                                 memoryStream3.Close();
@@ -259,7 +259,7 @@ namespace Rags
                             break;
                         }
                 }
-                if (this.menuItem_14.Checked)
+                if (this.menuItemOverrideFont.Checked)
                 {
                     Font font = null;
                     try
@@ -294,22 +294,22 @@ namespace Rags
                 }
                 else
                 {
-                    this.rtMain.Font = frmMain.game_0.GameFont;
+                    this.rtMain.Font = frmMain.loadedGame.GameFont;
                 }
-                this.method_40();
-                frmMain.game_0.CorrectCommandAndConditions();
+                this.ResolveRoomNamesToIds();
+                frmMain.loadedGame.CorrectCommandAndConditions();
             }
             this.panel4.Enabled = true;
-            if (saveData.originalfilename == this.string_2)
+            if (saveData.originalfilename == this.strGameFilePath)
             {
-                this.string_2 = saveData.originalfilename;
-                frmMain.game_0.CharacterList = saveData.CharacterList;
-                frmMain.game_0.ObjectList = saveData.ObjectList;
-                frmMain.game_0.RoomList = saveData.RoomList;
-                frmMain.game_0.ThePlayer = saveData.ThePlayer;
-                frmMain.game_0.VariableList = saveData.VariableList;
-                frmMain.game_0.TimerList = saveData.TimerList;
-                frmMain.game_0.StatusBarItems = saveData.StatusBarList;
+                this.strGameFilePath = saveData.originalfilename;
+                frmMain.loadedGame.CharacterList = saveData.CharacterList;
+                frmMain.loadedGame.ObjectList = saveData.ObjectList;
+                frmMain.loadedGame.RoomList = saveData.RoomList;
+                frmMain.loadedGame.ThePlayer = saveData.ThePlayer;
+                frmMain.loadedGame.VariableList = saveData.VariableList;
+                frmMain.loadedGame.TimerList = saveData.TimerList;
+                frmMain.loadedGame.StatusBarItems = saveData.StatusBarList;
             }
             else
             {
@@ -320,12 +320,12 @@ namespace Rags
             this.SetupStatusBarAndTimers();
             this.RefreshInventory();
             this.RefreshRoomObjects();
-            this.method_45(frmMain.game_0.ThePlayer.PlayerPortrait, false);
-            this.method_45(frmMain.game_0.ThePlayer.PlayerLayeredImage, true);
+            this.SetPlayerPicture(frmMain.loadedGame.ThePlayer.PlayerPortrait, false);
+            this.SetPlayerPicture(frmMain.loadedGame.ThePlayer.PlayerLayeredImage, true);
             this.RefreshRoom(true, false);
-            if (frmMain.game_0.bgMusic != string.Empty)
+            if (frmMain.loadedGame.bgMusic != string.Empty)
             {
-                object objectValue = frmMain.game_0.GetPictureByName(frmMain.game_0.bgMusic);
+                object objectValue = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
                 if (objectValue != null)
                 {
                     object objectValue2 = objectValue as string;
@@ -335,13 +335,13 @@ namespace Rags
                     }
                 }
             }
-            this.bool_5 = false;
+            this.bBreakHere = false;
         }
-        private void method_42()
+        private void QuickLoad()
         {
             try
             {
-                this.bool_5 = true;
+                this.bBreakHere = true;
                 this.btnPause_Click(null, null);
                 this.StopThreads();
                 MemoryStream memoryStream = new MemoryStream();
@@ -351,10 +351,10 @@ namespace Rags
                 {
                     Directory.CreateDirectory(path);
                 }
-                EncDec.Decrypt(Path.Combine(path, "QuickSave.rsv"), ref memoryStream, ref cryptoStream, this.string_0);
+                EncDec.Decrypt(Path.Combine(path, "QuickSave.rsv"), ref memoryStream, ref cryptoStream, this.strEncryptionKey);
                 memoryStream.Seek(0L, SeekOrigin.Begin);
                 StreamReader streamReader = new StreamReader(memoryStream);
-                this.string_7 = streamReader.ReadToEnd();
+                this.strLastSavedState = streamReader.ReadToEnd();
                 streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Binder = new GameDataBinder();
@@ -363,10 +363,10 @@ namespace Rags
                 streamReader.Dispose();
                 cryptoStream.Close();
                 cryptoStream.Dispose();
-                if (saveData.originalfilename != this.string_2)
+                if (saveData.originalfilename != this.strGameFilePath)
                 {
                     DialogResult dialogResult = DialogResult.No;
-                    if (this.string_2 != string.Empty)
+                    if (this.strGameFilePath != string.Empty)
                     {
                         dialogResult = MessageBox.Show("This save is associated with the game file " + saveData.originalfilename + ".  Would you like to load the save with the currently loaded game?", "Save file mismatch", MessageBoxButtons.YesNoCancel);
                     }
@@ -381,22 +381,22 @@ namespace Rags
                                 if (!File.Exists(saveData.originalfilename))
                                 {
                                     MessageBox.Show("Can not find the RAGS game " + saveData.originalfilename + ".  Please update the game file's location.", "Error loading RAGS game");
-                                    this.openFileDialog_0.FileName = Path.GetFileName(saveData.originalfilename);
-                                    if (this.openFileDialog_0.ShowDialog() != DialogResult.OK)
+                                    this.openGameDialog.FileName = Path.GetFileName(saveData.originalfilename);
+                                    if (this.openGameDialog.ShowDialog() != DialogResult.OK)
                                     {
                                         return;
                                     }
-                                    saveData.originalfilename = this.openFileDialog_0.FileName;
+                                    saveData.originalfilename = this.openGameDialog.FileName;
                                 }
                                 bool flag2 = false;
                                 try
                                 {
-                                    this.string_2 = saveData.originalfilename;
+                                    this.strGameFilePath = saveData.originalfilename;
                                     Game.DBName = saveData.originalfilename;
                                     Game.GetDBConnection();
-                                    game_0 = new Game(this.string_2);
-                                    GameObject.TheGame = game_0;
-                                    Character.TheGame = game_0;
+                                    loadedGame = new Game(this.strGameFilePath);
+                                    GameObject.TheGame = loadedGame;
+                                    Character.TheGame = loadedGame;
                                     while (!Game.bDoneWithWaitDlg)
                                     {
                                         Application.DoEvents();
@@ -410,17 +410,17 @@ namespace Rags
                                 {
                                     MemoryStream memoryStream3 = new MemoryStream();
                                     CryptoStream cryptoStream3 = null;
-                                    EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.string_0);
+                                    EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.strEncryptionKey);
                                     memoryStream3.Seek(0L, SeekOrigin.Begin);
-                                    frmMain.game_0 = null;
-                                    if (frmMain.game_0 == null)
+                                    frmMain.loadedGame = null;
+                                    if (frmMain.loadedGame == null)
                                     {
                                         memoryStream3.Seek(0L, SeekOrigin.Begin);
                                         BinaryFormatter binaryFormatter3 = new BinaryFormatter();
                                         binaryFormatter3.Binder = new GameDataBinder();
-                                        frmMain.game_0 = (Game)binaryFormatter3.Deserialize(memoryStream3);
-                                        GameObject.TheGame = game_0;
-                                        Character.TheGame = game_0;
+                                        frmMain.loadedGame = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                        GameObject.TheGame = loadedGame;
+                                        Character.TheGame = loadedGame;
                                     }
                                     memoryStream3.Close();
                                     memoryStream3.Dispose();
@@ -431,7 +431,7 @@ namespace Rags
                                 break;
                             }
                     }
-                    if (this.menuItem_14.Checked)
+                    if (this.menuItemOverrideFont.Checked)
                     {
                         Font font = null;
                         try
@@ -466,22 +466,22 @@ namespace Rags
                     }
                     else
                     {
-                        this.rtMain.Font = frmMain.game_0.GameFont;
+                        this.rtMain.Font = frmMain.loadedGame.GameFont;
                     }
-                    this.method_40();
-                    frmMain.game_0.CorrectCommandAndConditions();
+                    this.ResolveRoomNamesToIds();
+                    frmMain.loadedGame.CorrectCommandAndConditions();
                 }
                 this.panel4.Enabled = true;
-                if (saveData.originalfilename == this.string_2)
+                if (saveData.originalfilename == this.strGameFilePath)
                 {
-                    this.string_2 = saveData.originalfilename;
-                    frmMain.game_0.CharacterList = saveData.CharacterList;
-                    frmMain.game_0.ObjectList = saveData.ObjectList;
-                    frmMain.game_0.RoomList = saveData.RoomList;
-                    frmMain.game_0.ThePlayer = saveData.ThePlayer;
-                    frmMain.game_0.VariableList = saveData.VariableList;
-                    frmMain.game_0.TimerList = saveData.TimerList;
-                    frmMain.game_0.StatusBarItems = saveData.StatusBarList;
+                    this.strGameFilePath = saveData.originalfilename;
+                    frmMain.loadedGame.CharacterList = saveData.CharacterList;
+                    frmMain.loadedGame.ObjectList = saveData.ObjectList;
+                    frmMain.loadedGame.RoomList = saveData.RoomList;
+                    frmMain.loadedGame.ThePlayer = saveData.ThePlayer;
+                    frmMain.loadedGame.VariableList = saveData.VariableList;
+                    frmMain.loadedGame.TimerList = saveData.TimerList;
+                    frmMain.loadedGame.StatusBarItems = saveData.StatusBarList;
                 }
                 else
                 {
@@ -491,12 +491,12 @@ namespace Rags
                 this.SetupStatusBarAndTimers();
                 this.RefreshInventory();
                 this.RefreshRoomObjects();
-                this.method_45(frmMain.game_0.ThePlayer.PlayerPortrait, false);
-                this.method_45(frmMain.game_0.ThePlayer.PlayerLayeredImage, true);
+                this.SetPlayerPicture(frmMain.loadedGame.ThePlayer.PlayerPortrait, false);
+                this.SetPlayerPicture(frmMain.loadedGame.ThePlayer.PlayerLayeredImage, true);
                 this.RefreshRoom(true, false);
-                if (frmMain.game_0.bgMusic != string.Empty)
+                if (frmMain.loadedGame.bgMusic != string.Empty)
                 {
-                    object objectValue = frmMain.game_0.GetPictureByName(frmMain.game_0.bgMusic);
+                    object objectValue = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
                     if (objectValue != null)
                     {
                         object objectValue2 = objectValue as string;
@@ -506,8 +506,8 @@ namespace Rags
                         }
                     }
                 }
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Quickloaded...\r\n", Color.Black, FontStyle.Bold);
-                this.bool_5 = false;
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Quickloaded...\r\n", Color.Black, FontStyle.Bold);
+                this.bBreakHere = false;
             }
             catch (Exception ex)
             {
@@ -520,48 +520,45 @@ namespace Rags
             if (e.Button == MouseButtons.Right)
             {
                 this.cmDynamic.Items.Clear();
-                if (frmMain.game_0 != null)
+                if (frmMain.loadedGame != null)
                 {
-                    this.method_37(frmMain.game_0.ThePlayer.Actions, "None", null);
-                    this.enum1_0 = Enum1.const_1;
+                    this.AddDynamicActionsToPopup(frmMain.loadedGame.ThePlayer.Actions, "None", null);
+                    this.menuTarget = MenuTarget.Player;
                     this.cmDynamic.Show(this.picPlayer, e.X, e.Y);
                 }
             }
         }
-        private void menuItem_6_Click(object sender, EventArgs e)
+        private void menuItemAbout_Click(object sender, EventArgs e)
         {
             AboutBox aboutBox = new AboutBox();
             aboutBox.ShowDialog();
         }
 
-        private void menuItem_2_Click(object sender, EventArgs e)
+        private void menuItemExit_Click(object sender, EventArgs e)
         {this.Close();}
-        private void openFileDialog_1_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
+        private void openSavedGameDialog_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {
 
-        }
-        private void method_43(object sender, EventArgs e)
-        {
         }
         private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             this.SavePlayerConfiguration();
             bool flag = true;
-            if (this.string_7 != string.Empty)
+            if (this.strLastSavedState != string.Empty)
             {
-                if (frmMain.game_0 != null)
+                if (frmMain.loadedGame != null)
                 {
                     SaveData serializationObject = new SaveData
                     {
                         versionnumber = Game.ObjectVersionNumber,
-                        originalfilename = this.string_2,
-                        CharacterList = frmMain.game_0.CharacterList,
-                        ObjectList = frmMain.game_0.ObjectList,
-                        RoomList = frmMain.game_0.RoomList,
-                        ThePlayer = frmMain.game_0.ThePlayer,
-                        VariableList = frmMain.game_0.VariableList,
-                        TimerList = frmMain.game_0.TimerList,
-                        StatusBarList = frmMain.game_0.StatusBarItems
+                        originalfilename = this.strGameFilePath,
+                        CharacterList = frmMain.loadedGame.CharacterList,
+                        ObjectList = frmMain.loadedGame.ObjectList,
+                        RoomList = frmMain.loadedGame.RoomList,
+                        ThePlayer = frmMain.loadedGame.ThePlayer,
+                        VariableList = frmMain.loadedGame.VariableList,
+                        TimerList = frmMain.loadedGame.TimerList,
+                        StatusBarList = frmMain.loadedGame.StatusBarItems
                     };
                     MemoryStream memoryStream = new MemoryStream();
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
@@ -569,7 +566,7 @@ namespace Rags
                     memoryStream.Seek(0L, SeekOrigin.Begin);
                     StreamReader streamReader = new StreamReader(memoryStream);
                     string strA = streamReader.ReadToEnd();
-                    if (string.Compare(this.string_7, strA) == 0)
+                    if (string.Compare(this.strLastSavedState, strA) == 0)
                     {
                         flag = false;
                     }
@@ -600,15 +597,15 @@ namespace Rags
                     else
                     {
                         this.SavePlayerConfiguration();
-                        this.bool_5 = true;
+                        this.bBreakHere = true;
                         this.StopThreads();
                     }
                 }
                 else
                 {
-                    this.menuItem_3_Click(null, null);
-                    this.bool_5 = true;
-                    this.bool_5 = true;
+                    this.menuItemSave_Click(null, null);
+                    this.bBreakHere = true;
+                    this.bBreakHere = true;
                     this.StopThreads();
                 }
             }
@@ -616,9 +613,9 @@ namespace Rags
             {
                 this.StopThreads();
             }
-            if (frmMain.game_0 != null)
+            if (frmMain.loadedGame != null)
             {
-                foreach (GamePicture gamePicture in frmMain.game_0.PictureList)
+                foreach (GamePicture gamePicture in frmMain.loadedGame.PictureList)
                 {
                     string[] files = Directory.GetFiles(Path.GetTempPath(), "*" + gamePicture.TheName);
                     for (int i = 0; i < files.Length; i++)
@@ -638,7 +635,7 @@ namespace Rags
         private void frmMain_Load(object sender, EventArgs e)
         {  
             this.LoadPlayerConfiguration();
-            this.string_0 = ("²µ±±³àòå²²");
+            this.strEncryptionKey = ("²µ±±³àòå²²");
             string text = (string)Registry.GetValue("HKEY_CURRENT_USER\\Software\\Rags", "CheckForUpdates", "true");
             if (text == null)
             {
@@ -646,12 +643,12 @@ namespace Rags
             }
             if (string.Compare(text, "true", true) == 0)
             {
-                System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(frmMain.smethod_0), frmMain.game_0);
-                this.menuItem_8.Checked = true;
+                System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(frmMain.CheckForNewerVersion), frmMain.loadedGame);
+                this.menuItemCheckUpdates.Checked = true;
             }
             else
             {
-                this.menuItem_8.Checked = false;
+                this.menuItemCheckUpdates.Checked = false;
             }
             text = (string)Registry.GetValue("HKEY_CURRENT_USER\\Software\\Rags", "OverrideGameFont", "true");
             if (text == null)
@@ -660,12 +657,12 @@ namespace Rags
             }
             if (string.Compare(text, "true", true) == 0)
             {
-                this.menuItem_14.Checked = true;
+                this.menuItemOverrideFont.Checked = true;
                 return;
             }
-            this.menuItem_14.Checked = false;
+            this.menuItemOverrideFont.Checked = false;
         }
-        private static void smethod_0(object state)
+        private static void CheckForNewerVersion(object state)
         {
             try
             {
@@ -674,35 +671,35 @@ namespace Rags
                 Version version2 = new Version(Game.ObjectVersionNumber);
                 if (version > version2)
                 {
-                    frmMain.bool_0 = true;
+                    frmMain.bUpdateAvailable = true;
                 }
             }
             catch
             {
             }
         }
-        private void timer_0_Tick(object sender, EventArgs e)
+        private void updateTimer_Tick(object sender, EventArgs e)
         {
-            if (frmMain.bool_0)
+            if (frmMain.bUpdateAvailable)
             {
-                frmMain.bool_0 = false;
+                frmMain.bUpdateAvailable = false;
                 if (MessageBox.Show("There is a newer version of the Rags Suite available.  Would you like to update now?", "Update Available", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     System.Diagnostics.Process.Start("IEXPLORE.EXE", "http://www.adventure-suite.example/Downloads.aspx");
                 }
             }
         }
-        private void menuItem_8_Click(object sender, EventArgs e)
+        private void menuItemCheckUpdates_Click(object sender, EventArgs e)
         {
-            this.menuItem_8.Checked = !this.menuItem_8.Checked;
-            if (!this.menuItem_8.Checked)
+            this.menuItemCheckUpdates.Checked = !this.menuItemCheckUpdates.Checked;
+            if (!this.menuItemCheckUpdates.Checked)
             {
                 Registry.SetValue("HKEY_CURRENT_USER\\Software\\Rags", "CheckForUpdates", "false");
                 return;
             }
             Registry.SetValue("HKEY_CURRENT_USER\\Software\\Rags", "CheckForUpdates", "true");
         }
-        private void method_44()
+        private void WaitForContinue()
         {
             this.btnPause.Enabled = true;
             this.btnPause.Focus();
@@ -710,7 +707,7 @@ namespace Rags
             this.pbMainPic.Enabled = false;
             this.pbRoomThumb.Enabled = false;
             this.picPlayer.Enabled = false;
-            while (this.btnPause.Enabled && !this.bool_5)
+            while (this.btnPause.Enabled && !this.bBreakHere)
             {
                 Application.DoEvents();
                 Thread.Sleep(50);
@@ -724,12 +721,12 @@ namespace Rags
             this.pbRoomThumb.Enabled = true;
             this.picPlayer.Enabled = true;
         }
-        private void method_45(string imageName, bool layered)
+        private void SetPlayerPicture(string imageName, bool layered)
         {
             if (imageName != string.Empty)
             {
-                imageName = frmMain.game_0.PerformTextReplacements(imageName, null, string.Empty);
-                object objectValue = frmMain.game_0.GetPictureByName(imageName);
+                imageName = frmMain.loadedGame.PerformTextReplacements(imageName, null, string.Empty);
+                object objectValue = frmMain.loadedGame.GetPictureByName(imageName);
                 if (objectValue != null)
                 {
                     object objectValue2 = objectValue as Image;
@@ -749,7 +746,7 @@ namespace Rags
                         }
                         else
                         {
-                            this.picPlayer.Tag = frmMain.game_0.GetGamePictureByName(imageName);
+                            this.picPlayer.Tag = frmMain.loadedGame.GetGamePictureByName(imageName);
                             this.picPlayer.BackgroundImage = (Image)objectValue2;
                         }
                     }
@@ -763,11 +760,11 @@ namespace Rags
                 }
             }
         }
-        private void menuItem_10_Click(object sender, EventArgs e)
+        private void menuItemTranscript_Click(object sender, EventArgs e)
         {
-            if (this.saveFileDialog_1.ShowDialog() == DialogResult.OK)
+            if (this.saveTranscriptDialog.ShowDialog() == DialogResult.OK)
             {
-                this.rtMain.SaveFile(this.saveFileDialog_1.FileName);
+                this.rtMain.SaveFile(this.saveTranscriptDialog.FileName);
             }
         }
         private void frmMain_Shown(object sender, EventArgs e)
@@ -779,7 +776,7 @@ namespace Rags
                 if (text != null)
                 {
                     this.panel4.Enabled = true;
-                    this.string_2 = text;
+                    this.strGameFilePath = text;
                     if (File.Exists(text))
                     {
                         this.LoadGame(text);
@@ -791,23 +788,23 @@ namespace Rags
                         MessageBox.Show("Sorry, unable to locate the game " + text + ".  Please ensure the file exists and try again.");
                     }
                 }
-                if (commandLineArgs.Length > 2 && commandLineArgs[2] == "DEBUG" && this.debugDataFrm_0 != null)
+                if (commandLineArgs.Length > 2 && commandLineArgs[2] == "DEBUG" && this.debugDataForm != null)
                 {
-                    if (this.string_6 != string.Empty)
+                    if (this.strDebugFrmHeight != string.Empty)
                     {
-                        this.debugDataFrm_0.Height = Convert.ToInt32(this.string_6);
+                        this.debugDataForm.Height = Convert.ToInt32(this.strDebugFrmHeight);
                     }
-                    if (this.string_4 != string.Empty)
+                    if (this.strDebugFrmLeft != string.Empty)
                     {
-                        this.debugDataFrm_0.Left = Convert.ToInt32(this.string_4);
+                        this.debugDataForm.Left = Convert.ToInt32(this.strDebugFrmLeft);
                     }
-                    if (this.string_3 != string.Empty)
+                    if (this.strDebugFrmTop != string.Empty)
                     {
-                        this.debugDataFrm_0.Top = Convert.ToInt32(this.string_3);
+                        this.debugDataForm.Top = Convert.ToInt32(this.strDebugFrmTop);
                     }
-                    if (this.string_5 != string.Empty)
+                    if (this.strDebugFrmWidth != string.Empty)
                     {
-                        this.debugDataFrm_0.Width = Convert.ToInt32(this.string_5);
+                        this.debugDataForm.Width = Convert.ToInt32(this.strDebugFrmWidth);
                     }
                 }
             }
@@ -817,10 +814,10 @@ namespace Rags
             if (e.Button == MouseButtons.Right)
             {
                 this.cmDynamic.Items.Clear();
-                if (frmMain.game_0 != null)
+                if (frmMain.loadedGame != null)
                 {
-                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", null);
-                    this.enum1_0 = Enum1.const_0;
+                    this.AddDynamicActionsToPopup(frmMain.loadedGame.ThePlayer.CurrentRoom.Actions, "None", null);
+                    this.menuTarget = MenuTarget.Room;
                     this.cmDynamic.Show(this.pbRoomThumb, e.X, e.Y);
                 }
             }
@@ -830,27 +827,27 @@ namespace Rags
             if (e.Button == MouseButtons.Right)
             {
                 this.cmDynamic.Items.Clear();
-                if (frmMain.game_0 != null)
+                if (frmMain.loadedGame != null)
                 {
-                    this.method_37(frmMain.game_0.ThePlayer.CurrentRoom.Actions, "None", null);
-                    this.enum1_0 = Enum1.const_0;
+                    this.AddDynamicActionsToPopup(frmMain.loadedGame.ThePlayer.CurrentRoom.Actions, "None", null);
+                    this.menuTarget = MenuTarget.Room;
                     this.cmDynamic.Show(this.lblCurrentRoom, e.X, e.Y);
                 }
             }
         }
-        private void method_46(object sender, EventArgs e)
+        private void RoomActionMenuItem_Click(object sender, EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
             Action action = toolStripMenuItem.Tag as Action;
             if (action != null)
             {
                 this.IncrementTurnCount();
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "Room: " + frmMain.game_0.ThePlayer.CurrentRoom.GetName() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
-                if (this.method_36(ref action, null))
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Room: " + frmMain.loadedGame.ThePlayer.CurrentRoom.GetName() + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+                if (this.RunAction(ref action, null))
                 {
-                    if (frmMain.bool_4)
+                    if (frmMain.bSkipTurnTimers)
                     {
-                        frmMain.bool_4 = false;
+                        frmMain.bSkipTurnTimers = false;
                     }
                     else
                     {
@@ -860,11 +857,11 @@ namespace Rags
                     this.UpdateActionIcons();
                     this.RefreshInventory();
                     this.RefreshRoomObjects();
-                    this.method_30();
+                    this.RefreshCharacterListSilently();
                 }
             }
         }
-        private void menuItem_11_Click(object sender, EventArgs e)
+        private void menuItemQuickHelp_Click(object sender, EventArgs e)
         {
             QuickHelp quickHelp = new QuickHelp();
             quickHelp.ShowDialog();
@@ -874,35 +871,35 @@ namespace Rags
         }
         private void pbIn_Click(object sender, EventArgs e)
         {
-            if (frmMain.game_0 != null)
+            if (frmMain.loadedGame != null)
             {
                 this.IncrementTurnCount();
-                this.bool_6 = false;
-                this.directions_0 = Exit.Directions.const_11;
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.game_0, "In\r\n", Color.Black, FontStyle.Bold);
-                if (frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime)
+                this.bCancelMove = false;
+                this.moveDirection = Exit.Directions.In;
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "In\r\n", Color.Black, FontStyle.Bold);
+                if (frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
                 {
                     this.RunRoomEventActions("<<On Player Leave>>");
-                    if (this.bool_6)
+                    if (this.bCancelMove)
                     {
-                        this.directions_0 = Exit.Directions.const_0;
+                        this.moveDirection = Exit.Directions.None;
                         return;
                     }
                 }
                 else
                 {
-                    frmMain.game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+                    frmMain.loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
                     this.RunRoomEventActions("<<On Player Leave First Time>>");
                     this.RunRoomEventActions("<<On Player Leave>>");
-                    if (this.bool_6)
+                    if (this.bCancelMove)
                     {
-                        this.directions_0 = Exit.Directions.const_0;
+                        this.moveDirection = Exit.Directions.None;
                         return;
                     }
                 }
-                frmMain.game_0.MovePlayer(Exit.Directions.const_11);
+                frmMain.loadedGame.MovePlayer(Exit.Directions.In);
                 this.RefreshRoom(true, true);
-                this.directions_0 = Exit.Directions.const_0;
+                this.moveDirection = Exit.Directions.None;
             }
         }
     }

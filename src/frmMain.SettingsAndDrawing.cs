@@ -16,34 +16,34 @@ namespace Rags
 	{
 			private void pbOut_Click(object sender, System.EventArgs e)
 			{
-				if (game_0 != null)
+				if (loadedGame != null)
 				{
 					this.IncrementTurnCount();
 					// Reset before the leave blocks run, so only a lock set by those blocks
 					// cancels the move.
-					bool_6 = false;
-					directions_0 = RagsLib.Objects.Exit.Directions.Out;				
-					TextHandlers.AddTextToRTF(ref rtMain, ref game_0, "Out\r\n", System.Drawing.Color.Black, System.Drawing.FontStyle.Bold);
+					bCancelMove = false;
+					moveDirection = RagsLib.Objects.Exit.Directions.Out;				
+					TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, "Out\r\n", System.Drawing.Color.Black, System.Drawing.FontStyle.Bold);
 					// The first-time leave block runs before the general leave block, and the flag
 					// is set before it runs, so it fires only once per room even if the block
 					// re-enters movement.
-					if (game_0.ThePlayer.CurrentRoom.bLeaveFirstTime == false)
+					if (loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime == false)
 					{
-						game_0.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
+						loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime = true;
                         RunRoomEventActions("<<On Player Leave First Time>>");
 					}
                     RunRoomEventActions("<<On Player Leave>>");
 
-					// A leave block can set bool_6, for example by opening a choice panel. The
+					// A leave block can set bCancelMove, for example by opening a choice panel. The
 					// move is then abandoned and the player stays in the room.
-					if (bool_6 == true)
+					if (bCancelMove == true)
 					{
-						directions_0 = RagsLib.Objects.Exit.Directions.None;
+						moveDirection = RagsLib.Objects.Exit.Directions.None;
 						return;
 					}	
-					game_0.MovePlayer(RagsLib.Objects.Exit.Directions.Out);
+					loadedGame.MovePlayer(RagsLib.Objects.Exit.Directions.Out);
 					this.RefreshRoom(true, true);
-					directions_0 = RagsLib.Objects.Exit.Directions.None;
+					moveDirection = RagsLib.Objects.Exit.Directions.None;
 				}
 			}
 
@@ -133,7 +133,7 @@ namespace Rags
 		/// Blanks the stored sizes and splitter positions and sets the window state back to Normal.
 		/// These take effect only after a restart.
 		/// </summary>
-		private void menuItem_12_Click(object sender, System.EventArgs e)
+		private void menuItemResetPositions_Click(object sender, System.EventArgs e)
 		{
 			/// <summary>
 			/// Reset control sizes
@@ -264,10 +264,10 @@ namespace Rags
             try
             {
                 // The debug window's bounds, which frmMain_Shown restores.
-                this.string_3 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmTop", string.Empty) ?? string.Empty;
-                this.string_4 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmLeft", string.Empty) ?? string.Empty;
-                this.string_5 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmWidth", string.Empty) ?? string.Empty;
-                this.string_6 = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmHeight", string.Empty) ?? string.Empty;
+                this.strDebugFrmTop = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmTop", string.Empty) ?? string.Empty;
+                this.strDebugFrmLeft = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmLeft", string.Empty) ?? string.Empty;
+                this.strDebugFrmWidth = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmWidth", string.Empty) ?? string.Empty;
+                this.strDebugFrmHeight = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "DebugFrmHeight", string.Empty) ?? string.Empty;
                 // Manual start position is needed, or the restored Location would be ignored.
                 this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
                 List<string> fileList = new List<string>();
@@ -353,7 +353,7 @@ namespace Rags
         private bool FindRoomTravel(ref GameObject gameObject)
         {
             GameObject room = null;
-            foreach (GameObject gameobject in game_0.ObjectList)
+            foreach (GameObject gameobject in loadedGame.ObjectList)
             {
                 if (gameobject.name == gameObject.locationname)
                 {
@@ -370,11 +370,11 @@ namespace Rags
         /// <summary>
         /// Let the player choose the game's Font and store it in the Registry
         /// </summary>
-		private void menuItem_13_Click(object sender, System.EventArgs e)
+		private void menuItemFont_Click(object sender, System.EventArgs e)
 		{
-			if (game_0 != null)
+			if (loadedGame != null)
 			{
-				this.fontDialog1.Font = game_0.GameFont;
+				this.fontDialog1.Font = loadedGame.GameFont;
 				if (this.fontDialog1.ShowDialog() == DialogResult.OK)
 				{
 					this.rtMain.Font = this.fontDialog1.Font;
@@ -386,15 +386,15 @@ namespace Rags
         /// <summary>
         /// Change whether to override the game set Font or not.
         /// </summary>
-		private void menuItem_14_Click(object sender, System.EventArgs e)
+		private void menuItemOverrideFont_Click(object sender, System.EventArgs e)
 		{
-			this.menuItem_14.Checked = !this.menuItem_14.Checked;
-			if (this.menuItem_14.Checked == false)
+			this.menuItemOverrideFont.Checked = !this.menuItemOverrideFont.Checked;
+			if (this.menuItemOverrideFont.Checked == false)
 			{
 				Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Rags", "OverrideGameFont", "false");
-				if (game_0 != null)
+				if (loadedGame != null)
 				{
-					this.rtMain.Font = game_0.GameFont;
+					this.rtMain.Font = loadedGame.GameFont;
 				}
 			}
 			else
@@ -435,16 +435,16 @@ namespace Rags
 			}
 		}
 
-		private void menuItem_15_Click(object sender, System.EventArgs e)
+		private void menuItemGameInfo_Click(object sender, System.EventArgs e)
 		{
-			if (game_0 != null)
+			if (loadedGame != null)
 			{
-				RagsLib.GameInfoFrm gameInfo = new RagsLib.GameInfoFrm(game_0.AuthorName, game_0.GameVersion, game_0.GameInformation);
+				RagsLib.GameInfoFrm gameInfo = new RagsLib.GameInfoFrm(loadedGame.AuthorName, loadedGame.GameVersion, loadedGame.GameInformation);
 				gameInfo.ShowDialog();
 			}
 		}
 
-		private void m_playerMnuShareRichness_Click(object sender, EventArgs e)
+		private void menuItemShare_Click(object sender, EventArgs e)
 		{
 			RagsShare richForm = new RagsShare();
 			richForm.ShowDialog();
@@ -502,10 +502,10 @@ namespace Rags
 			if (e.nButton == 2)
 			{
 				this.cmDynamic.Items.Clear();
-				if (game_0 != null)
+				if (loadedGame != null)
 				{
-					this.method_37(game_0.ThePlayer.CurrentRoom.Actions, "None", null);
-					this.enum1_0 = Enum1.Room;
+					this.AddDynamicActionsToPopup(loadedGame.ThePlayer.CurrentRoom.Actions, "None", null);
+					this.menuTarget = MenuTarget.Room;
 					// The mouse position is already relative to the thumbnail.
 					cmDynamic.Show(this.axRoomThumb, e.fX, e.fY);
 				}
@@ -517,10 +517,10 @@ namespace Rags
 			if (e.nButton == 2)
 			{
 				this.cmDynamic.Items.Clear();
-				if (game_0 != null)
+				if (loadedGame != null)
 				{
-					this.method_37(game_0.ThePlayer.Actions, "None", null);
-					this.enum1_0 = Enum1.Player;
+					this.AddDynamicActionsToPopup(loadedGame.ThePlayer.Actions, "None", null);
+					this.menuTarget = MenuTarget.Player;
 					cmDynamic.Show(this.axPlayerPortrait, e.fX, e.fY);
 				}
 			}
@@ -566,7 +566,7 @@ namespace Rags
 
 		private void pbMainPic_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			if (game_0 == null || sender == null)
+			if (loadedGame == null || sender == null)
 				return;
 
 			PictureBox pb = sender as PictureBox;
@@ -583,7 +583,7 @@ namespace Rags
 			//Draw images
 			foreach (string s in gp.LayeredImages)
 			{
-				Image img = game_0.GetPictureByName((string)s) as Image;
+				Image img = loadedGame.GetPictureByName((string)s) as Image;
 				if (img != null)
 					e.Graphics.DrawImage(img, TextHandlers.ScaleToFit(pb.ClientRectangle, img));
 			}
@@ -665,12 +665,12 @@ namespace Rags
 			this.pbRoomThumb.Invalidate();
 		}
 
-		private void menuItem_16_Click(object sender, System.EventArgs e)
+		private void menuItemDebugMain_Click(object sender, System.EventArgs e)
 		{
 			this.debugMain();
 		}
 
-		private void menuItem_17_Click(object sender, System.EventArgs e)
+		private void menuItemDebugWindows_Click(object sender, System.EventArgs e)
 		{
 			this.debugWindows();
 		}
@@ -681,21 +681,21 @@ namespace Rags
 		/// </summary>
 		private void debugMain()
 		{
-			if (game_0 == null)
+			if (loadedGame == null)
 				return;
-			if (this.debugDataFrm_0 != null && !this.debugDataFrm_0.IsDisposed && this.debugDataFrm_0.TheGame != game_0)
+			if (this.debugDataForm != null && !this.debugDataForm.IsDisposed && this.debugDataForm.TheGame != loadedGame)
 			{
-				this.debugDataFrm_0.Close();
-				this.debugDataFrm_0 = null;
+				this.debugDataForm.Close();
+				this.debugDataForm = null;
 			}
-			if (this.debugDataFrm_0 == null || this.debugDataFrm_0.IsDisposed)
+			if (this.debugDataForm == null || this.debugDataForm.IsDisposed)
 			{
-				this.debugDataFrm_0 = new DebugDataFrm(ref game_0);
-				this.debugDataFrm_0.Show(this);
+				this.debugDataForm = new DebugDataFrm(ref loadedGame);
+				this.debugDataForm.Show(this);
 			}
-			this.debugDataFrm_0.Visible = true;
-			this.debugDataFrm_0.RefreshVars();
-			this.debugDataFrm_0.Activate();
+			this.debugDataForm.Visible = true;
+			this.debugDataForm.RefreshVars();
+			this.debugDataForm.Activate();
 		}
 
 		/// <summary>
@@ -703,15 +703,15 @@ namespace Rags
 		/// </summary>
 		private void debugWindows()
 		{
-			if (this.debugDataFrm_0 == null || this.debugDataFrm_0.IsDisposed || !this.debugDataFrm_0.Visible)
+			if (this.debugDataForm == null || this.debugDataForm.IsDisposed || !this.debugDataForm.Visible)
 				this.debugMain();
 			else
-				this.debugDataFrm_0.Visible = false;
+				this.debugDataForm.Visible = false;
 		}
 
 		private void picPlayer_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			if (game_0 == null || sender == null)
+			if (loadedGame == null || sender == null)
 				return;
 
 			PictureBox pb = sender as PictureBox;
@@ -725,7 +725,7 @@ namespace Rags
 			//Draw images
 			foreach (string s in gp.LayeredImages)
 			{
-				Image img = game_0.GetPictureByName((string)s) as Image;
+				Image img = loadedGame.GetPictureByName((string)s) as Image;
 				if (img != null)
 					e.Graphics.DrawImage(img, TextHandlers.ScaleToFit(pb.ClientRectangle, img));
 			}
@@ -795,9 +795,9 @@ namespace Rags
 				if(newRect.Contains(mousePosition))
 				{
 					// A click on the bottom-most entry (index 0) returns without setting
-					// object_0.
+					// selectedEnhancedChoice.
 					if (i - 1 != 0)
-						this.object_0 = var;
+						this.selectedEnhancedChoice = var;
 					graphics.Dispose();
 					return;
 				}
@@ -824,8 +824,8 @@ namespace Rags
 
 				if(tempList != null)
 				{
-					this.method_37(tempList, "None", null);
-					this.enum1_0 = Enum1.Cabinet;
+					this.AddDynamicActionsToPopup(tempList, "None", null);
+					this.menuTarget = MenuTarget.Character;
 					cmDynamic.Show(this.lbCharacters, e.X, e.Y);
 				}
 			}
@@ -839,8 +839,8 @@ namespace Rags
 				this.lbRoomObjects.SelectedIndex = index;
                 this.cmDynamic.Items.Clear();
 				GameObject theObject = lbRoomObjects.Items[index] as GameObject;
-				this.method_37(theObject.Actions, "None", null);
-				this.enum1_0 = Enum1.RoomObject;
+				this.AddDynamicActionsToPopup(theObject.Actions, "None", null);
+				this.menuTarget = MenuTarget.RoomObject;
 				cmDynamic.Show(this.lbRoomObjects, e.X, e.Y);
 			}
 		}
@@ -848,10 +848,10 @@ namespace Rags
 		private void pbRoomThumb_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			this.cmDynamic.Items.Clear();
-			if (game_0 != null)
+			if (loadedGame != null)
 			{
-				this.method_37(game_0.ThePlayer.CurrentRoom.Actions, "None", null);
-				this.enum1_0 = Enum1.Room;
+				this.AddDynamicActionsToPopup(loadedGame.ThePlayer.CurrentRoom.Actions, "None", null);
+				this.menuTarget = MenuTarget.Room;
 				cmDynamic.Show(this.pbRoomThumb, e.X, e.Y);
 			}		
 		}
@@ -859,10 +859,10 @@ namespace Rags
 		private void picPlayer_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			this.cmDynamic.Items.Clear();
-			if (game_0 != null)
+			if (loadedGame != null)
 			{
-				this.method_37(game_0.ThePlayer.Actions, "None", null);
-				this.enum1_0 = Enum1.Player;
+				this.AddDynamicActionsToPopup(loadedGame.ThePlayer.Actions, "None", null);
+				this.menuTarget = MenuTarget.Player;
 				cmDynamic.Show(this.picPlayer, e.X, e.Y);
 			}
 		}
@@ -875,8 +875,8 @@ namespace Rags
 				this.lbInventory.SelectedIndex = index;
                 this.cmDynamic.Items.Clear();
 				GameObject theObject = lbInventory.Items[index] as GameObject;
-				this.method_37(theObject.Actions, "None", null);
-				this.enum1_0 = Enum1.Inventory;
+				this.AddDynamicActionsToPopup(theObject.Actions, "None", null);
+				this.menuTarget = MenuTarget.Inventory;
 				cmDynamic.Show(this.lbInventory, e.X, e.Y);
 			}
 		}

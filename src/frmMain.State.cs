@@ -17,10 +17,10 @@ namespace Rags
 		/// </summary>
 		public class myObjectSortClass : IComparer
 		{
-			int IComparer.Compare(object object_0, object object_1)
+			int IComparer.Compare(object x, object y)
 			{
-				GameObject gameObject = object_0 as GameObject;
-				GameObject gameObject2 = object_1 as GameObject;
+				GameObject gameObject = x as GameObject;
+				GameObject gameObject2 = y as GameObject;
 				int result;
 				if (gameObject == null || gameObject2 == null)
 				{
@@ -40,10 +40,10 @@ namespace Rags
 		/// </summary>
 		public class myCharacterSortClass : IComparer
 		{
-			int IComparer.Compare(object object_0, object object_1)
+			int IComparer.Compare(object x, object y)
 			{
-				Character character = object_0 as Character;
-				Character character2 = object_1 as Character;
+				Character character = x as Character;
+				Character character2 = y as Character;
 				if (character == null || character2 == null)
 				{
 					return 0;
@@ -64,32 +64,30 @@ namespace Rags
 		/// </summary>
 		private void TakeRestartSnapshot()
 		{
-			this.saveData_1 = new SaveData();
-			this.saveData_1.versionnumber = Game.ObjectVersionNumber;
-			this.saveData_1.originalfilename = this.string_2;
-			this.saveData_1.CharacterList = game_0.CharacterList;
-			this.saveData_1.ObjectList = game_0.ObjectList;
-			this.saveData_1.RoomList = game_0.RoomList;
-			this.saveData_1.ThePlayer = game_0.ThePlayer;
-			this.saveData_1.VariableList = game_0.VariableList;
-			this.saveData_1.TimerList = game_0.TimerList;
-			this.memoryStream_1.SetLength(0L);
-			new BinaryFormatter().Serialize(this.memoryStream_1, this.saveData_1);
+			this.restartData = new SaveData();
+			this.restartData.versionnumber = Game.ObjectVersionNumber;
+			this.restartData.originalfilename = this.strGameFilePath;
+			this.restartData.CharacterList = loadedGame.CharacterList;
+			this.restartData.ObjectList = loadedGame.ObjectList;
+			this.restartData.RoomList = loadedGame.RoomList;
+			this.restartData.ThePlayer = loadedGame.ThePlayer;
+			this.restartData.VariableList = loadedGame.VariableList;
+			this.restartData.TimerList = loadedGame.TimerList;
+			this.restartStream.SetLength(0L);
+			new BinaryFormatter().Serialize(this.restartStream, this.restartData);
 		}
 
-		private static bool bool_0 = false;
+		private static bool bUpdateAvailable = false;
 
-		private static bool bool_2 = false;
+		private static bool bRunningTimer = false;
 
-		private static string string_1 = string.Empty;
+		private static string strCurrentTimer = string.Empty;
 
-		private static bool bool_3 = true;
+		private static bool bResetTimer = true;
 
-		private static bool bool_4 = false;
+		private static bool bSkipTurnTimers = false;
 
-		private static Game game_0 = null;
-
-		private static Action action_0 = null;
+		private static Game loadedGame = null;
 
 		private bool bQuitting = false;
 
@@ -99,26 +97,19 @@ namespace Rags
 
 		public delegate void LiveTimer(object sender);
 
-		private enum Enum0
+		private enum GroupKind
 		{
-			const_0,
-			const_1,
-			Item = const_0,
-			Media = const_1
+			Item,
+			Media
 		}
 
-		private enum Enum1
+		private enum MenuTarget
 		{
-			const_0,
-			const_1,
-			const_2,
-			const_3,
-			const_4,
-			Room = const_0,
-			Player = const_1,
-			RoomObject = const_2,
-			Cabinet = const_3,
-			Inventory = const_4
+			Room,
+			Player,
+			RoomObject,
+			Character,
+			Inventory
 		}
 
 		/// <summary>
@@ -135,8 +126,8 @@ namespace Rags
 			}
 			else
 			{
-				double num = Convert.ToDouble(game_0.PerformTextReplacements(variable.dMin, null, ""));
-				double num2 = Convert.ToDouble(game_0.PerformTextReplacements(variable.dMax, null, ""));
+				double num = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMin, null, ""));
+				double num2 = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMax, null, ""));
 				if (Convert.ToDouble(value) >= num && Convert.ToDouble(value) <= num2)
 				{
 					result = Convert.ToDouble(value);
@@ -163,10 +154,10 @@ namespace Rags
 		/// </summary>
 		private void ApplySaveData(ref SaveData saveData)
 		{
-			this.string_2 = saveData.originalfilename;
+			this.strGameFilePath = saveData.originalfilename;
 			foreach (Character savedCharacter in saveData.CharacterList)
 			{
-				Character characterByName = game_0.GetCharacterByName(savedCharacter.Charname);
+				Character characterByName = loadedGame.GetCharacterByName(savedCharacter.Charname);
 				if (characterByName != null)
 				{
 					characterByName.UpdateFromSave(savedCharacter);
@@ -174,7 +165,7 @@ namespace Rags
 			}
 			foreach (GameObject savedObject in saveData.ObjectList)
 			{
-				GameObject objectByName = game_0.GetObjectByName(savedObject.UniqueIdentifier.ToString());
+				GameObject objectByName = loadedGame.GetObjectByName(savedObject.UniqueIdentifier.ToString());
 				if (objectByName != null)
 				{
 					objectByName.UpdateFromSave(savedObject);
@@ -182,7 +173,7 @@ namespace Rags
 			}
 			foreach (Room savedRoom in saveData.RoomList)
 			{
-				Room roomByID = game_0.GetRoomByID(savedRoom.UniqueID);
+				Room roomByID = loadedGame.GetRoomByID(savedRoom.UniqueID);
 				if (roomByID != null)
 				{
 					roomByID.UpdateFromSave(savedRoom);
@@ -190,10 +181,10 @@ namespace Rags
 			}
 			// The player has no lookup and is always overwritten, so ThePlayer must exist in both
 			// the game and the save.
-			game_0.ThePlayer.UpdateFromSave(saveData.ThePlayer);
+			loadedGame.ThePlayer.UpdateFromSave(saveData.ThePlayer);
 			foreach (GameVariable savedVariable in saveData.VariableList)
 			{
-				GameVariable variableByName = game_0.GetVariableByName(savedVariable.varname);
+				GameVariable variableByName = loadedGame.GetVariableByName(savedVariable.varname);
 				if (variableByName != null)
 				{
 					variableByName.UpdateFromSave(savedVariable);
@@ -201,7 +192,7 @@ namespace Rags
 			}
 			foreach (Timer savedTimer in saveData.TimerList)
 			{
-				Timer timerByName = game_0.GetTimerByName(savedTimer.Name);
+				Timer timerByName = loadedGame.GetTimerByName(savedTimer.Name);
 				if (timerByName != null)
 				{
 					timerByName.UpdateFromSave(savedTimer);
@@ -209,7 +200,7 @@ namespace Rags
 			}
 			foreach (StatusBarItem savedStatusBarItem in saveData.StatusBarList)
 			{
-				StatusBarItem statusBarItemByName = game_0.GetStatusBarItemByName(savedStatusBarItem.Name);
+				StatusBarItem statusBarItemByName = loadedGame.GetStatusBarItemByName(savedStatusBarItem.Name);
 				if (statusBarItemByName != null)
 				{
 					statusBarItemByName.UpdateFromSave(savedStatusBarItem);

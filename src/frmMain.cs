@@ -18,31 +18,31 @@ namespace Rags
 
         private bool positionsreset;
 
-        private bool bool_5;
+        private bool bBreakHere;
 
-        private DebugDataFrm debugDataFrm_0;
+        private DebugDataFrm debugDataForm;
 
         private MainMenu _mmMain;
 
-        private MenuItem _menuItem1;
+        private MenuItem menuItemFile;
 
-        private MenuItem _menuItem2;
+        private MenuItem menuItemOpen;
 
-        private MenuItem _menuItem3;
+        private MenuItem menuItemExit;
 
-        private MenuItem menuItem_3;
+        private MenuItem menuItemSave;
 
         private IContainer _components;
 
-        private OpenFileDialog openFileDialog_0;
+        private OpenFileDialog openGameDialog;
 
-        private String string_0 = String.Empty;
+        private String strEncryptionKey = String.Empty;
 
-        private String string_2 = String.Empty;
+        private String strGameFilePath = String.Empty;
 
         private ContextMenuStrip cmDynamic;
 
-        private Color color_0 = Color.ForestGreen;
+        private Color objectNameColor = Color.ForestGreen;
 
         private SplitContainer splitContainer1;
 
@@ -100,87 +100,87 @@ namespace Rags
 
         private PictureBox pbU;
 
-        private MenuItem _menuItem7;
+        private MenuItem menuItemLoadSaved;
 
-        private SaveFileDialog saveFileDialog_0;
+        private SaveFileDialog saveGameDialog;
 
-        private OpenFileDialog openFileDialog_1;
+        private OpenFileDialog openSavedGameDialog;
 
         private Panel panel1;
 
-        private MenuItem _menuItem8;
+        private MenuItem menuItemHelp;
 
-        private MenuItem _menuItem9;
+        private MenuItem menuItemAbout;
 
         private RichTextBox _rtfTemp;
 
         private StatusStrip statusStrip1;
 
-        private string string_3 = String.Empty;
+        private string strDebugFrmTop = String.Empty;
 
-        private string string_4 = String.Empty;
+        private string strDebugFrmLeft = String.Empty;
 
-        private string string_5 = String.Empty;
+        private string strDebugFrmWidth = String.Empty;
 
-        private string string_6 = String.Empty;
+        private string strDebugFrmHeight = String.Empty;
 
-        private string string_7 = String.Empty;
+        private string strLastSavedState = String.Empty;
 
-        private System.Windows.Forms.Timer timer_0;
+        private System.Windows.Forms.Timer updateTimer;
 
-        private MenuItem menuItem10;
+        private MenuItem menuItemOptions;
 
-        private MenuItem menuItem_8;
+        private MenuItem menuItemCheckUpdates;
 
         private Label lblCurrentRoom;
 
         private Button btnPause;
 
-        private MenuItem menuItem12;
+        private MenuItem menuItemGame;
 
         private SaveData _saveData;
 
         private MemoryStream _msSaveGame;
 
-        private MemoryStream memoryStream_1 = new MemoryStream();
+        private MemoryStream restartStream = new MemoryStream();
 
-        private MenuItem menuItem13;
+        private MenuItem menuItemTranscript;
 
-        private SaveFileDialog saveFileDialog_1;
+        private SaveFileDialog saveTranscriptDialog;
 
         private PictureBox pbRoomThumb;
 
-        private MenuItem menuItem14;
+        private MenuItem menuItemQuickHelp;
 
-        private ToolTip toolTip_0;
+        private ToolTip exitToolTip;
 
-        private object object_0;
+        private object selectedEnhancedChoice;
 
-        private bool bool_6;
+        private bool bCancelMove;
 
-        private Exit.Directions directions_0;
+        private Exit.Directions moveDirection;
 
         private PictureBox pbOut;
 
         private PictureBox pbIn;
 
-        private MenuItem menuItem15;
+        private MenuItem menuItemResetPositions;
 
-        private PictureBox pictureBox1;
+        private PictureBox roomActionsIcon;
 
-        private PictureBox pictureBox2;
+        private PictureBox playerActionsIcon;
 
-        private SaveData saveData_1;
+        private SaveData restartData;
 
-        private MenuItem menuItem16;
+        private MenuItem menuItemFont;
 
         private FontDialog fontDialog1;
 
-        private MenuItem menuItem_14;
+        private MenuItem menuItemOverrideFont;
 
-        private MenuItem menuItem20;
+        private MenuItem menuItemGameInfo;
 
-        private AxWindowsMediaPlayer axWindowsMediaPlayer1;
+        private AxWindowsMediaPlayer axMainPicture;
 
         private AxWindowsMediaPlayer axSoundEffect;
 
@@ -194,17 +194,17 @@ namespace Rags
 
         private Panel panel2;
 
-        private MenuItem menuItem26;
+        private MenuItem menuItemDebugMain;
 
-        private MenuItem _menuItem27;
+        private MenuItem menuItemDebugWindows;
 
-        private Thread thread_0; 
+        private Thread liveTimerThread; 
 
-        private Enum1 enum1_0;
+        private MenuTarget menuTarget;
 
         public event LiveTimer OnLiveTimerEvent;
 
-        private List<RagsThread> list_0 = new List<RagsThread>();
+        private List<RagsThread> ragsThreads = new List<RagsThread>();
 
         #endregion Fields
        
@@ -235,7 +235,7 @@ namespace Rags
         /// once the accumulated wait reaches TimerSeconds; it runs until bTerminate is set or an
         /// Invoke fails.
         /// </summary>
-        public void RunTestThread(object data)
+        public void RunTimerThread(object data)
         {
             RagsThread ragsThread = data as RagsThread;
             
@@ -300,30 +300,30 @@ namespace Rags
         {
             try
             {
-                bool_2 = true;
-                bool_3 = false;
-                string_1 = timer.Name;
+                bRunningTimer = true;
+                bResetTimer = false;
+                strCurrentTimer = timer.Name;
                 bool flag = this.RunTimer(timer);
                 while (!flag)
                 {
                     flag = this.RunTimer(timer);
                 }
-                if (game_0 == null)
+                if (loadedGame == null)
                 {
                     return;
                 }
-                if (this.debugDataFrm_0 != null)
+                if (this.debugDataForm != null)
                 {
-                    this.debugDataFrm_0.RefreshVars();
+                    this.debugDataForm.RefreshVars();
                 }
                 this.UpdateActionIcons();
                 this.RefreshInventory();
                 this.RefreshRoomObjects();
-                this.method_30();
+                this.RefreshCharacterListSilently();
             }
             finally
             {
-                bool_2 = false;
+                bRunningTimer = false;
             }
         }
 

@@ -10,8 +10,7 @@ namespace RagsLib.Objects
 	public class Exit
 	{
 		/// <summary>
-		/// Directions of travel. None means "no direction"; Unknown and const_0 are other spellings
-		/// of None, and const_11 another spelling of In, used by some callers.
+		/// Directions of travel. None means "no direction"; Unknown is another spelling of None.
 		/// </summary>
 		public enum Directions
 		{
@@ -28,9 +27,7 @@ namespace RagsLib.Objects
 			Down,
 			In,
 			Out,
-			Unknown = None,
-			const_0 = None,
-			const_11 = In
+			Unknown = None
 		}
 
 		public Directions Direction;

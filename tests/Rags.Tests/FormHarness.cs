@@ -158,7 +158,7 @@ namespace Rags.Tests
 		public void OpenFromCommandLine(string path)
 		{
 			Get<Panel>("panel4").Enabled = true;
-			Set("string_2", path);
+			Set("strGameFilePath", path);
 			Call("LoadGame", path);
 			Call("SetupStatusBarAndTimers");
 			Call("RefreshStatusBar");

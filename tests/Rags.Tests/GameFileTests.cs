@@ -16,7 +16,7 @@ namespace Rags.Tests
 		private const string SaveCurrent = "Would you like to save your current game?";
 		private static readonly string QuickSave = Path.Combine(FormHarness.Home, ".config", "Rags", "QuickSave.rsv");
 
-		private static Game Game(FormHarness h) { return h.Get<Game>("game_0"); }
+		private static Game Game(FormHarness h) { return h.Get<Game>("loadedGame"); }
 
 		private static void Click(FormHarness h, string menuItem) { h.Get<MenuItem>(menuItem).PerformClick(); }
 
@@ -41,7 +41,7 @@ namespace Rags.Tests
 		{
 			string plain = Path.GetTempFileName();
 			using (FileStream stream = File.Create(plain)) new BinaryFormatter().Serialize(stream, Game(h));
-			EncDec.Encrypt(plain, path, h.Get<string>("string_0"));
+			EncDec.Encrypt(plain, path, h.Get<string>("strEncryptionKey"));
 			File.Delete(plain);
 		}
 
@@ -57,16 +57,16 @@ namespace Rags.Tests
 				{
 					using (FormHarness h = new FormHarness())
 					{
-						h.Set("game_0", null); // as at the program's start, whatever an earlier test left
+						h.Set("loadedGame", null); // as at the program's start, whatever an earlier test left
 						h.AnswerFile(game.FileName);
-						Click(h, "_menuItem2");
+						Click(h, "menuItemOpen");
 						Assert.Contains(Path.GetFileName(game.FileName), h.Form.Text);
 						Assert.Contains("You wake up in a hall.", h.Story);
 						WriteEncrypted(h, encrypted);
 						Change(h);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(encrypted);
-						Click(h, "_menuItem2");
+						Click(h, "menuItemOpen");
 						Assert.Contains(SaveCurrent, h.Dialogs);
 						Assert.Contains("encrypted.rag", h.Form.Text);
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
@@ -74,20 +74,20 @@ namespace Rags.Tests
 						string save = Path.Combine(FormHarness.Home, "encrypted.rsv");
 						Change(h);
 						h.AnswerFile(save);
-						Click(h, "menuItem_3");
+						Click(h, "menuItemSave");
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(save);
 						h.Answer(DialogResult.No);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
 						Click(h, "menuItemRestart");
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
-						Assert.Equal(encrypted, h.Get<string>("string_2"));
+						Assert.Equal(encrypted, h.Get<string>("strGameFilePath"));
 
 						h.Answer(DialogResult.No);
 						h.AnswerFile(junk);
-						Click(h, "_menuItem2");
+						Click(h, "menuItemOpen");
 						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
 					}
 				});
@@ -105,19 +105,19 @@ namespace Rags.Tests
 					using (FormHarness h = new FormHarness())
 					{
 						h.OpenFromCommandLine(game.FileName);
-						SaveFileDialog saveDialog = h.Get<SaveFileDialog>("saveFileDialog_0");
+						SaveFileDialog saveDialog = h.Get<SaveFileDialog>("saveGameDialog");
 						// The dialog's own question about replacing the file is left out.
 						saveDialog.OverwritePrompt = false;
 						for (int i = 0; i < 2; i++)
 						{
 							h.AnswerFile(save);
-							Click(h, "menuItem_3");
+							Click(h, "menuItemSave");
 						}
 						Assert.True(File.Exists(save + ".bak"));
 						Change(h);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(save);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Contains(SaveCurrent, h.Dialogs);
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
 						Assert.Equal("lamp", h.Get<ListBox>("lbRoomObjects").Items[0].ToString());
@@ -125,7 +125,7 @@ namespace Rags.Tests
 						// Unchanged since it was loaded: no question before the next load.
 						h.Dialogs.Clear();
 						h.AnswerFile(save);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.DoesNotContain(SaveCurrent, h.Dialogs);
 					}
 				});
@@ -167,12 +167,12 @@ namespace Rags.Tests
 					using (FormHarness h = new FormHarness())
 					{
 						// As the program starts, with no game: Restart does nothing. Each File entry has a letter of its own.
-						h.Set("game_0", null);
+						h.Set("loadedGame", null);
 						Click(h, "menuItemRestart");
 						Assert.Null(Game(h));
 						Assert.False(h.Form.IsDisposed);
 						List<char> letters = new List<char>();
-						foreach (MenuItem entry in h.Get<MenuItem>("_menuItem1").MenuItems)
+						foreach (MenuItem entry in h.Get<MenuItem>("menuItemFile").MenuItems)
 							if (entry.Text.Contains("&")) letters.Add(char.ToLower(entry.Text[entry.Text.IndexOf('&') + 1]));
 						Assert.Equal(letters.Count, new HashSet<char>(letters).Count);
 
@@ -183,7 +183,7 @@ namespace Rags.Tests
 						Change(h);
 						Click(h, "menuItemRestart");
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
-						Assert.Equal(game.FileName, h.Get<string>("string_2"));
+						Assert.Equal(game.FileName, h.Get<string>("strGameFilePath"));
 
 						Change(h);
 						h.Call("picPlayer_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 1, 1, 0));
@@ -196,7 +196,7 @@ namespace Rags.Tests
 						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
 						Click(h, "menuItemRestart");
 						AssertState(h, "Hall", GameObject.LocationType.InLocation, 5);
-						Assert.Equal(first.FileName, h.Get<string>("string_2"));
+						Assert.Equal(first.FileName, h.Get<string>("strGameFilePath"));
 					}
 				});
 			}
@@ -217,12 +217,12 @@ namespace Rags.Tests
 						h.OpenFromCommandLine(first.FileName);
 						Change(h);
 						h.AnswerFile(save);
-						Click(h, "menuItem_3");
+						Click(h, "menuItemSave");
 						h.OpenFromCommandLine(other.FileName);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(save);
 						h.Answer(DialogResult.Yes);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Contains("This save is associated with the game file " + first.FileName + ".  Would you like to load the save with the currently loaded game?", h.Dialogs);
 						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
 
@@ -233,9 +233,9 @@ namespace Rags.Tests
 						h.Answer(DialogResult.No);
 						h.Answer(DialogResult.OK);
 						h.AnswerFile(moved);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Contains("Can not find the RAGS game " + first.FileName + ".  Please update the game file's location.", h.Dialogs);
-						Assert.Equal(moved, h.Get<string>("string_2"));
+						Assert.Equal(moved, h.Get<string>("strGameFilePath"));
 						Assert.Same(Game(h), GameObject.TheGame);
 						AssertState(h, "Garden", GameObject.LocationType.InPlayer, 7);
 					}
@@ -257,30 +257,30 @@ namespace Rags.Tests
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(junk);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
-						Assert.False(h.Get<bool>("bool_5"));
+						Assert.False(h.Get<bool>("bBreakHere"));
 						// A game file of the other format picked as a save: it decrypts but is no save.
 						string rag = Path.Combine(FormHarness.Home, "picked.rag");
 						WriteEncrypted(h, rag);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(rag);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Equal("Sorry, this saved game is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
-						Assert.False(h.Get<bool>("bool_5"));
+						Assert.False(h.Get<bool>("bBreakHere"));
 
 						// A save whose own game file is no game: the load ends at the unreadable game's message.
 						string save = Path.Combine(FormHarness.Home, "lost.rsv"), lost = Path.Combine(FormHarness.Home, "lost.rag");
 						File.Copy(game.FileName, lost, true);
 						h.OpenFromCommandLine(lost);
 						h.AnswerFile(save);
-						Click(h, "menuItem_3");
+						Click(h, "menuItemSave");
 						File.WriteAllText(lost, "no longer a game");
 						h.OpenFromCommandLine(game.FileName);
 						h.Answer(DialogResult.No);
 						h.AnswerFile(save);
 						h.Answer(DialogResult.No);
-						Click(h, "_menuItem7");
+						Click(h, "menuItemLoadSaved");
 						Assert.Equal("Sorry, this RAGS game file is unreadable.", h.Dialogs[h.Dialogs.Count - 1]);
 
 						Directory.CreateDirectory(Path.GetDirectoryName(QuickSave));
@@ -305,15 +305,15 @@ namespace Rags.Tests
 					using (FormHarness h = new FormHarness())
 					{
 						h.OpenFromCommandLine(game.FileName);
-						Thread clock = h.Get<System.Collections.Generic.List<RagsThread>>("list_0")[0].TheThread;
+						Thread clock = h.Get<System.Collections.Generic.List<RagsThread>>("ragsThreads")[0].TheThread;
 						Assert.True(clock.IsAlive);
 						File.WriteAllBytes(media, TestGames.Png(1, 1));
 						h.Answer(DialogResult.Cancel);
-						Click(h, "_menuItem3");
+						Click(h, "menuItemExit");
 						Assert.Equal("Would you like to save your game before exiting?", h.Dialogs[h.Dialogs.Count - 1]);
 						Assert.True(h.Form.Visible);
 						h.Answer(DialogResult.No);
-						Click(h, "_menuItem3");
+						Click(h, "menuItemExit");
 						h.Pump(500, () => !clock.IsAlive);
 						Assert.False(h.Form.Visible);
 						Assert.False(clock.IsAlive);

@@ -94,7 +94,7 @@ namespace Rags.Tests
 			}
 		}
 
-		/// <summary>The program's group queries (method_32/method_33) recurse with a reader still open.</summary>
+		/// <summary>The program's group queries (IsInGroup/FillGroupMembers) recurse with a reader still open.</summary>
 		[Fact]
 		public void GroupQueriesRecurseWithReadersOpenOnTheGamesConnection()
 		{
@@ -109,12 +109,12 @@ namespace Rags.Tests
 				games.Load();
 				SqlCeConnection connection = Game.GetDBConnection();
 				Assert.Same(connection, Game.GetDBConnection());
-				object[] args = { new List<string>(), "Lights", Enum.Parse(typeof(frmMain).GetNestedType("Enum0", BindingFlags.NonPublic), "Item") };
+				object[] args = { new List<string>(), "Lights", Enum.Parse(typeof(frmMain).GetNestedType("GroupKind", BindingFlags.NonPublic), "Item") };
 				FormHarness.Run(() =>
 				{
 					using (FormHarness h = new FormHarness())
 					{
-						h.Call("method_33", args);
+						h.Call("FillGroupMembers", args);
 					}
 				});
 				Assert.Equal(new[] { "lamp", "oil lamp", "candle" }, (List<string>)args[0]);

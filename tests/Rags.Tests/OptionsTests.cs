@@ -41,23 +41,23 @@ namespace Rags.Tests
 					{
 						h.OpenFromCommandLine(game.FileName);
 						RichTextBox story = h.Get<RichTextBox>("rtMain");
-						MenuItem overrideFont = h.Get<MenuItem>("menuItem_14");
-						if (!overrideFont.Checked) Click(h, "menuItem_14_Click");
+						MenuItem overrideFont = h.Get<MenuItem>("menuItemOverrideFont");
+						if (!overrideFont.Checked) Click(h, "menuItemOverrideFont_Click");
 						h.Answer(f => { h.Get<FontDialog>("fontDialog1").Font = new Font("DejaVu Sans Mono", 14f); return DialogResult.OK; });
-						Click(h, "menuItem_13_Click");
+						Click(h, "menuItemFont_Click");
 						Assert.Equal("DejaVu Sans Mono", story.Font.Name);
 						Assert.Contains("DejaVu Sans Mono", (string)Registry.GetValue(Key, "GameFont", ""));
 
-						Click(h, "menuItem_14_Click");
+						Click(h, "menuItemOverrideFont_Click");
 						Assert.False(overrideFont.Checked);
 						Assert.Equal("false", Registry.GetValue(Key, "OverrideGameFont", ""));
-						Font gameFont = h.Get<RagsLib.Game>("game_0").GameFont;
+						Font gameFont = h.Get<RagsLib.Game>("loadedGame").GameFont;
 						Assert.Equal(gameFont, story.Font);
 						Assert.Equal(11f, story.Font.Size);
 						h.OpenFromCommandLine(game.FileName);
 						Assert.Equal(11f, story.Font.Size);
 
-						Click(h, "menuItem_14_Click");
+						Click(h, "menuItemOverrideFont_Click");
 						Assert.Equal("true", Registry.GetValue(Key, "OverrideGameFont", ""));
 						Assert.Equal(14f, story.Font.Size);
 						h.OpenFromCommandLine(game.FileName);
@@ -66,7 +66,7 @@ namespace Rags.Tests
 					}
 					using (FormHarness h = new FormHarness())
 					{
-						Assert.True(h.Get<MenuItem>("menuItem_14").Checked);
+						Assert.True(h.Get<MenuItem>("menuItemOverrideFont").Checked);
 					}
 				});
 			}
@@ -95,7 +95,7 @@ namespace Rags.Tests
 					Assert.Equal(distances, Splitters.Select(s => h.Get<SplitContainer>(s).SplitterDistance).ToArray());
 
 					h.Answer(DialogResult.OK);
-					Click(h, "menuItem_12_Click");
+					Click(h, "menuItemResetPositions_Click");
 					Assert.Contains("Window positions have been reset.  You will need to restart Rags for the changes to take effect.", h.Dialogs);
 					h.Form.Bounds = new Rectangle(60, 50, 800, 600);
 				}
@@ -118,7 +118,7 @@ namespace Rags.Tests
 					{
 						h.OpenFromCommandLine(game.FileName);
 						h.Call("frmMain_KeyDown", null, new KeyEventArgs(Keys.F8));
-						Form debug = h.Get<Form>("debugDataFrm_0");
+						Form debug = h.Get<Form>("debugDataForm");
 						Assert.True(debug.Visible);
 						DataGridView variables = (DataGridView)debug.Controls.Find("dgvVariables", true)[0];
 						Assert.Equal("score", variables[0, 0].Value);
@@ -127,10 +127,10 @@ namespace Rags.Tests
 						variables.BeginEdit(true);
 						variables.EditingControl.Text = "7";
 						variables.EndEdit();
-						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
+						Assert.Equal(7.0, h.Get<RagsLib.Game>("loadedGame").GetVariableByName("score").dNumType);
 						// A word for a number is refused and the stored number shown again.
 						Edit(variables, 0, "seven");
-						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
+						Assert.Equal(7.0, h.Get<RagsLib.Game>("loadedGame").GetVariableByName("score").dNumType);
 						Assert.Equal("7", variables[1, 0].Value);
 
 						DataGridView properties = (DataGridView)debug.Controls.Find("dgvCustProp", true)[0];
@@ -139,11 +139,11 @@ namespace Rags.Tests
 						properties.BeginEdit(true);
 						properties.EditingControl.Text = "empty";
 						properties.EndEdit();
-						Assert.Equal("empty", h.Get<RagsLib.Game>("game_0").GetObjectByName(TestGames.Lamp.ToString()).CustomProperties[0].Value);
+						Assert.Equal("empty", h.Get<RagsLib.Game>("loadedGame").GetObjectByName(TestGames.Lamp.ToString()).CustomProperties[0].Value);
 						// A value typed into the blank new row of either grid names nothing and changes nothing.
 						Edit(variables, variables.NewRowIndex, "8");
 						Edit(properties, properties.NewRowIndex, "full");
-						Assert.Equal(7.0, h.Get<RagsLib.Game>("game_0").GetVariableByName("score").dNumType);
+						Assert.Equal(7.0, h.Get<RagsLib.Game>("loadedGame").GetVariableByName("score").dNumType);
 
 						// Running an action writes it to the execution log.
 						ListBox objects = h.Get<ListBox>("lbRoomObjects");
@@ -158,12 +158,12 @@ namespace Rags.Tests
 
 						h.Call("frmMain_KeyDown", null, new KeyEventArgs(Keys.F9));
 						Assert.False(debug.Visible);
-						Click(h, "menuItem_17_Click");
+						Click(h, "menuItemDebugWindows_Click");
 						Assert.True(debug.Visible);
 						debug.Close();
-						Click(h, "menuItem_16_Click");
-						Assert.NotSame(debug, h.Get<Form>("debugDataFrm_0"));
-						Assert.True(h.Get<Form>("debugDataFrm_0").Visible);
+						Click(h, "menuItemDebugMain_Click");
+						Assert.NotSame(debug, h.Get<Form>("debugDataForm"));
+						Assert.True(h.Get<Form>("debugDataForm").Visible);
 					}
 				});
 			}
@@ -179,8 +179,8 @@ namespace Rags.Tests
 					using (FormHarness h = new FormHarness())
 					{
 						h.OpenFromCommandLine(game.FileName);
-						Click(h, "menuItem_16_Click");
-						Form debug = h.Get<Form>("debugDataFrm_0");
+						Click(h, "menuItemDebugMain_Click");
+						Form debug = h.Get<Form>("debugDataForm");
 						debug.Bounds = new Rectangle(500, 150, 400, 300);
 						h.Pump(100);
 						debug.Close();
@@ -229,7 +229,7 @@ namespace Rags.Tests
 							f.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
 							return f.DialogResult;
 						});
-						Click(h, "menuItem_10_Click");
+						Click(h, "menuItemTranscript_Click");
 						RichTextBox saved = new RichTextBox();
 						saved.LoadFile(transcript);
 						Assert.Contains("You wake up in a hall.", saved.Text);
@@ -251,9 +251,9 @@ namespace Rags.Tests
 						string shown = "";
 						for (int i = 0; i < 3; i++) h.Answer(f => { shown += Texts(f); return DialogResult.OK; });
 						h.OpenFromCommandLine(game.FileName);
-						Click(h, "menuItem_15_Click");
-						Click(h, "menuItem_6_Click");
-						Click(h, "menuItem_11_Click");
+						Click(h, "menuItemGameInfo_Click");
+						Click(h, "menuItemAbout_Click");
+						Click(h, "menuItemQuickHelp_Click");
 						Assert.Equal(new[] { "GameInfoFrm:Game Information", "AboutBox:About", "QuickHelp:Quick help" }, h.Dialogs);
 						Assert.Contains("Author: Tester", shown);
 						Assert.Contains("Version: 1.2", shown);

@@ -97,15 +97,15 @@ namespace Rags.Tests
 					// The garden's picture is a video: the players take the picture boxes' places.
 					h.Call("pbN_Click", null, EventArgs.Empty);
 					Assert.False(Box(h, "pbMainPic").Visible);
-					Assert.True(Player(h, "axWindowsMediaPlayer1").Visible);
-					Assert.Equal(Media("film.avi"), Player(h, "axWindowsMediaPlayer1").URL);
+					Assert.True(Player(h, "axMainPicture").Visible);
+					Assert.Equal(Media("film.avi"), Player(h, "axMainPicture").URL);
 					Assert.False(Box(h, "pbRoomThumb").Visible);
 					Assert.Equal(Media("film.avi"), Player(h, "axRoomThumb").URL);
 					Assert.Null(Box(h, "pbMainPic").Image);
 
 					h.Call("pbS_Click", null, EventArgs.Empty);
 					Assert.True(Box(h, "pbMainPic").Visible);
-					Assert.False(Player(h, "axWindowsMediaPlayer1").Visible);
+					Assert.False(Player(h, "axMainPicture").Visible);
 					Assert.True(Box(h, "pbRoomThumb").Visible);
 					Assert.False(Player(h, "axRoomThumb").Visible);
 					Assert.Equal(Color.Red.ToArgb(), Centre(h));
@@ -132,10 +132,10 @@ namespace Rags.Tests
 				{
 					Run(h, "video");
 					Assert.False(Box(h, "pbMainPic").Visible);
-					Assert.Equal(Media("film.avi"), Player(h, "axWindowsMediaPlayer1").URL);
+					Assert.Equal(Media("film.avi"), Player(h, "axMainPicture").URL);
 					Run(h, "picture");
 					Assert.True(Box(h, "pbMainPic").Visible);
-					Assert.False(Player(h, "axWindowsMediaPlayer1").Visible);
+					Assert.False(Player(h, "axMainPicture").Visible);
 					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
 					Assert.Null(Box(h, "pbMainPic").Image);
 					Run(h, "room");
@@ -152,10 +152,10 @@ namespace Rags.Tests
 					Assert.False(Player(h, "axPlayerPortrait").Visible);
 					Assert.Equal(Media("film.avi"), Player(h, "axPlayerPortrait").URL);
 					Assert.Equal("bob.png", TagName(h, "picPlayer"));
-					Assert.Equal("bob.png", game_0().ThePlayer.PlayerPortrait);
+					Assert.Equal("bob.png", loadedGame().ThePlayer.PlayerPortrait);
 					Run(h, "hat");
 					Assert.Null(Box(h, "picPlayer").Image);
-					Assert.Equal("", game_0().ThePlayer.PlayerLayeredImage);
+					Assert.Equal("", loadedGame().ThePlayer.PlayerLayeredImage);
 				});
 			}
 		}
@@ -171,7 +171,7 @@ namespace Rags.Tests
 				AddAction(game, "clear", "CT_ClearLayeredPictures", "hall.png", "", "");
 				Play(game, h =>
 				{
-					GamePicture hall = game_0().GetGamePictureByName("hall.png");
+					GamePicture hall = loadedGame().GetGamePictureByName("hall.png");
 					Run(h, "add");
 					Assert.Equal(new[] { "hat.png", "bob.png" }, hall.LayeredImages);
 					Assert.Equal(Color.Yellow.ToArgb(), Centre(h));
@@ -207,15 +207,15 @@ namespace Rags.Tests
 					Panel compass = h.Get<Panel>("panel1"), upDown = h.Get<Panel>("panel2");
 					Image defaultCompass = compass.BackgroundImage;
 					Run(h, "set");
-					Assert.Same(game_0().GetPictureByName("bob.png"), compass.BackgroundImage);
-					Assert.Same(game_0().GetPictureByName("hat.png"), upDown.BackgroundImage);
+					Assert.Same(loadedGame().GetPictureByName("bob.png"), compass.BackgroundImage);
+					Assert.Same(loadedGame().GetPictureByName("hat.png"), upDown.BackgroundImage);
 					Run(h, "video");
-					Assert.Same(game_0().GetPictureByName("bob.png"), compass.BackgroundImage);
-					Assert.Same(game_0().GetPictureByName("hat.png"), upDown.BackgroundImage);
+					Assert.Same(loadedGame().GetPictureByName("bob.png"), compass.BackgroundImage);
+					Assert.Same(loadedGame().GetPictureByName("hat.png"), upDown.BackgroundImage);
 					Run(h, "default");
-					Assert.NotSame(game_0().GetPictureByName("bob.png"), compass.BackgroundImage);
+					Assert.NotSame(loadedGame().GetPictureByName("bob.png"), compass.BackgroundImage);
 					Assert.Equal(defaultCompass.Size, compass.BackgroundImage.Size);
-					Assert.NotSame(game_0().GetPictureByName("hat.png"), upDown.BackgroundImage);
+					Assert.NotSame(loadedGame().GetPictureByName("hat.png"), upDown.BackgroundImage);
 				});
 			}
 		}
@@ -288,13 +288,13 @@ namespace Rags.Tests
 				Play(game, h =>
 				{
 					Run(h, "bob");
-					Assert.Equal("hat.png", game_0().GetCharacterByName("Bob").CharPortrait);
+					Assert.Equal("hat.png", loadedGame().GetCharacterByName("Bob").CharPortrait);
 					Assert.Equal(Color.Red.ToArgb(), Centre(h));
 					// The current room's picture shows at once (the thumbnail's at the next refresh), another room's there.
 					Run(h, "room");
 					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
-					Assert.Same(game_0().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
-					Assert.Same(game_0().GetPictureByName("layer.png"), Box(h, "pbMainPic").Image);
+					Assert.Same(loadedGame().GetPictureByName("bob.png"), Box(h, "pbMainPic").BackgroundImage);
+					Assert.Same(loadedGame().GetPictureByName("layer.png"), Box(h, "pbMainPic").Image);
 					Assert.Equal("hall.png", TagName(h, "pbRoomThumb"));
 					h.Call("pbN_Click", null, EventArgs.Empty);
 					Assert.True(Box(h, "pbMainPic").Visible);
@@ -303,8 +303,8 @@ namespace Rags.Tests
 					Assert.Equal("bob.png", TagName(h, "pbMainPic"));
 					Assert.Equal("bob.png", TagName(h, "pbRoomThumb"));
 					Run(h, "layer");
-					Assert.Same(game_0().GetPictureByName("hat.png"), Box(h, "pbMainPic").Image);
-					Assert.Same(game_0().GetPictureByName("hat.png"), Box(h, "pbRoomThumb").Image);
+					Assert.Same(loadedGame().GetPictureByName("hat.png"), Box(h, "pbMainPic").Image);
+					Assert.Same(loadedGame().GetPictureByName("hat.png"), Box(h, "pbRoomThumb").Image);
 					Assert.Equal(Color.Red.ToArgb(), Centre(h));
 					Run(h, "none");
 					Assert.Null(Box(h, "pbMainPic").Image);
@@ -334,11 +334,11 @@ namespace Rags.Tests
 					main.DrawToBitmap(bitmap, new Rectangle(0, 0, main.Width, main.Height));
 					drawn = bitmap.GetPixel(main.Width - 14, main.Height - 9).ToArgb();
 				}
-				for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+				for (int y = 1; y < main.Height && h.Get<object>("selectedEnhancedChoice") == null; y += 2)
 				{
 					Cursor.Position = main.PointToScreen(new Point(main.Width / 2, y));
 					h.Call("pbMainPic_Click", main, EventArgs.Empty);
-					if (h.Get<object>("object_0") != null && h.Get<object>("object_0").ToString() != choice) h.Set("object_0", null);
+					if (h.Get<object>("selectedEnhancedChoice") != null && h.Get<object>("selectedEnhancedChoice").ToString() != choice) h.Set("selectedEnhancedChoice", null);
 				}
 			};
 			clicker.Start();
@@ -379,7 +379,7 @@ namespace Rags.Tests
 					// Cancel drops the rest of the action.
 					Choose(h, "score", "Cancel");
 					Assert.EndsWith("Player - score", h.Story.TrimEnd());
-					Assert.Equal(4, game_0().GetVariableByName("score").dNumType);
+					Assert.Equal(4, loadedGame().GetVariableByName("score").dNumType);
 					// A room without a picture: the choices are drawn on an empty picture made for them.
 					h.Call("pbN_Click", null, EventArgs.Empty);
 					Assert.Equal("Please make a selection:,3,4,Cancel|", Choose(h, "score", "3"));
@@ -388,6 +388,6 @@ namespace Rags.Tests
 			}
 		}
 
-		private static Game game_0() { return (Game)typeof(frmMain).GetField("game_0", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
+		private static Game loadedGame() { return (Game)typeof(frmMain).GetField("loadedGame", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
 	}
 }

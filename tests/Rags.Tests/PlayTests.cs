@@ -19,7 +19,7 @@ namespace Rags.Tests
 			return action;
 		}
 
-		private static Game G(FormHarness h) { return h.Get<Game>("game_0"); }
+		private static Game G(FormHarness h) { return h.Get<Game>("loadedGame"); }
 
 		private static void Play(TestGames game, Action<FormHarness> body)
 		{
@@ -67,7 +67,7 @@ namespace Rags.Tests
 					Assert.Equal("The garden", h.Get<Label>("lblCurrentRoom").Text);
 					Assert.True(h.Get<PictureBox>("pbS").Visible);
 					Assert.False(h.Get<PictureBox>("pbN").Visible);
-					Assert.Equal("Hall", h.Get<ToolTip>("toolTip_0").GetToolTip(h.Get<PictureBox>("pbS")));
+					Assert.Equal("Hall", h.Get<ToolTip>("exitToolTip").GetToolTip(h.Get<PictureBox>("pbS")));
 					Assert.Equal("Bob", h.Get<ListBox>("lbCharacters").Items[0].ToString());
 					Assert.Equal(1, G(h).TurnCount);
 					Assert.Equal(ticks + 1, ((RagsLib.Timer)G(h).TimerList[0]).TurnNumber);
@@ -156,7 +156,7 @@ namespace Rags.Tests
 					Assert.Contains("lamp - Examine\nThe lamp glows.\nIt lights the hall.\nYou look at the lamp.", story);
 					Assert.Equal(4, G(h).TurnCount);
 					// The score is 3 now: the condition fails, its fail command runs and then the action's fail list (empty).
-					h.Get<Game>("game_0").GetVariableByName("score").dNumType = 3;
+					h.Get<Game>("loadedGame").GetVariableByName("score").dNumType = 3;
 					Menu(h, "lbRoomObjects", 0, true).Items[0].PerformClick();
 					Assert.EndsWith("lamp - Examine\nThe lamp is dark.\n", h.Story.Replace("\r\n", "\n"));
 				});
@@ -186,7 +186,7 @@ namespace Rags.Tests
 				game.Execute("update Actions set OwnerName = (select UniqueIdentifier from Items where Name = OwnerName) where OwnerName in ('key', 'coin')");
 				Play(game, h =>
 				{
-					Assert.True(h.Get<PictureBox>("pictureBox1").Visible);
+					Assert.True(h.Get<PictureBox>("roomActionsIcon").Visible);
 					MouseEventArgs right = new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0), twice = new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0);
 					AxWMPLib._WMPOCXEvents_MouseDownEvent media = new AxWMPLib._WMPOCXEvents_MouseDownEvent(2, 5, 5);
 					Menu(h, "lbInventory", 0).Items[0].PerformClick();
@@ -241,7 +241,7 @@ namespace Rags.Tests
 					Assert.Equal("Bob,|lamp,Bob,coin,|", rows);
 					Assert.Contains("Player - Call\nBob\nYou called Bob.", h.Story.Replace("\r\n", "\n"));
 					Assert.Contains("Player - Use\ncoin\nYou used coin.", h.Story.Replace("\r\n", "\n"));
-					Assert.True(h.Get<PictureBox>("pictureBox2").Visible);
+					Assert.True(h.Get<PictureBox>("playerActionsIcon").Visible);
 					h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "hello"; return DialogResult.OK; });
 					PlayerMenu(h).Items[0].PerformClick();
 					h.Answer(f => { AdditionalInputFrm a = (AdditionalInputFrm)f; title = a.lblTitle.Text; a.dgvItems.Rows[1].Selected = true; return DialogResult.OK; });
@@ -296,7 +296,7 @@ namespace Rags.Tests
 							if (h.Get<SplitContainer>("scStatusBar").Enabled) return;
 							clicker.Stop();
 							choices += string.Join(",", ((GamePicture)main.Tag).Choices) + "|";
-							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+							for (int y = 1; y < main.Height && h.Get<object>("selectedEnhancedChoice") == null; y += 2)
 							{
 								Cursor.Position = main.PointToScreen(new Point(main.Width / 2, item == 2 ? main.Height - y : y));
 								h.Call("pbMainPic_Click", main, EventArgs.Empty);
@@ -339,17 +339,17 @@ namespace Rags.Tests
 						{
 							// Where the first choice is drawn, found by the picture's own click handler.
 							Point at = Point.Empty;
-							for (int y = 1; y < main.Height && h.Get<object>("object_0") == null; y += 2)
+							for (int y = 1; y < main.Height && h.Get<object>("selectedEnhancedChoice") == null; y += 2)
 							{
 								Cursor.Position = at = main.PointToScreen(new Point(main.Width / 2, y));
 								h.Call("pbMainPic_Click", main, EventArgs.Empty);
 							}
-							h.Set("object_0", null);
+							h.Set("selectedEnhancedChoice", null);
 							FormHarness.Xdotool("mousemove " + at.X + " " + at.Y + " click 1");
 							clicked = DateTime.Now;
 						}
 						else if (DateTime.Now - clicked > TimeSpan.FromSeconds(5))
-							h.Set("object_0", "Cancel"); // the click was lost: end the wait
+							h.Set("selectedEnhancedChoice", "Cancel"); // the click was lost: end the wait
 					};
 					clicker.Start();
 					Rectangle item = menu.Items[0].Bounds;

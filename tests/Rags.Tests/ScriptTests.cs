@@ -59,13 +59,13 @@ namespace Rags.Tests
 			finally { g.Dispose(); }
 		}
 
-		private static Game Game(FormHarness h) { return h.Get<Game>("game_0"); }
+		private static Game Game(FormHarness h) { return h.Get<Game>("loadedGame"); }
 
 		private static void Run(FormHarness h, string name = "Go")
 		{
 			h.Get<RichTextBox>("rtMain").Clear();
 			object[] args = { Game(h).ThePlayer.GetActionByName(name), null };
-			h.Call("method_36", args);
+			h.Call("RunAction", args);
 			h.Pump(50);
 		}
 
@@ -266,7 +266,7 @@ namespace Rags.Tests
 			List<RagsThread> threads = null;
 			Play(h =>
 			{
-				threads = new List<RagsThread>(h.Get<List<RagsThread>>("list_0"));
+				threads = new List<RagsThread>(h.Get<List<RagsThread>>("ragsThreads"));
 				Assert.Equal("live", Assert.Single(threads).CurTimer.Name);
 				h.Pump(2500, () => Var(h, "score").dNumType >= 7);
 				Assert.Equal(new[] { "7" }, Labels(h));
@@ -520,7 +520,7 @@ namespace Rags.Tests
 				GameObject lamp = game.GetObjectByNameOld("lamp");
 				h.Get<RichTextBox>("rtMain").Clear();
 				object[] args = { lamp.GetActionByName("Use"), lamp };
-				h.Call("method_36", args);
+				h.Call("RunAction", args);
 				h.Pump(50);
 				Assert.Equal("+mine|+in|<coin>|+in|<lamp>|+bob|<lamp>|||You can see a lamp|Bob is here.|+all|<box>|+all|<chest>|+all|<coin>|+all|<lamp>|A long hall.|", Out(h));
 				GameObject coin = game.GetObjectByNameOld("coin");
@@ -530,7 +530,7 @@ namespace Rags.Tests
 				Exit south = exit("South"), east = exit("East");
 				Assert.Equal(new object[] { "", false, TestGames.Hall.ToString(), true }, new object[] { south.DestinationRoom, south.bActive, east.DestinationRoom, east.bActive });
 				Assert.Equal(new[] { false, true }, new[] { h.Get<PictureBox>("pbS").Visible, h.Get<PictureBox>("pbE").Visible });
-				Assert.Equal("Hall", h.Get<ToolTip>("toolTip_0").GetToolTip(h.Get<PictureBox>("pbE")));
+				Assert.Equal("Hall", h.Get<ToolTip>("exitToolTip").GetToolTip(h.Get<PictureBox>("pbE")));
 				Assert.Equal("hall.png", ((GamePicture)h.Get<PictureBox>("pbMainPic").Tag).TheName);
 				Assert.Contains("Old Bob", h.Get<ListBox>("lbCharacters").Items[0].ToString());
 				Assert.Equal(new[] { false, false, false }, new[] { game.RoomList[0].GetActionByName("Look-up").bActive,

@@ -130,17 +130,17 @@ namespace Rags.Tests
 					h.Answer(DialogResult.No); // Yes would start a browser on the download page
 					h.Pump(5000, () => h.Dialogs.Count > 0);
 					Assert.Contains("newer version", Assert.Single(h.Dialogs));
-					h.Call("menuItem_8_Click", null, EventArgs.Empty);
-					Assert.False(h.Get<MenuItem>("menuItem_8").Checked);
+					h.Call("menuItemCheckUpdates_Click", null, EventArgs.Empty);
+					Assert.False(h.Get<MenuItem>("menuItemCheckUpdates").Checked);
 					Assert.Equal("false", Registry.GetValue(Key, "CheckForUpdates", null));
 				}
 				using (FormHarness h = new FormHarness())
 				{
 					h.Pump(2500);
 					Assert.Empty(h.Dialogs);
-					Assert.False(h.Get<MenuItem>("menuItem_8").Checked);
-					h.Call("menuItem_8_Click", null, EventArgs.Empty);
-					Assert.True(h.Get<MenuItem>("menuItem_8").Checked);
+					Assert.False(h.Get<MenuItem>("menuItemCheckUpdates").Checked);
+					h.Call("menuItemCheckUpdates_Click", null, EventArgs.Empty);
+					Assert.True(h.Get<MenuItem>("menuItemCheckUpdates").Checked);
 					Assert.Equal("true", Registry.GetValue(Key, "CheckForUpdates", null));
 				}
 			});
@@ -183,7 +183,7 @@ namespace Rags.Tests
 						left = grid.Rows.Count;
 						return DialogResult.OK;
 					});
-					h.Call("m_playerMnuShareRichness_Click", null, EventArgs.Empty);
+					h.Call("menuItemShare_Click", null, EventArgs.Empty);
 					Assert.Equal("Cave|nick", listed);
 					Assert.Equal(0, left);
 					Assert.Empty(new CheckUpdates().GetShareDataSummary());
