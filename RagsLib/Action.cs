@@ -13,8 +13,7 @@ namespace RagsLib
 	public class Action
 	{
 		/// <summary>
-		/// What extra input the action asks for before it runs. Different parts of the program
-		/// spell the same kind differently; the later names are aliases of the first ones.
+		/// What extra input the action asks for before it runs.
 		/// </summary>
 		public enum ActionInputType
 		{
@@ -32,19 +31,7 @@ namespace RagsLib
 			/// <summary>A visible object or a character.</summary>
 			VisibleObjectInventory,
 			/// <summary>A command typed by the player (compared by the CommandIs condition).</summary>
-			PlayerCommand,
-
-			NONE = None,
-			TEXT = Text,
-			TextInput = Text,
-			CUSTOM = CustomChoice,
-			INVENTORY = Inventory,
-			ITEM = VisibleObject,
-			RoomObjects = VisibleObject,
-			CHARACTERS = VisibleCharacter,
-			Characters = VisibleCharacter,
-			BOTH = VisibleObjectInventory,
-			RoomAndInventory = VisibleObjectInventory
+			PlayerCommand
 		}
 
 		public string name = "";

@@ -20,8 +20,7 @@ namespace RagsLib
 	{
 		/// <summary>
 		/// What a check tests. The ten loop kinds (LoopWhile, Foreach...Do) run their condition's
-		/// PassCommands themselves; two parts of the program name those ten by other spellings,
-		/// declared at the end as aliases of them.
+		/// PassCommands themselves.
 		/// </summary>
 		public enum ConditionType
 		{
@@ -61,31 +60,7 @@ namespace RagsLib
 			ForeachObjectInCharDo,
 			ForeachObjectInPlayerDo,
 			ForeachObjectInRoomDo,
-			ForeachObjectDo,
-
-			// Spellings of the loop kinds used by RunCommand (frmMain.5.cs).
-			TIMER_PROPERTY_VALUE_EQUALS = LoopWhile,
-			TIMER_PROPERTY_VALUE_STARTS_WITH = ForeachRoomDo,
-			TIMER_PROPERTY_VALUE_ENDS_WITH = ForeachRoomInRoomExitsDo,
-			TIMER_PROPERTY_VALUE_CONTAINS = ForeachCharDo,
-			VARIABLE_PROPERTY_VALUE_EQUALS = ForeachObjectInGroupDo,
-			VARIABLE_PROPERTY_VALUE_STARTS_WITH = ForeachObjectInContainerDo,
-			VARIABLE_PROPERTY_VALUE_ENDS_WITH = ForeachObjectInCharDo,
-			VARIABLE_PROPERTY_VALUE_CONTAINS = ForeachObjectInPlayerDo,
-			SCRIPT_TRUE = ForeachObjectInRoomDo,
-			SCRIPT_FALSE = ForeachObjectDo,
-
-			// Spellings of the loop kinds used by the action runner (frmMain.8.cs).
-			DominantButton = LoopWhile,
-			DoneOnce = ForeachRoomDo,
-			DisplayTimeIs = ForeachRoomInRoomExitsDo,
-			Inventory = ForeachCharDo,
-			IsAtLocation = ForeachObjectInGroupDo,
-			ScreenTimeIs = ForeachObjectInContainerDo,
-			IsStartRoom = ForeachObjectInCharDo,
-			HasProperty = ForeachObjectInPlayerDo,
-			ActionEnabled = ForeachObjectInRoomDo,
-			DaysHaveElapsed = ForeachObjectDo
+			ForeachObjectDo
 		}
 
 		public string conditionname = "";

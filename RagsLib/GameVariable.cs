@@ -15,14 +15,8 @@ namespace RagsLib
 	public class GameVariable
 	{
 		/// <summary>
-		/// The kind of value. Parts of the program spell the kinds differently; the aliases map
-		/// every spelling onto one of the seven kinds:
-		/// number DOUBLE (Number, Int, NumberCollectionArray); number array DOUBLE_ARRAY (Array,
-		/// Array_Int, NumberArray, vtInt); string STRING (String, CollectionArray); string array
-		/// STRING_ARRAY (StringArray, Array_String, vtString); date DATETIME (DateTimeTime, Date);
-		/// date array DATETIME_ARRAY (DateTime, Array_Date, vtDateTime); DateTimeNow.
-		/// The vt* names pick the element type when an array is filled from a script result, so
-		/// they stand for the array kinds.
+		/// The kind of value: a number, a string or a date, an array of one of them, or
+		/// DateTimeNow.
 		/// </summary>
 		public enum VarType
 		{
@@ -33,25 +27,7 @@ namespace RagsLib
 			DATETIME,
 			DATETIME_ARRAY,
 			/// <summary>A date that stands for "now"; the debug window lists no row for it.</summary>
-			DateTimeNow,
-
-			Number = DOUBLE,
-			Int = DOUBLE,
-			NumberCollectionArray = DOUBLE,
-			Array = DOUBLE_ARRAY,
-			Array_Int = DOUBLE_ARRAY,
-			NumberArray = DOUBLE_ARRAY,
-			vtInt = DOUBLE_ARRAY,
-			String = STRING,
-			CollectionArray = STRING,
-			StringArray = STRING_ARRAY,
-			Array_String = STRING_ARRAY,
-			vtString = STRING_ARRAY,
-			DateTimeTime = DATETIME,
-			Date = DATETIME,
-			DateTime = DATETIME_ARRAY,
-			Array_Date = DATETIME_ARRAY,
-			vtDateTime = DATETIME_ARRAY
+			DateTimeNow
 		}
 
 		public string varname = "";

@@ -61,7 +61,7 @@ namespace Rags
 					string strRow = String.Empty;
 					switch (gv.vartype)
 					{
-						case GameVariable.VarType.Array:
+						case GameVariable.VarType.DOUBLE_ARRAY:
 							for (int i = 0; i < gv.VarArray.Count; i++)
 							{
 								// An element that is itself an ArrayList produces one row per
@@ -88,7 +88,7 @@ namespace Rags
 								}
 							}
 							break;
-						case GameVariable.VarType.StringArray:
+						case GameVariable.VarType.STRING_ARRAY:
 							for (int i = 0; i < gv.VarArray.Count; i++)
 							{
 								ArrayList AL = gv.VarArray[i] as ArrayList;
@@ -111,7 +111,7 @@ namespace Rags
 							}
 							break;
 
-						case GameVariable.VarType.DateTime:
+						case GameVariable.VarType.DATETIME_ARRAY:
 							for (int i = 0; i < gv.VarArray.Count; i++)
 							{
 								ArrayList AL = gv.VarArray[i] as ArrayList;
@@ -142,16 +142,16 @@ namespace Rags
 						case GameVariable.VarType.DateTimeNow:
 							break;
 
-						case GameVariable.VarType.DateTimeTime:
+						case GameVariable.VarType.DATETIME:
 							strRow = gv.dtDateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI);
 							dgvVariables.Rows.Add(new string[2] { gv.varname, strRow });
 							break;
 
-						case GameVariable.VarType.Number:
+						case GameVariable.VarType.DOUBLE:
 							strRow = gv.dNumType.ToString();
 							dgvVariables.Rows.Add(new string[2] { gv.varname, strRow });
 							break;
-						case GameVariable.VarType.String:
+						case GameVariable.VarType.STRING:
 							strRow = gv.sString;
 							dgvVariables.Rows.Add(new string[2] { gv.varname, strRow });
 							break;
@@ -243,7 +243,7 @@ namespace Rags
 			// unchanged.
 			switch (gv.vartype)
 			{
-				case GameVariable.VarType.DateTimeTime:
+				case GameVariable.VarType.DATETIME:
 					// Parsed with the current culture. Text it cannot parse is refused and the
 					// stored date is shown again.
 					DateTime dt;
@@ -253,11 +253,11 @@ namespace Rags
 						dgvVariables[e.ColumnIndex, e.RowIndex].Value = gv.dtDateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI);
 					break;
 
-				case GameVariable.VarType.String:
+				case GameVariable.VarType.STRING:
 					gv.sString = dgvVariables[e.ColumnIndex, e.RowIndex].Value.ToString();
 					break;
 
-				case GameVariable.VarType.Number:
+				case GameVariable.VarType.DOUBLE:
 					// Text that is no number is refused and the stored number is shown again.
 					double d;
 					if (double.TryParse(Convert.ToString(dgvVariables[e.ColumnIndex, e.RowIndex].Value), out d))

@@ -96,7 +96,7 @@ namespace Rags
                             foreach (GameObject g in loadedGame.ObjectList)
                             {
 
-                                if ((g.locationtype == GameObject.LocationType.OwnedByHasBeen) && (g.locationname == c.Charname) && (g.bVisible))
+                                if ((g.locationtype == GameObject.LocationType.InCharacter) && (g.locationname == c.Charname) && (g.bVisible))
                                 {
                                     // Important items go to the very top, ahead of every
                                     // character. Other items follow right after their owner.

@@ -382,7 +382,7 @@ namespace Rags
                             object value;
                             switch (variable.vartype)
                             {
-                                case GameVariable.VarType.vtInt:
+                                case GameVariable.VarType.DOUBLE_ARRAY:
                                     try
                                     {
                                         value = System.Convert.ToDouble(arrayObject[i].ToString());
@@ -394,10 +394,10 @@ namespace Rags
                                         value = -1;
                                     }
                                     break;
-                                case GameVariable.VarType.vtString:
+                                case GameVariable.VarType.STRING_ARRAY:
                                     value = arrayObject[i].ToString();
                                     break;
-                                case GameVariable.VarType.vtDateTime:
+                                case GameVariable.VarType.DATETIME_ARRAY:
                                     try
                                     {
                                         value = System.Convert.ToDateTime(arrayObject[i].ToString());

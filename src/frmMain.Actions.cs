@@ -118,8 +118,8 @@ namespace Rags
 				string text = loadedGame.PerformTextReplacements(rightExpression, null, "");
 				switch (gameVariable.vartype)
 				{
-					case GameVariable.VarType.Date:
-					case GameVariable.VarType.Array_Date:
+					case GameVariable.VarType.DATETIME:
+					case GameVariable.VarType.DATETIME_ARRAY:
 						DateTime dateTime = gameVariable.dtDateTime;
 						if (num2 != -1)
 						{
@@ -201,8 +201,8 @@ namespace Rags
 							}
 						}
 						break;
-					case GameVariable.VarType.Int:
-					case GameVariable.VarType.Array_Int:
+					case GameVariable.VarType.DOUBLE:
+					case GameVariable.VarType.DOUBLE_ARRAY:
 						double number = gameVariable.dNumType;
 						if (num2 != -1)
 						{
@@ -244,8 +244,8 @@ namespace Rags
 							}
 						}
 						break;
-					case GameVariable.VarType.String:
-					case GameVariable.VarType.Array_String:
+					case GameVariable.VarType.STRING:
+					case GameVariable.VarType.STRING_ARRAY:
 						string value = gameVariable.sString;
 						if (num2 != -1)
 						{
@@ -369,7 +369,7 @@ namespace Rags
 							additionalInputFrm.lblTitle.Text = loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "");
 						}
 					}
-					else if (action.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && action.InputType != Action.ActionInputType.TextInput)
+					else if (action.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && action.InputType != Action.ActionInputType.Text)
 					{
 						flag = true;
 						GamePicture gamePicture1 = this.pbMainPic.Tag as GamePicture;
@@ -460,10 +460,10 @@ namespace Rags
 					switch (action.InputType)
 					{
 					case Action.ActionInputType.Inventory:
-					case Action.ActionInputType.RoomObjects:
-					case Action.ActionInputType.RoomAndInventory:
+					case Action.ActionInputType.VisibleObject:
+					case Action.ActionInputType.VisibleObjectInventory:
 					case Action.ActionInputType.CustomChoice:
-					case Action.ActionInputType.Characters:
+					case Action.ActionInputType.VisibleCharacter:
 						if (flag)
 						{
 							GameObject gameObject3 = this.selectedEnhancedChoice as GameObject;
@@ -502,7 +502,7 @@ namespace Rags
 							}
 						}
 						break;
-					case Action.ActionInputType.TextInput:
+					case Action.ActionInputType.Text:
 						inputText = additionalInputFrm.txtInput.Text;
 						break;
 					}
@@ -534,7 +534,7 @@ namespace Rags
 						if (condition.Checks.Count == 1)
 						{
 							Condition.ConditionType condType = ((Check)condition.Checks[0]).CondType;
-							if (condType == Condition.ConditionType.DominantButton || condType == Condition.ConditionType.DoneOnce || condType == Condition.ConditionType.DisplayTimeIs || condType == Condition.ConditionType.Inventory || condType == Condition.ConditionType.IsAtLocation || condType == Condition.ConditionType.ScreenTimeIs || condType == Condition.ConditionType.IsStartRoom || condType == Condition.ConditionType.HasProperty || condType == Condition.ConditionType.ActionEnabled || condType == Condition.ConditionType.DaysHaveElapsed)
+							if (condType == Condition.ConditionType.LoopWhile || condType == Condition.ConditionType.ForeachRoomDo || condType == Condition.ConditionType.ForeachRoomInRoomExitsDo || condType == Condition.ConditionType.ForeachCharDo || condType == Condition.ConditionType.ForeachObjectInGroupDo || condType == Condition.ConditionType.ForeachObjectInContainerDo || condType == Condition.ConditionType.ForeachObjectInCharDo || condType == Condition.ConditionType.ForeachObjectInPlayerDo || condType == Condition.ConditionType.ForeachObjectInRoomDo || condType == Condition.ConditionType.ForeachObjectDo)
 							{
 								continue;
 							}
@@ -753,7 +753,7 @@ namespace Rags
 		{
 			foreach (GameObject gameObject2 in loadedGame.ObjectList)
 			{
-				if (gameObject2.locationtype == GameObject.LocationType.IsInRoom)
+				if (gameObject2.locationtype == GameObject.LocationType.InLocation)
 				{
 					try
 					{

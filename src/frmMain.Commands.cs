@@ -233,16 +233,16 @@ namespace Rags
 						{
 							switch(((Check)tmpCondition.Checks[0]).CondType)
 							{
-								case Condition.ConditionType.TIMER_PROPERTY_VALUE_EQUALS:
-								case Condition.ConditionType.TIMER_PROPERTY_VALUE_STARTS_WITH:
-								case Condition.ConditionType.TIMER_PROPERTY_VALUE_ENDS_WITH:
-								case Condition.ConditionType.TIMER_PROPERTY_VALUE_CONTAINS:
-								case Condition.ConditionType.VARIABLE_PROPERTY_VALUE_EQUALS:
-								case Condition.ConditionType.VARIABLE_PROPERTY_VALUE_STARTS_WITH:
-								case Condition.ConditionType.VARIABLE_PROPERTY_VALUE_ENDS_WITH:
-								case Condition.ConditionType.VARIABLE_PROPERTY_VALUE_CONTAINS:
-								case Condition.ConditionType.SCRIPT_TRUE:
-								case Condition.ConditionType.SCRIPT_FALSE:
+								case Condition.ConditionType.LoopWhile:
+								case Condition.ConditionType.ForeachRoomDo:
+								case Condition.ConditionType.ForeachRoomInRoomExitsDo:
+								case Condition.ConditionType.ForeachCharDo:
+								case Condition.ConditionType.ForeachObjectInGroupDo:
+								case Condition.ConditionType.ForeachObjectInContainerDo:
+								case Condition.ConditionType.ForeachObjectInCharDo:
+								case Condition.ConditionType.ForeachObjectInPlayerDo:
+								case Condition.ConditionType.ForeachObjectInRoomDo:
+								case Condition.ConditionType.ForeachObjectDo:
 									bSkipPass = true;
 									break;
 							}
@@ -733,7 +733,7 @@ namespace Rags
 											// the type is enough.
 											if((tmpObj1.bWorn) && (tmpObj1.locationtype == tmpLoc))
 											{
-												if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+												if(tmpLoc == GameObject.LocationType.InCharacter)
 												{
 													if(tmpLocName == tmpObj1.locationname)
 													{
@@ -754,7 +754,7 @@ namespace Rags
 																	}
 																	else
 																	{
-																		if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+																		if(tmpLoc == GameObject.LocationType.InCharacter)
 																		{
 																			errors += tmpLocName + " cannot remove " + tmpO.GetDisplayStringNameOnly() + ".  " + tmpLocName + " will need to remove " + tmpObj1.GetDisplayStringNameOnly();
 																		}
@@ -784,7 +784,7 @@ namespace Rags
 																}
 																else
 																{
-																	if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+																	if(tmpLoc == GameObject.LocationType.InCharacter)
 																	{
 																		errors += tmpLocName + " cannot remove " + tmpO.GetDisplayStringNameOnly() + ".  " + tmpLocName + " will need to remove " + tmpObj1.GetDisplayStringNameOnly();
 																	}
@@ -805,7 +805,7 @@ namespace Rags
 									// the reasons and stays worn.
 									if(bCanTake)
 									{
-										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+										if(tmpLoc == GameObject.LocationType.InCharacter)
 										{
 											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpLocName + " takes off " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
@@ -848,7 +848,7 @@ namespace Rags
 										{
 											if((tmpObj1.bWorn) && (tmpObj1.locationtype == tmpLoc))
 											{
-												if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+												if(tmpLoc == GameObject.LocationType.InCharacter)
 												{
 													if(tmpLocName == tmpObj1.locationname)
 													{
@@ -866,7 +866,7 @@ namespace Rags
 																	}
 																	else
 																	{
-																		if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+																		if(tmpLoc == GameObject.LocationType.InCharacter)
 																		{
 																			errors += tmpLocName + " cannot wear " + tmpO.GetDisplayStringNameOnly() + ".  " + tmpLocName + " will need to remove " + tmpObj1.GetDisplayStringNameOnly();
 																		}
@@ -896,7 +896,7 @@ namespace Rags
 																}
 																else
 																{
-																	if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+																	if(tmpLoc == GameObject.LocationType.InCharacter)
 																	{
 																		errors += tmpLocName + " cannot wear " + tmpO.GetDisplayStringNameOnly() + ".  " + tmpLocName + " will need to remove " + tmpObj1.GetDisplayStringNameOnly();
 																	}
@@ -915,7 +915,7 @@ namespace Rags
 									
 									if(bCanWear)
 									{
-										if(tmpLoc == GameObject.LocationType.IN_CHARACTER)
+										if(tmpLoc == GameObject.LocationType.InCharacter)
 										{
 											TextHandlers.AddTextToRTF(ref rtMain, ref loadedGame, tmpLocName + " puts on " + tmpO.GetDisplayStringNameOnly() + ".\r\n");
 										}
@@ -983,7 +983,7 @@ namespace Rags
 										double tmpWeight = 0.0;
 										foreach(GameObject tmpGameObj in loadedGame.ObjectList)
 										{
-											if(tmpGameObj.locationtype == GameObject.LocationType.IN_PLAYER)
+											if(tmpGameObj.locationtype == GameObject.LocationType.InPlayer)
 											{
 												tmpWeight += loadedGame.GetItemWeight(tmpGameObj.UniqueIdentifier);
 											}
@@ -998,7 +998,7 @@ namespace Rags
 									}
 									// Only the location type changes. locationname keeps whatever
 									// it held before.
-									tmpO.locationtype = GameObject.LocationType.IN_PLAYER;
+									tmpO.locationtype = GameObject.LocationType.InPlayer;
 								}
 								break;
 							}
@@ -1043,7 +1043,7 @@ namespace Rags
 									// nested deeper stay where they are.
 									foreach(GameObject tmpO in loadedGame.ObjectList)
 									{
-										if(tmpO.locationtype == GameObject.LocationType.IN_OBJECT)
+										if(tmpO.locationtype == GameObject.LocationType.InObject)
 										{
 											if(tmpO.locationname == grabO.UniqueIdentifier.ToString())
 											{
@@ -1094,9 +1094,9 @@ namespace Rags
 									// Everything the player holds is handed to the character whose
 									// name is given. No check is made that such a character
 									// exists.
-									if(tmpO.locationtype == GameObject.LocationType.IN_PLAYER)
+									if(tmpO.locationtype == GameObject.LocationType.InPlayer)
 									{
-										tmpO.locationtype = GameObject.LocationType.IN_CHARACTER;
+										tmpO.locationtype = GameObject.LocationType.InCharacter;
 										tmpO.locationname = strX1;
 									}
 								}
@@ -1106,23 +1106,23 @@ namespace Rags
 							{
 								foreach(GameObject tmpO in loadedGame.ObjectList)
 								{
-									if(tmpO.locationtype == GameObject.LocationType.IN_PLAYER)
+									if(tmpO.locationtype == GameObject.LocationType.InPlayer)
 									{
 										// The special current-room id puts items in the player's
 										// present room, and the void id puts them nowhere. Any
 										// other value is stored as the room id as given.
 										if(strX1 == Room.CurrentRoomGuid.ToString())
 										{
-											tmpO.locationtype = GameObject.LocationType.IN_ROOM;
+											tmpO.locationtype = GameObject.LocationType.InLocation;
 											tmpO.locationname = loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString();
 										}
 										else if(strX1 == Room.VoidRoomGuid.ToString())
 										{
-											tmpO.locationtype = GameObject.LocationType.IN_VOID;
+											tmpO.locationtype = GameObject.LocationType.InVoid;
 										}
 										else
 										{
-											tmpO.locationtype = GameObject.LocationType.IN_ROOM;
+											tmpO.locationtype = GameObject.LocationType.InLocation;
 											tmpO.locationname = strX1;
 										}
 									}
@@ -1139,9 +1139,9 @@ namespace Rags
 									{
 										// Only carryable, visible items the character holds are
 										// taken. Anything else stays with the character.
-										if(tmpO.locationtype == GameObject.LocationType.IN_CHARACTER && tmpO.locationname == grabChar.Charname && tmpO.bCarryable && tmpO.bVisible)
+										if(tmpO.locationtype == GameObject.LocationType.InCharacter && tmpO.locationname == grabChar.Charname && tmpO.bCarryable && tmpO.bVisible)
 										{
-											tmpO.locationtype = GameObject.LocationType.IN_PLAYER;
+											tmpO.locationtype = GameObject.LocationType.InPlayer;
 										}
 									}
 								}
@@ -1164,9 +1164,9 @@ namespace Rags
 								{
 									foreach(GameObject tmpO in loadedGame.ObjectList)
 									{
-										if(tmpO.locationtype == GameObject.LocationType.IN_ROOM && tmpO.locationname == grabRoom.UniqueID.ToString() && tmpO.bCarryable && tmpO.bVisible)
+										if(tmpO.locationtype == GameObject.LocationType.InLocation && tmpO.locationname == grabRoom.UniqueID.ToString() && tmpO.bCarryable && tmpO.bVisible)
 										{
-											tmpO.locationtype = GameObject.LocationType.IN_PLAYER;
+											tmpO.locationtype = GameObject.LocationType.InPlayer;
 										}
 									}
 								}
@@ -1406,7 +1406,7 @@ namespace Rags
 								if(grabO != null)
 								{
 									// Stored as the name given. The character is not looked up.
-									grabO.locationtype = GameObject.LocationType.IN_CHARACTER;
+									grabO.locationtype = GameObject.LocationType.InCharacter;
 									grabO.locationname = strX2;
 								}
 								break;
@@ -1431,7 +1431,7 @@ namespace Rags
 								}
 								if(grabO != null)
 								{
-									grabO.locationtype = GameObject.LocationType.IN_ROOM;
+									grabO.locationtype = GameObject.LocationType.InLocation;
 									// The current-room id resolves to the player's present room,
 									// and the void id moves the object out of every room. Any
 									// other value is read as a GUID or a room name.
@@ -1441,7 +1441,7 @@ namespace Rags
 									}
 									else if(strX2 == Room.VoidRoomGuid.ToString())
 									{
-										grabO.locationtype = GameObject.LocationType.IN_VOID;
+										grabO.locationtype = GameObject.LocationType.InVoid;
 									}
 									else
 									{
@@ -1506,7 +1506,7 @@ namespace Rags
 									}
 									if(strContainerID != string.Empty)
 									{
-										grabO2.locationtype = GameObject.LocationType.IN_OBJECT;
+										grabO2.locationtype = GameObject.LocationType.InObject;
 										grabO2.locationname = strContainerID;
 									}
 								}
@@ -2113,7 +2113,7 @@ namespace Rags
 									GameObject tmpG = loadedGame.GetObjectByName(strX1);
 									if(tmpG != null)
 									{
-										if(tmpG.locationtype == GameObject.LocationType.IN_ROOM)
+										if(tmpG.locationtype == GameObject.LocationType.InLocation)
 										{
 											loadedGame.ThePlayer.CurrentRoom = loadedGame.GetRoomByID(new System.Guid(tmpG.locationname));
 										}
@@ -2139,7 +2139,7 @@ namespace Rags
 										// The character follows only to an object that lies in a
 										// room. The view is refreshed only when that room is the
 										// player's.
-										if(grabO.locationtype == GameObject.LocationType.IN_ROOM)
+										if(grabO.locationtype == GameObject.LocationType.InLocation)
 										{
 											grabC.CurrentRoom = grabO.locationname;
 										}
@@ -2197,14 +2197,14 @@ namespace Rags
 							case Command.CommandType.CT_GetUserInput:
 							{
 								AdditionalInputFrm dlgAdd = null;
-								Action.ActionInputType inType= Action.ActionInputType.NONE;
+								Action.ActionInputType inType= Action.ActionInputType.None;
 								if(strX1.Equals("Text"))
 								{
-									inType = Action.ActionInputType.TEXT;
+									inType = Action.ActionInputType.Text;
 								}
 								else if(strX1.Equals("Custom"))
 								{
-									inType = Action.ActionInputType.CUSTOM;
+									inType = Action.ActionInputType.CustomChoice;
 								}
 								// Enhanced input needs a GamePicture in the main picture's Tag to
 								// hold the choices. An empty placeholder is made when no picture
@@ -2224,7 +2224,7 @@ namespace Rags
 									}
 								}
 								bool bEnhanced = false;
-								if(inType == Action.ActionInputType.CUSTOM)
+								if(inType == Action.ActionInputType.CustomChoice)
 								{
 									if(this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
@@ -2379,7 +2379,7 @@ namespace Rags
 										System.Windows.Forms.DialogResult dlgResult = dlgAdd.ShowDialog(this.pbMainPic);
 										string strReturn = string.Empty;
 
-										if(inType != Action.ActionInputType.CUSTOM)
+										if(inType != Action.ActionInputType.CustomChoice)
 										{
 											strReturn = dlgAdd.txtInput.Text;
 										}
@@ -2415,7 +2415,7 @@ namespace Rags
 								int varInnerIndex = GetArrayVarInnerIndexFromName(strX2);
 								if(tmpVar != null)
 								{
-									if(inType == Action.ActionInputType.TEXT)
+									if(inType == Action.ActionInputType.Text)
 									{
 										if(varIndex == -1)
 										{
@@ -2432,7 +2432,7 @@ namespace Rags
 											((ArrayList)tmpVar.VarArray[varIndex])[varInnerIndex] = this.GetRestrictedValue(tmpVar, dlgAdd.txtInput.Text).ToString();
 										}
 									}
-									else if(inType == Action.ActionInputType.CUSTOM)
+									else if(inType == Action.ActionInputType.CustomChoice)
 									{
 										string strTemp = string.Empty;
 										if(!bEnhanced)
@@ -2485,30 +2485,30 @@ namespace Rags
 							case Command.CommandType.CT_GetUserChoice:
 							{
 								AdditionalInputFrm dlgAdd = null;
-								Action.ActionInputType inType= Action.ActionInputType.NONE;
+								Action.ActionInputType inType= Action.ActionInputType.None;
 								if(strX1.Equals("Text"))
 								{
-									inType = Action.ActionInputType.TEXT;
+									inType = Action.ActionInputType.Text;
 								}
 								else if(strX1.Equals("Characters"))
 								{
-									inType = Action.ActionInputType.CHARACTERS;
+									inType = Action.ActionInputType.VisibleCharacter;
 								}
 								else if(strX1.Equals("Characters And Objects"))
 								{
-									inType = Action.ActionInputType.BOTH;
+									inType = Action.ActionInputType.VisibleObjectInventory;
 								}
 								else if(strX1.Equals("Objects"))
 								{
-									inType = Action.ActionInputType.ITEM;
+									inType = Action.ActionInputType.VisibleObject;
 								}
 								else if(strX1.Equals("Custom"))
 								{
-									inType = Action.ActionInputType.CUSTOM;
+									inType = Action.ActionInputType.CustomChoice;
 								}
 								else if(strX1.Equals("Inventory"))
 								{
-									inType = Action.ActionInputType.INVENTORY;
+									inType = Action.ActionInputType.Inventory;
 								}
 								if(this.pbMainPic.Tag == null && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 								{
@@ -2525,7 +2525,7 @@ namespace Rags
 									}
 								}
 								bool bEnhanced = false;
-								if(inType == Action.ActionInputType.CUSTOM)
+								if(inType == Action.ActionInputType.CustomChoice)
 								{
 									if(this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && tmpCommand.EnhInputData.bUseEnhancedGraphics)
 									{
@@ -2586,7 +2586,7 @@ namespace Rags
 									// Every choice kind except free text can use the enhanced
 									// picture list, which is filled from inventory, room objects
 									// or characters by GetActionInputs.
-									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && inType != Action.ActionInputType.TEXT)
+									if(tmpCommand.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && inType != Action.ActionInputType.Text)
 									{
 										bEnhanced = true;
 										GamePicture tmpPicL = pbMainPic.Tag as GamePicture;
@@ -2696,11 +2696,11 @@ namespace Rags
 								{
 									switch(inType)
 									{
-										case Action.ActionInputType.ITEM:
-										case Action.ActionInputType.CHARACTERS:
-										case Action.ActionInputType.BOTH:
-										case Action.ActionInputType.CUSTOM:
-										case Action.ActionInputType.INVENTORY:
+										case Action.ActionInputType.VisibleObject:
+										case Action.ActionInputType.VisibleCharacter:
+										case Action.ActionInputType.VisibleObjectInventory:
+										case Action.ActionInputType.CustomChoice:
+										case Action.ActionInputType.Inventory:
 										{
 											string strTemp = string.Empty;
 											if(!bEnhanced)
@@ -2748,7 +2748,7 @@ namespace Rags
 											}
 											break;
 										}
-										case Action.ActionInputType.TEXT:
+										case Action.ActionInputType.Text:
 										{
 											if(varIndex == -1)
 											{
@@ -3232,7 +3232,7 @@ namespace Rags
 								{
 									foreach(GameObject tmpObj in loadedGame.ObjectList)
 									{
-										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
+										if(tmpObj.locationtype == GameObject.LocationType.InCharacter)
 										{
 											if(tmpObj.locationname == strX1)
 											{
@@ -3255,7 +3255,7 @@ namespace Rags
 									bFirst = false;
 									foreach(GameObject tmpObj in loadedGame.ObjectList)
 									{
-										if(tmpObj.locationtype == GameObject.LocationType.IN_CHARACTER)
+										if(tmpObj.locationtype == GameObject.LocationType.InCharacter)
 										{
 											if(tmpObj.locationname == strX1)
 											{

@@ -114,11 +114,11 @@ namespace Rags
                                 {
                                     passed = false;
                                 }
-                                else if (item.locationtype == GameObject.LocationType.Player)
+                                else if (item.locationtype == GameObject.LocationType.InPlayer)
                                 {
                                     passed = true;
                                 }
-                                else if (item.locationtype != GameObject.LocationType.Character)
+                                else if (item.locationtype != GameObject.LocationType.InCharacter)
                                 {
                                     passed = false;
                                 }
@@ -216,7 +216,7 @@ namespace Rags
                                 {
                                     passed = false;
                                 }
-                                else if ((item.locationtype != GameObject.LocationType.Container) || (item.locationname != step2))
+                                else if ((item.locationtype != GameObject.LocationType.InObject) || (item.locationname != step2))
                                 {
                                     passed = false;
                                 }
@@ -239,7 +239,7 @@ namespace Rags
                                 }
                                 else
                                 {
-                                    passed = item.locationtype != GameObject.LocationType.Player;
+                                    passed = item.locationtype != GameObject.LocationType.InPlayer;
                                 }
                                 break;
                             }
@@ -256,7 +256,7 @@ namespace Rags
                                 }
                                 else
                                 {
-                                    passed = (item.locationtype == GameObject.LocationType.Character) && (item.locationname == step3);
+                                    passed = (item.locationtype == GameObject.LocationType.InCharacter) && (item.locationname == step3);
                                 }
                                 break;
                             }
@@ -274,7 +274,7 @@ namespace Rags
                                 }
                                 else
                                 {
-                                    passed = !((item.locationtype == GameObject.LocationType.Character) && (item.locationname == step3));
+                                    passed = !((item.locationtype == GameObject.LocationType.InCharacter) && (item.locationname == step3));
                                 }
                                 break;
                             }
@@ -293,11 +293,11 @@ namespace Rags
                                 {
                                     // Room.CurrentRoomGuid in step 3 stands for the player's room.
                                     // Only items whose location type is Room can match.
-                                    passed = (item.locationtype == GameObject.LocationType.Room) && (item.locationname == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString());
+                                    passed = (item.locationtype == GameObject.LocationType.InLocation) && (item.locationname == loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString());
                                 }
                                 else
                                 {
-                                    passed = (item.locationtype == GameObject.LocationType.Room) && (item.locationname == step3);
+                                    passed = (item.locationtype == GameObject.LocationType.InLocation) && (item.locationname == step3);
                                 }
                                 break;
                             }
@@ -307,7 +307,7 @@ namespace Rags
                                 // Here only GetObjectByName is tried, with no fallback to the old
                                 // name lookup.
                                 GameObject item = loadedGame.GetObjectByName(step2);
-                                if ((item != null) && (item.locationtype == GameObject.LocationType.Room))
+                                if ((item != null) && (item.locationtype == GameObject.LocationType.InLocation))
                                 {
                                     Room room = loadedGame.GetRoomByID(new Guid(item.locationname));
                                     if ((room != null) && (room.Group == step3))
@@ -421,7 +421,7 @@ namespace Rags
                             {
                                 foreach (GameObject current in loadedGame.ObjectList)
                                 {
-                                    if ((current.locationtype != GameObject.LocationType.Container) || (current.locationname != step2))
+                                    if ((current.locationtype != GameObject.LocationType.InObject) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
@@ -436,7 +436,7 @@ namespace Rags
                             {
                                 foreach (GameObject current in loadedGame.ObjectList)
                                 {
-                                    if ((current.locationtype != GameObject.LocationType.Character) || (current.locationname != step2))
+                                    if ((current.locationtype != GameObject.LocationType.InCharacter) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
@@ -451,7 +451,7 @@ namespace Rags
                             {
                                 foreach (GameObject current in loadedGame.ObjectList)
                                 {
-                                    if (current.locationtype != GameObject.LocationType.Player)
+                                    if (current.locationtype != GameObject.LocationType.InPlayer)
                                     {
                                         continue;
                                     }
@@ -466,7 +466,7 @@ namespace Rags
                             {
                                 foreach (GameObject current in loadedGame.ObjectList)
                                 {
-                                    if ((current.locationtype != GameObject.LocationType.Room) || (current.locationname != step2))
+                                    if ((current.locationtype != GameObject.LocationType.InLocation) || (current.locationname != step2))
                                     {
                                         continue;
                                     }
@@ -637,8 +637,8 @@ namespace Rags
                                 // empty.
                                 switch (compareVariable.vartype)
                                 {
-                                    case GameVariable.VarType.StringArray:
-                                    case GameVariable.VarType.CollectionArray:
+                                    case GameVariable.VarType.STRING_ARRAY:
+                                    case GameVariable.VarType.STRING:
                                         {
                                             if (compareIndex == -1)
                                             {
@@ -656,8 +656,8 @@ namespace Rags
                                             }
                                             break;
                                         }
-                                    case GameVariable.VarType.NumberArray:
-                                    case GameVariable.VarType.NumberCollectionArray:
+                                    case GameVariable.VarType.DOUBLE_ARRAY:
+                                    case GameVariable.VarType.DOUBLE:
                                         {
                                             if (compareIndex == -1)
                                             {
@@ -683,8 +683,8 @@ namespace Rags
                                 }
                                 switch (variable.vartype)
                                 {
-                                    case GameVariable.VarType.StringArray:
-                                    case GameVariable.VarType.CollectionArray:
+                                    case GameVariable.VarType.STRING_ARRAY:
+                                    case GameVariable.VarType.STRING:
                                         {
                                             // Text is stripped by TextHandlers.TextOnly before the
                                             // comparison. The comparison ignores case, so "Gold"
@@ -713,8 +713,8 @@ namespace Rags
                                             }
                                             break;
                                         }
-                                    case GameVariable.VarType.NumberArray:
-                                    case GameVariable.VarType.NumberCollectionArray:
+                                    case GameVariable.VarType.DOUBLE_ARRAY:
+                                    case GameVariable.VarType.DOUBLE:
                                         {
                                             double number = variable.dNumType;
                                             if (index != -1)

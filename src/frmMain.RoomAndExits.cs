@@ -18,7 +18,7 @@ namespace Rags
 			int num = 0;
 			foreach (GameObject gameObject in frmMain.loadedGame.ObjectList)
 			{
-				if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
+				if (gameObject.locationtype == GameObject.LocationType.InLocation && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
 				{
 					// The lead-in is printed only before the first match, and commas come only
 					// between matches. With no matches nothing is written, not even the line
@@ -235,7 +235,7 @@ namespace Rags
 					{
 						foreach (GameObject gameObject in frmMain.loadedGame.ObjectList)
 						{
-							if (gameObject.locationtype == GameObject.LocationType.Character && gameObject.locationname == current.Charname && gameObject.bVisible)
+							if (gameObject.locationtype == GameObject.LocationType.InCharacter && gameObject.locationname == current.Charname && gameObject.bVisible)
 							{
 								this.lbCharacters.Items.Add(gameObject);
 							}
@@ -545,7 +545,7 @@ namespace Rags
 						for (int i = 0; i < frmMain.loadedGame.ObjectList.Count; i++)
 						{
 							GameObject gameObject = (GameObject)frmMain.loadedGame.ObjectList[i];
-							if (gameObject.locationtype == GameObject.LocationType.Room && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
+							if (gameObject.locationtype == GameObject.LocationType.InLocation && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString())
 							{
 								// Only names containing "Player Enter" or "Player Leave" trigger
 								// the first-time events for objects. Each flag is set before its
@@ -606,7 +606,7 @@ namespace Rags
 											for (int j = 0; j < frmMain.loadedGame.ObjectList.Count; j++)
 											{
 												GameObject gameObject2 = (GameObject)frmMain.loadedGame.ObjectList[j];
-												if (gameObject2.locationtype == GameObject.LocationType.Container && gameObject2.locationname == gameObject.UniqueIdentifier.ToString())
+												if (gameObject2.locationtype == GameObject.LocationType.InObject && gameObject2.locationname == gameObject.UniqueIdentifier.ToString())
 												{
 													if (actionName.IndexOf("Player Enter") > -1)
 													{
@@ -653,7 +653,7 @@ namespace Rags
 										for (int k = 0; k < frmMain.loadedGame.ObjectList.Count; k++)
 										{
 											GameObject gameObject3 = (GameObject)frmMain.loadedGame.ObjectList[k];
-											if (gameObject3.locationtype == GameObject.LocationType.Container && gameObject3.locationname == gameObject.UniqueIdentifier.ToString())
+											if (gameObject3.locationtype == GameObject.LocationType.InObject && gameObject3.locationname == gameObject.UniqueIdentifier.ToString())
 											{
 												if (actionName.IndexOf("Player Enter") > -1)
 												{

@@ -362,8 +362,8 @@ namespace Rags
                 }
             }
             if (room == null) return false;              
-            if (room.locationtype == RagsLib.Objects.GameObject.LocationType.Room) return true;
-            if (room.locationtype != RagsLib.Objects.GameObject.LocationType.Cabinet) return false;
+            if (room.locationtype == RagsLib.Objects.GameObject.LocationType.InLocation) return true;
+            if (room.locationtype != RagsLib.Objects.GameObject.LocationType.InObject) return false;
             return FindRoomTravel(ref room);
         }
 

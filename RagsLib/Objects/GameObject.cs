@@ -14,8 +14,7 @@ namespace RagsLib.Objects
 	public class GameObject
 	{
 		/// <summary>
-		/// Where an object is. Different parts of the program spell the same place differently;
-		/// the later names are aliases of the first five.
+		/// Where an object is.
 		/// </summary>
 		public enum LocationType
 		{
@@ -28,20 +27,7 @@ namespace RagsLib.Objects
 			/// <summary>Inside another object.</summary>
 			InObject,
 			/// <summary>Held by a character.</summary>
-			InCharacter,
-
-			IN_VOID = InVoid,
-			IN_PLAYER = InPlayer,
-			Player = InPlayer,
-			IN_ROOM = InLocation,
-			Room = InLocation,
-			IsInRoom = InLocation,
-			IN_OBJECT = InObject,
-			Container = InObject,
-			Cabinet = InObject,
-			IN_CHARACTER = InCharacter,
-			Character = InCharacter,
-			OwnedByHasBeen = InCharacter
+			InCharacter
 		}
 
 		/// <summary>The loaded game (set by the program after each load).</summary>

@@ -301,7 +301,7 @@ namespace Rags.Tests
 				Run(h);
 				Game game = Game(h);
 				GameObject lamp = game.GetObjectByNameOld("lamp");
-				Assert.Equal(GameObject.LocationType.IN_ROOM, lamp.locationtype);
+				Assert.Equal(GameObject.LocationType.InLocation, lamp.locationtype);
 				Assert.Equal(TestGames.Hall.ToString(), game.GetCharacterByName("Bob").CurrentRoom);
 				Assert.False(((Exit)game.ThePlayer.CurrentRoom.Exits[0]).bActive);
 				Assert.False(h.Get<PictureBox>("pbN").Visible);
@@ -524,7 +524,7 @@ namespace Rags.Tests
 				h.Pump(50);
 				Assert.Equal("+mine|+in|<coin>|+in|<lamp>|+bob|<lamp>|||You can see a lamp|Bob is here.|+all|<box>|+all|<chest>|+all|<coin>|+all|<lamp>|A long hall.|", Out(h));
 				GameObject coin = game.GetObjectByNameOld("coin");
-				Assert.Equal(new object[] { "full", GameObject.LocationType.IN_PLAYER, false, GameObject.LocationType.IN_OBJECT, chest, TestGames.Garden },
+				Assert.Equal(new object[] { "full", GameObject.LocationType.InPlayer, false, GameObject.LocationType.InObject, chest, TestGames.Garden },
 					new object[] { Var(h, "s").sString, lamp.locationtype, lamp.bVisible, coin.locationtype, coin.locationname, game.ThePlayer.CurrentRoom.UniqueID });
 				Func<string, Exit> exit = d => System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<Exit>(game.ThePlayer.CurrentRoom.Exits), e => e.Direction.ToString() == d);
 				Exit south = exit("South"), east = exit("East");
