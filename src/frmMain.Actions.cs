@@ -15,277 +15,273 @@ namespace Rags
 	{
 		private bool CompareValues(string leftValue, string comparison, string rightExpression)
 		{
-			bool flag = true;
-			string text = loadedGame.PerformTextReplacements(rightExpression, null, "");
-			bool flag1 = false;
-			double num = 0;
-			double num1 = 0;
+			bool result = true;
+			string rightValue = loadedGame.PerformTextReplacements(rightExpression, null, "");
+			bool bothNumbers = false;
+			double leftNumber = 0;
+			double rightNumber = 0;
 			try
 			{
-				num = System.Convert.ToDouble(leftValue);
-				num1 = System.Convert.ToDouble(text);
-				flag1 = true;
+				leftNumber = System.Convert.ToDouble(leftValue);
+				rightNumber = System.Convert.ToDouble(rightValue);
+				bothNumbers = true;
 			}
 			catch
 			{
-				flag1 = false;
+				bothNumbers = false;
 			}
-			string str = comparison;
-			if (str != null)
+			if (comparison != null)
 			{
-				if (str == "Equals")
+				if (comparison == "Equals")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num1 == num;
+						result = rightNumber == leftNumber;
 					}
 					else
 					{
-						flag = string.Compare(text, leftValue, true) == 0;
+						result = string.Compare(rightValue, leftValue, true) == 0;
 					}
 				}
-				else if (str == "Not Equals")
+				else if (comparison == "Not Equals")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num1 != num;
+						result = rightNumber != leftNumber;
 					}
 					else
 					{
-						flag = string.Compare(text, leftValue, true) != 0;
+						result = string.Compare(rightValue, leftValue, true) != 0;
 					}
 				}
-				else if (str == "Contains")
+				else if (comparison == "Contains")
 				{
-					flag = leftValue.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+					result = leftValue.IndexOf(rightValue, StringComparison.OrdinalIgnoreCase) >= 0;
 				}
-				else if (str == "Greater Than")
+				else if (comparison == "Greater Than")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num > num1;
+						result = leftNumber > rightNumber;
 					}
 					else
 					{
-						flag = String.Compare(leftValue, text, true) > 0;
+						result = String.Compare(leftValue, rightValue, true) > 0;
 					}
 				}
-				else if (str == "Greater Than or Equals")
+				else if (comparison == "Greater Than or Equals")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num >= num1;
+						result = leftNumber >= rightNumber;
 					}
 					else
 					{
-						flag = String.Compare(leftValue, text, true) >= 0;
+						result = String.Compare(leftValue, rightValue, true) >= 0;
 					}
 				}
-				else if (str == "Less Than")
+				else if (comparison == "Less Than")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num < num1;
+						result = leftNumber < rightNumber;
 					}
 					else
 					{
-						flag = string.Compare(leftValue, text, true) < 0;
+						result = string.Compare(leftValue, rightValue, true) < 0;
 					}
 				}
-				else if (str == "Less Than or Equals")
+				else if (comparison == "Less Than or Equals")
 				{
-					if (flag1)
+					if (bothNumbers)
 					{
-						flag = num <= num1;
+						result = leftNumber <= rightNumber;
 					}
 					else
 					{
-						flag = String.Compare(leftValue, text, true) <= 0;
+						result = String.Compare(leftValue, rightValue, true) <= 0;
 					}
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		private bool CompareVariable(string variableName, string comparison, string rightExpression)
 		{
-			bool flag = true;
+			bool result = true;
 			GameVariable gameVariable = loadedGame.GetVariableByName(variableName);
 			if (gameVariable != null)
 			{
-				int num2 = GetArrayVarIndexFromName(variableName);
-				int num = GetArrayVarInnerIndexFromName(variableName);
-				string text = loadedGame.PerformTextReplacements(rightExpression, null, "");
+				int index = GetArrayVarIndexFromName(variableName);
+				int innerIndex = GetArrayVarInnerIndexFromName(variableName);
+				string rightValue = loadedGame.PerformTextReplacements(rightExpression, null, "");
 				switch (gameVariable.vartype)
 				{
 					case GameVariable.VarType.DATETIME:
 					case GameVariable.VarType.DATETIME_ARRAY:
 						DateTime dateTime = gameVariable.dtDateTime;
-						if (num2 != -1)
+						if (index != -1)
 						{
-							if (num != -1)
+							if (innerIndex != -1)
 							{
-								dateTime = System.Convert.ToDateTime(((ArrayList)gameVariable.VarArray[num2])[num]);
+								dateTime = System.Convert.ToDateTime(((ArrayList)gameVariable.VarArray[index])[innerIndex]);
 							}
 							else
 							{
-								dateTime = (DateTime)gameVariable.VarArray[num2];
+								dateTime = (DateTime)gameVariable.VarArray[index];
 							}
 						}
-						string text2 = comparison;
-						if (text2 != null)
+						if (comparison != null)
 						{
-							if (text2 == "Equals")
+							if (comparison == "Equals")
 							{
-								flag = System.Convert.ToDateTime(text, Game.myDTFI) == dateTime;
+								result = System.Convert.ToDateTime(rightValue, Game.myDTFI) == dateTime;
 							}
-							else if (text2 == "Not Equals")
+							else if (comparison == "Not Equals")
 							{
-								flag = System.Convert.ToDateTime(text, Game.myDTFI) != dateTime;
+								result = System.Convert.ToDateTime(rightValue, Game.myDTFI) != dateTime;
 							}
-							else if (text2 == "Greater Than")
+							else if (comparison == "Greater Than")
 							{
-								flag = dateTime > System.Convert.ToDateTime(text, Game.myDTFI);
+								result = dateTime > System.Convert.ToDateTime(rightValue, Game.myDTFI);
 							}
-							else if (text2 == "Greater Than or Equals")
+							else if (comparison == "Greater Than or Equals")
 							{
-								flag = dateTime >= System.Convert.ToDateTime(text, Game.myDTFI);
+								result = dateTime >= System.Convert.ToDateTime(rightValue, Game.myDTFI);
 							}
-							else if (text2 == "Less Than")
+							else if (comparison == "Less Than")
 							{
-								flag = dateTime < System.Convert.ToDateTime(text, Game.myDTFI);
+								result = dateTime < System.Convert.ToDateTime(rightValue, Game.myDTFI);
 							}
-							else if (text2 == "Less Than or Equals")
+							else if (comparison == "Less Than or Equals")
 							{
-								flag = dateTime <= System.Convert.ToDateTime(text, Game.myDTFI);
+								result = dateTime <= System.Convert.ToDateTime(rightValue, Game.myDTFI);
 							}
-							else if (text2 == "DayOfWeek Is")
+							else if (comparison == "DayOfWeek Is")
 							{
-								flag = String.Compare(text, dateTime.ToString("dddd", Game.myDTFI), true) == 0;
+								result = String.Compare(rightValue, dateTime.ToString("dddd", Game.myDTFI), true) == 0;
 							}
-							else if (text2 == "Hour Equals")
+							else if (comparison == "Hour Equals")
 							{
-								flag = dateTime.Hour == System.Convert.ToInt32(text);
+								result = dateTime.Hour == System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Hour Is Greater Than")
+							else if (comparison == "Hour Is Greater Than")
 							{
-								flag = dateTime.Hour > System.Convert.ToInt32(text);
+								result = dateTime.Hour > System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Hour Is Less Than")
+							else if (comparison == "Hour Is Less Than")
 							{
-								flag = dateTime.Hour < System.Convert.ToInt32(text);
+								result = dateTime.Hour < System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Minute Equals")
+							else if (comparison == "Minute Equals")
 							{
-								flag = dateTime.Minute == System.Convert.ToInt32(text);
+								result = dateTime.Minute == System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Minute Is Greater Than")
+							else if (comparison == "Minute Is Greater Than")
 							{
-								flag = dateTime.Minute > System.Convert.ToInt32(text);
+								result = dateTime.Minute > System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Minute Is Less Than")
+							else if (comparison == "Minute Is Less Than")
 							{
-								flag = dateTime.Minute < System.Convert.ToInt32(text);
+								result = dateTime.Minute < System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Seconds Equals")
+							else if (comparison == "Seconds Equals")
 							{
-								flag = dateTime.Second == System.Convert.ToInt32(text);
+								result = dateTime.Second == System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Seconds Is Greater Than")
+							else if (comparison == "Seconds Is Greater Than")
 							{
-								flag = dateTime.Second > System.Convert.ToInt32(text);
+								result = dateTime.Second > System.Convert.ToInt32(rightValue);
 							}
-							else if (text2 == "Seconds Is Less Than")
+							else if (comparison == "Seconds Is Less Than")
 							{
-								flag = dateTime.Second < System.Convert.ToInt32(text);
+								result = dateTime.Second < System.Convert.ToInt32(rightValue);
 							}
 						}
 						break;
 					case GameVariable.VarType.DOUBLE:
 					case GameVariable.VarType.DOUBLE_ARRAY:
 						double number = gameVariable.dNumType;
-						if (num2 != -1)
+						if (index != -1)
 						{
-							if (num != -1)
+							if (innerIndex != -1)
 							{
-								number = System.Convert.ToDouble(((ArrayList)gameVariable.VarArray[num2])[num]);
+								number = System.Convert.ToDouble(((ArrayList)gameVariable.VarArray[index])[innerIndex]);
 							}
 							else
 							{
-								number = (double)gameVariable.VarArray[num2];
+								number = (double)gameVariable.VarArray[index];
 							}
 						}
-						string text3 = comparison;
-						if (text3 != null)
+						if (comparison != null)
 						{
-							if (text3 == "Equals")
+							if (comparison == "Equals")
 							{
-								flag = System.Convert.ToDouble(text) == number;
+								result = System.Convert.ToDouble(rightValue) == number;
 							}
-							else if (text3 == "Not Equals")
+							else if (comparison == "Not Equals")
 							{
-								flag = System.Convert.ToDouble(text) != number;
+								result = System.Convert.ToDouble(rightValue) != number;
 							}
-							else if (text3 == "Greater Than")
+							else if (comparison == "Greater Than")
 							{
-								flag = number > System.Convert.ToDouble(text);
+								result = number > System.Convert.ToDouble(rightValue);
 							}
-							else if (text3 == "Greater Than or Equals")
+							else if (comparison == "Greater Than or Equals")
 							{
-								flag = number >= System.Convert.ToDouble(text);
+								result = number >= System.Convert.ToDouble(rightValue);
 							}
-							else if (text3 == "Less Than")
+							else if (comparison == "Less Than")
 							{
-								flag = number < System.Convert.ToDouble(text);
+								result = number < System.Convert.ToDouble(rightValue);
 							}
-							else if (text3 == "Less Than or Equals")
+							else if (comparison == "Less Than or Equals")
 							{
-								flag = number <= System.Convert.ToDouble(text);
+								result = number <= System.Convert.ToDouble(rightValue);
 							}
 						}
 						break;
 					case GameVariable.VarType.STRING:
 					case GameVariable.VarType.STRING_ARRAY:
 						string value = gameVariable.sString;
-						if (num2 != -1)
+						if (index != -1)
 						{
-							if (num != -1)
+							if (innerIndex != -1)
 							{
-								value = ((ArrayList)gameVariable.VarArray[num2])[num].ToString();
+								value = ((ArrayList)gameVariable.VarArray[index])[innerIndex].ToString();
 							}
 							else
 							{
-								value = gameVariable.VarArray[num2].ToString();
+								value = gameVariable.VarArray[index].ToString();
 							}
 						}
-						string text4 = comparison;
-						if (text4 != null)
+						if (comparison != null)
 						{
-							if (text4 == "Equals")
+							if (comparison == "Equals")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(value), true) == 0;
+								result = String.Compare(rightValue, TextHandlers.TextOnly(value), true) == 0;
 							}
-							else if (text4 == "Not Equals")
+							else if (comparison == "Not Equals")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(value), true) != 0;
+								result = String.Compare(rightValue, TextHandlers.TextOnly(value), true) != 0;
 							}
-							else if (text4 == "Contains")
+							else if (comparison == "Contains")
 							{
-								flag = TextHandlers.TextOnly(value).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+								result = TextHandlers.TextOnly(value).IndexOf(rightValue, StringComparison.OrdinalIgnoreCase) >= 0;
 							}
-							else if (text4 == "Greater Than")
+							else if (comparison == "Greater Than")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(value), true) < 0;
+								result = String.Compare(rightValue, TextHandlers.TextOnly(value), true) < 0;
 							}
-							else if (text4 == "Less Than")
+							else if (comparison == "Less Than")
 							{
-								flag = String.Compare(text, TextHandlers.TextOnly(value), true) > 0;
+								result = String.Compare(rightValue, TextHandlers.TextOnly(value), true) > 0;
 							}
 						}
 						break;
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		private bool RunAction(ref Action action, GameObject targetObject)

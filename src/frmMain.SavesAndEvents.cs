@@ -325,13 +325,13 @@ namespace Rags
             this.RefreshRoom(true, false);
             if (frmMain.loadedGame.bgMusic != string.Empty)
             {
-                object objectValue = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
-                if (objectValue != null)
+                object picture = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
+                if (picture != null)
                 {
-                    object objectValue2 = objectValue as string;
-                    if (objectValue2 != null)
+                    string musicFile = picture as string;
+                    if (musicFile != null)
                     {
-                        this.axBackgroundMusic.URL = (string)objectValue2;
+                        this.axBackgroundMusic.URL = musicFile;
                     }
                 }
             }
@@ -496,13 +496,13 @@ namespace Rags
                 this.RefreshRoom(true, false);
                 if (frmMain.loadedGame.bgMusic != string.Empty)
                 {
-                    object objectValue = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
-                    if (objectValue != null)
+                    object picture = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.bgMusic);
+                    if (picture != null)
                     {
-                        object objectValue2 = objectValue as string;
-                        if (objectValue2 != null)
+                        string musicFile = picture as string;
+                        if (musicFile != null)
                         {
-                            this.axBackgroundMusic.URL = (string)objectValue2;
+                            this.axBackgroundMusic.URL = musicFile;
                         }
                     }
                 }
@@ -726,15 +726,15 @@ namespace Rags
             if (imageName != string.Empty)
             {
                 imageName = frmMain.loadedGame.PerformTextReplacements(imageName, null, string.Empty);
-                object objectValue = frmMain.loadedGame.GetPictureByName(imageName);
-                if (objectValue != null)
+                object picture = frmMain.loadedGame.GetPictureByName(imageName);
+                if (picture != null)
                 {
-                    object objectValue2 = objectValue as Image;
-                    if (objectValue2 == null)
+                    Image image = picture as Image;
+                    if (image == null)
                     {
                         this.axPlayerPortrait.Visible = true;
                         this.picPlayer.Visible = false;
-                        this.axPlayerPortrait.URL = objectValue as string;
+                        this.axPlayerPortrait.URL = picture as string;
                     }
                     else
                     {
@@ -742,12 +742,12 @@ namespace Rags
                         this.picPlayer.Visible = true;
                         if (layered)
                         {
-                            this.picPlayer.Image = (Image)objectValue2;
+                            this.picPlayer.Image = image;
                         }
                         else
                         {
                             this.picPlayer.Tag = frmMain.loadedGame.GetGamePictureByName(imageName);
-                            this.picPlayer.BackgroundImage = (Image)objectValue2;
+                            this.picPlayer.BackgroundImage = image;
                         }
                     }
                 }
