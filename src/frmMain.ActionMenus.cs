@@ -336,19 +336,19 @@ namespace Rags
             {
                 for (int i = 0; i < System.Convert.ToInt32(arrayObject.length); i++)
                 {
-                    ArrayObject arrayObject2 = arrayObject[i] as ArrayObject;
-                    if (arrayObject2 != null)
+                    ArrayObject pair = arrayObject[i] as ArrayObject;
+                    if (pair != null)
                     {
                         // Each pair is [key, value]; the key is wrapped in brackets, so a key of
                         // abc replaces the text "[abc]".
-                        string text = "[" + arrayObject2[0].ToString() + "]";
-                        string text2 = arrayObject2[1].ToString();
+                        string key = "[" + pair[0].ToString() + "]";
+                        string replacement = pair[1].ToString();
                         // An empty replacement becomes a single space before it is applied.
-                        if (text2 == string.Empty)
+                        if (replacement == string.Empty)
                         {
-                            text2 = " ";
+                            replacement = " ";
                         }
-                        loadedGame.PerformTextReplacements(text, null, text2);
+                        loadedGame.PerformTextReplacements(key, null, replacement);
                     }
                 }
             }
@@ -374,10 +374,10 @@ namespace Rags
                 {
                     for (int i = 0; i < System.Convert.ToInt32(arrayObject.length); i++)
                     {
-                        ArrayObject arrayObject2 = arrayObject[i] as ArrayObject;
+                        ArrayObject row = arrayObject[i] as ArrayObject;
                         // A plain element makes a 1D entry converted to the variable's type; an
                         // inner array makes a row, giving a 2D layout.
-                        if (arrayObject2 == null)
+                        if (row == null)
                         {
                             object value;
                             switch (variable.vartype)
@@ -420,11 +420,11 @@ namespace Rags
                             // A row list is added for every inner array, an empty one too, so
                             // the index i keeps lining up with VarArray.
                             variable.VarArray.Add(new ArrayList());
-                            for (int j = 0; j < System.Convert.ToInt32(arrayObject2.length); j++)
+                            for (int j = 0; j < System.Convert.ToInt32(row.length); j++)
                             {
                                 // Each inner element is stored as a string whatever the variable's
                                 // type, so a 2D row of numbers becomes a row of their text forms.
-                                object value = arrayObject2[j];
+                                object value = row[j];
                                 ((ArrayList)variable.VarArray[i]).Add(value.ToString());
                             }
                         }

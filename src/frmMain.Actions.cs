@@ -306,12 +306,12 @@ namespace Rags
 				}
 				string inputText = "";
 				loadedGame.AdditionalData = "";
-				bool flag = false;
+				bool choiceOnPicture = false;
 				if (this.pbMainPic.Tag == null)
 				{
-					GamePicture gamePicture0 = new GamePicture();
-					gamePicture0.enhinputdata = action.EnhInputData;
-					this.pbMainPic.Tag = gamePicture0;
+					GamePicture gamePicture = new GamePicture();
+					gamePicture.enhinputdata = action.EnhInputData;
+					this.pbMainPic.Tag = gamePicture;
 				}
 				else if (this.pbMainPic.Tag is GamePicture)
 				{
@@ -323,76 +323,76 @@ namespace Rags
 					{
 						if (this.pbMainPic.Tag is GamePicture && !loadedGame.bHideMainPicDisplay && action.EnhInputData.bUseEnhancedGraphics)
 						{
-							flag = true;
-							GamePicture gamePicture2 = this.pbMainPic.Tag as GamePicture;
+							choiceOnPicture = true;
+							GamePicture gamePicture = this.pbMainPic.Tag as GamePicture;
 							if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
 							{
-								GamePicture gamePictureByName2 = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
-								if (gamePictureByName2 != null)
+								GamePicture newPicture = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
+								if (newPicture != null)
 								{
-									this.pbMainPic.BackgroundImage = gamePictureByName2.GetTheImage();
-									gamePictureByName2.enhinputdata = action.EnhInputData;
-									gamePictureByName2.Choices = gamePicture2.Choices;
-									this.pbMainPic.Tag = gamePictureByName2;
+									this.pbMainPic.BackgroundImage = newPicture.GetTheImage();
+									newPicture.enhinputdata = action.EnhInputData;
+									newPicture.Choices = gamePicture.Choices;
+									this.pbMainPic.Tag = newPicture;
 								}
 							}
-							gamePicture2.Choices.Clear();
+							gamePicture.Choices.Clear();
 							if (loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "") != string.Empty)
 							{
-								gamePicture2.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+								gamePicture.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
 							}
 							else
 							{
-								gamePicture2.Choices.Add("Please make a selection:");
+								gamePicture.Choices.Add("Please make a selection:");
 							}
-							foreach (string customChoice3 in action.CustomChoices)
+							foreach (string customChoice in action.CustomChoices)
 							{
-								gamePicture2.Choices.Add(loadedGame.PerformTextReplacements(customChoice3, null, ""));
+								gamePicture.Choices.Add(loadedGame.PerformTextReplacements(customChoice, null, ""));
 							}
-							if (gamePicture2.enhinputdata.bAllowCancel || gamePicture2.Choices.Count <= 1)
+							if (gamePicture.enhinputdata.bAllowCancel || gamePicture.Choices.Count <= 1)
 							{
-								gamePicture2.Choices.Add("Cancel");
+								gamePicture.Choices.Add("Cancel");
 							}
 						}
 						else
 						{
-							ListBox listBox2 = new ListBox();
-							foreach (string customChoice2 in action.CustomChoices)
+							ListBox choiceList = new ListBox();
+							foreach (string customChoice in action.CustomChoices)
 							{
-								listBox2.Items.Add(loadedGame.PerformTextReplacements(customChoice2, null, ""));
+								choiceList.Items.Add(loadedGame.PerformTextReplacements(customChoice, null, ""));
 							}
-							additionalInputFrm = new AdditionalInputFrm(action.InputType, ref listBox2, ref this.lbRoomObjects, ref this.lbCharacters);
+							additionalInputFrm = new AdditionalInputFrm(action.InputType, ref choiceList, ref this.lbRoomObjects, ref this.lbCharacters);
 							additionalInputFrm.lblTitle.Text = loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, "");
 						}
 					}
 					else if (action.EnhInputData.bUseEnhancedGraphics && !loadedGame.bHideMainPicDisplay && action.InputType != Action.ActionInputType.Text)
 					{
-						flag = true;
-						GamePicture gamePicture1 = this.pbMainPic.Tag as GamePicture;
+						choiceOnPicture = true;
+						GamePicture gamePicture = this.pbMainPic.Tag as GamePicture;
 						if (action.EnhInputData.NewImage != string.Empty && action.EnhInputData.NewImage != "No Change")
 						{
-							GamePicture gamePictureByName = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
-							if (gamePictureByName != null)
+							GamePicture newPicture = loadedGame.GetGamePictureByName(action.EnhInputData.NewImage);
+							if (newPicture != null)
 							{
-								this.pbMainPic.BackgroundImage = gamePictureByName.GetTheImage();
-								gamePictureByName.enhinputdata = action.EnhInputData;
-								gamePictureByName.Choices = gamePicture1.Choices;
-								this.pbMainPic.Tag = gamePictureByName;
+								this.pbMainPic.BackgroundImage = newPicture.GetTheImage();
+								newPicture.enhinputdata = action.EnhInputData;
+								newPicture.Choices = gamePicture.Choices;
+								this.pbMainPic.Tag = newPicture;
 							}
 						}
-						gamePicture1.Choices.Clear();
+						gamePicture.Choices.Clear();
 						if (action.CustomChoiceTitle != string.Empty)
 						{
-							gamePicture1.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
+							gamePicture.Choices.Add(loadedGame.PerformTextReplacements(action.CustomChoiceTitle, null, ""));
 						}
 						else
 						{
-							gamePicture1.Choices.Add("Please make a selection:");
+							gamePicture.Choices.Add("Please make a selection:");
 						}
-						this.GetActionInputs(action.InputType, ref gamePicture1.Choices);
-						if (gamePicture1.enhinputdata.bAllowCancel || gamePicture1.Choices.Count <= 1)
+						this.GetActionInputs(action.InputType, ref gamePicture.Choices);
+						if (gamePicture.enhinputdata.bAllowCancel || gamePicture.Choices.Count <= 1)
 						{
-							gamePicture1.Choices.Add("Cancel");
+							gamePicture.Choices.Add("Cancel");
 						}
 					}
 					else
@@ -405,7 +405,7 @@ namespace Rags
 					}
 					if (!loadedGame.bHideMainPicDisplay)
 					{
-						if (!flag)
+						if (!choiceOnPicture)
 						{
 							additionalInputFrm.Width = this.pbMainPic.Width;
 							additionalInputFrm.Height = this.pbMainPic.Height;
@@ -460,17 +460,17 @@ namespace Rags
 					case Action.ActionInputType.VisibleObjectInventory:
 					case Action.ActionInputType.CustomChoice:
 					case Action.ActionInputType.VisibleCharacter:
-						if (flag)
+						if (choiceOnPicture)
 						{
-							GameObject gameObject3 = this.selectedEnhancedChoice as GameObject;
-							Character character = this.selectedEnhancedChoice as Character;
-							if (gameObject3 != null)
+							GameObject chosenObject = this.selectedEnhancedChoice as GameObject;
+							Character chosenCharacter = this.selectedEnhancedChoice as Character;
+							if (chosenObject != null)
 							{
-								inputText = gameObject3.name;
+								inputText = chosenObject.name;
 							}
-							else if (character != null)
+							else if (chosenCharacter != null)
 							{
-								inputText = character.Charname;
+								inputText = chosenCharacter.Charname;
 							}
 							else
 							{
@@ -481,15 +481,15 @@ namespace Rags
 						{
 							if (additionalInputFrm.dgvItems.SelectedRows.Count > 0)
 							{
-								GameObject gameObject4 = additionalInputFrm.dgvItems.SelectedRows[0].Tag as GameObject;
-								Character character2 = additionalInputFrm.dgvItems.SelectedRows[0].Tag as Character;
-								if (gameObject4 != null)
+								GameObject chosenObject = additionalInputFrm.dgvItems.SelectedRows[0].Tag as GameObject;
+								Character chosenCharacter = additionalInputFrm.dgvItems.SelectedRows[0].Tag as Character;
+								if (chosenObject != null)
 								{
-									inputText = gameObject4.name;
+									inputText = chosenObject.name;
 								}
-								else if (character2 != null)
+								else if (chosenCharacter != null)
 								{
-									inputText = character2.Charname;
+									inputText = chosenCharacter.Charname;
 								}
 								else
 								{
@@ -504,26 +504,26 @@ namespace Rags
 					}
 					loadedGame.AdditionalData = inputText;
 					GameObject objectByName = loadedGame.GetObjectByName(inputText);
-					string text2 = string.Empty;
+					string echoText = string.Empty;
 					if (objectByName != null)
 					{
-						text2 = objectByName.name;
+						echoText = objectByName.name;
 					}
 					else
 					{
-						text2 = inputText;
+						echoText = inputText;
 					}
-					TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, text2 + "\r\n", Color.Black, FontStyle.Bold);
+					TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, echoText + "\r\n", Color.Black, FontStyle.Bold);
 				}
-				bool flag2 = true;
+				bool conditionsPassed = true;
 				if (action.bConditionFailOnFirst)
 				{
-					for (int num = 0; num < action.Conditions.Count; num++)
+					for (int i = 0; i < action.Conditions.Count; i++)
 					{
-						Condition condition = (Condition)action.Conditions[num];
+						Condition condition = (Condition)action.Conditions[i];
 						if (!this.RunCondition(condition, inputText, action.InputType, targetObject, ref action, null))
 						{
-							flag2 = false;
+							conditionsPassed = false;
 							this.RunCommand(ref condition.FailCommands, targetObject, inputText, ref action, null);
 							break;
 						}
@@ -540,30 +540,30 @@ namespace Rags
 				}
 				else
 				{
-					flag2 = false;
+					conditionsPassed = false;
 					if (action.Conditions.Count != 0)
 					{
-						for (int num2 = 0; num2 < action.Conditions.Count; num2++)
+						for (int i = 0; i < action.Conditions.Count; i++)
 						{
-							Condition condition2 = (Condition)action.Conditions[num2];
-							bool flag3 = this.RunCondition(condition2, inputText, action.InputType, targetObject, ref action, null);
-							if (flag3)
+							Condition condition = (Condition)action.Conditions[i];
+							bool passed = this.RunCondition(condition, inputText, action.InputType, targetObject, ref action, null);
+							if (passed)
 							{
-								flag2 = flag3;
-								this.RunCommand(ref condition2.PassCommands, targetObject, inputText, ref action, null);
+								conditionsPassed = passed;
+								this.RunCommand(ref condition.PassCommands, targetObject, inputText, ref action, null);
 							}
 							else
 							{
-								this.RunCommand(ref condition2.FailCommands, targetObject, inputText, ref action, null);
+								this.RunCommand(ref condition.FailCommands, targetObject, inputText, ref action, null);
 							}
 						}
 					}
 					else
 					{
-						flag2 = true;
+						conditionsPassed = true;
 					}
 				}
-				if (flag2)
+				if (conditionsPassed)
 				{
 					this.RunCommand(ref action.PassCommands, targetObject, inputText, ref action, null);
 				}
@@ -747,19 +747,19 @@ namespace Rags
 
 		private void ResolveRoomNamesToIds()
 		{
-			foreach (GameObject gameObject2 in loadedGame.ObjectList)
+			foreach (GameObject gameObject in loadedGame.ObjectList)
 			{
-				if (gameObject2.locationtype == GameObject.LocationType.InLocation)
+				if (gameObject.locationtype == GameObject.LocationType.InLocation)
 				{
 					try
 					{
-						Guid guid = new Guid(gameObject2.locationname);
+						Guid guid = new Guid(gameObject.locationname);
 					}
 					catch
 					{
-						if (loadedGame.GetRoomByName(ref gameObject2.locationname) != null)
+						if (loadedGame.GetRoomByName(ref gameObject.locationname) != null)
 						{
-							gameObject2.locationname = loadedGame.GetRoomByName(ref gameObject2.locationname).UniqueID.ToString();
+							gameObject.locationname = loadedGame.GetRoomByName(ref gameObject.locationname).UniqueID.ToString();
 						}
 					}
 				}

@@ -49,7 +49,7 @@ namespace Rags
 
         private void menuItemOpen_Click(object sender, EventArgs e)
         {
-            bool flag = true;
+            bool askToSave = true;
             if (loadedGame != null)
             {
                 SaveData saveData = new SaveData();
@@ -70,7 +70,7 @@ namespace Rags
                 string currentState = reader.ReadToEnd();
                 if (string.Compare(this.strLastSavedState, currentState) == 0)
                 {
-                    flag = false;
+                    askToSave = false;
                 }
                 reader.Close();
                 reader.Dispose();
@@ -79,14 +79,14 @@ namespace Rags
             }
             else
             {
-                flag = false;
+                askToSave = false;
             }
             string[] commandLineArgs = Environment.GetCommandLineArgs();
             if ((commandLineArgs.Length >= 3) && (commandLineArgs[2] == "DEBUG"))
             {
-                flag = false;
+                askToSave = false;
             }
-            if (flag)
+            if (askToSave)
             {
                 DialogResult result = MessageBox.Show("Would you like to save your current game?", "Save", MessageBoxButtons.YesNoCancel);
                 if (result == DialogResult.Yes)
@@ -152,17 +152,17 @@ namespace Rags
                     if (timer.LiveTimer)
                     {
                         this.liveTimerThread = new Thread(new ParameterizedThreadStart(this.RunTimerThread));
-                        bool flag = true;
+                        bool needsThread = true;
                         foreach (RagsThread thread in this.ragsThreads)
                         {
                             if (thread.CurTimer.Name == timer.Name)
                             {
-                                flag = false;
+                                needsThread = false;
                                 thread.CurTimer = timer;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (needsThread)
                         {
                             RagsThread ragsThread = new RagsThread(ref this.liveTimerThread, ref timer);
                             this.ragsThreads.Add(ragsThread);
@@ -248,21 +248,21 @@ namespace Rags
             }
             if (loadedGame.ThePlayer.bPromptForName)
             {
-                AdditionalInputFrm frm2 = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
+                AdditionalInputFrm nameForm = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
                 {
                     lblTitle = { Text = "Enter your character's name:" },
                     StartPosition = FormStartPosition.CenterParent
                 };
-                if (frm2.ShowDialog() == DialogResult.Retry)
+                if (nameForm.ShowDialog() == DialogResult.Retry)
                 {
-                    frm2.ShowDialog();
+                    nameForm.ShowDialog();
                 }
-                while (frm2.txtInput.Text == string.Empty)
+                while (nameForm.txtInput.Text == string.Empty)
                 {
                     MessageBox.Show("Sorry, you can not enter an empty player name.");
-                    frm2.ShowDialog();
+                    nameForm.ShowDialog();
                 }
-                loadedGame.ThePlayer.Name = frm2.txtInput.Text;
+                loadedGame.ThePlayer.Name = nameForm.txtInput.Text;
             }
             TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.Title + "\r\n", Color.Black, FontStyle.Bold);
             TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
@@ -311,7 +311,7 @@ namespace Rags
                 {
                     Application.DoEvents();
                 }
-                BinaryFormatter formatter3 = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter();
                 this.restartData = new SaveData();
                 this.restartData.versionnumber = Game.ObjectVersionNumber;
                 this.restartData.originalfilename = this.strGameFilePath;
@@ -322,7 +322,7 @@ namespace Rags
                 this.restartData.VariableList = loadedGame.VariableList;
                 this.restartData.TimerList = loadedGame.TimerList;
                 this.restartStream.SetLength(0L);
-                formatter3.Serialize(this.restartStream, this.restartData);
+                formatter.Serialize(this.restartStream, this.restartData);
             }
             catch
             {
@@ -337,10 +337,10 @@ namespace Rags
                 try
                 {
                     loadedGame = null;
-                    BinaryFormatter formatter2 = new BinaryFormatter();
-                    formatter2.Binder = new GameDataBinder();
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new GameDataBinder();
                     serializationStream.Seek(0L, SeekOrigin.Begin);
-                    loadedGame = (Game)formatter2.Deserialize(serializationStream);
+                    loadedGame = (Game)formatter.Deserialize(serializationStream);
                     this.restartData = new SaveData();
                     this.restartData.versionnumber = Game.ObjectVersionNumber;
                     this.restartData.originalfilename = this.strGameFilePath;
@@ -351,7 +351,7 @@ namespace Rags
                     this.restartData.VariableList = loadedGame.VariableList;
                     this.restartData.TimerList = loadedGame.TimerList;
                     this.restartStream.SetLength(0L);
-                    formatter2.Serialize(this.restartStream, this.restartData);
+                    formatter.Serialize(this.restartStream, this.restartData);
                 }
                 catch
                 {
@@ -380,19 +380,19 @@ namespace Rags
                 Font font = null;
                 try
                 {
-                    string str = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "GameFont", "None");
-                    if (str == null)
+                    string fontSetting = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Rags", "GameFont", "None");
+                    if (fontSetting == null)
                     {
-                        str = "None";
+                        fontSetting = "None";
                     }
-                    if (str == "None")
+                    if (fontSetting == "None")
                     {
                         font = new Font("Times New Roman", 12f);
                     }
                     else
                     {
-                        string[] strArray = str.Split(new string[] { "," }, StringSplitOptions.None);
-                        font = new Font(strArray[0].Substring(12), (float)Convert.ToDouble(strArray[1].Substring(6)));
+                        string[] fontParts = fontSetting.Split(new string[] { "," }, StringSplitOptions.None);
+                        font = new Font(fontParts[0].Substring(12), (float)Convert.ToDouble(fontParts[1].Substring(6)));
                     }
                 }
                 catch
@@ -414,13 +414,13 @@ namespace Rags
             }
             if (loadedGame.SortOrderInventory == Game.SortOrder.Desc)
             {
-                IComparer comparer2 = new myObjectSortClass();
-                loadedGame.ObjectList.Sort(comparer2);
+                IComparer comparer = new myObjectSortClass();
+                loadedGame.ObjectList.Sort(comparer);
             }
             if (loadedGame.SortOrderRoomObjects == Game.SortOrder.Desc)
             {
-                IComparer comparer3 = new myObjectSortClass();
-                loadedGame.ObjectList.Sort(comparer3);
+                IComparer comparer = new myObjectSortClass();
+                loadedGame.ObjectList.Sort(comparer);
             }
             this.ResolveRoomNamesToIds();
             loadedGame.CorrectCommandAndConditions();
@@ -470,21 +470,21 @@ namespace Rags
             }
             if (loadedGame.ThePlayer.bPromptForName)
             {
-                AdditionalInputFrm frm2 = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
+                AdditionalInputFrm nameForm = new AdditionalInputFrm(Action.ActionInputType.Text, ref this.lbInventory, ref this.lbRoomObjects, ref this.lbCharacters)
                 {
                     lblTitle = { Text = "Enter your character's name:" },
                     StartPosition = FormStartPosition.CenterParent
                 };
-                if (frm2.ShowDialog() == DialogResult.Retry)
+                if (nameForm.ShowDialog() == DialogResult.Retry)
                 {
-                    frm2.ShowDialog();
+                    nameForm.ShowDialog();
                 }
-                while (frm2.txtInput.Text == string.Empty)
+                while (nameForm.txtInput.Text == string.Empty)
                 {
                     MessageBox.Show("Sorry, you can not enter an empty player name.");
-                    frm2.ShowDialog();
+                    nameForm.ShowDialog();
                 }
-                loadedGame.ThePlayer.Name = frm2.txtInput.Text;
+                loadedGame.ThePlayer.Name = nameForm.txtInput.Text;
             }
             TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.Title + "\r\n", Color.Black, FontStyle.Bold);
             TextHandlers.AddTextToRTF(ref this.rtMain, ref loadedGame, loadedGame.OpeningMessage + "\r\n", Color.Black, FontStyle.Regular);
@@ -501,10 +501,10 @@ namespace Rags
             this.RunRoomEventActions("<<On Game Start>>");
             if (loadedGame.bgMusic != "")
             {
-                object obj2 = loadedGame.GetPictureByName(loadedGame.bgMusic);
-                if (obj2 != null)
+                object picture = loadedGame.GetPictureByName(loadedGame.bgMusic);
+                if (picture != null)
                 {
-                    string musicUrl = obj2 as string;
+                    string musicUrl = picture as string;
                     if (musicUrl != null)
                     {
                         this.FadeSoundEffect(this.axBackgroundMusic);
@@ -532,7 +532,7 @@ namespace Rags
 
         private void UpdateActionIcons()
         {
-            bool flag = false;
+            bool hasActions = false;
             if (loadedGame != null)
             {
                 IEnumerator enumerator = loadedGame.ThePlayer.Actions.GetEnumerator();
@@ -543,7 +543,7 @@ namespace Rags
                         Action current = (Action)enumerator.Current;
                         if (!current.name.StartsWith("<<", StringComparison.Ordinal) && current.bActive)
                         {
-                            flag = true;
+                            hasActions = true;
                             break;
                         }
                     }
@@ -555,7 +555,7 @@ namespace Rags
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
-                if (flag)
+                if (hasActions)
                 {
                     this.playerActionsIcon.Visible = true;
                 }
@@ -563,16 +563,16 @@ namespace Rags
                 {
                     this.playerActionsIcon.Visible = false;
                 }
-                flag = false;
+                hasActions = false;
                 enumerator = loadedGame.ThePlayer.CurrentRoom.Actions.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        Action action2 = (Action)enumerator.Current;
-                        if (!action2.name.StartsWith("<<", StringComparison.Ordinal) && action2.bActive)
+                        Action action = (Action)enumerator.Current;
+                        if (!action.name.StartsWith("<<", StringComparison.Ordinal) && action.bActive)
                         {
-                            flag = true;
+                            hasActions = true;
                             break;
                         }
                     }
@@ -584,7 +584,7 @@ namespace Rags
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
-                if (flag)
+                if (hasActions)
                 {
                     this.roomActionsIcon.Visible = true;
                 }
@@ -614,10 +614,10 @@ namespace Rags
                         strCurrentTimer = timer.Name;
                         if (!timer.LiveTimer)
                         {
-                            bool flag2 = this.RunTimer(timer);
-                            while (!flag2)
+                            bool timerDone = this.RunTimer(timer);
+                            while (!timerDone)
                             {
-                                flag2 = this.RunTimer(timer);
+                                timerDone = this.RunTimer(timer);
                             }
                         }
                     }
@@ -643,7 +643,7 @@ namespace Rags
 
         private bool RunTimer(Timer timer)
         {
-            bool flag = true;
+            bool result = true;
             bResetTimer = false;
             if (timer.Active)
             {
@@ -663,7 +663,7 @@ namespace Rags
                         }
                         timer.TurnNumber = 0;
                         this.RefreshStatusBar();
-                        return flag;
+                        return result;
                     }
                 }
                 Action actionByName = timer.GetActionByName("<<On Each Turn>>");
@@ -694,7 +694,7 @@ namespace Rags
                 }
                 this.RefreshStatusBar();
             }
-            return flag;
+            return result;
         }
 
         private void RefreshInventory()
@@ -824,27 +824,27 @@ namespace Rags
                             Exit exit = (Exit)enumerator.Current;
                             if (exit.PortalObjectName != "<None>")
                             {
-                                bool flag = false;
-                                IEnumerator enumerator2 = this.lbRoomObjects.Items.GetEnumerator();
+                                bool portalListed = false;
+                                IEnumerator itemEnumerator = this.lbRoomObjects.Items.GetEnumerator();
                                 try
                                 {
-                                    while (enumerator2.MoveNext())
+                                    while (itemEnumerator.MoveNext())
                                     {
-                                        if (((GameObject)enumerator2.Current).name.IndexOf(exit.PortalObjectName) == 0)
+                                        if (((GameObject)itemEnumerator.Current).name.IndexOf(exit.PortalObjectName) == 0)
                                         {
-                                            flag = true;
+                                            portalListed = true;
                                             break;
                                         }
                                     }
                                 }
                                 finally
                                 {
-                                    if (enumerator2 is IDisposable)
+                                    if (itemEnumerator is IDisposable)
                                     {
-                                        ((IDisposable)enumerator2).Dispose();
+                                        ((IDisposable)itemEnumerator).Dispose();
                                     }
                                 }
-                                if (!flag)
+                                if (!portalListed)
                                 {
                                     GameObject objectByName = loadedGame.GetObjectByName(exit.PortalObjectName);
                                     if (objectByName == null)

@@ -15,7 +15,7 @@ namespace Rags
 		/// </summary>
 		private void DescribeRoomObjects()
 		{
-			int num = 0;
+			int listed = 0;
 			foreach (GameObject gameObject in frmMain.loadedGame.ObjectList)
 			{
 				if (gameObject.locationtype == GameObject.LocationType.InLocation && gameObject.locationname == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID.ToString() && gameObject.bVisible)
@@ -23,11 +23,11 @@ namespace Rags
 					// The lead-in is printed only before the first match, and commas come only
 					// between matches. With no matches nothing is written, not even the line
 					// break.
-					if (num == 0)
+					if (listed == 0)
 					{
 						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "You can see ", Color.Black, FontStyle.Regular);
 					}
-					if (num > 0)
+					if (listed > 0)
 					{
 						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, ", ", this.objectNameColor, FontStyle.Bold);
 					}
@@ -39,10 +39,10 @@ namespace Rags
 					{
 						TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, gameObject.ToString(), this.objectNameColor, FontStyle.Bold);
 					}
-					num++;
+					listed++;
 				}
 			}
-			if (num > 0)
+			if (listed > 0)
 			{
 				this.rtMain.AppendText("\r\n");
 			}
@@ -126,13 +126,13 @@ namespace Rags
 								this.pbMainPic.Visible = false;
 								this.axMainPicture.URL = (pictureByName as string);
 							}
-							object pictureByName2 = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.LayeredRoomPic);
+							object layeredPicture = frmMain.loadedGame.GetPictureByName(frmMain.loadedGame.ThePlayer.CurrentRoom.LayeredRoomPic);
 							// The overlay from the previous room is cleared first, so a room
 							// without a layered picture does not keep the old one.
 							this.pbMainPic.Image = null;
-							if (pictureByName2 != null)
+							if (layeredPicture != null)
 							{
-								Image image = pictureByName2 as Image;
+								Image image = layeredPicture as Image;
 								// When the layered picture is media, the player replaces the
 								// picture box. This happens even when the base picture was an
 								// Image.
@@ -146,7 +146,7 @@ namespace Rags
 								{
 									this.axMainPicture.Visible = true;
 									this.pbMainPic.Visible = false;
-									this.axMainPicture.URL = (pictureByName2 as string);
+									this.axMainPicture.URL = (layeredPicture as string);
 								}
 							}
 						}
@@ -248,11 +248,11 @@ namespace Rags
 			int moved = 0;
 			for (int i = 0; i < this.lbCharacters.Items.Count; i++)
 			{
-				GameObject gameObject2 = this.lbCharacters.Items[i] as GameObject;
-				if (gameObject2 != null && gameObject2.bImportant)
+				GameObject item = this.lbCharacters.Items[i] as GameObject;
+				if (item != null && item.bImportant)
 				{
-					this.lbCharacters.Items.Remove(gameObject2);
-					this.lbCharacters.Items.Insert(moved++, gameObject2);
+					this.lbCharacters.Items.Remove(item);
+					this.lbCharacters.Items.Insert(moved++, item);
 				}
 			}
 			for (int j = 0; j < this.lbCharacters.Items.Count; j++)
@@ -275,14 +275,14 @@ namespace Rags
 		/// </summary>
 		private void RefreshExitButtons()
 		{
-			int num = 0;
+			int exitIndex = 0;
 			while (true)
 			{
-				if (num >= frmMain.loadedGame.ThePlayer.CurrentRoom.Exits.Count)
+				if (exitIndex >= frmMain.loadedGame.ThePlayer.CurrentRoom.Exits.Count)
 				{
 					break;
 				}
-				Exit exit = (Exit)frmMain.loadedGame.ThePlayer.CurrentRoom.Exits[num];
+				Exit exit = (Exit)frmMain.loadedGame.ThePlayer.CurrentRoom.Exits[exitIndex];
 				switch (exit.Direction)
 				{
 				case Exit.Directions.North:
@@ -505,7 +505,7 @@ namespace Rags
 					}
 					break;
 				}
-				num++;
+				exitIndex++;
 			}
 		}
 		/// <summary>
@@ -605,43 +605,43 @@ namespace Rags
 										{
 											for (int j = 0; j < frmMain.loadedGame.ObjectList.Count; j++)
 											{
-												GameObject gameObject2 = (GameObject)frmMain.loadedGame.ObjectList[j];
-												if (gameObject2.locationtype == GameObject.LocationType.InObject && gameObject2.locationname == gameObject.UniqueIdentifier.ToString())
+												GameObject containedObject = (GameObject)frmMain.loadedGame.ObjectList[j];
+												if (containedObject.locationtype == GameObject.LocationType.InObject && containedObject.locationname == gameObject.UniqueIdentifier.ToString())
 												{
 													if (actionName.IndexOf("Player Enter") > -1)
 													{
-														if (!gameObject2.bEnterFirstTime)
+														if (!containedObject.bEnterFirstTime)
 														{
-															action = gameObject2.GetActionByName("<<On Player Enter First Time>>");
-															gameObject2.bEnterFirstTime = true;
+															action = containedObject.GetActionByName("<<On Player Enter First Time>>");
+															containedObject.bEnterFirstTime = true;
 															if (action != null)
 															{
-																this.RunAction(ref action, gameObject2);
+																this.RunAction(ref action, containedObject);
 															}
 														}
 													}
-													else if (actionName.IndexOf("Player Leave") > -1 && !gameObject2.bLeaveFirstTime)
+													else if (actionName.IndexOf("Player Leave") > -1 && !containedObject.bLeaveFirstTime)
 													{
-														action = gameObject2.GetActionByName("<<On Player Leave First Time>>");
-														gameObject2.bLeaveFirstTime = true;
+														action = containedObject.GetActionByName("<<On Player Leave First Time>>");
+														containedObject.bLeaveFirstTime = true;
 														if (action != null)
 														{
-															this.RunAction(ref action, gameObject2);
+															this.RunAction(ref action, containedObject);
 														}
 													}
-													action = gameObject2.GetActionByName(actionName);
+													action = containedObject.GetActionByName(actionName);
 													if (action != null)
 													{
 														if (actionName.Equals("<<On Player Enter>>"))
 														{
 															if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 															{
-																this.RunAction(ref action, gameObject2);
+																this.RunAction(ref action, containedObject);
 															}
 														}
 														else if (actionName.Equals("<<On Player Leave>>"))
 														{
-															this.RunAction(ref action, gameObject2);
+															this.RunAction(ref action, containedObject);
 														}
 													}
 												}
@@ -652,43 +652,43 @@ namespace Rags
 									{
 										for (int k = 0; k < frmMain.loadedGame.ObjectList.Count; k++)
 										{
-											GameObject gameObject3 = (GameObject)frmMain.loadedGame.ObjectList[k];
-											if (gameObject3.locationtype == GameObject.LocationType.InObject && gameObject3.locationname == gameObject.UniqueIdentifier.ToString())
+											GameObject containedObject = (GameObject)frmMain.loadedGame.ObjectList[k];
+											if (containedObject.locationtype == GameObject.LocationType.InObject && containedObject.locationname == gameObject.UniqueIdentifier.ToString())
 											{
 												if (actionName.IndexOf("Player Enter") > -1)
 												{
-													if (!gameObject3.bEnterFirstTime)
+													if (!containedObject.bEnterFirstTime)
 													{
-														action = gameObject3.GetActionByName("<<On Player Enter First Time>>");
-														gameObject3.bEnterFirstTime = true;
+														action = containedObject.GetActionByName("<<On Player Enter First Time>>");
+														containedObject.bEnterFirstTime = true;
 														if (action != null)
 														{
-															this.RunAction(ref action, gameObject3);
+															this.RunAction(ref action, containedObject);
 														}
 													}
 												}
-												else if (actionName.IndexOf("Player Leave") > -1 && !gameObject3.bLeaveFirstTime)
+												else if (actionName.IndexOf("Player Leave") > -1 && !containedObject.bLeaveFirstTime)
 												{
-													action = gameObject3.GetActionByName("<<On Player Leave First Time>>");
-													gameObject3.bLeaveFirstTime = true;
+													action = containedObject.GetActionByName("<<On Player Leave First Time>>");
+													containedObject.bLeaveFirstTime = true;
 													if (action != null)
 													{
-														this.RunAction(ref action, gameObject3);
+														this.RunAction(ref action, containedObject);
 													}
 												}
-												action = gameObject3.GetActionByName(actionName);
+												action = containedObject.GetActionByName(actionName);
 												if (action != null)
 												{
 													if (actionName.Equals("<<On Player Enter>>"))
 													{
 														if (uniqueID == frmMain.loadedGame.ThePlayer.CurrentRoom.UniqueID)
 														{
-															this.RunAction(ref action, gameObject3);
+															this.RunAction(ref action, containedObject);
 														}
 													}
 													else if (actionName.Equals("<<On Player Leave>>"))
 													{
-														this.RunAction(ref action, gameObject3);
+														this.RunAction(ref action, containedObject);
 													}
 												}
 											}

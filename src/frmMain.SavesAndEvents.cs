@@ -32,29 +32,29 @@ namespace Rags
                 {
                     Directory.CreateDirectory(path);
                 }
-                string path2 = Path.Combine(path, "QuickSave.rsv");
-                SaveData saveData2 = new SaveData();
-                saveData2.versionnumber = Game.ObjectVersionNumber;
-                saveData2.originalfilename = this.strGameFilePath;
-                saveData2.CharacterList = loadedGame.CharacterList;
-                saveData2.ObjectList = loadedGame.ObjectList;
-                saveData2.RoomList = loadedGame.RoomList;
-                saveData2.ThePlayer = loadedGame.ThePlayer;
-                saveData2.VariableList = loadedGame.VariableList;
-                saveData2.TimerList = loadedGame.TimerList;
-                saveData2.StatusBarList = loadedGame.StatusBarItems;
-                if (System.IO.File.Exists(path2))
+                string savePath = Path.Combine(path, "QuickSave.rsv");
+                SaveData saveData = new SaveData();
+                saveData.versionnumber = Game.ObjectVersionNumber;
+                saveData.originalfilename = this.strGameFilePath;
+                saveData.CharacterList = loadedGame.CharacterList;
+                saveData.ObjectList = loadedGame.ObjectList;
+                saveData.RoomList = loadedGame.RoomList;
+                saveData.ThePlayer = loadedGame.ThePlayer;
+                saveData.VariableList = loadedGame.VariableList;
+                saveData.TimerList = loadedGame.TimerList;
+                saveData.StatusBarList = loadedGame.StatusBarItems;
+                if (System.IO.File.Exists(savePath))
                 {
-                    System.IO.File.Copy(path2, path2 + ".bak", true);
-                    System.IO.File.Delete(path2);
+                    System.IO.File.Copy(savePath, savePath + ".bak", true);
+                    System.IO.File.Delete(savePath);
                 }
                 string tempFileName = Path.GetTempFileName();
                 StreamWriter streamWriter = new StreamWriter(tempFileName);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
-                binaryFormatter.Serialize(streamWriter.BaseStream, saveData2);
+                binaryFormatter.Serialize(streamWriter.BaseStream, saveData);
                 streamWriter.Close();
                 this.strLastSavedState = System.IO.File.ReadAllText(tempFileName);
-                EncDec.Encrypt(tempFileName, path2, this.strEncryptionKey);
+                EncDec.Encrypt(tempFileName, savePath, this.strEncryptionKey);
                 System.IO.File.Delete(tempFileName);
                 TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Quicksave...\r\n", Color.Black, FontStyle.Bold);
             }
@@ -66,10 +66,10 @@ namespace Rags
 
         private void menuItemLoadSaved_Click(object sender, EventArgs e)
         {
-            bool flag = true;
+            bool askToSave = true;
             if (frmMain.loadedGame == null)
             {
-                flag = false;
+                askToSave = false;
             }
             else
             {
@@ -93,7 +93,7 @@ namespace Rags
                 string strA = streamReader.ReadToEnd();
                 if (string.Compare(this.strLastSavedState, strA) == 0)
                 {
-                    flag = false;
+                    askToSave = false;
                 }
                 streamReader.Close();
                 streamReader.Dispose();
@@ -103,9 +103,9 @@ namespace Rags
             string[] commandLineArgs = System.Environment.GetCommandLineArgs();
             if (commandLineArgs.Length >= 3 && commandLineArgs[2] == "DEBUG")
             {
-                flag = false;
+                askToSave = false;
             }
-            if (flag)
+            if (askToSave)
             {
                 DialogResult dialogResult = MessageBox.Show("Would you like to save your current game?", "Save", MessageBoxButtons.YesNoCancel);
                 if (dialogResult != DialogResult.Yes)
@@ -134,25 +134,25 @@ namespace Rags
             this.bBreakHere = true;
             this.btnPause_Click(null, null);
             this.StopThreads();
-            MemoryStream memoryStream2 = new MemoryStream();
+            MemoryStream saveStream = new MemoryStream();
             CryptoStream cryptoStream = null;
-            EncDec.Decrypt(this.openSavedGameDialog.FileName, ref memoryStream2, ref cryptoStream, this.strEncryptionKey);
+            EncDec.Decrypt(this.openSavedGameDialog.FileName, ref saveStream, ref cryptoStream, this.strEncryptionKey);
             if (cryptoStream == null)
             {
                 MessageBox.Show("Sorry, this saved game is unreadable.");
                 this.bBreakHere = false;
                 return;
             }
-            memoryStream2.Seek(0L, SeekOrigin.Begin);
-            StreamReader streamReader2 = new StreamReader(memoryStream2);
-            this.strLastSavedState = streamReader2.ReadToEnd();
-            streamReader2.BaseStream.Seek(0L, SeekOrigin.Begin);
-            BinaryFormatter binaryFormatter2 = new BinaryFormatter();
-            binaryFormatter2.Binder = new GameDataBinder();
+            saveStream.Seek(0L, SeekOrigin.Begin);
+            StreamReader saveReader = new StreamReader(saveStream);
+            this.strLastSavedState = saveReader.ReadToEnd();
+            saveReader.BaseStream.Seek(0L, SeekOrigin.Begin);
+            BinaryFormatter saveFormatter = new BinaryFormatter();
+            saveFormatter.Binder = new GameDataBinder();
             SaveData saveData;
             try
             {
-                saveData = (SaveData)binaryFormatter2.Deserialize(streamReader2.BaseStream);
+                saveData = (SaveData)saveFormatter.Deserialize(saveReader.BaseStream);
             }
             catch
             {
@@ -161,8 +161,8 @@ namespace Rags
                 this.bBreakHere = false;
                 return;
             }
-            streamReader2.Close();
-            streamReader2.Dispose();
+            saveReader.Close();
+            saveReader.Dispose();
             cryptoStream.Close();
             cryptoStream.Dispose();
             if (saveData.originalfilename != this.strGameFilePath)
@@ -190,7 +190,7 @@ namespace Rags
                                 }
                                 saveData.originalfilename = this.openGameDialog.FileName;
                             }
-                            bool flag2 = false;
+                            bool gameFailed = false;
                             try
                             {
                                 this.strGameFilePath = saveData.originalfilename;
@@ -203,7 +203,7 @@ namespace Rags
                                 {
                                     Application.DoEvents();
                                 }
-                                BinaryFormatter binaryFormatter4 = new BinaryFormatter();
+                                BinaryFormatter snapshotFormatter = new BinaryFormatter();
                                 this.restartData = new SaveData();
                                 this.restartData.versionnumber = Game.ObjectVersionNumber;
                                 this.restartData.originalfilename = this.strGameFilePath;
@@ -214,36 +214,36 @@ namespace Rags
                                 this.restartData.VariableList = frmMain.loadedGame.VariableList;
                                 this.restartData.TimerList = frmMain.loadedGame.TimerList;
                                 this.restartStream.SetLength(0L);
-                                binaryFormatter4.Serialize(this.restartStream, this.restartData);
+                                snapshotFormatter.Serialize(this.restartStream, this.restartData);
                             }
                             catch
                             {
-                                flag2 = true;
+                                gameFailed = true;
                             }
-                            if (flag2)
+                            if (gameFailed)
                             {
-                                MemoryStream memoryStream3 = new MemoryStream();
-                                CryptoStream cryptoStream3 = null;
-                                EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.strEncryptionKey);
-                                if (cryptoStream3 == null)
+                                MemoryStream gameStream = new MemoryStream();
+                                CryptoStream gameCryptoStream = null;
+                                EncDec.Decrypt(saveData.originalfilename, ref gameStream, ref gameCryptoStream, this.strEncryptionKey);
+                                if (gameCryptoStream == null)
                                 {
                                     MessageBox.Show("Sorry, this RAGS game file is unreadable.");
                                     return;
                                 }
-                                memoryStream3.Seek(0L, SeekOrigin.Begin);
+                                gameStream.Seek(0L, SeekOrigin.Begin);
                                 frmMain.loadedGame = null;
                                 if (frmMain.loadedGame == null)
                                 {
-                                    memoryStream3.Seek(0L, SeekOrigin.Begin);
-                                    BinaryFormatter binaryFormatter3 = new BinaryFormatter();
-                                    binaryFormatter3.Binder = new GameDataBinder();
+                                    gameStream.Seek(0L, SeekOrigin.Begin);
+                                    BinaryFormatter gameFormatter = new BinaryFormatter();
+                                    gameFormatter.Binder = new GameDataBinder();
                                     try
                                     {
-                                        frmMain.loadedGame = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                        frmMain.loadedGame = (Game)gameFormatter.Deserialize(gameStream);
                                     }
                                     catch
                                     {
-                                        cryptoStream3.Close();
+                                        gameCryptoStream.Close();
                                         MessageBox.Show("Sorry, this RAGS game file is unreadable.");
                                         return;
                                     }
@@ -251,10 +251,10 @@ namespace Rags
                                     Character.TheGame = frmMain.loadedGame;
                                     this.TakeRestartSnapshot();
                                 }
-                                memoryStream3.Close();
-                                memoryStream3.Dispose();
-                                cryptoStream3.Close();
-                                cryptoStream3.Dispose();
+                                gameStream.Close();
+                                gameStream.Dispose();
+                                gameCryptoStream.Close();
+                                gameCryptoStream.Dispose();
                             }
                             break;
                         }
@@ -388,7 +388,7 @@ namespace Rags
                                     }
                                     saveData.originalfilename = this.openGameDialog.FileName;
                                 }
-                                bool flag2 = false;
+                                bool gameFailed = false;
                                 try
                                 {
                                     this.strGameFilePath = saveData.originalfilename;
@@ -404,28 +404,28 @@ namespace Rags
                                 }
                                 catch (Exception exc)
                                 {
-                                    flag2 = true;
+                                    gameFailed = true;
                                 }
-                                if (flag2)
+                                if (gameFailed)
                                 {
-                                    MemoryStream memoryStream3 = new MemoryStream();
-                                    CryptoStream cryptoStream3 = null;
-                                    EncDec.Decrypt(saveData.originalfilename, ref memoryStream3, ref cryptoStream3, this.strEncryptionKey);
-                                    memoryStream3.Seek(0L, SeekOrigin.Begin);
+                                    MemoryStream gameStream = new MemoryStream();
+                                    CryptoStream gameCryptoStream = null;
+                                    EncDec.Decrypt(saveData.originalfilename, ref gameStream, ref gameCryptoStream, this.strEncryptionKey);
+                                    gameStream.Seek(0L, SeekOrigin.Begin);
                                     frmMain.loadedGame = null;
                                     if (frmMain.loadedGame == null)
                                     {
-                                        memoryStream3.Seek(0L, SeekOrigin.Begin);
-                                        BinaryFormatter binaryFormatter3 = new BinaryFormatter();
-                                        binaryFormatter3.Binder = new GameDataBinder();
-                                        frmMain.loadedGame = (Game)binaryFormatter3.Deserialize(memoryStream3);
+                                        gameStream.Seek(0L, SeekOrigin.Begin);
+                                        BinaryFormatter gameFormatter = new BinaryFormatter();
+                                        gameFormatter.Binder = new GameDataBinder();
+                                        frmMain.loadedGame = (Game)gameFormatter.Deserialize(gameStream);
                                         GameObject.TheGame = loadedGame;
                                         Character.TheGame = loadedGame;
                                     }
-                                    memoryStream3.Close();
-                                    memoryStream3.Dispose();
-                                    cryptoStream3.Close();
-                                    cryptoStream3.Dispose();
+                                    gameStream.Close();
+                                    gameStream.Dispose();
+                                    gameCryptoStream.Close();
+                                    gameCryptoStream.Dispose();
                                 }
                                 this.TakeRestartSnapshot();
                                 break;
@@ -543,7 +543,7 @@ namespace Rags
         private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             this.SavePlayerConfiguration();
-            bool flag = true;
+            bool askToSave = true;
             if (this.strLastSavedState != string.Empty)
             {
                 if (frmMain.loadedGame != null)
@@ -568,7 +568,7 @@ namespace Rags
                     string strA = streamReader.ReadToEnd();
                     if (string.Compare(this.strLastSavedState, strA) == 0)
                     {
-                        flag = false;
+                        askToSave = false;
                     }
                     streamReader.Close();
                     streamReader.Dispose();
@@ -577,15 +577,15 @@ namespace Rags
                 }
                 else
                 {
-                    flag = false;
+                    askToSave = false;
                 }
             }
             string[] commandLineArgs = System.Environment.GetCommandLineArgs();
             if (this.bQuitting || commandLineArgs.Length >= 3 && commandLineArgs[2] == "DEBUG")
             {
-                flag = false;
+                askToSave = false;
             }
-            if (flag)
+            if (askToSave)
             {
                 DialogResult dialogResult = MessageBox.Show("Would you like to save your game before exiting?", "Save", MessageBoxButtons.YesNoCancel);
                 if (dialogResult != DialogResult.Yes)
@@ -667,9 +667,9 @@ namespace Rags
             try
             {
                 CheckUpdates checkUpdates = new CheckUpdates();
-                Version version = new Version(checkUpdates.CheckVersion());
-                Version version2 = new Version(Game.ObjectVersionNumber);
-                if (version > version2)
+                Version latestVersion = new Version(checkUpdates.CheckVersion());
+                Version thisVersion = new Version(Game.ObjectVersionNumber);
+                if (latestVersion > thisVersion)
                 {
                     frmMain.bUpdateAvailable = true;
                 }

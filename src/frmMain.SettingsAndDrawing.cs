@@ -412,12 +412,12 @@ namespace Rags
 					}
 					if (val != "None")
 					{
-						string[] val2 = val.Split(new String[] { "," }, StringSplitOptions.None);
+						string[] fontParts = val.Split(new String[] { "," }, StringSplitOptions.None);
 						// Parses the text that Registry.SetValue stored for a Font object, which
 						// is Font.ToString(). The first part skips 12 characters to reach the
 						// family name, and the second skips 6 to reach the size. Any other shape
 						// throws, and the catch falls back to Times New Roman 12.
-						temp = new System.Drawing.Font(val2[0].Substring(12), Convert.ToSingle(Convert.ToDouble(val2[1].Substring(6))));
+						temp = new System.Drawing.Font(fontParts[0].Substring(12), Convert.ToSingle(Convert.ToDouble(fontParts[1].Substring(6))));
 					}
 					else
 					{

@@ -20,15 +20,15 @@ namespace Rags
 			int IComparer.Compare(object x, object y)
 			{
 				GameObject gameObject = x as GameObject;
-				GameObject gameObject2 = y as GameObject;
+				GameObject other = y as GameObject;
 				int result;
-				if (gameObject == null || gameObject2 == null)
+				if (gameObject == null || other == null)
 				{
 					result = 0;
 				}
 				else
 				{
-					result = gameObject.ToString().CompareTo(gameObject2.ToString());
+					result = gameObject.ToString().CompareTo(other.ToString());
 				}
 				return result;
 			}
@@ -43,14 +43,14 @@ namespace Rags
 			int IComparer.Compare(object x, object y)
 			{
 				Character character = x as Character;
-				Character character2 = y as Character;
-				if (character == null || character2 == null)
+				Character other = y as Character;
+				if (character == null || other == null)
 				{
 					return 0;
 				}
 				try
 				{
-					return character.ToString().CompareTo(character2.ToString());
+					return character.ToString().CompareTo(other.ToString());
 				}
 				catch (Exception)
 				{
@@ -126,21 +126,21 @@ namespace Rags
 			}
 			else
 			{
-				double num = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMin, null, ""));
-				double num2 = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMax, null, ""));
-				if (Convert.ToDouble(value) >= num && Convert.ToDouble(value) <= num2)
+				double min = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMin, null, ""));
+				double max = Convert.ToDouble(loadedGame.PerformTextReplacements(variable.dMax, null, ""));
+				if (Convert.ToDouble(value) >= min && Convert.ToDouble(value) <= max)
 				{
 					result = Convert.ToDouble(value);
 				}
-				else if (Convert.ToDouble(value) < num)
+				else if (Convert.ToDouble(value) < min)
 				{
-					result = num;
+					result = min;
 				}
 				else
 				{
 					// Reached for values above the maximum. If min exceeds max, every value
 					// outside the range lands on max, and values below min also return min.
-					result = num2;
+					result = max;
 				}
 			}
 			return result;

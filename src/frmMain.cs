@@ -303,10 +303,10 @@ namespace Rags
                 bRunningTimer = true;
                 bResetTimer = false;
                 strCurrentTimer = timer.Name;
-                bool flag = this.RunTimer(timer);
-                while (!flag)
+                bool timerDone = this.RunTimer(timer);
+                while (!timerDone)
                 {
-                    flag = this.RunTimer(timer);
+                    timerDone = this.RunTimer(timer);
                 }
                 if (loadedGame == null)
                 {
