@@ -4,14 +4,13 @@ using System.Windows.Forms;
 namespace Rags
 {
 	/// <summary>
-	/// Asks for the player's gender: radioButton1 Male, radioButton2 Female, radioButton3 Other.
-	/// OK or Cancel.
+	/// Asks for the player's gender, Male, Female or Other: OK or Cancel.
 	/// </summary>
 	public class GetGenderFrm : Form
 	{
-		public RadioButton radioButton1;
-		public RadioButton radioButton2;
-		public RadioButton radioButton3;
+		public RadioButton rbMale;
+		public RadioButton rbFemale;
+		public RadioButton rbOther;
 		private Button btnOK;
 		private Button btnCancel;
 
@@ -25,13 +24,13 @@ namespace Rags
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.ClientSize = new Size(240, 150);
 
-			this.radioButton1 = new RadioButton { Text = "Male", Location = new Point(20, 15), AutoSize = true };
-			this.radioButton2 = new RadioButton { Text = "Female", Location = new Point(20, 45), AutoSize = true };
-			this.radioButton3 = new RadioButton { Text = "Other", Location = new Point(20, 75), AutoSize = true };
+			this.rbMale = new RadioButton { Text = "Male", Location = new Point(20, 15), AutoSize = true };
+			this.rbFemale = new RadioButton { Text = "Female", Location = new Point(20, 45), AutoSize = true };
+			this.rbOther = new RadioButton { Text = "Other", Location = new Point(20, 75), AutoSize = true };
 			this.btnOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(60, 112), Size = new Size(75, 25) };
 			this.btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(145, 112), Size = new Size(75, 25) };
 
-			this.Controls.AddRange(new Control[] { this.radioButton1, this.radioButton2, this.radioButton3, this.btnOK, this.btnCancel });
+			this.Controls.AddRange(new Control[] { this.rbMale, this.rbFemale, this.rbOther, this.btnOK, this.btnCancel });
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnCancel;
 		}

@@ -28,7 +28,7 @@ namespace Rags
             // they run.
             this.bCancelMove = false;
             this.moveDirection = Exit.Directions.Down;
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, "Down\r\n", Color.Black, FontStyle.Bold);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Down\r\n", Color.Black, FontStyle.Bold);
             // The first time the player leaves a room, the flag is set and the first-time leave
             // script runs before the general leave script.
             if (loadedGame.ThePlayer.CurrentRoom.bLeaveFirstTime)
@@ -108,7 +108,7 @@ namespace Rags
             else
             {
                 this.IncrementTurnCount();
-                TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, text, Color.Black, FontStyle.Bold);
+                TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, text, Color.Black, FontStyle.Bold);
                 // When RunAction returns false the refresh steps and menu hide are skipped.
                 if (!this.RunAction(ref action, gameObject))
                 {
@@ -116,9 +116,9 @@ namespace Rags
                 }
                 // When bSkipTurnTimers is set, this run skips RunTimers and RefreshStatusBar once and the flag is
                 // cleared so the next action refreshes normally.
-                if (Rags.frmMain.bSkipTurnTimers)
+                if (frmMain.bSkipTurnTimers)
                 {
-                    Rags.frmMain.bSkipTurnTimers = false;
+                    frmMain.bSkipTurnTimers = false;
                 }
                 else
                 {
@@ -142,14 +142,14 @@ namespace Rags
                 return;
             }
             this.IncrementTurnCount();
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, "Player - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, "Player - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
             if (!this.RunAction(ref action, null))
             {
                 return;
             }
-            if (Rags.frmMain.bSkipTurnTimers)
+            if (frmMain.bSkipTurnTimers)
             {
-                Rags.frmMain.bSkipTurnTimers = false;
+                frmMain.bSkipTurnTimers = false;
             }
             else
             {
@@ -181,14 +181,14 @@ namespace Rags
                 return;
             }
             this.IncrementTurnCount();
-            TextHandlers.AddTextToRTF(ref this.rtMain, ref Rags.frmMain.loadedGame, this.StripCaptionSuffix(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
+            TextHandlers.AddTextToRTF(ref this.rtMain, ref frmMain.loadedGame, this.StripCaptionSuffix(this.lbInventory.SelectedItem.ToString()) + " - " + toolStripMenuItem.Text + "\r\n", Color.Black, FontStyle.Bold);
             if (!this.RunAction(ref action, gameObject))
             {
                 return;
             }
-            if (Rags.frmMain.bSkipTurnTimers)
+            if (frmMain.bSkipTurnTimers)
             {
-                Rags.frmMain.bSkipTurnTimers = false;
+                frmMain.bSkipTurnTimers = false;
             }
             else
             {

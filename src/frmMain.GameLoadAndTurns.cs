@@ -228,19 +228,19 @@ namespace Rags
             {
                 GetGenderFrm frm = new GetGenderFrm
                 {
-                    radioButton1 = { Checked = true }
+                    rbMale = { Checked = true }
                 };
                 if (frm.ShowDialog() == DialogResult.OK)
                 {
-                    if (frm.radioButton1.Checked)
+                    if (frm.rbMale.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Male;
                     }
-                    if (frm.radioButton2.Checked)
+                    if (frm.rbFemale.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Female;
                     }
-                    if (frm.radioButton3.Checked)
+                    if (frm.rbOther.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Other;
                     }
@@ -450,19 +450,19 @@ namespace Rags
             {
                 GetGenderFrm frm = new GetGenderFrm
                 {
-                    radioButton1 = { Checked = true }
+                    rbMale = { Checked = true }
                 };
                 if (frm.ShowDialog() == DialogResult.OK)
                 {
-                    if (frm.radioButton1.Checked)
+                    if (frm.rbMale.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Male;
                     }
-                    if (frm.radioButton2.Checked)
+                    if (frm.rbFemale.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Female;
                     }
-                    if (frm.radioButton3.Checked)
+                    if (frm.rbOther.Checked)
                     {
                         loadedGame.ThePlayer.PlayerGender = Player.Gender.Other;
                     }

@@ -335,7 +335,7 @@ namespace Rags.Tests
 				{
 					using (FormHarness h = new FormHarness())
 					{
-						h.Answer(f => { ((GetGenderFrm)f).radioButton2.Checked = true; return DialogResult.OK; });
+						h.Answer(f => { ((GetGenderFrm)f).rbFemale.Checked = true; return DialogResult.OK; });
 						h.Answer(DialogResult.OK);
 						h.Answer(DialogResult.OK);
 						h.Answer(f => { ((AdditionalInputFrm)f).txtInput.Text = "Zed"; return DialogResult.OK; });
